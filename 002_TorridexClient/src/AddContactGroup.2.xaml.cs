@@ -1,0 +1,159 @@
+using System.ComponentModel;
+using System.Data;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using Torridex.Service.Data;
+
+namespace Torridex.Client
+{
+    public partial class UpdateContactGroup : UserControl, IWindowContent
+    {
+        private Contact _contact;
+
+        public static UpdateContactGroup Instance;
+     
+      
+
+        /// <summary>
+        /// ctor
+        /// </summary>
+        public UpdateContactGroup()
+        {
+            this.InitializeComponent();
+        }
+
+        /// <summary>
+        /// button add contact group click
+        /// </summary>
+        /// <param name="sender">sender of the command</param>
+        /// <param name="e">routed event arguments</param>
+        private void ButtonAddContactGroup_Click(object sender, RoutedEventArgs e)
+        {
+            AddContactGroup.Show(_contact);
+        }
+
+     
+        // This method is called when the user control is loaded
+        private void UpdateContactGroup_Loaded(object sender, RoutedEventArgs e)
+        {
+          
+        }
+
+        /// <summary>
+        /// buttone cancel click callback
+        /// </summary>
+        /// <param name="sender">sender of the command</param>
+        /// <param name="e">routed event arguments</param>
+        private void ButtonCancel_Click(object sender, RoutedEventArgs e)
+        {
+            Close();
+        }
+
+        private void ButtonOk_Click(object sender, RoutedEventArgs e)
+        {
+            string displayName = EditGroupName.Text;
+            string groupName = displayName;
+            // Appends "1" to the display name until no group uses it, then does the same for the
+            // name. The loop ends only when both are free. E.g. with "Work" and "Work1" taken,
+            // "Work" becomes "Work11".
+            while (true)
+            {
+                // Both lookups re-scan ContactGroups on every pass.
+                var group = CGame.Instance.MainWindow._DataContext.ContactGroups.Where(a => a.DisplayName == displayName).FirstOrDefault();
+                if (group == null)
+                {
+                    group = CGame.Instance.MainWindow._DataContext.ContactGroups.Where(a => a.Name == groupName).FirstOrDefault();
+                    if (group != null)
+                    {
+                        groupName += "1";
+                        continue;
+                    }
+                    break;
+                }
+                else
+                {
+                    displayName += "1";
+                }
+            }
+
+            Close();
+        }
+
+        /// <summary>
+        /// Lists the contact's groups, showing DisplayName, and preselects the group whose Name
+        /// equals groupName.
+        /// </summary>
+        public static void Apply(Contact contact,string groupName)
+        {
+            UpdateContactGroup showContactAccountInfo =  new UpdateContactGroup();
+            showContactAccountInfo._contact = contact;
+          
+            showContactAccountInfo.EditGroupName.ItemsSource = contact.ContactGroups;
+            showContactAccountInfo.EditGroupName.SelectedValue = "displayName";
+            showContactAccountInfo.EditGroupName.DisplayMemberPath = "DisplayName";
+            showContactAccountInfo.EditGroupName.SelectedValuePath = "Name";
+            // This is set after SelectedValuePath so it is matched against Name and not against
+            // the whole item.
+            showContactAccountInfo.EditGroupName.SelectedValue = groupName;//Name  = groupName
+
+            UIRootWindow.Instance.SetContent(showContactAccountInfo);
+        }
+        private void Apply()
+        {
+            // A contact without a group gets a new group and is moved into it; otherwise only the
+            // current group's display name changes.
+            if (string.IsNullOrEmpty(_contact.ContactGroup))
+            {
+                // SelectedValue must not be null here, since ToString on null throws.
+                UIRootWindow.Instance.AddContactGroup(EditGroupName.SelectedValue.ToString(), EditGroupName.Text);
+                UIRootWindow.Instance.MoveToGroup(_contact.AccountName, EditGroupName.SelectedValue.ToString());
+            }
+            else
+            {
+                UIRootWindow.Instance.UpdateGroupDisplayName(_contact.ContactGroup, EditGroupName.Text);
+            }
+        }
+        // This method is called when the user closes the user control
+        private static void Close()
+        {
+            // Pops whatever content is on top, so it must run only while this control is the
+            // topmost content.
+            UIRootWindow.Instance.PopContent();
+        }
+
+        public static void Show(Contact contact)
+        {
+            string displayGroupName = "";
+            string groupName = "";
+            if (contact.ContactGroups.Exists(a => a.Name == contact.ContactGroup))
+            {
+                // Exists already proved that a match exists, so this never returns null.
+                ContactGroup contactGroup = contact.ContactGroups.Where(a => a.Name == contact.ContactGroup).FirstOrDefault();
+                displayGroupName = contactGroup.DisplayName;
+                groupName = contactGroup.Name;
+            }
+            UpdateContactGroup showContactAccountInfo = new UpdateContactGroup();
+            showContactAccountInfo._contact = contact;
+            showContactAccountInfo.EditGroupName.DisplayMemberPath = "DisplayName";
+            showContactAccountInfo.EditGroupName.SelectedValuePath = "Name";
+            showContactAccountInfo.EditGroupName.SelectedValue = groupName;
+            showContactAccountInfo.EditGroupName.Text = displayGroupName;
+            UIRootWindow.Instance.SetContent(showContactAccountInfo);
+        }
+
+        /// <summary>
+        /// Implementation of the LoadContent method of the IWindowContent interface
+        /// </summary>
+        public void LoadContent()
+        {
+        }
+
+        /// <summary>
+        /// Implementation of the UnloadContent method of the IWindowContent interface
+        /// </summary>
+        public void UnloadContent()
+        {
+        }
+    }
+}

@@ -1,0 +1,385 @@
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.Graphics;
+using Torridex.Service;
+using Torridex.Service.Data;
+using Torridex.Renderer;
+
+namespace Torridex.Client
+{
+    public partial class ChamberPersonalProfile : UserControl, IWindowContent
+    {
+        /// <summary>
+        /// Written only by Loaded; every later use of the host assumes Loaded has already run.
+        /// </summary>
+        private ThemeWindow _host;
+        private GraphicsDeviceControl _gdc;
+        private GraphicsDevice _gd;
+        private ContentManager _cm;
+        private SpriteBatch _canvas;
+        private Texture2D _avatarBackground;
+        private int _hairCount;
+        private SortedList<int, int> _bodyTextureList;
+        private int _bodyCount;
+        private int _hairIndex;
+        private int _bodyIndex;
+        private int _bodyTextureIndex;
+        private bool _isMale;
+        private Charactar _charactar;
+        private Torridex.SkeletalAnimation.SkeletalAnimationManager _skeletalAnimationManager;
+        private Matrix _projection;
+        private Matrix _view;
+        private byte[] _avatarData;
+
+        public static ChamberPersonalProfile Instance;
+
+        public Action<object> Callback
+        {
+            get
+            {
+                return _Callback;
+            }
+            set
+            {
+                _Callback = value;
+            }
+        }
+
+        private Action<object> _Callback;
+
+        public object CallbackState
+        {
+            get
+            {
+                return _CallbackState;
+            }
+            set
+            {
+                _CallbackState = value;
+            }
+        }
+
+        private object _CallbackState;
+
+        public long Avatar
+        {
+            get
+            {
+                return _Avatar;
+            }
+            set
+            {
+                _Avatar = value;
+            }
+        }
+
+        private long _Avatar;
+
+        public ChamberPersonalProfile()
+        {
+            InitializeComponent();
+        }
+
+        #region Avatar
+        private void ButtonFemale_Click(object sender, RoutedEventArgs e)
+        {
+            ChangeSex(false);
+        }
+
+        private void ButtonMale_Click(object sender, RoutedEventArgs e)
+        {
+            ChangeSex(true);
+        }
+
+        private void ButtonBodyPrevious_Click(object sender, RoutedEventArgs e)
+        {
+            ChangeBody(false);
+        }
+
+        private void ButtonBodyNext_Click(object sender, RoutedEventArgs e)
+        {
+            ChangeBody(true);
+        }
+
+        private void ButtonHairPrevious_Click(object sender, RoutedEventArgs e)
+        {
+            ChangeHair(false);
+        }
+
+        private void ButtonHairNext_Click(object sender, RoutedEventArgs e)
+        {
+            ChangeHair(true);
+        }
+        #endregion
+
+        #region Initialize
+        private void ChamberPersonalProfile_Loaded(object sender, RoutedEventArgs e)
+        {
+            _host = Parent as ThemeWindow;
+            _host.Title = StringResources.Instance.PersonalProfile;
+            _host.DeactivatedHandler += new EventHandler(DeactivatedHandle);
+            _host.ActivatedHandler += new EventHandler(ActivatedHandle);
+
+            // Null until the control is attached to a visual tree, in which case no background
+            // texture is built here.
+            var presentSource = PresentationSource.FromVisual(this);
+            int hairCount = 0;
+
+            // A texture one pixel wide or narrower marks a placeholder entry, so it is skipped and
+            // not counted as a hair.
+            foreach (Texture2D hair in Charactar.MaleHairs)
+            {
+                if (hair.Width <= 1)
+                {
+                    // The background texture is only built on a placeholder hair, so without one
+                    // Render draws whatever _avatarBackground holds.
+                    if (presentSource != null)
+                    {
+                        System.Windows.Media.Matrix m = presentSource.CompositionTarget.TransformToDevice;
+                        int w = (int) SystemParameters.FullPrimaryScreenWidth;
+                        // A zero screen size falls back to 1920x1080 so the ratio below never
+                        // divides by zero.
+                        w = w == 0 ? 1920 : w;
+                        int h = (int) SystemParameters.FullPrimaryScreenHeight;
+                        h = h == 0 ? 1080 : h;
+                        double mm = (double) w / h;
+                        // Aspect ratio measured in device pixels. When it is wider than the
+                        // logical ratio, the width is cut to match; with 1920x1080 and scales of
+                        // 1.25 and 1.0, mmm is about 1.42 against 1.78, so nothing changes.
+                        double mmm = w / m.M11 / (h / m.M22);
+                        if (mmm > mm)
+                        {
+                            w = (int) (h * mm);
+                            w = w == 0 ? 1920 : w;
+                        }
+                        _avatarBackground = new Texture2D(_gd, w, h, false,
+                            SurfaceFormat.Color);
+
+                        // One int per pixel, so a 1920x1080 texture takes 2,073,600 entries;
+                        // SetData needs exactly w*h of them.
+                        int[] pixel = new int[w * h];
+                        for (int i = 0; i < pixel.Length; i++)
+                        {
+                            pixel[i] = (int) ThemeConfiguration.CurrenetConfiguration.BackgroundColor;
+                        }
+                        _avatarBackground.SetData(pixel);
+                    }
+                    continue;
+                }
+
+                // The count stops at ten real hairs. When it overflows, the male loop resets it to
+                // 0, so the female loop starts counting again from zero.
+                if (hairCount < 9)
+                {
+                    hairCount++;
+                }
+                else
+                {
+                    hairCount = 0;
+                    break;
+                }
+            }
+
+            foreach (Texture2D hair in Charactar.FemaleHairs)
+            {
+                if (hair.Width <= 1)
+                {
+                    continue;
+                }
+
+                if (hairCount < 9)
+                {
+                    hairCount++;
+                }
+                else
+                {
+                    break;
+                }
+            }
+
+            _hairCount = hairCount;
+            // Keys run 1..N across male bodies and then female bodies; the value is the index
+            // within that sex's array.
+            _bodyTextureList = new SortedList<int, int>();
+
+            for (int i = 0; i < Charactar.MaleBodys.Length; i++)
+            {
+                _bodyTextureList.Add(_bodyTextureList.Count + 1, i);
+            }
+
+            for (int i = 0; i < Charactar.FemaleBodys.Length; i++)
+            {
+                _bodyTextureList.Add(_bodyTextureList.Count + 1, i);
+            }
+
+            _bodyCount = _bodyTextureList.Count;
+
+            // Indices are reset before ChangeSex so the sex change starts from the first hair and
+            // the last male body.
+            InitializeAvatar();
+            ChangeSex(_isMale);
+            // Set after the content manager has already been used by LoadContent, so only loads
+            // made later see this root.
+            _cm.RootDirectory = "Content";
+        }
+
+        private void InitializeAvatar()
+        {
+            _hairIndex = 0;
+            _bodyIndex = Charactar.MaleBodys.Length - 1;
+            _bodyTextureIndex = 0;
+        }
+        #endregion
+
+        #region Common events
+        private void DeactivatedHandle(object sender, EventArgs e)
+        {
+            // Rendering is detached while the window is inactive so the device is not drawn every
+            // frame in the background.
+            System.Windows.Media.CompositionTarget.Rendering -= new EventHandler(CompositionTarget_Rendering);
+        }
+
+        private void ActivatedHandle(object sender, EventArgs e)
+        {
+            System.Windows.Media.CompositionTarget.Rendering += new EventHandler(CompositionTarget_Rendering);
+        }
+
+        private void CompositionTarget_Rendering(object sender, EventArgs e)
+        {
+            Render(sender, null);
+        }
+
+        private void Update(object sender, GraphicsDeviceEventArgs e)
+        {
+            _isMale = _charactar.IsMale;
+        }
+
+        private void Render(object sender, GraphicsDeviceEventArgs e)
+        {
+            // The background is drawn with alpha blending, then the state is set back to Opaque so
+            // the 3D model draws with no blending.
+            _gd.Clear(ClearOptions.Target, Color.TransparentBlack, 0, 0);
+            _gd.BlendState = BlendState.NonPremultiplied;
+
+            _canvas.Begin();
+
+            _canvas.Draw(_avatarBackground, Vector2.Zero, Color.White);
+
+            _canvas.End();
+
+            _gd.BlendState = BlendState.Opaque;
+            // The preview always shows the standing pose, whatever action was set before.
+            _charactar.Action = NetworkProtocol.Stand;
+            _charactar.Draw(_view, _projection);
+        }
+        #endregion
+
+        #region Buttons
+        private void ButtonCancel_Click(object sender, RoutedEventArgs e)
+        {
+            Close();
+        }
+
+        private void ButtonOk_Click(object sender, RoutedEventArgs e)
+        {
+            Apply();
+            Close();
+        }
+        #endregion
+
+        #region Methods
+        /// <summary>
+        /// Byte order is hair, body texture, body, sex, body count, hair count. Each value is cast
+        /// to a byte, so counts or indices above 255 wrap.
+        /// </summary>
+        private void Apply()
+        {
+            _avatarData = ((byte) _hairIndex).ToBytes();
+            _avatarData = _avatarData.Combine(((byte) _bodyTextureIndex).ToBytes());
+            _avatarData = _avatarData.Combine(((byte) _bodyIndex).ToBytes());
+            _avatarData = _avatarData.Combine(_isMale ? new byte[] { 1 } : new byte[] { 0 });
+            _avatarData = _avatarData.Combine(((byte) _bodyCount).ToBytes());
+            _avatarData = _avatarData.Combine(((byte) _hairCount).ToBytes());
+
+            if (Callback != null)
+            {
+                Callback(CallbackState);
+            }
+        }
+
+        private static void Close()
+        {
+            ((ThemeWindow) Instance.Parent).CloseWindow(Instance);
+        }
+        #endregion
+
+        /// <summary>
+        /// Blocks until the dialog closes. The callback then runs again here, so OK leads to two
+        /// calls and Cancel to one.
+        /// </summary>
+        public static void Show(Action<object> callback, object callbackState, long avatar)
+        {
+            ThemeWindow c = new ThemeWindow
+            {
+                Content = (Instance = new ChamberPersonalProfile
+                { Callback = callback, CallbackState = callbackState, Avatar = avatar })
+            };
+            c.ShowWindow(c.Content as IWindowContent);
+
+            ((ChamberPersonalProfile) c.Content).ChangeSex(((Avatar) avatar).IsMale);
+            c.ShowDialog();
+
+            if (callback != null)
+            {
+                callback(callbackState);
+            }
+        }
+
+        #region IWindowContentManager Members
+        public void LoadContent()
+        {
+            base.Loaded += new RoutedEventHandler(ChamberPersonalProfile_Loaded);
+
+            // Any failure during device or character setup is only logged, which leaves later
+            // fields null.
+            GraphicsDeviceService gds = new GraphicsDeviceService(GraphicsDeviceControl);
+
+            try
+            {
+                _gd = gds.GraphicsDevice;
+                _cm = gds.ContentManager;
+                _canvas = new SpriteBatch(_gd);
+
+                _charactar = new Charactar(_gd, 150, 130, 1.5f, true, false,
+                     Avatar);
+
+                _skeletalAnimationManager = new Torridex.SkeletalAnimation.SkeletalAnimationManager(_gd);
+                // Perspective width and height are both 500 units, with the near plane at 10 and
+                // the far plane at 100000.
+                _projection = Matrix.CreatePerspective(500, 500, 10f, 100000f);
+                _view = Matrix.CreateLookAt(new Vector3(-100, 0, 100), Vector3.Zero, Vector3.Up);
+
+                _charactar.ViewFromWorld = _view;
+                _charactar.ProjectionFromView = _projection;
+
+                // Subscribed here and again in ActivatedHandle, so the handler can end up attached
+                // twice.
+                System.Windows.Media.CompositionTarget.Rendering += new EventHandler(CompositionTarget_Rendering);
+            }
+            catch (Exception er)
+            {
+                LogFile.WriteLine(er.Message + er.StackTrace);
+            }
+        }
+
+        public void UnloadContent()
+        {
+            System.Windows.Media.CompositionTarget.Rendering -= new EventHandler(CompositionTarget_Rendering);
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,28 @@
+using System;
+using System.Windows.Data;
+using System.Globalization;
+using Torridex.Service.Data;
+using Torridex.Client.Utilities;
+
+namespace Torridex.Client
+{
+    /// <summary>
+    /// Declared string to string; Convert returns null for every input.
+    /// </summary>
+    [ValueConversion(typeof(string), typeof(string))]
+    public class ChamberChannelCommentConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return null;
+        }
+
+        /// <summary>
+        /// Returns null, so a two-way binding writes null back to its source.
+        /// </summary>
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return null;
+        }
+    }
+}

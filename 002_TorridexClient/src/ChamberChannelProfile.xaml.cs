@@ -1,0 +1,220 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+using Torridex.Service.Data;
+using Torridex.Network;
+using Torridex.Network.Events;
+
+namespace Torridex.Client
+{
+    /// <summary>
+    /// ChamberChannelProfile.xaml 的交互逻辑
+    /// </summary>
+    public partial class ChamberChannelProfile : UserControl, IWindowContent
+    {
+        /// <summary>
+        /// The constructor overwrites this, so Close and Show always act on the most recently
+        /// constructed profile control.
+        /// </summary>
+        public static ChamberChannelProfile Instance;
+
+        public ChamberChannelProfile()
+        {
+            Instance = this;
+
+            InitializeComponent();
+
+            // 加载界面
+            LoadContent();
+
+            // 事件侦听
+            this.Loaded += new RoutedEventHandler(ChamberChannelProfile_Loaded);
+            this.tScene.ItemsSource = ApplicationDefinition.Current.ChamberChannelSceneDefinition;
+            this.tColor.ItemsSource = ApplicationDefinition.Current.ChamberChannelColorDefinition;
+
+            this.ButtonClose.Click += new RoutedEventHandler(ButtonClose_Click);
+            this.ButtonOk.Click += new RoutedEventHandler(ButtonOk_Click);
+
+            this.cAccessMember.Checked += new RoutedEventHandler(cAccess_Checked);
+            this.cAccessMember.Unchecked += new RoutedEventHandler(cAccess_Unchecked);
+            this.cAccessPassword.Checked += new RoutedEventHandler(cAccess_Checked);
+            this.cAccessPassword.Unchecked += new RoutedEventHandler(cAccess_Unchecked);
+            this.cAccessPublic.Checked += new RoutedEventHandler(cAccess_Checked);
+            this.cAccessPublic.Unchecked += new RoutedEventHandler(cAccess_Unchecked);
+        }
+
+        void cAccess_Checked(object sender, RoutedEventArgs e)
+        {
+            Graphics.AudioManager.Singleton.uiSoundSound("鼠标_按下");
+        }
+        void cAccess_Unchecked(object sender, RoutedEventArgs e)
+        {
+            Graphics.AudioManager.Singleton.uiSoundSound("鼠标_抬起");
+        }
+
+        private void ButtonClose_Click(object sender, RoutedEventArgs e)
+        {
+            Close();
+        }
+
+        private void ButtonOk_Click(object sender, RoutedEventArgs e)
+        {
+            ChamberChannel _cc = this.DataContext as ChamberChannel;
+
+            // An empty Id marks a channel not yet created; creating assigns a fresh Id, so a
+            // second OK on the same object takes the update path.
+            if (_cc.Id == Guid.Empty)
+            {
+                #region 发送创建密室频道网络请求
+                _cc.Id = Guid.NewGuid();
+                _cc.PlayerId = SelfPlayer._player.Id;
+                _cc.Name = this.tName.Text;
+                _cc.Comment = this.tComment.Text;
+                // The selected index is shifted by one and wrapped by the definition count before
+                // ConvertSceneValue subtracts one again and reduces it mod 6.
+                _cc.Scene = ConvertSceneValue((tScene.SelectedIndex + 1) % ApplicationDefinition.Current.ChamberChannelSceneDefinition.Length);
+                _cc.Color = this.tColor.SelectedIndex;
+                // The casts on IsChecked throw if a radio button is ever left in the indeterminate
+                // (null) state.
+                _cc.IsHided = (bool)this.cAccessPublic.IsChecked;
+                _cc.IsPrivate = ((bool)this.cAccessPassword.IsChecked ? true : false); // Public|Member 都是非私有频道
+                _cc.Password = (bool)this.cAccessPassword.IsChecked ? this.cPassword.Password : "";
+                // int.Parse throws FormatException on empty or non-numeric text and
+                // OverflowException past Int32 range, which leaves the dialog open.
+                _cc.PlayerLimit = int.Parse(this.cUserLimit.Text);
+
+                // 暂这样判断是否在场景
+                _cc.Flags = (int)SceneIndex.None == _cc.Scene ? 0 : 1;
+
+                _cc.Create(); // 创建新密室频道
+                #endregion
+            }
+            else
+            {
+                #region 发送修改密室频道网络请求
+                _cc.Name = this.tName.Text;
+                _cc.Comment = this.tComment.Text;
+                // Scene is left out of the update path because the scene picker is disabled when
+                // an existing channel is loaded.
+                _cc.Color = this.tColor.SelectedIndex;
+                _cc.IsHided = (bool)this.cAccessPublic.IsChecked;
+                _cc.IsPrivate = ((bool)this.cAccessPassword.IsChecked ? true : false);
+                _cc.Password = (bool)this.cAccessPassword.IsChecked ? this.cPassword.Password : "";
+                _cc.PlayerLimit = int.Parse(this.cUserLimit.Text);
+
+                _cc.Update();
+                #endregion
+            }
+
+            Close();
+        }
+
+        /// <summary>
+        /// Arithmetic.mod is used rather than % so that a sceneIndex of 0 gives 5 instead of -1.
+        /// </summary>
+        private int ConvertSceneValue(int sceneIndex)
+        {
+            // 1-16 6 ~ r6 = 0 ~ 5
+            // 17 6 ~ r6 = 5
+            // 0 6 ~ r6 = 0
+            return Torridex.Utility.Arithmetic.mod(sceneIndex - 1, 6);
+        }
+
+        void ChamberChannelProfile_Loaded(object sender, RoutedEventArgs e)
+        {
+            ChamberChannel _cc = this.DataContext as ChamberChannel;
+
+            // The form is filled only for an existing channel; a null DataContext or an empty Id
+            // leaves the defaults for a new channel.
+            if (_cc != null && _cc.Id != Guid.Empty)
+            {
+                // 修改频道
+                this.tName.Text = _cc.Name;
+                this.tComment.Text = _cc.Comment;
+                this.tColor.SelectedIndex = _cc.Color;
+                RadioButton rb;
+                // Hidden wins over private: a channel with both flags set shows as Public and its
+                // password is not loaded.
+                if (_cc.IsHided)
+                {
+                    rb = this.cAccessPublic;
+                }
+                else if (_cc.IsPrivate)
+                {
+                    rb = this.cAccessPassword;
+                    this.cPassword.Password = _cc.Password;
+                }
+                else
+                {
+                    rb = this.cAccessMember;
+                }
+                rb.IsChecked = true;
+                this.cUserLimit.Text = _cc.PlayerLimit.ToString();
+
+                // 场景
+                this.tScene.SelectedIndex = Torridex.Utility.Arithmetic.mod((int)_cc.Scene - 1, 17);
+                this.tScene.IsEnabled = false;
+            }
+
+            // 延迟加载
+            LoadChamberChannelColor();
+        }
+
+        private void LoadChamberChannelColor()
+        {
+        }
+
+        private static void Close()
+        {
+            ApplicationText.Current.CloseWindowContent(ChamberChannelProfile.Instance);
+        }
+
+        public static void Show(ChamberChannel cc)
+        {
+            // DataContext is set after the window is shown, so the Loaded handler sees the new
+            // channel only if Loaded fires after this assignment.
+            ApplicationText.Current.ShownWindowContent(ChamberChannelProfile.Instance);
+            Instance.DataContext = cc;
+        }
+
+        #region IWindowContent
+        public void LoadContent()
+        {
+        }
+        public void UnloadContent()
+        {
+        }
+        #endregion
+    }
+
+    [ValueConversion(typeof(int?), typeof(System.Int32))]
+    public class SceneIndexConverter : System.Windows.Data.IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter,
+          System.Globalization.CultureInfo culture)
+        {
+            return null;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter,
+          System.Globalization.CultureInfo culture)
+        {
+            return null;
+        }
+    }
+    [ValueConversion(typeof(int?), typeof(System.Int32))]
+    public class ColorIndexConverter : System.Windows.Data.IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter,
+          System.Globalization.CultureInfo culture)
+        {
+            return null;
+        }
+        public object ConvertBack(object value, Type targetType, object parameter,
+          System.Globalization.CultureInfo culture)
+        {
+            return null;
+        }
+    }
+}

@@ -1,0 +1,154 @@
+using System.Windows;
+using System.Windows.Controls;
+using Torridex.ImageProcessing;
+using System.IO;
+using Torridex.Service.Data;
+
+namespace Torridex.Client
+{
+    public partial class ChamberProfile : UserControl, IWindowContent
+    {
+        /// <summary>
+        /// Set only by Show, which is the edit path. In create mode it stays null and is never
+        /// read.
+        /// </summary>
+        private ChamberView _chamberView;
+        private bool _isEditMode;
+
+        public static ChamberProfile Instance;
+
+        /// <summary>
+        /// Fills the id and creator fields for a new room. Creating a room later parses tCreator as
+        /// an int, so this must run before OK.
+        /// </summary>
+        internal void SetCreator(int id, string name)
+        {
+            tChamberId.Text = id.ToString();
+            tCreator.Text = name;
+        }
+
+        public bool IsEditMode
+        {
+            get
+            {
+                return _isEditMode;
+            }
+            set
+            {
+                _isEditMode = value;
+            }
+        }
+
+        public ChamberProfile()
+        {
+            InitializeComponent();
+            Instance = this;
+            Loaded += ChamberProfile_Loaded;
+        }
+
+        /// <summary>
+        /// Adds one icon per entry in Workspace.ToolIcons, so an item's position in the list equals
+        /// its IconIndex.
+        /// </summary>
+        void ChamberProfile_Loaded(object sender, RoutedEventArgs e)
+        {
+            for (int i = 0; i < Workspace.ToolIcons.Length; i++)
+            {
+                var ms = new MemoryStream(Workspace.ToolIcons[i].Data);
+                var item = new IconItem(ms);
+                item.IconIndex = i;
+                cIconSelector.Items.Add(item);
+            }
+        }
+
+        private void bOk_Click(object sender, RoutedEventArgs e)
+        {
+            if (IsEditMode)
+            {
+                // A selection of -1, meaning nothing chosen, is saved as it stands.
+                _chamberView.IconIndex = cIconSelector.SelectedIndex;
+                _chamberView.Name = tChamberName.Text;
+                _chamberView.Comment = tChamberComment.Text;
+
+                using (var con = Workspace.OperationContractProvider.GetClient())
+                {
+                    con.ChamberViewUpdate(_chamberView);
+                }
+
+                Close();
+            }
+            else
+            {
+                var cv = new ChamberView();
+
+                cv.IconIndex = cIconSelector.SelectedIndex;
+                cv.Name = tChamberName.Text;
+                cv.Comment = tChamberComment.Text;
+                // int.Parse throws when tCreator is empty or not a number, for example if
+                // SetCreator was never called.
+                cv.Creator = int.Parse(tCreator.Text);
+
+                using (var con = Workspace.OperationContractProvider.GetClient())
+                {
+                    con.ChamberViewAdd(cv);
+                    Workspace.This.ContactConsole.Refresh();
+                }
+
+                Close();
+            }
+
+        }
+
+        private void bCancel_Click(object sender, RoutedEventArgs e)
+        {
+            Close();
+        }
+
+        private static void Close()
+        {
+            ChamberProfile.Instance = null;
+            MainWindow.ContentSlideInFromLeft(Entry.MainWindow.DefaultContent);
+        }
+
+        /// <summary>
+        /// Opens the dialog in edit mode for an existing room.
+        /// </summary>
+        public static void Show(ChamberView cv)
+        {
+            var window = new ChamberProfile();
+            window._chamberView = cv;
+            int iconIndex = cv.IconIndex;
+            // An index outside the icon list falls back to 8. With fewer than 9 icons that is also
+            // out of range.
+            if (iconIndex < 0 || iconIndex >= Workspace.ToolIcons.Length)
+            {
+                iconIndex = 8;
+            }
+
+            window.tChamberId.Text = cv.Id.ToString();
+            // This runs before Loaded fills the combo box, so the selected index is set while the
+            // box still has no items.
+            window.cIconSelector.SelectedIndex = iconIndex;
+            window.tCreator.Text = cv.Creator.ToString();
+            window.tChamberName.Text = cv.Name;
+            window.tChamberComment.Text = cv.Comment;
+
+            window.IsEditMode = true;
+
+            MainWindow.ContentSlideOutFromTop(window);
+        }
+
+        #region IWindowContent
+
+        public void LoadContent()
+        {
+        }
+
+        public void UnloadContent()
+        {
+        }
+
+        #endregion
+
+    }
+}

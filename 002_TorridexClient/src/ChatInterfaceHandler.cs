@@ -1,0 +1,637 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Documents;
+using System.Windows.Input;
+using System.Windows.Media;
+using System.Windows.Media.Animation;
+using Torridex.Service.Data;
+using Torridex.Service.Model;
+using Application = System.Windows.Application;
+using Button = System.Windows.Controls.Button;
+using UserControl = System.Windows.Controls.UserControl;
+
+namespace Torridex.Client
+{
+    /// <summary>
+    /// Connects the chat panel's controls to their handlers. All control properties and Host must
+    /// be assigned before Initialize runs, because each one is dereferenced there or in a handler.
+    /// </summary>
+    public class ChatInterfaceHandler
+    {
+        public static int ViewerMaxRows = 64;
+        public static int HistoryMaxRows = int.MaxValue;
+
+        public ThemeWindow Host { get; set; }
+
+        public UserControl ChatInterface { get; set; }
+
+        public Button ButtonSend { get; set; }
+
+        public Button ButtonFont { get; set; }
+        public ToggleButton ButtonEmotion { get; set; }
+        public Button ButtonImage { get; set; }
+
+        public EmbeddedRichTextBox MessageViewer { get; set; }
+
+        public EmbeddedRichTextBox MessageEditor { get; set; }
+        public DateTime ChatTime { get; set; }
+
+        public EmbeddedRichTextBox MessageHistory { get; set; }
+
+        public Grid HistoryPanel { get; set; }
+
+        public ToggleButton ButtonHistory { get; set; }
+
+        public Button ButtonSearchDate { get; set; }
+
+        public TextBlock TextBlockDate { get; set; }
+
+        public Button ButtonHistoryPagePrevious { get; set; }
+
+        public Button ButtonHistoryPageNext { get; set; }
+
+        public Button ButtonHistoryPageBegin { get; set; }
+
+        public Button ButtonHistoryPageEnd { get; set; }
+
+        public TextBox TextBoxHistoryPageIndex { get; set; }
+
+        public TextBlock TextBlockHistoryPageCount { get; set; }
+
+        /// <summary>
+        /// The backing delegate for ProcessSendMessage. SendMessage invokes it directly, so a send
+        /// needs at least one subscriber.
+        /// </summary>
+        private ProcessSendMessageEventHandler processSendMessage;
+        public event ProcessSendMessageEventHandler ProcessSendMessage
+        {
+            add { processSendMessage += value; }
+            remove { processSendMessage -= value; }
+        }
+
+        private bool _rowUpdating;
+
+        /// <summary>
+        /// Every paging handler and SetHistoryPageNavigation return early while this is null.
+        /// </summary>
+        private PageViewData _historyPageViewData;
+
+        public PageViewData HistoryPageViewData
+        {
+            get { return _historyPageViewData; }
+        }
+
+        /// <summary>
+        /// Subscribes each handler once. A second call adds duplicate subscriptions, so every click
+        /// and key would then run its handler twice.
+        /// </summary>
+        public void Initialize()
+        {
+            ButtonHistory.Checked += ButtonHistory_Checked;
+            ButtonHistory.Unchecked += ButtonHistory_Unchecked;
+
+            ButtonSearchDate.Click += ButtonSearchDate_Click;
+            ButtonHistoryPagePrevious.Click += ButtonHistoryPagePrevious_Click;
+            ButtonHistoryPageNext.Click += ButtonHistoryPageNext_Click;
+            ButtonHistoryPageBegin.Click += ButtonHistoryPageBegin_Click;
+            ButtonHistoryPageEnd.Click += ButtonHistoryPageEnd_Click;
+
+            ButtonSend.Click += ButtonSend_Click;
+            ButtonFont.Click += ButtonFont_Click;
+
+            ButtonEmotion.GotKeyboardFocus += ButtonEmotion_GotKeyboardFocus;
+            ButtonEmotion.Click += ButtonEmotion_Click;
+            ButtonEmotion.LostKeyboardFocus += ButtonEmotion_LostKeyboardFocus;
+
+            ButtonImage.Click += ButtonImage_Click;
+
+            TextBoxHistoryPageIndex.KeyDown += TextBoxHistoryPageIndex_KeyDown;
+
+            MessageEditor.PreviewKeyDown += MessageEditor_PreviewKeyDown;
+
+            MessageEditor.TextChanged += MessageEditor_TextChanged;
+        }
+
+        private void MessageEditor_TextChanged(object sender, TextChangedEventArgs e)
+        {
+        }
+
+        private void TextBoxHistoryPageIndex_KeyDown(object sender, KeyEventArgs e)
+        {
+            if (e.Key == Key.Enter)
+            {
+                HistoryPageIndexInputPrompt();
+                e.Handled = true;
+            }
+        }
+
+        /// <summary>
+        /// Accepts only an integer from 1 to PageCount. Any other input restores the box to the
+        /// current PageIndex and leaves navigation unchanged. For example, with PageCount 5, "3"
+        /// moves to page 3, while "7", "0" or "x" revert the text.
+        /// </summary>
+        private void HistoryPageIndexInputPrompt()
+        {
+            if (_historyPageViewData == null)
+                return;
+
+            // TryParse always overwrites this value, and sets it to 0 on failure.
+            var pageIndex = _historyPageViewData.PageIndex;
+
+            if (!(int.TryParse(TextBoxHistoryPageIndex.Text.Trim(), out pageIndex) && 0 < pageIndex))
+            {
+                TextBoxHistoryPageIndex.Text = _historyPageViewData.PageIndex.ToString(CultureInfo.InvariantCulture);
+                return;
+            }
+
+            if (pageIndex <= _historyPageViewData.PageCount)
+            {
+                _historyPageViewData.PageIndex = pageIndex;
+            }
+            else
+            {
+                TextBoxHistoryPageIndex.Text = _historyPageViewData.PageIndex.ToString(CultureInfo.InvariantCulture);
+                return;
+            }
+
+            SetHistoryPageNavigation();
+        }
+
+        /// <summary>
+        /// If PageCount is 0, PageIndex becomes 0. SetHistoryPageNavigation then leaves the text
+        /// box as it was and disables all four buttons.
+        /// </summary>
+        private void ButtonHistoryPageEnd_Click(object sender, RoutedEventArgs e)
+        {
+            if (_historyPageViewData == null)
+                return;
+
+            _historyPageViewData.PageIndex = _historyPageViewData.PageCount;
+
+            SetHistoryPageNavigation();
+        }
+
+        private void ButtonHistoryPageBegin_Click(object sender, RoutedEventArgs e)
+        {
+            if (_historyPageViewData == null)
+                return;
+
+            _historyPageViewData.PageIndex = 1;
+
+            SetHistoryPageNavigation();
+        }
+
+        private void ButtonHistoryPageNext_Click(object sender, RoutedEventArgs e)
+        {
+            if (_historyPageViewData == null)
+                return;
+
+            // The index never moves past PageCount, so repeated clicks stay on the last page, but
+            // navigation is still refreshed.
+            if (_historyPageViewData.PageIndex < _historyPageViewData.PageCount)
+                _historyPageViewData.PageIndex++;
+
+            SetHistoryPageNavigation();
+        }
+
+        private void ButtonHistoryPagePrevious_Click(object sender, RoutedEventArgs e)
+        {
+            if (_historyPageViewData == null)
+                return;
+
+            // The index never goes below 1.
+            if (1 < _historyPageViewData.PageIndex)
+                _historyPageViewData.PageIndex--;
+
+            SetHistoryPageNavigation();
+        }
+
+        private void ButtonSearchDate_Click(object sender, RoutedEventArgs e)
+        {
+        }
+
+        private void ButtonHistory_Unchecked(object sender, RoutedEventArgs e)
+        {
+            // Hidden, unlike Collapsed, keeps the panel's layout space reserved.
+            HistoryPanel.Visibility = Visibility.Hidden;
+        }
+
+        private void ButtonHistory_Checked(object sender, RoutedEventArgs e)
+        {
+            HistoryPanel.Visibility = Visibility.Visible;
+        }
+
+        public void Loaded()
+        {
+        }
+
+        public static void ClearText(FlowDocument document)
+        {
+            // ToList takes a copy first, because removing blocks while enumerating the live
+            // collection would invalidate the enumerator.
+            foreach (Block block in document.Blocks.ToList())
+            {
+                document.Blocks.Remove(block);
+            }
+        }
+
+        internal void ButtonImage_Click(object sender, RoutedEventArgs e)
+        {
+            var share = new PictureShare();
+
+            share.ShowMe();
+        }
+
+        private void ButtonFont_Click(object sender, RoutedEventArgs e)
+        {
+        }
+
+        /// <summary>
+        /// Creates a new picker each time the button gains focus. The button and the picker
+        /// reference each other through Tag.
+        /// </summary>
+        private void ButtonEmotion_GotKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
+        {
+            var emotion = new EmotionRadioButton();
+            ButtonEmotion.Tag = emotion;
+            emotion.Tag = ButtonEmotion;
+            Host.MouseLeftButtonDown += emotion.WindowClick;
+            emotion.PreviewKeyUp += emotion.EmotionRadioButton_PreviewKeyUp;
+            emotion.HotEmotionViewer.PreviewKeyUp += emotion.EmotionRadioButton_PreviewKeyUp;
+            emotion.MyEmotionViewer.PreviewKeyUp += emotion.EmotionRadioButton_PreviewKeyUp;
+            // Removes exactly the handlers added above, so the host window stops holding the
+            // closed picker through its event list. It also unchecks the toggle.
+            emotion.Closed += delegate
+            {
+                Host.MouseLeftButtonDown -= emotion.WindowClick;
+                emotion.PreviewKeyUp -= emotion.EmotionRadioButton_PreviewKeyUp;
+                emotion.HotEmotionViewer.PreviewKeyUp -= emotion.EmotionRadioButton_PreviewKeyUp;
+                emotion.MyEmotionViewer.PreviewKeyUp -= emotion.EmotionRadioButton_PreviewKeyUp;
+                ButtonEmotion.IsChecked = false;
+            };
+        }
+
+        private void ButtonEmotion_Click(object sender, RoutedEventArgs e)
+        {
+            // If the button cannot take focus, no picker is created, so the toggle is reset rather
+            // than left checked with nothing shown.
+            if (ButtonEmotion.Focus() == false)
+            {
+                ButtonEmotion.IsChecked = false;
+            }
+        }
+
+        private void ButtonEmotion_LostKeyboardFocus(object sender, System.Windows.Input.KeyboardFocusChangedEventArgs e)
+        {
+            // Drops the Tag reference to the picker once the toggle is off. Handled stops the
+            // event from routing further.
+            if (ButtonEmotion.IsChecked == false)
+            {
+                ButtonEmotion.Tag = null;
+                e.Handled = true;
+            }
+        }
+
+        private void MessageEditor_PreviewKeyDown(object sender, KeyEventArgs e)
+        {
+            // Modifiers are not checked, so Shift+Enter also sends. Handling the key in the
+            // preview stage keeps the editor from inserting a line break.
+            if (e.Key == Key.Enter)
+            {
+                SendMessage();
+                e.Handled = true;
+            }
+        }
+
+        private void ButtonSend_Click(object sender, RoutedEventArgs e)
+        {
+            SendMessage();
+        }
+
+        private bool OverrunMessageEditorLength()
+        {
+            return true;
+        }
+
+        /// <summary>
+        /// The editor is cleared only at the end, after the event is raised. Any early return
+        /// leaves the typed content in place.
+        /// </summary>
+        private void SendMessage()
+        {
+            if (MessageEditor.Document.Blocks.Count == 0)
+                return;
+
+            if (OverrunMessageEditorLength() == true)
+            {
+                MessageBox.Show("发送文字较多，请删减一些。");
+                return;
+            }
+
+            var sendMessage = new SendMessage();
+            sendMessage.SpeakerId = Host.WindowState.SpeakerId;
+            sendMessage.ListenerId = Host.WindowState.ListenerId;
+            sendMessage.FontStyle = string.Empty;
+            sendMessage.Message = new List<string>();
+            sendMessage.Pictures = new List<string>();
+
+            // Passing by ref requires Message and Pictures to be fields, since properties cannot
+            // be passed by ref.
+            ArrangeMessage(ref sendMessage.Message, ref sendMessage.Pictures);
+
+            // If no run yields text and no picture entry is found, nothing is sent and the editor
+            // is left untouched.
+            if (sendMessage.Message.Count == 0 &&
+                sendMessage.Pictures.Count == 0)
+            {
+                return;
+            }
+
+            var contact = Host.GetContact(sendMessage.ListenerId);
+
+            // Screening applies only to listeners of type Contact. Other listener types go
+            // straight to the send.
+            if (contact.ContactType == ContactType.Contact)
+            {
+                if (Host.WindowState.ListenerContactInGroup == false)
+                {
+                    // A false screening result cancels the send before the event is raised.
+                    if (contact.ScreeningBlockAllButContact() == false)
+                        return;
+                }
+
+                if (contact.UserDocument.ContactInBar == false)
+                {
+                    if (contact.ScreeningBlockAllButContact() == false)
+                        return;
+
+                    // ChatInterface.Tag must hold an IChatClient, and the contact needs at least
+                    // one assignment for Assignments[0].
+                    var chatClient = (IChatClient) ChatInterface.Tag;
+                    chatClient.AssignContact(new AssignContactRequest(new AssignContact[]
+                        {
+                            new AssignContact(Host.WindowState.ListenerId, contact.Assignments[0].GroupName)
+                        }));
+                }
+            }
+
+            processSendMessage(this,
+                new ProcessSendMessageEventArgs(ProcessSendMessageType.Send, sendMessage));
+
+            // The undo snapshot is taken before ClearText so it still sees the sent content. The
+            // Tag is reset so the next send skips the snapshot unless Tag is set again.
+            if (MessageEditor.Tag != null)
+            {
+                MessageEditorEditor.SnapshotUndo(MessageEditor);
+                MessageEditor.Tag = null;
+            }
+
+            ClearText(MessageEditor.Document);
+            MessageEditor.CaretPosition = MessageEditor.Document.ContentStart;
+        }
+
+        /// <summary>
+        /// Flattens the editor into text pieces and picture entries in document order. Only Run
+        /// inlines inside Paragraph blocks contribute.
+        /// </summary>
+        private void ArrangeMessage(ref List<string> message, ref List<string> pictures)
+        {
+            foreach (var block in MessageEditor.Document.Blocks)
+            {
+                if (block is Paragraph)
+                {
+                    var pg = block as Paragraph;
+
+                    foreach (var inline in pg.Inlines)
+                    {
+                        if (inline is Run)
+                        {
+                            for (int k = 0; ; k++)
+                            {
+                                if (k >= 2) break;
+
+                                string sub;
+
+                                if (k == 0)
+                                    sub = "\\r\\n";
+                                else
+                                    sub = "\\r\\n";
+
+                                var sr = inline as Run;
+                                
+                                if (sr.Text.Contains(sub))
+                                {
+                                    Run run2 = new System.Windows.Documents.Run(inline.ContentStart.GetTextInRun(LogicalDirection.Forward));
+                                    run2.Tag = sr.Tag;
+                                    pg.Inlines.InsertBefore(sr, run2);
+                                    
+                                    MessageEditor.Selection.Select(run2.ContentStart, run2.ContentEnd);
+                                    MessageEditor.Selection.Text = string.Empty;
+                                }
+                            }      
+                        }
+                    }
+                }
+            }
+
+            foreach (var block in MessageEditor.Document.Blocks)
+            {
+                if (block is Paragraph)
+                {
+                    var pg = block as Paragraph;
+
+                    foreach (var inline in pg.Inlines)
+                    {
+                        if (inline is Run)
+                        {
+                            var run = inline as Run;
+                            // Tag holds comma-separated entries. "Picture" (case-insensitive) adds
+                            // the run's text to pictures, and other entries go to message.
+                            if (run.Tag != null)
+                            {
+                                var split = run.Tag.ToString().Split(',');
+                                foreach (var str in split)
+                                {
+                                    if (str.Equals("Picture", StringComparison.OrdinalIgnoreCase))
+                                    {
+                                        pictures.Add(run.Text);
+                                    }
+                                    else if (str.EndsWith("\r\n", StringComparison.OrdinalIgnoreCase))
+                                    {
+                                        var p = str.Substring(0, str.Length - 2);
+                                        message.Add(p);
+                                        message.Add("\r\n");
+                                    }
+                                    else if (str.EndsWith("\n", StringComparison.OrdinalIgnoreCase))
+                                    {
+                                        var p = str.Substring(0, str.Length - 1);
+                                        message.Add(p);
+                                        message.Add("\n");
+                                    }
+                                    else if (str.EndsWith("\r", StringComparison.OrdinalIgnoreCase))
+                                    {
+                                        var p = str.Substring(0, str.Length - 1);
+                                        message.Add(p);
+                                        message.Add("\r");
+                                    }
+                                    else
+                                    {
+                                        // Empty entries, such as those from consecutive commas,
+                                        // are skipped.
+                                        if (string.IsNullOrEmpty(str))
+                                        {
+                                        }
+                                        else
+                                        {
+                                            message.Add(str);
+                                        }
+                                    }
+                                }
+                            }
+                            else
+                            {
+                                // An untagged run contributes its whole text as one item.
+                                message.Add(run.Text);
+                            }
+                        }
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Trims the oldest blocks from the top. For example, 70 blocks with ViewerMaxRows 64
+        /// removes the first 6.
+        /// </summary>
+        public void MessageViewerMaxRowsHandle()
+        {
+            int paragraphCount = MessageViewer.Document.Blocks.Count;
+            if (paragraphCount > ViewerMaxRows)
+            {
+                // The removal count is fixed before the loop, because Blocks.Count shrinks with
+                // each removal.
+                int endIndex = paragraphCount - ViewerMaxRows;
+                for (int paragraphIndex = 0; paragraphIndex < endIndex; paragraphIndex++)
+                {
+                    MessageViewer.Document.Blocks.Remove(MessageViewer.Document.Blocks.First());
+                }
+            }
+        }
+
+        public void InsertHeader(EmbeddedRichTextBox rtb, Brush headerBrush, Inline inline)
+        {
+            // The inline is followed by a separate line-break run, so the message body starts on a
+            // new line.
+            InsertInline(rtb, inline);
+            InsertBehavior(rtb, "\r\n");
+        }
+
+        public void InsertHeader(EmbeddedRichTextBox rtb, Brush headerBrush, string name)
+        {
+            InsertInline(rtb, new Run(name)
+            {
+                FontFamily = new FontFamily("微软雅黑"),
+                FontSize = 10.8,
+                Foreground = headerBrush,
+            });
+            InsertBehavior(rtb, "\r\n");
+        }
+
+        public void InsertHeader(Brush headerBrush, string name)
+        {
+            InsertHeader(MessageViewer, headerBrush, name);
+        }
+
+        internal void InsertBehavior(EmbeddedRichTextBox rtb, string text)
+        {
+            InsertInline(rtb, new Run(text));
+        }
+
+        internal void InsertInline(EmbeddedRichTextBox rtb, Inline inline)
+        {
+            rtb.Add(inline);
+        }
+
+        /// <summary>
+        /// Null or empty text adds nothing. A single character or "\r\n" becomes a plain run
+        /// without a lookup. Longer pieces found in ExpressionTable become the element created from
+        /// style.Path, and all others become plain runs.
+        /// </summary>
+        private void ParseElement(Paragraph viewContent, Run viewRun)
+        {
+            string content = viewRun.Text;
+            if (string.IsNullOrEmpty(content))
+                return;
+
+            var contents = new List<string>();
+
+            while (content.Length > 0)
+            {
+                contents.Add(content);
+                content = content.Substring(contents.Last().Length);
+            }
+
+            foreach (var text in contents)
+            {
+                if (text == "\r\n")
+                {
+                    viewContent.Inlines.Add(new Run("\r\n"));
+                    continue;
+                }
+                if (text.Length == 1)
+                {
+                    viewContent.Inlines.Add(new Run(text));
+                    continue;
+                }
+
+                StyleBase style;
+
+                if (CharacterPacket.ExpressionTable.Expressions.TryGetValue(text, out style))
+                {
+                    viewContent.Inlines.Add(CharacterPacket.CreateElement(style.Path));
+                }
+                else
+                {
+                    viewContent.Inlines.Add(new Run(text));
+                }
+            }
+        }
+
+        /// <summary>
+        /// Enables all four buttons first, then disables them per end. For example, PageIndex 1
+        /// with PageCount 1 disables all four.
+        /// </summary>
+        internal void SetHistoryPageNavigation()
+        {
+            if (_historyPageViewData == null)
+                return;
+
+            ButtonHistoryPageBegin.IsEnabled = true;
+            ButtonHistoryPagePrevious.IsEnabled = true;
+            ButtonHistoryPageNext.IsEnabled = true;
+            ButtonHistoryPageEnd.IsEnabled = true;
+
+            // An index of 0 or below leaves the text box as it was.
+            if (0 < _historyPageViewData.PageIndex)
+                TextBoxHistoryPageIndex.Text = _historyPageViewData.PageIndex.ToString(CultureInfo.InvariantCulture);
+
+            if (_historyPageViewData.PageIndex <= 1)
+            {
+                ButtonHistoryPageBegin.IsEnabled = false;
+                ButtonHistoryPagePrevious.IsEnabled = false;
+            }
+
+            if (_historyPageViewData.PageIndex >= _historyPageViewData.PageCount)
+            {
+                ButtonHistoryPageNext.IsEnabled = false;
+                ButtonHistoryPageEnd.IsEnabled = false;
+            }
+        }
+    }
+}

@@ -1,0 +1,265 @@
+using System;
+using System.Diagnostics;
+using System.Threading;
+using System.Windows;
+using System.Windows.Controls;
+using System.Collections.Generic;
+using System.Windows.Threading;
+using Torridex.Renderer;
+using Torridex.Service.Data;
+using System.Windows.Interop;
+using Torridex.Zdh;
+
+namespace Torridex.Client {
+    /// <summary>
+    /// 会话窗口内容。
+    /// </summary>
+    public partial class ContactContent : UserControl, IWindowContent {
+        private Contact _contact;
+        private ThemeWindow _host;
+        private ChatInterfaceHandler _chatInterfaceHandler;
+
+        public ChatInterfaceHandler ChatInterfaceHandler
+        {
+            get
+            {
+                return _chatInterfaceHandler;
+            }
+        }
+
+
+        public Contact Contact
+        {
+            get
+            {
+                return _contact;
+            }
+            // The handler receives the contact even when it is null, while title and layout
+            // updates only happen for a non-null value.
+            set
+            {
+                _contact = value;
+
+                if (value != null) {
+                    if (_host != null)
+                        _host.Title = String.Format("{0} {1}", _contact.Name, _contact.ConnectionIP);
+                    this.LayoutWindow();
+                }
+
+                _chatInterfaceHandler.ContactData = _contact;
+            }
+        }
+
+        /// <summary>
+        /// Items are contact key, time, message and extra strings; a null message means a time
+        /// marker whose time sits in the first string.
+        /// </summary>
+        public static Queue<Tuple<int, DateTime, ChatMessageContent, List<string>>> MessageCacheQueue = new Queue<Tuple<int, DateTime, ChatMessageContent, List<string>>>();
+        /// <summary>
+        /// [DatabasePK, ContactContent]
+        /// </summary>
+        public static Dictionary<int, ContactContent> InstanceList = new Dictionary<int, ContactContent>();
+
+        /// <summary>
+        /// 初始化一个新的会话窗口内容。
+        /// </summary>
+        public ContactContent() {
+            // The shared chat data center and the task home both point at the newest panel, so
+            // constructing a second panel redirects them.
+            InitializeComponent();
+            ChatDataCenterYes.YesChatData.SettingThis = this;
+            LayoutRoot.Focusable = true;
+            InitializeDrop();
+            MainWindow.Instance.TaskHome.ShownedContactContent = this;
+
+            _chatInterfaceHandler = new ChatInterfaceHandler();
+            _chatInterfaceHandler.Content = this;
+            _chatInterfaceHandler.ProcessSendMessage += _chatInterfaceHandler_ProcessSendMessage;
+
+            MessageEditor.AcceptsReturn = true;
+
+            Loaded += new RoutedEventHandler(ContactContent_Loaded);
+        }
+
+        #region 文件拖放
+
+        /// <summary>
+        /// 处理点击头像的事件。
+        /// </summary>
+        private void ButtonPortrait_Click(object sender, RoutedEventArgs e) {
+            MainWindow.Instance.JumpContactProfile(_contact);
+        }
+
+        /// <summary>
+        /// 初始化拖放功能。
+        /// </summary>
+        private void InitializeDrop() {
+            MessageEditor.AllowDrop = true;
+            MessageEditor.DragOver += DragOverHandler;
+            MessageEditor.Drop += DropHandler;
+        }
+
+        private void DragOverHandler(object sender, DragEventArgs e) {
+            if (MessageEditor.AllowDrop)
+                e.Effects = DragDropEffects.Move;
+            e.Handled = true;
+        }
+
+        /// <summary>
+        /// Dropped files are handed on as image sources; a drop without file data passes null to
+        /// the handler.
+        /// </summary>
+        private void DropHandler(object sender, DragEventArgs e) {
+            if (MessageEditor.AllowDrop) {
+                string[] filenames = e.Data.GetData(DataFormats.FileDrop) as string[];
+                _chatInterfaceHandler.PostInterface_SendImageBySourceFile(filenames);
+                e.Handled = true;
+                MessageEditor.Focus();
+            }
+        }
+        #endregion
+
+        /// <summary>
+        /// 发送一条消息。
+        /// </summary>
+        private void _chatInterfaceHandler_ProcessSendMessage(object sender, ProcessSendMessageEventArgs e) {
+            // Messages over 50000 characters are dropped without notice.
+            if (e.Cmc.Text.Length > 50000) {
+                return;
+            }
+
+            // Retries until the data center accepts the message, yielding the thread between
+            // attempts; this blocks the caller for as long as sending keeps failing.
+            while (!ChatDataCenterYes.YesChatData.Send(e.Cmc))
+                Thread.Sleep(0);
+        }
+
+        /// <summary>
+        /// Runs forever, draining the queue and then sleeping 1 ms per pass, so it needs a
+        /// dedicated thread.
+        /// </summary>
+        public static void MessageCacheQueueHandle() {
+            while (true) {
+                while (MessageCacheQueue.Count > 0) {
+                    var tp = MessageCacheQueue.Peek();
+                    // Messages for contacts without an open panel go to the history cache as
+                    // "key;isoTime;data" and are removed from the queue.
+                    if (InstanceList.ContainsKey(tp.Item1)) {
+                        if (tp.Item3 == null) {
+                            var fd = MessageCacheQueue.Dequeue();
+                            InstanceList[fd.Item1].SetChatTime(fd.Item4[0].ToDateTime());
+                        }
+                        else {
+                            var fd = MessageCacheQueue.Dequeue();
+                            if (fd.Item3 == null) continue;
+                            ContactItem cont;
+                            if (MainWindow.Instance.TaskHome.ExsitWindow(MainWindow.Instance.ContactDictionary[fd.Item1], out cont)) {
+                                if (cont != null) cont.ImageStatus.SetResourceReference(Image.SourceProperty, "chat32x32");
+                            }
+                            // Messages for a shown window go to both the history and the live
+                            // view; otherwise they are cached in the same format as above.
+                            if (MainWindow.Instance.TaskHome.ExsitWindow(MainWindow.Instance.ContactDictionary[fd.Item1])) {
+                                DLog.Debug(MainWindow.Instance.ContactDictionary[fd.Item1].DatabasePK + " 添加");
+                                InstanceList[fd.Item1].AppendToHistory(fd.Item3);
+                                InstanceList[fd.Item1].Append(fd.Item3);
+                            }
+                            else {
+                                DLog.Debug(MainWindow.Instance.ContactDictionary[fd.Item1].DatabasePK + " 暂存");
+                                if (fd.Item3 != null) ChatDataCenterYes.YesChatData.HistoryCache.Add(fd.Item1 + ";" + fd.Item2.ToIsoString() + ";" + fd.Item3.ToDataString());
+                            }
+                        }
+                    }
+                    else {
+                        if(tp.Item3 != null) ChatDataCenterYes.YesChatData.HistoryCache.Add(tp.Item1 + ";" + tp.Item2.ToIsoString() + ";" + tp.Item3.ToDataString());
+                        MessageCacheQueue.Dequeue();
+                    }
+                }
+                Thread.Sleep(1);
+            }
+        }
+
+        private void ButtonClose_Click(object sender, RoutedEventArgs e) {
+            MainWindow.Instance.TaskHome.ShellContent = null;
+        }
+
+        private void ContactContent_Loaded(object sender, RoutedEventArgs e) {
+            LayoutWindow();
+            // Focus is applied at background priority after loading, and only if this panel is
+            // still the shown content.
+            Dispatcher.Invoke(DispatcherPriority.Background, 
+                new Action(delegate { 
+                    if(MainWindow.Instance.TaskHome.ShellContent == this) {
+                        MessageEditor.Focus();
+                    }
+                }));
+        }
+
+        /// <summary>
+        /// 根据上下文调整窗口布局。
+        /// </summary>
+        private void LayoutWindow() {
+            var preview = ProfilePanel;
+            var viewerPanel = ViewerPanel;
+            var root = LayoutRoot;
+
+            // The profile panel is always collapsed first, so the else branch always runs: the
+            // viewer spans all three columns and two rows.
+            preview.Visibility = Visibility.Collapsed;
+            if(preview.Visibility == Visibility.Visible) {
+                root.ColumnDefinitions[0].Width = new GridLength(4, GridUnitType.Star);
+                root.ColumnDefinitions[2].Width = new GridLength(11, GridUnitType.Star);
+                Grid.SetRowSpan(viewerPanel, 1);
+                Grid.SetColumnSpan(viewerPanel, 1);
+            }
+            else {
+                root.ColumnDefinitions[0].Width = new GridLength(0, GridUnitType.Star);
+                root.ColumnDefinitions[2].Width = new GridLength(1, GridUnitType.Star);
+                Grid.SetRowSpan(viewerPanel, 2);
+                Grid.SetColumnSpan(viewerPanel, 3);
+            }
+        }
+
+        /// <summary>
+        /// 内容窗口状态已更改。
+        /// </summary>
+        private void StateChangedHandle(object sender, EventArgs e) {
+        }
+
+        /// <summary>
+        /// 内容窗口被激活。
+        /// </summary>
+        private void ActivatedHandle(object sender, EventArgs e) {
+        }
+
+        /// <summary>
+        /// 把一条消息添加至聊天记录。
+        /// </summary>
+        public void AppendToHistory(ChatMessageContent cmc) {
+            MessageHistory.AppendMessage(cmc);
+            MessageHistory.ScrollToEnd();
+        }
+
+        public void Append(ChatMessageContent cmc) {
+            MessageViewer.AppendMessage(cmc);
+            MessageViewer.ScrollToEnd();
+        }
+
+        public void SetChatTime(DateTime time) {
+            MessageViewer.AppendTime(time);
+        }
+        
+
+
+        #region IWindowContent 成员
+
+        public void LoadContent() {
+            LayoutWindow();
+        }
+
+        public void UnloadContent() {
+            _host = null;
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,125 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+using Torridex.Client.Dialogs;
+using Torridex.Service.Data;
+
+namespace Torridex.Client
+{
+    /// <summary>
+    /// 联系人选择控件
+    /// </summary>
+    public partial class ContactSelector : UserControl
+    {
+        private ThemeWindow _host = null;
+        private List<SelectableContact> _source;
+        private DependencyObject _caller = null;
+
+        public DependencyObject Caller
+        {
+            get { return this._caller; }
+            set { this._caller = value; }
+        }
+        public Action<object> Callback { get; set; }
+        public object CallbackState { get; set; }
+
+        public ContactSelector()
+        {
+            // Low-quality scaling keeps the long list cheap to render.
+            RenderOptions.SetBitmapScalingMode(this, BitmapScalingMode.LowQuality);
+            InitializeComponent();
+            this.Loaded += this.ContactSelector_Loaded;
+        }
+
+        private void ContactSelector_Loaded(object sender, RoutedEventArgs e)
+        {
+            this.LoadData();
+            this.cSelectableContactList.ItemsSource = this._source;
+            ThemeUI.RevertAnimationWhenLoaded(this);
+        }
+
+        private void LoadData()
+        {
+            // Cleared first so a failed search leaves no stale list behind.
+            this._source = null;
+
+            ChamberUserView[] contacts = ChamberUserView.SearchByKey(null).Where(a => !(a.IsBuiltIn)).OrderBy(a => a.Name).ToArray();
+
+            // One 32-pixel row per contact plus one row of slack, capped at 800; e.g. 10 contacts
+            // gives 352, 30 or more give 800.
+            this.cSelectableContactList.Height = Math.Min(800, 32 + 32 * (contacts.Length));
+
+            var tmp_selectableContacts = new List<SelectableContact>(contacts.Length);
+
+            foreach (ChamberUserView contact in contacts)
+            {
+                tmp_selectableContacts.Add(SelectableContact.FromChamberUserView(contact));
+            }
+
+            this._source = tmp_selectableContacts;
+        }
+
+        private void ButtonCancel_Click(object sender, RoutedEventArgs e)
+        {
+            this._host.SetModal(false);
+            ThemeUI.RevertAnimation(this);
+        }
+
+        private void ButtonOk_Click(object sender, RoutedEventArgs e)
+        {
+            this.Apply();
+            // Apply runs first so the callback sees the selection before the panel animates away.
+            this.ButtonCancel_Click(null, null);
+        }
+
+        private void Apply()
+        {
+            if (this.Callback != null)
+            {
+                List<SelectableContact> selectedContacts = this._source.Where(x => x.IsSelected).ToList();
+                // When nothing is ticked, the highlighted row counts as the choice, so a plain
+                // click-then-OK still returns one contact; ticked boxes always take precedence.
+                if (selectedContacts.Count == 0 && this.cSelectableContactList.SelectedItem != null)
+                    selectedContacts.Add((SelectableContact)this.cSelectableContactList.SelectedItem);
+
+                // 输出转换
+                List<object> results = new List<object>(selectedContacts.Count);
+                foreach (SelectableContact contact in selectedContacts)
+                {
+                    results.Add(contact.Tag);
+                }
+
+                // The callback receives a List<object> of each contact's Tag, possibly empty, and
+                // is only invoked on OK.
+                this.Callback(results);
+            }
+        }
+
+        public static void Show(Action<object> callback, DependencyObject caller)
+        {
+            ContactSelector star = new ContactSelector();
+            star.Callback = callback;
+            star.Caller = caller;
+
+            // Caller must be a Suggestion whose Content is a StackPanel inside a ThemeWindow,
+            // otherwise these casts throw.
+            Suggestion suggestion = (Suggestion)caller;
+            var stackPanel = (StackPanel)suggestion.Content;
+            ThemeWindow window = (ThemeWindow)ThemeWindow.GetWindow(suggestion);
+            star._host = window;
+            Panel.SetZIndex(stackPanel, 3);
+            stackPanel.Children.Add(star);
+            window.DisableCloseIfModal = true;
+            window.SetModal(true);
+            // The host is made modal before the panel loads and released once it has loaded;
+            // Cancel and OK release it again.
+            star.Loaded += delegate
+            {
+                window.SetModal(false);
+            };
+        }
+    }
+}

@@ -1,0 +1,38 @@
+using System;
+using System.Windows;
+using System.Windows.Data;
+
+namespace Torridex.Client.Converter {
+    /// <summary>
+    /// 男女 <-> 性别ID
+    /// </summary>
+    [ValueConversion(typeof(int), typeof(string))]
+    public class SexConverter : IValueConverter {
+        /// <summary>
+        /// 1 is boy and 2 is girl; any other number, including 0, shows as unspecified.
+        /// </summary>
+        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture) {
+            switch(System.Convert.ToInt32(value)) {
+                case 1:
+                    return Strings.Boy;
+                case 2:
+                    return Strings.Girl;
+                default:
+                    return Strings.NoSex;
+            }
+        }
+
+        /// <summary>
+        /// A null string throws here; any text other than the two localized labels maps back to 0.
+        /// </summary>
+        public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture) {
+            string sexString = (string)value;
+            if(sexString.Equals(Strings.Boy))
+                return 1;
+            if(sexString.Equals(Strings.Girl))
+                return 2;
+
+            return 0; //无
+        }
+    }
+}

@@ -1,0 +1,338 @@
+using System;
+
+namespace Torridex.Client
+{
+    /// <summary>
+    /// 指示渲染级别
+    /// </summary>
+    public enum RenderLevel
+    {
+        /// <summary>
+        /// 没有渲染
+        /// </summary>
+        NoRender,
+
+        /// <summary>
+        /// 低画质
+        /// </summary>
+        Low,
+
+        /// <summary>
+        /// 中等画质
+        /// </summary>
+        Medium,
+
+        /// <summary>
+        /// 高画质
+        /// </summary>
+        High
+    }
+
+    /// <summary>
+    /// 载入进度
+    /// </summary>
+    public enum ChamberEnterState
+    {
+        /// <summary>
+        /// 连接到服务器
+        /// </summary>
+        Connecting,
+        /// <summary>
+        /// 情理缓慢
+        /// </summary>
+        ClearMapPermissiblePlacePrompt
+    }
+
+    /// <summary>
+    /// 绘制渲染工作区状态
+    /// </summary>
+    public enum ChamberRendererState
+    {
+        /// <summary>
+        /// 在悬浮状态有效
+        /// </summary>
+        HoverState,
+        /// <summary>
+        /// 在连接状态有效
+        /// </summary>
+        ConnectionState
+    }
+
+    /// <summary>
+    /// 文件传输状态
+    /// </summary>
+    public enum FileTransferState
+    {
+        /// <summary>
+        /// 等待接受对方。
+        /// 如果是接受方绘制不同的状态
+        /// </summary>
+        WaitForAccept,
+
+        /// <summary>
+        /// 上下传
+        /// </summary>
+        Transfering,
+
+        /// <summary>
+        /// 暂停
+        /// </summary>
+        Pause,
+
+        /// <summary>
+        /// 完成
+        /// </summary>
+        Completed,
+
+        /// <summary>
+        /// 出错
+        /// </summary>
+        Error,
+    }
+
+    
+
+    /// <summary>
+    /// 角色操作类型
+    /// </summary>
+    public enum CharactarBehavior
+    {
+        /// <summary>
+        /// 立即执行行为
+        /// </summary>
+        NowToDo,
+
+        /// <summary>
+        /// 排队执行行为
+        /// </summary>
+        Queued
+    }
+
+    /// <summary>
+    /// 角色指令类型
+    /// </summary>
+    public enum CharactarInstruction
+    {
+        /// <summary>
+        /// 走
+        /// </summary>
+        Walk,
+
+        /// <summary>
+        /// 傻傻的站。（无交互内容时）
+        /// </summary>
+        StandBy,
+
+        /// <summary>
+        /// 傻傻的站。（有交互内容时）
+        /// </summary>
+        TalkingBy,
+
+        /// <summary>
+        /// 无聊等待
+        /// </summary>
+        UnChartBy,
+
+        /// <summary>
+        /// 猜拳输了
+        /// </summary>
+        Lose,
+
+        /// <summary>
+        /// 猜拳赢了
+        /// </summary>
+        Win,
+
+        /// <summary>
+        /// 猜拳平局
+        /// </summary>
+        PingJv,
+
+        /// <summary>
+        /// 复原。
+        /// </summary>
+        Recorver ,
+
+        /// <summary>
+        /// 鸣叫
+        /// </summary>
+        Chirp
+    }
+
+    /// <summary>
+    /// 对话框确认模式
+    /// </summary>
+    public enum ConfirmerMode
+    {
+        /// <summary>
+        /// 没有对话框
+        /// </summary>
+        None,
+
+        /// <summary>
+        /// 是与否中选择
+        /// </summary>
+        YesAndNo,
+
+        /// <summary>
+        /// 确认
+        /// </summary>
+        Ok,
+
+        /// <summary>
+        /// Single line input for name.(Like a rename)
+        /// </summary>
+        SingleLineInput,
+    }
+
+    /// <summary>
+    /// 右边图标面板中的图标的类型。
+    /// </summary>
+    public enum PanelIconType
+    {
+        /// <summary>
+        /// 认证信息。
+        /// </summary>
+        Qualification ,
+
+        /// <summary>
+        /// 语音聊天
+        /// </summary>
+        Phone ,
+
+        /// <summary>
+        /// 视频聊天
+        /// </summary>
+        Vedio ,
+
+        /// <summary>
+        /// 传输文件
+        /// </summary>
+        FileTransfer ,
+
+        /// <summary>
+        /// 电子名片
+        /// </summary>
+        Namecard,
+
+        /// <summary>
+        /// 发送新求
+        /// </summary>
+        NewInformation,
+
+        /// <summary>
+        /// 信息人物
+        /// </summary>
+        InformationPerson,
+
+        /// <summary>
+        /// 买卖订单
+        /// </summary>
+        Order,
+
+        /// <summary>
+        /// 邮箱
+        /// </summary>
+        MailBox,
+
+        /// <summary>
+        /// 输入ect.
+        /// </summary>
+        Input,
+
+        /// <summary>
+        /// 智能字典
+        /// </summary>
+        SmartDictionary,
+
+        /// <summary>
+        /// 我的文件夹
+        /// </summary>
+        FileFolder,
+
+        /// <summary>
+        /// 情绪脸谱
+        /// </summary>
+        Emoticon,
+
+        /// <summary>
+        /// 语音合成与识别
+        /// </summary>
+        PhoneIdentity
+    }
+
+    /// <summary>
+    /// 消息体类型
+    /// </summary>
+    public enum MessageHolderType
+    {
+        /// <summary>
+        /// 传输数据
+        /// </summary>
+        Data,
+        
+        /// <summary>
+        /// 传输聊天消息
+        /// </summary>
+        Chat,
+        
+        /// <summary>
+        /// 传输消息通知
+        /// </summary>
+        Notification
+    }
+
+    /// <summary>
+    /// 展示主窗口的初始页
+    /// </summary>
+    public enum StartFramePage
+    {
+        /// <summary>
+        /// 自动识别
+        /// </summary>
+        AutoIdentity,
+        /// <summary>
+        /// 赛区介绍
+        /// </summary>
+        FairIntroduction,
+        /// <summary>
+        /// 展商活动
+        /// </summary>
+        ShowCommercial,
+        /// <summary>
+        /// 展品中心
+        /// </summary>
+        ShowObject,
+        /// <summary>
+        /// 行政服务
+        /// </summary>
+        Administration,
+        /// <summary>
+        /// 企业文档
+        /// </summary>
+        EnterpriseDocument
+    }
+
+    /// <summary>
+    /// 密钥协商进度。
+    /// </summary>
+    public enum KeyAgreementProgress
+    {
+        /// <summary>
+        /// 密钥协商完成。
+        /// </summary>
+        None,
+        /// <summary>
+        /// 初始化密钥协商，即将协商。
+        /// </summary>
+        Initialized,
+        /// <summary>
+        /// 正在生成随机数。
+        /// </summary>
+        RandomGeneration,
+        /// <summary>
+        /// 正在协商完成。
+        /// </summary>
+        Completed
+    }
+}

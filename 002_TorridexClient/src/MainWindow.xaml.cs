@@ -1,0 +1,742 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.Linq;
+using System.Threading;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Documents;
+using System.Windows.Markup;
+using System.Windows.Media;
+using System.Windows.Media.Animation;
+using System.Windows.Threading;
+using Torridex.Service.Data;
+using Hardcodet.Wpf.TaskbarNotification;
+using Microsoft.Win32;
+using ContextMenu = System.Windows.Controls.ContextMenu;
+using MenuItem = System.Windows.Controls.MenuItem;
+using System.Windows.Media.Imaging;
+using System.Diagnostics;
+using System.IO;
+using Torridex.Client.Extensions;
+using System.Windows.Shell;
+using System.Windows.Input;
+using System.Windows.Ink;
+using System.Windows.Resources;
+using System.Runtime.Serialization.Json;
+using System.Xml;
+using System.Xml.Serialization;
+
+namespace Torridex.Client
+{
+    /// <summary>
+    /// Interaction logic for MainWindow.xaml
+    /// </summary>
+    public partial class MainWindow : ThemeWindowBase
+    {
+        #region Properties
+
+        public static MainWindow Instance;
+
+        private StartFrame _startFrame;
+        private Settings _settings;
+
+        private TaskbarIcon _taskbarIcon;
+        /// <summary>
+        /// Taskbar icon menu.
+        /// </summary>
+        private ContextMenu _taskbarIconMenu;
+        private DispatcherTimer _messageNotifyTimer;
+
+        private System.Drawing.Icon _defaultTaskbarIconSource;
+        private System.Drawing.Icon _offlineTaskbarIconSource;
+        private System.Drawing.Icon _busyTaskbarIconSource;
+        private System.Drawing.Icon _chamberTaskbarIconSource;
+        private NotifyIconPopupContent _notifyIconPopupContent;
+
+        private System.Windows.Controls.Image _logo;
+        private System.Drawing.Icon _taskbarIconSource;
+
+        public double ExpoPanelOffsetX
+        {
+            get { return _expoPanelOffsetX; }
+            set { _expoPanelOffsetX = value; }
+        }
+
+        public double ExpoPanelOffsetY
+        {
+            get { return _expoPanelOffsetY; }
+            set { _expoPanelOffsetY = value; }
+        }
+
+        public System.Drawing.Icon TaskbarIconSource
+        {
+            get { return _taskbarIconSource; }
+            set { _taskbarIconSource = value; }
+        }
+
+        public System.Windows.Threading.DispatcherTimer MessageNotifyTimer
+        {
+            get
+            {
+                return _messageNotifyTimer;
+            }
+        }
+
+        public TaskbarIcon TaskbarIcon
+        {
+            get
+            {
+                return _taskbarIcon;
+            }
+        }
+
+        #endregion
+        #region Constructors
+
+        public MainWindow()
+        {
+            InitializeComponent();
+
+            MainWindow.Instance = this;
+
+            InitializePath();
+            InitializeContent();
+            InitializeTaskbarIcon();
+            InitializeEvents();
+            InitializeTimer();
+            AdjustTaskbarIconMenu();
+
+            StartFrame.CurrentFrame.Navigate(_startFrame);
+        }
+
+        #endregion
+        #region Methods
+
+        private double _expoPanelOffsetX;
+        private double _expoPanelOffsetY;
+
+        void InitializeEvents()
+        {
+            SystemEvents.TimeChanged += SystemEvents_TimeChanged;
+        }
+
+        private void __ButtonMinimize_Click(object sender, RoutedEventArgs e)
+        {
+            _taskbarIcon.Visibility = Visibility.Visible;
+            this.Visibility = Visibility.Hidden;
+        }
+
+        void InitializeContent()
+        {
+            NetworkMonitor.OnDisconnection -= this.ServerDisconnection;
+
+            _buttonTheme.Click += new RoutedEventHandler((sender, e) => ThemeContainer.Current.Open());
+            _buttonHelp.Click += (sender, e) =>
+            {
+                SingleHelp.Current.Show();
+            };
+
+            _startFrame = new StartFrame();
+            _settings = new Settings();
+
+            _notifyIconPopupContent = new NotifyIconPopupContent();
+            NotifyIconPopup.Instance.Children.Add(_notifyIconPopupContent.GetPanel());
+        }
+
+        void InitializeShortcuts()
+        {
+            HotKeyManager.SetHKA(delegate
+            {
+                Instance.HandleHotKey(HotKeyManager.AHKPara.HKA);
+            });
+
+            HotKeyManager.SetHKB(delegate
+            {
+                Instance.HandleHotKey(HotKeyManager.AHKPara.HKB);
+            });
+        }
+
+        public void SetNotifyIconPopupContentStatusPanel()
+        {
+            _notifyIconPopupContent.SetStatusPanel();
+        }
+
+        public void AdjustTaskbarIconMenu()
+        {
+            for (int i = this._taskbarIconMenu.Items.Count - 1; i >= 0; i--)
+            {
+                this._taskbarIconMenu.Items.RemoveAt(i);
+            }
+
+            if (NetworkMonitor.Current.IsConnected)
+            {
+                this._taskbarIconMenu.Items.Add(_notifyIconPopupContent.GetIconMenuItem());
+            }
+        }
+
+        public void HideAtClose()
+        {
+            NotifyIconPopup.Instance.HideAtClose();
+        }
+
+        void SystemEvents_TimeChanged(object sender, EventArgs e)
+        {
+            this.Dispatcher.BeginInvoke(new Action(delegate
+            {
+                _taskbarIcon.ToolTipText = NotifyIconPopup.Instance.CurrentMember == null ?
+                GAppLib.CurrentCommission.Name + "-VIP专享" : NotifyIconPopup.Instance.CurrentMember.Name;
+            }));
+        }
+
+        void InitializeTimer()
+        {
+            _messageNotifyTimer = new DispatcherTimer();
+            _messageNotifyTimer.Interval = TimeSpan.FromMilliseconds(600);
+            _messageNotifyTimer.Tick += new EventHandler(FlashIcon);
+        }
+
+        internal static void ShowMessage(ChamberView target)
+        {
+            System.Diagnostics.Trace.WriteLine("收到了消息：");
+            if (Instance.TaskbarIcon.CustomBalloon != null)
+            {
+                System.Diagnostics.Trace.WriteLine("消息内容：" + ((Message)target.Tag).PlainContent);
+                System.Diagnostics.Trace.WriteLine("消息类型：" + ((Message)target.Tag).Type);
+
+                if (Instance._messageNotifyTimer.IsEnabled && ((Message)target.Tag).Type == 1)
+                {
+                    return;
+                }
+
+                Message msg = (Message)target.Tag;
+
+                if (!msg.PlainContent.Contains("{") && !msg.PlainContent.Contains("["))
+                {
+                    msg.PlainContent = Uri.UnescapeDataString(msg.PlainContent.Replace('+', ' '));
+                    msg.PlainContent = EmotionParserUTF8.TranslateServer(msg.PlainContent);
+                    msg.PlainContent = BaseEncodingTransformer.DecodeFromString(msg.PlainContent);
+                    msg.PlainContent = Uri.UnescapeDataString(msg.PlainContent.Replace('+', ' '));
+                }
+
+                List<string> data = null;
+                if (msg.PlainContent.Contains("{"))
+                {
+                    data = Json.Deserialize<List<string>>(msg.PlainContent);
+                }
+                else if (msg.PlainContent.Contains("["))
+                {
+                    List<string> list = Json.DeserializeJsonToObject(msg.PlainContent) as List<string>;
+                    data = new List<string>();
+
+                    foreach (string s in list)
+                    {
+                        if (string.IsNullOrEmpty(s))
+                        {
+                            continue;
+                        }
+
+                        if (s.Contains("<html/>"))
+                        {
+                            string trimmed = s.Replace("<html/>", "");
+                            if (trimmed != "")
+                            {
+                                data.Add(trimmed);
+                            }
+                        }
+                        else if (s.Contains("__th<img"))
+                        {
+                            data.Add(s.Replace("__th<img", ""));
+                        }
+                        else if (s.Contains("__png"))
+                        {
+                            data.Add(s.Replace("__png", ""));
+                            data.Add(".png");
+                        }
+                        else if (s.Contains("__jpg"))
+                        {
+                            data.Add(s.Replace("__jpg", ""));
+                            data.Add(".jpg");
+                        }
+                        else if (s.Contains("__x-ms-bmp"))
+                        {
+                            data.Add(s.Replace("__x-ms-bmp", ""));
+                            data.Add(".x-ms-bmp");
+                        }
+                        else if (s.Contains("<a_filename>"))
+                        {
+                            data.Add(s.Replace("<a_filename>", ""));
+                            data.Add("<a_filename>");
+                        }
+                    }
+                }
+                else
+                {
+                    data = new List<string>();
+                    data.Add("<html/>" + msg.PlainContent);
+                }
+
+                ServiceData target2 = new ServiceData();
+                target2.Tag = data;
+                VResourceManager.InitializeTempPath();
+
+                ServiceData serviceData = ServiceOperationFactory.Current.Resolve(msg, null, target2);
+
+                if (serviceData != null && ((List<string>)serviceData.Tag).Count > 0)
+                {
+                    ChamberMessageHandler cmh = new ChamberMessageHandler();
+                    ContentList result = cmh.Receive((List<string>)serviceData.Tag);
+                    bool filter = false;
+
+                    Instance.Dispatcher.Invoke(new Action(delegate
+                    {
+                        foreach (UIElement uie in result)
+                        {
+                            if (uie is TextBlock)
+                            {
+                                if (((TextBlock)uie).Text.Contains("【会展王提示】系统消息"))
+                                {
+                                    filter = true;
+                                }
+                            }
+                        }
+                        if (!filter)
+                        {
+                            if (ChatFrame.Current.ChatPanel.IsPinned && ChatFrame.Current.ChatPanel.IsVisible && ChatFrame.Current.CurrentMember.Id == ((Message)target.Tag).MemberID)
+                            {
+                                ChatFrame.Current.ChatPanel.ShowBalloon(result);
+                                ChatFrame.Current.ChatPanel.DisplayMessageAsReaded(target);
+                            }
+                            else
+                            {
+                                ((NotifyIconPopup)Instance.TaskbarIcon.CustomBalloon).ShowBalloon.Invoke(result);
+                                NotificationPanel.Instance.AddOrGetItem(target).ShowMessage(result);
+                            }
+
+                            Instance._messageNotifyTimer.Start();
+                        }
+                    }));
+                }
+
+                if (target.IsShown)
+                {
+                    NetworkMonitor.Send(target.GetReadRequest(), (r, s, fault) =>
+                    {
+                    });
+                }
+            }
+        }
+
+        /// <summary>
+        /// 显示聊舱图标。
+        /// </summary>
+        public void SetChamberTaskbarIcon()
+        {
+            _taskbarIconSource = _chamberTaskbarIconSource;
+            _taskbarIcon.IconSource = _chamberTaskbarIconSource.ToImageSource();
+        }
+
+        /// <summary>
+        /// 设置当前聊天者图标。
+        /// </summary>
+        /// <param name="id">当前聊天者Id。</param>
+        public void SetContactTaskbarIcon(int id)
+        {
+            System.Drawing.Icon contactTaskbarIconSource = Torridex.Service.Data.ExtensionMethods.GetTaskBarIcon(id, TaskbarIconSize.X16);
+            if (contactTaskbarIconSource != null)
+            {
+                _taskbarIconSource = contactTaskbarIconSource;
+                _taskbarIcon.IconSource = contactTaskbarIconSource.ToImageSource();
+            }
+            else
+            {
+                this.SetChamberTaskbarIcon();
+            }
+        }
+
+        /// <summary>
+        /// 如果当前在线则无提示。如果当前是离线，则离线状态下改变图标。
+        /// </summary>
+        public void SetMessageNotifyInBusy()
+        {
+            if (ConnectionUpliftment.Current != null)
+            {
+                return;
+            }
+
+            if (NetworkMonitor.Current.IsConnected == false)
+            {
+                this.Dispatcher.Invoke(new Action(this.SetOfflineTaskbarIconSource));
+            }
+        }
+
+        private void FlashTaskbarIcon(bool isEmptyIcon)
+        {
+            this.Dispatcher.Invoke(new Action(delegate
+            {
+                if (isEmptyIcon)
+                {
+                    _taskbarIcon.IconSource = null;
+                }
+                else
+                {
+                    _taskbarIcon.IconSource = TaskbarIconSource.ToImageSource();
+                }
+            }));
+        }
+
+        void InitializeTaskbarIcon()
+        {
+            _defaultTaskbarIconSource = (ThemeResourceManager.Current.FindResource("SameSession") as BitmapImage).GetDrawingIcon();
+            _offlineTaskbarIconSource = (ThemeResourceManager.Current.FindResource("SameSessionOffline") as BitmapImage).GetDrawingIcon();
+            _taskbarIconSource = _defaultTaskbarIconSource;
+            _chamberTaskbarIconSource = _defaultTaskbarIconSource;
+
+            _taskbarIconMenu = new ContextMenu();
+            _taskbarIcon = new TaskbarIcon();
+
+
+            _taskbarIcon.TrayLeftMouseUp += new RoutedEventHandler((sender, e) =>
+            {
+                if (this.Visibility == Visibility.Visible)
+                {
+                    this.Visibility = Visibility.Hidden;
+                }
+                else
+                {
+                    this.Visibility = Visibility.Visible; //最小化到托盘时,窗体还是正常显示
+                    WindowState = WindowState.Normal;
+                }
+            });
+
+            _taskbarIcon.TrayMouseDoubleClick += new RoutedEventHandler((sender, e) =>
+            {
+                Application.Current.Shutdown();
+            });
+        }
+
+        void InitializeNet()
+        {
+            NetworkMonitor.OnDisconnection += this.ServerDisconnection;
+        }
+
+        /// <summary>
+        /// 加载本地配置
+        /// </summary>
+        private void LoadConfiguration()
+        {
+            string path = Path.Combine(GApp.ApplicationConfigPath,
+                string.Format("{0}.config", GApp.ApplicationName));
+
+            FileStream fs = null;
+            try
+            {
+                try
+                {
+                    fs = new FileStream(path, FileMode.OpenOrCreate);
+                    XmlSerializer format = new XmlSerializer(typeof(Settings));
+                    lock (format)
+                    {
+                        Settings s = format.Deserialize(fs) as Settings;
+                        Settings.Instance.ApplicationPath = s.ApplicationPath;
+                        Settings.Instance.AutoLogon = s.AutoLogon;
+                        _settings = Settings.Instance;
+                    }
+                }
+                catch { }
+            }
+            finally
+            {
+                if (fs != null)
+                {
+                    fs.Close();
+                }
+            }
+        }
+
+        internal void SaveConfiguration()
+        {
+            string path = Path.Combine(GApp.ApplicationConfigPath, string.Format("{0}.config", GApp.ApplicationName));
+            FileStream fs = null;
+            try
+            {
+                fs = new FileStream(path, FileMode.Create);
+                XmlSerializer xml = new XmlSerializer(typeof(Settings));
+                lock (xml)
+                {
+                    xml.Serialize(fs, _settings);
+                }
+            }
+            finally
+            {
+                if (fs != null)
+                {
+                    fs.Close();
+                }
+            }
+        }
+
+        /// <summary>
+        /// 加载本地数据
+        /// </summary>
+        private void LoadData()
+        {
+            VResourceManager.InitializeResources();
+            IncomingDispatch.Current.Initialize();
+        }
+
+        private void InitializePath()
+        {
+            GApp.ApplicationFolderName = "SampleExpo";
+            GApp.ApplicationLocalDataFolderName = "LocalData";
+
+            if (ClientUti.IsAutoInstall() == false)
+            {
+                try
+                {
+                    string path = AppDomain.CurrentDomain.BaseDirectory;
+                    GApp.PublicRoot = Path.GetFullPath(Path.Combine(path, @"..", @".."));
+                    GApp.ApplicationPath = Path.GetFullPath(path);
+                    GApp.CouldWrite = true;
+                }
+                catch (Exception exp)
+                {
+                    MessageBox.Show(LanguageResourceManager.Current.Find("StringExceptionApplicationLocation"));
+
+                    Utility.WriteExceptionLog(exp.Message);
+                    Application.Current.Shutdown();
+                }
+            }
+            else
+            {
+                try
+                {
+                    GApp.PublicRoot = ClientUti.GetClickOnceApplicationPath();
+                    GApp.ApplicationPath = ClientUti.GetClickOnceApplicationPath();
+                    GApp.CouldWrite = true;
+                }
+                catch (Exception exp)
+                {
+                    MessageBox.Show(LanguageResourceManager.Current.Find("StringExceptionApplicationLocation"));
+
+                    Utility.WriteExceptionLog(exp.Message);
+                    Application.Current.Shutdown();
+                }
+            }
+        }
+
+        protected override void OnClosing(CancelEventArgs e)
+        {
+            this.Hide();
+
+            base.OnClosing(e);
+        }
+        public void ShowNotification(string content, Action<object> callback, object state)
+        {
+            System.Windows.Application.Current.Dispatcher.Invoke(new Action(delegate
+            {
+                var win = new ConnectionLost();
+                win.Owner = MainWindow.Instance;
+                win.txtContent.Text = content;
+                win.btnCloseApplication.Click += delegate
+                {
+                    if (callback != null)
+                        callback(state);
+                    Application.Current.Shutdown();
+                };
+                win.btnClose.Click += delegate
+                {
+                    win.Close();
+                    this.Visibility = Visibility.Visible;
+                    if (callback != null)
+                        callback(state);
+                };
+
+                win.ShowDialog();
+            }));
+        }
+        public void ServerDisconnection()
+        {
+            this.ShowNotification(Strings.ServerDisconnection, null, null);
+
+            this.SetOfflineTaskbarIconSource();
+        }
+
+        private void __ButtonClose_Click(object sender, RoutedEventArgs e)
+        {
+            _taskbarIcon.Visibility = Visibility.Visible;
+        }
+
+        /// <summary>
+        /// 设置展位商任务栏图标
+        /// </summary>
+        internal void SetDefaultTaskbarIconSource()
+        {
+            _taskbarIconSource = _defaultTaskbarIconSource;
+            _taskbarIcon.IconSource = _defaultTaskbarIconSource.ToImageSource();
+        }
+
+        /// <summary>
+        /// 设置业务员离线任务栏图标
+        /// </summary>
+        internal void SetOfflineTaskbarIconSource()
+        {
+            _taskbarIconSource = _offlineTaskbarIconSource;
+            _taskbarIcon.IconSource = _offlineTaskbarIconSource.ToImageSource();
+        }
+
+        /// <summary>
+        /// 设置展位商标题栏名称
+        /// </summary>
+        internal void SetTitleLogo()
+        {
+            switch (ThemeResourceManager.Current.FindConfiguration("LogoType"))
+            {
+                case "Image":
+                    _logo.Source = (ImageSource)ThemeResourceManager.Current.FindResource("Logo");
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// 刷新展位商个人面板
+        /// </summary>
+        internal void SetPersonalPanel()
+        {
+            NotifyIconPopup.Instance.ResetMember();
+            NotifyIconPopup.Instance.Refresh();
+        }
+
+        internal void SetThemeForeground(System.Windows.Media.Color color)
+        {
+            _buttonTheme.Foreground = new SolidColorBrush(color);
+            _buttonHelp.Foreground = new SolidColorBrush(color);
+        }
+
+        internal void SetThemeBackground(string themeBackground)
+        {
+            if (!string.IsNullOrEmpty(themeBackground) && Path.GetExtension(themeBackground).ToLowerInvariant().EndsWith("mp4"))
+            {
+                Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+                {
+                    var me = new System.Windows.Controls.MediaElement();
+                    me.ApplyTemplate();
+                    me.LoadedBehavior = MediaState.Play;
+                    me.Stretch = System.Windows.Media.Stretch.Fill;
+                    me.IsMuted = true;
+                    VisualBrush vb = new VisualBrush(me);
+                    _logo.BeginStoryboard(FindResource("LogoStoryboard") as Storyboard);
+                    Instance._logo.OpacityMask = vb;
+                    me.Source = new Uri(themeBackground, UriKind.Absolute);
+                }));
+                return;
+            }
+            try
+            {
+                var sri = Application.GetResourceStream(new Uri(string.Format("Assets/Theme/{0}/MainWindow.xaml", themeBackground), UriKind.Relative));
+                if (sri == null)
+                    this.Background = (ImageBrush)this.FindResource("BackgroundImage");
+                else
+                    this.Background = ((Window)XamlReader.Load(new XmlTextReader(sri.Stream))).Background;
+            }
+            catch { }
+        }
+
+        internal void LoginCompletedHandler()
+        {
+            VResourceManager.InitializeTempPath();
+            HotKeyManager.Init();
+            InitializeShortcuts();
+
+            Mediais.CatchMediaCommand();
+
+            AdjustTaskbarIconMenu();
+
+            SetPersonalPanel();
+
+            this.CloseLogoBoard();
+
+            ChatFrame.Current.RefreshCurrentMember();
+
+            MainFrame.flag = true;
+            MainFrame.Current.OnActivated(null, null);
+            (ChatFrame.Current.Content.Children[0] as System.Windows.Controls.ListView).SelectedIndex =
+                (MainFrame.Current.Content.Children[0] as System.Windows.Controls.ListView).SelectedIndex = 4;
+        }
+        #endregion
+
+        private class OpenMainWindowCommand : ICommand
+        {
+            public bool CanExecute(object parameter)
+            {
+                return true;
+            }
+
+            public event EventHandler CanExecuteChanged;
+
+            public void Execute(object parameter)
+            {
+            }
+        }
+
+        void HandleHotKey(HotKey hk)
+        {
+            if (HotKeyManager.GetInstance().FindHK(hk).IsClicked)
+            {
+                SingleHelp.Current.Close();
+            }
+        }
+
+        void FlashIcon(object sender, EventArgs e)
+        {
+            _messageNotifyTimer.Stop();
+            Thread thread = new Thread(this.ShowLatestMessages);
+            thread.IsBackground = true;
+            thread.Start();
+        }
+
+        void ShowLatestMessages()
+        {
+            if (ClientUti.IsUpdating)
+            {
+                MessageBox.Show("定制服务正在继续安装中，暂不允许查看最新消息。");
+                return;
+            }
+            UIHelper.SplashRunning_StickyScreen(delegate()
+            {
+                this.SetMessageNotifyInBusy();
+                Instance.Dispatcher.Invoke(new Action(delegate
+                {
+                    Instance.BringWindowTop();
+                    Instance.WindowState = WindowState.Normal;
+                    Instance.Visibility = Visibility.Visible;
+                    if (ChatFrame.Current.NoticeMessages.Count > 0)
+                    {
+                        Notice notice = Torridex.Client.UI.NoticeWindow.CheckTopMost();
+                        if (notice != null)
+                        {
+                            notice.Activate();
+                        }
+                        else
+                        {
+                            Torridex.Client.UI.NoticeWindow w = new Torridex.Client.UI.NoticeWindow(ChatFrame.Current.NoticeMessages);
+                            w.Closing += new CancelEventHandler((a, b) =>
+                            {
+                                ChatFrame.Current.ChatPanel.ButtonNotice.Visibility = Visibility.Hidden;
+                            });
+                            w.Show();
+                        }
+                    }
+                    else
+                    {
+                        MainFrame.Current.AppEntry();
+                        ChatFrame.Current.NoticeMessages.Clear();
+                        ChatFrame.Current.ChatPanel.ButtonNotice.Visibility = Visibility.Hidden;
+                        ChatFrame.Current.ChatPanel.LastReadUpperBound = ChatFrame.Current.ChatPanel.ReadUpperBound;
+                    }
+                }));
+            });
+        }
+    }
+}

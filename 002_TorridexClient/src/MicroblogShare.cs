@@ -1,0 +1,125 @@
+namespace Torridex.Client {
+    using System.Windows;
+    using System.Windows.Controls;
+    using System.Windows.Media.Animation;
+    using System.Windows.Media.Imaging;
+    using Torridex.Renderer;
+
+    /// <summary>
+    /// MicroblogShare.xaml 的交互逻辑
+    /// </summary>
+    public partial class MicroblogShare : UserControl, IWindowContent {
+        /// <summary>
+        /// 截图
+        /// </summary>
+        private BitmapSource _snapshot;
+        /// <summary>
+        /// 截图文件名
+        /// </summary>
+        private string _snapshotFilename;
+
+        /// <summary>
+        /// 获取或设置截图
+        /// </summary>
+        public BitmapSource Snapshot {
+            get { return this._snapshot; }
+            // Setting the snapshot also updates the preview image, so the field and what is shown
+            // stay in step; assigning null clears the preview.
+            set {
+                this._snapshot = value;
+                // ImageSnapshot exists only after InitializeComponent, so this setter must not run
+                // before the constructor has finished.
+                this.ImageSnapshot.Source = this._snapshot;
+            }
+        }
+        /// <summary>
+        /// Shared instance used by the static Apply; while it is null, that Apply throws
+        /// NullReferenceException.
+        /// </summary>
+        public static MicroblogShare Instance;
+
+        /// <summary>
+        /// 初始化
+        /// </summary>
+        public MicroblogShare() {
+            this.InitializeComponent();
+        }
+
+        #region 函数和例程
+        /// <summary>
+        /// 更改内容
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void ComboBoxTargetPlatform_SelectionChanged(object sender, SelectionChangedEventArgs e) {
+        }
+
+        /// <summary>
+        /// 确定按下
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void ButtonOk_Click(object sender, RoutedEventArgs e) {
+        }
+
+        /// <summary>
+        /// 另存为图片
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void ButtonSave_Click(object sender, RoutedEventArgs e) {
+        }
+
+        /// <summary>
+        /// 另存为图片
+        /// </summary>
+        /// <param name="filename"></param>
+        private void SaveImage(string filename) {
+        }
+
+        /// <summary>
+        /// 关闭
+        /// </summary>
+        private static void Close() {
+        }
+
+        /// <summary>
+        /// 应用布局
+        /// </summary>
+        /// <param name="token"></param>
+        private void Apply(bool token) {
+        }
+        #endregion
+
+        /// <summary>
+        /// 静态接口
+        /// </summary>
+        public static void Apply() {
+            // Goes through the OK button handler with null sender and event args, so
+            // ButtonOk_Click must not read either argument.
+            MicroblogShare.Instance.ButtonOk_Click(null, null);
+        }
+
+        #region 公共接口
+        /// <summary>
+        /// 显示此共享窗体
+        /// </summary>
+        /// <param name="bs"></param>
+        /// <param name="chamberId"></param>
+        public static void Show(BitmapSource bs, int chamberId) {
+        }
+
+        /// <summary>
+        /// 接口
+        /// </summary>
+        public void LoadContent() {
+        }
+
+        /// <summary>
+        /// 接口
+        /// </summary>
+        public void UnloadContent() {
+        }
+        #endregion
+    }
+}

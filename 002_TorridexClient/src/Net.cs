@@ -1,0 +1,2514 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using System.Net.Sockets;
+using Torridex.Service.Data;
+using System.IO;
+using System.Net;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using System.Data.SqlServerCe;
+
+namespace Torridex.Client
+{
+    public partial class Net
+    {
+        #region 密钥交换处理
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void KeyAgreementHandle(BinaryReader reader)
+        {
+            var message = reader.ReadMessage<KeyAgreementMessage>();
+            if (message == null) return;
+            var userId = message.UserId;
+            FileLogger.WriteLine("处理密钥交换");
+
+            if (m.HasLoginAccount)
+            {
+                if ((message.State & KeyAgreementStateEnum.PublicKey) > 0 &&
+                    ((message.State & KeyAgreementStateEnum.EncryptedSharedKey) == 0))
+                {
+                    /* 发起者发送公钥并接收响应者返回的公钥 */
+                    var key = message.Key;
+                    var privateKey = AsymmetricEncryptionUtility.Rsa.DecodePrivateKeyCrtKey(key);
+                    var publicKey = AsymmetricEncryptionUtility.Rsa.DecodePublicKey(key);
+
+                    if (CryptographyDictionary.ContainsKey(message.UserId))
+                    {
+                        var crypto = CryptographyDictionary[message.UserId];
+                        crypto.PublicKey = publicKey;
+                        crypto.PrivateKey = privateKey;
+                    }
+                    else
+                    {
+                        CryptographyDictionary.Add(message.UserId, new NetCryptography(m.LoginAccount.RsaKeyPair)
+                            {
+                                PublicKey = publicKey,
+                                PrivateKey = privateKey,
+                            });
+                    }
+                    KeyAgreementSendPrivateKey(message.UserId, m.LoginAccount.RsaKeyPair.Encrypt(CryptographyDictionary[message.UserId].SharedKey.ToBytes()));
+                }
+                else if ((message.State & KeyAgreementStateEnum.EncryptedSharedKey) > 0)
+                {
+                    /* 响应者使用发起者端提供的密钥对加密响应者端的共享密钥 */
+                    var privateKey = AsymmetricEncryptionUtility.Rsa.DecodePrivateKeyCrtKey(m.LoginAccount.RsaKeyPair);
+                    var publicKey = AsymmetricEncryptionUtility.Rsa.DecodePublicKey(m.LoginAccount.RsaKeyPair);
+                    CryptographyDictionary.Add(message.UserId, new NetCryptography(m.LoginAccount.RsaKeyPair) { PublicKey = publicKey, PrivateKey = privateKey });
+
+                    var eskMessage = reader.ReadMessage<BinaryDataMessage>();
+                    var sharedKey = RealExperienceSecurityService.DecryptionRsaPkcs8(m.LoginAccount.RsaKeyPair, eskMessage.Data).ToAsInt32();
+                    FileLogger.WriteLine("接收到发起者发送的共享密钥");
+                    CryptographyDictionary[userId].SharedKey = sharedKey;
+                }
+                return;
+            }
+        }
+        #endregion
+
+        /// <summary>
+        /// 通知局域网内的客户端有嵌入媒体加入
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void FinishShareEmbeddedMedia(int chamberId)
+        {
+            return;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void FinishShareEmbeddedMediaHandle(BinaryReader reader)
+        {
+            try
+            {
+            }
+            catch
+            {
+            }
+        }
+
+        /// <summary>
+        /// 聊天室分享图片到图厅
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void ShareGalleryEmbeddedMedia(int chamberId, int channelId, int number)
+        {
+            return;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void ShareGalleryEmbeddedMediaHandle(BinaryReader reader)
+        {
+            try
+            {
+            }
+            catch
+            {
+                ;
+            }
+
+        }
+
+        /// <summary>
+        /// 修改聊天室两个频道位置
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void ChangeChamberChannelSort(int channelId1, int channelId2)
+        {
+            return;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void UploadMicroblogImage(string filename)
+        {
+            return;
+        }
+
+        /// <summary>
+        /// 服务端发送预定义的信息展示
+        /// </summary>
+        /// <param name="chamberId"></param>
+        public void GetChamberShowMessage(int chamberId)
+        {
+            GetChamberShowMessageHandle(null);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void GetChamberShowMessageHandle(BinaryReader reader)
+        {
+            try
+            {
+                var chamberShowMessage = new ChamberShowMessage();
+                chamberShowMessage.ChamberNotice = Constants.CHAMBER_NOTICE;
+                chamberShowMessage.ChamberCarouse = from row in Manager.m.BufferedData.ChamberCarouseObject.CHAMBER_CAROUSE_RESOUCES_LIST
+                                                    select new ChamberCarouse() { Image = row.Split(';')[0], Url = row.Split(';')[1] };
+
+                chamberShowMessage.ChamberCommand = GlobalDataSingleton.GetInstance().OtherData.ChamberCommend;
+
+
+                // 获取全站频道信息
+                using (SqlCeConnection cnn = Manager.local_connection_setting.getSqlCeConnection())
+                {
+                    cnn.Open();
+                    using (SqlCeCommand command = new SqlCeCommand("SELECT * From CHAMBER_CHANNEL", cnn))
+                    {
+                        SqlCeDataReader reader1 = command.ExecuteReader();
+                        while (reader1.Read())
+                        {
+                            var cp = ChamberChannelManager.GetInstance().DBReaderToChamberPasswordStruct(reader1);
+                            ChamberChannelManager.GetInstance().SetChamberPasswordStruct(cp);
+                        }
+                    }
+                }
+
+                chamberShowMessage.RecommendedChamber = from row in ChamberChannelManager.GetInstance().DataDictionary
+                                                        orderby row.Value.Count descending
+                                                        select new RecommendedChamberView()
+                                                        {
+                                                            Id = row.Value[0].Id,
+                                                            Name = row.Value[0].Name,
+                                                            Icon = row.Value[0].Icon,
+                                                            ChannelId = row.Value[0].ChannelId,
+                                                            ChannelName = row.Value[0].ChannelName
+                                                        };
+
+                Manager.m.BufferedData.SetChamberShowMessage(chamberShowMessage);
+
+                RaiseSuccessOperation(SuccessOperationType.GetChamberShowMessage, Manager.m.BufferedData.ChamberShowMessage);
+            }
+            catch
+            {
+                EnterCostTimeLoggerWithSpikeDebug();
+                MessageBoxEx.Show(Constants.SERVER_CONNECTION_ERROR);
+            }
+        }
+
+        /// <summary>
+        /// 组长设置特殊图片
+        /// </summary>
+        public void SetSpecialGalleryGlobal(int chamberId, int channelId, int token)
+        {
+            return;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void UploadMicroblogImageHandle(BinaryReader reader)
+        {
+            try
+            {
+                var image = reader.ReadMessage<ImageMessage>();
+                Directory.CreateDirectory(Constants.CACHE_TEMP_MICROBLOG_MY_MEDIA_IMAGE);
+                string path = Constants.CACHE_TEMP_MICROBLOG_MY_MEDIA_IMAGE + Util.RandomStringGenerator(20);
+                File.WriteAllBytes(path, image.Data);
+                RaiseSuccessOperation(SuccessOperationType.UploadMicroblogImage, image.Number, path);
+                return;
+
+            }
+            catch
+            {
+                EnterCostTimeLoggerWithSpikeDebug();
+            }
+        }
+
+        /// <summary>
+		/// 删除图厅图片
+		/// </summary>
+		public void DeleteGalleryPicture(int chamberId, int channelId, int number)
+        {
+            return;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void UpdateGalleryDataHandle(BinaryReader reader) {
+            FileLogger.WriteLine("UpdateGalleryDataHandle");
+            // 取出路径并存储
+            var preferencePath = Constants.CACHE_TEMP;
+            Directory.CreateDirectory(preferencePath);
+
+            var chamberId = GlobalDataSingleton.GetInstance().CurrentChamber.Id;
+            var channelId = GlobalDataSingleton.GetInstance().CurrentChamber.ChannelId;
+            var number = reader.ReadInt32();
+
+            var picDict = new Dictionary<string, string>();
+
+
+            var spriteRowCount = reader.ReadInt32();
+            for (int i = 0; i < spriteRowCount; ++i)
+            {
+                var spriteColCount = reader.ReadInt32();
+                for (int j = 0; j < spriteColCount; ++j)
+                {
+                    int length = reader.ReadInt32();
+                    byte[] imageBytes = reader.ReadBytes(length);
+                    string filename = Constants.CACHE_TEMP + "\\" + Guid.NewGuid().ToString();
+                    FileStream fs = new FileStream(filename, FileMode.Create);
+                    fs.Write(imageBytes, 0, imageBytes.Length);
+                    fs.Close();
+                    picDict.Add(i.ToString() + "," + j.ToString(), filename);
+                }
+            }
+
+            Clipboard.SetImageLorden(picDict);
+            using (DataAccessEmbeddedDB dao = new DataAccessEmbeddedDB())
+            {
+                dao.Insert("UPDATE SPECIAL_GALLERY SET updated=getdate() WHERE chamberId=@chamberId and channelId=@channelId and number=@number",
+                    new SqlParameterEx("@chamberId", GlobalDataSingleton.GetInstance().CurrentChamber.Id),
+                    new SqlParameterEx("@channelId", GlobalDataSingleton.GetInstance().CurrentChamber.ChannelId),
+                    new SqlParameterEx("@number", number)
+                    );
+            }
+            GetGalleryElements(chamberId, channelId);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void DeleteGalleryPictureHandle(BinaryReader reader)
+        {
+            var number = reader.ReadInt32();
+
+            using (DataAccessEmbeddedDB dao = new DataAccessEmbeddedDB())
+            {
+                dao.Insert("UPDATE SPECIAL_GALLERY SET hasImage='' ,updated=getdate() WHERE chamberId=@chamberId and channelId=@channelId and number=@number",
+                    new SqlParameterEx("@chamberId", GlobalDataSingleton.GetInstance().CurrentChamber.Id),
+                    new SqlParameterEx("@channelId", GlobalDataSingleton.GetInstance().CurrentChamber.ChannelId),
+                    new SqlParameterEx("@number", number)
+                    );
+            }
+
+            ((Action)(() => RaiseSystemMessage(Constants.CHAMBER_DELETED))).BeginInvoke(null, null);
+
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void AddChamberAutoHandle(BinaryReader reader)
+        {
+
+        }
+
+        /// <summary>
+        /// 更新图厅数据
+        /// </summary>
+        /// <param name="sg">图厅数据</param>
+        /// <param name="updatedPicture">更新图片的名字（含频道信息）</param>
+        public void UpdateGalleryData(SpecialGallery sg, string updatedPicture)
+        {
+            return;
+        }
+
+        /// <summary>
+        /// 获得聊天室图厅数据
+        /// </summary>
+        /// <request>
+        /// <param name="int">chamberId</param>
+        /// <param name="int">channelId</param>
+        /// </request>
+        /// <response>
+        /// <param name="List<SpecialGallery>"></param>
+        /// </response>
+        public void GetGalleryElements(int chamberId, int channelId)
+        {
+            return;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void GetGalleryElementsHandle(BinaryReader reader)
+        {
+            try
+            {
+                var allGElements = new List<SpecialGallery>();
+                ChamberChannel cc = new ChamberChannel();
+                using (DataAccessEmbeddedDB dao = new DataAccessEmbeddedDB())
+                {
+                    var ret = dao.GetData("select password from CHAMBER_CHANNEL where channelId = @channelId and chamberId = @chamberId", new SqlParameterEx("@channelId", GlobalDataSingleton.GetInstance().CurrentChamber.ChannelId),
+                        new SqlParameterEx("@chamberId", GlobalDataSingleton.GetInstance().CurrentChamber.Id));
+
+                    cc.Password = ret.ToString();
+
+                    if (reader != null)
+                    {
+                        var chamberGalleryElementCounter = reader.ReadInt32();
+                        allGElements = new List<SpecialGallery>();
+                        foreach (var i in Enumerable.Range(0, chamberGalleryElementCounter))
+                        {
+                            var number = reader.ReadInt32();
+                            var x = reader.ReadInt32();
+                            var y = reader.ReadInt32();
+                            var z = reader.ReadInt32();
+                            var date = reader.ReadUTF8();
+                            allGElements.Add(new SpecialGallery()
+                            {
+                                Focus = Float3.Value(x, y, z),
+                                Number = number,
+                                Updated = date,
+                                HasImage = (date != "2048-01-01 00:00:00.000")
+                            });
+                        }
+                    }
+                    else
+                    {
+                        cc.Password = ret.ToString();
+
+                        for (int i = 1; i < 26; ++i)
+                        {
+                            Object obj = dao.GetData("select updated from SPECIAL_GALLERY where chamberId = @chamberId and channelId = @channelId and number = @number", new SqlParameterEx("@chamberId", GlobalDataSingleton.GetInstance().CurrentChamber.Id),
+                                new SqlParameterEx("@channelId", GlobalDataSingleton.GetInstance().CurrentChamber.ChannelId), new SqlParameterEx("@number", i));
+                            var obj2 = (DateTime)obj;
+                            allGElements.Add(new SpecialGallery()
+                                {
+                                    Focus = Float3.Value((i - 1) / 5, (i - 1) % 5, 0),
+                                    Number = i,
+                                    Updated = obj2.ToString(),
+                                    HasImage = (obj2.Year != 2048)
+                                });
+                        }
+                    }
+                }
+
+                cc.SpecialGallery = allGElements;
+                ChamberChannelManager.GetInstance().SetChamberPasswordStruct(cc);
+                RaiseSuccessOperation(SuccessOperationType.GetGalleryElements, allGElements);
+            }
+            catch
+            {
+                EnterCostTimeLoggerWithSpikeDebug();
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void UpdateGalleryElementsHandle(BinaryReader reader)
+        {
+            RaiseSuccessOperation(SuccessOperationType.UpdateGalleryElements);
+        }
+
+        /// <summary>
+        /// 聊天室管理员放弃
+        /// </summary>
+        /// <param name="chamberId"></param>
+        public void DisjoinChamber(int chamberId)
+        {
+            return;
+        }
+
+        /// <summary>
+        /// 查看聊天室申请
+        /// </summary>
+        /// <param name="chamberId"></param>
+        public void GetChamberPetition(int chamberId)
+        {
+            return;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void GetChamberPetitionHandle(BinaryReader reader)
+        {
+            try
+            {
+                var chamberPetition = new List<int>();
+                int count = reader.ReadInt32();
+                foreach (var i in Enumerable.Range(0, count))
+                {
+                    chamberPetition.Add(reader.ReadInt32());
+                }
+
+                ((Action)(() => RaiseSuccessOperation(SuccessOperationType.GetChamberPetition, chamberPetition))).BeginInvoke(null, null);
+                Log("GetChamberPetition OK!");
+                return;
+            }
+            catch (Exception e)
+            {
+                EnterCostTimeLoggerWithSpikeDebug();
+                return;
+            }
+        }
+
+        /// <summary>
+        /// 查看聊天室黑名单
+        /// </summary>
+        /// <param name="chamberId"></param>
+        public void GetChamberBlacklist(int chamberId)
+        {
+            return;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void GetChamberBlacklistHandle(BinaryReader reader)
+        {
+            try
+            {
+                var chamberBlackList = new List<int>();
+                int passiveUserId = 0;
+                DateTime startTime = new DateTime();
+                DateTime endTime = new DateTime();
+                int reason = 0;
+
+                int count = reader.ReadInt32();
+                foreach (var i in Enumerable.Range(0, count))
+                {
+                    passiveUserId = reader.ReadInt32();
+                    startTime = reader.ReadDateTime();
+                    endTime = reader.ReadDateTime();
+                    reason = reader.ReadByte();
+
+                    chamberBlackList.Add(passiveUserId);
+                }
+
+                ((Action)(() => RaiseSuccessOperation(SuccessOperationType.GetChamberBlackList, chamberBlackList))).BeginInvoke(null, null);
+
+                return;
+            }
+            catch
+            {
+                EnterCostTimeLoggerWithSpikeDebug();
+                return;
+            }
+        }
+
+        /// <summary>
+        /// 允许聊天室申请
+        /// </summary>
+        /// <param name="chamberId"></param>
+        public void AllowChamberPetition(int chamberId, List<int> petitions)
+        {
+            return;
+        }
+
+        /// <summary>
+        /// 解除聊天室黑名单
+        /// </summary>
+        public void RemoveChamberBlacklist(int chamberId, List<int> frees)
+        {
+            return;
+        }
+
+        /// <summary>
+        /// 申请加入聊天室
+        /// </summary>
+        public void ChamberPetition(int chamberId, string reason)
+        {
+            return;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void ChamberPetitionHandle(BinaryReader reader)
+        {
+            try
+            {
+                var message = reader.ReadMessage<ChamberPetitionMessage>();
+                string message_string = "";
+
+                if (message.State == ApplyingStateEnum.Applying)
+                    message_string = Constants.CHAMBER_PETITION__SUBMITED;
+                else
+                    message_string = Constants.CHAMBER_PETITION__ALREADY_ADMIN;
+
+                finishflag = true;
+                RaiseSystemMessage(message_string);
+                return;
+            }
+            catch
+            {
+                EnterCostTimeLoggerWithSpikeDebug();
+                return;
+            }
+        }
+
+        /// <summary>
+        /// 踢聊天室人
+        /// </summary>
+        public void ChamberKick(int chamberId, int userId)
+        {
+            return;
+        }
+
+        void ChamberKickHandle(BinaryReader reader)
+        {
+
+        }
+
+        /// <summary>
+        /// 修改密码
+        /// </summary>
+        public void ChangePassword(string password)
+        {
+            return;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void ChangePasswordHandle(BinaryReader reader)
+        {
+            try
+            {
+                finishflag = true;
+                RaiseSystemMessage(Constants.OPERATION_COMPLETE);
+                return;
+            }
+            catch
+            {
+                EnterCostTimeLoggerWithSpikeDebug();
+                return;
+            }
+        }
+
+        /// <summary>
+        /// 查找聊天室创建者信息
+        /// </summary>
+        public void GetChamberCreator(int chamberId)
+        {
+            return;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void GetChamberCreatorHandle(BinaryReader reader)
+        {
+            try
+            {
+                var userId = reader.ReadInt32();
+                var nickname = reader.ReadUTF8();
+                RaiseSuccessOperation(SuccessOperationType.GetChamberCreator, userId, nickname);
+                return;
+            }
+            catch
+            {
+                EnterCostTimeLoggerWithSpikeDebug();
+                return;
+            }
+        }
+
+        /// <summary>
+        /// 更改聊天室频道配置
+        /// </summary>
+        public void UpdateChamberChannelProfile(int channelId, string name, string comment, int scene, int color, int access, int userLimit, string password)
+        {
+            return;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void UpdateChamberChannelProfileHandle(BinaryReader reader)
+        {
+            try
+            {
+                finishflag = true;
+                RaiseSystemMessage(Constants.OPERATION_COMPLETE);
+                return;
+            }
+            catch
+            {
+                EnterCostTimeLoggerWithSpikeDebug();
+                return;
+            }
+        }
+
+        /// <summary>
+        /// 更改聊天室基本信息
+        /// </summary>
+        public void UpdateChamberProfile(int chamberId, string name, string comment, int category0, int category1, int category2, string icon)
+        {
+            return;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void UpdateChamberProfileHandle(BinaryReader reader)
+        {
+            try
+            {
+                finishflag = true;
+                RaiseSystemMessage(Constants.OPERATION_COMPLETE);
+                return;
+            }
+            catch
+            {
+                EnterCostTimeLoggerWithSpikeDebug();
+                return;
+            }
+        }
+
+        public void RecordingGold()
+        {
+            return;
+        }
+
+        /// <summary>
+        /// 向用户发送消息邀请该用户加入某聊天室
+        /// </summary>
+        public void ChamberInvite(int userId, ChamberView chamberView, int channelId, string channelName)
+        {
+            return;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void ChamberInviteHandle(BinaryReader reader)
+        {
+            var message = reader.ReadMessage<ChamberInvitationMessage>();
+            ((Action)(() => RaiseSuccessOperation(SuccessOperationType.ChamberInvite, message))).BeginInvoke(null, null);
+            return;
+        }
+
+        /// <summary>
+        /// 删除聊天室某个频道
+        /// </summary>
+        public void DeleteChamberChannel(int chamberId, int channelId)
+        {
+            return;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void DeleteChamberChannelHandle(BinaryReader reader)
+        {
+            try
+            {
+                RaiseSuccessOperation(SuccessOperationType.DeleteChamberChannel);
+                return;
+            }
+            catch
+            {
+                EnterCostTimeLoggerWithSpikeDebug();
+                return;
+            }
+        }
+
+        /// <summary>
+        /// 修改聊天室频道
+        /// </summary>
+        public void ChangeChamberChannel(int chamberId, int channelId, string password)
+        {
+            return;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void ChangeChamberChannelHandle(BinaryReader reader)
+        {
+
+        }
+
+        /// <summary>
+        /// 创建聊天室频道
+        /// </summary>
+        public void CreateChamberChannel(int chamberId, string channelName)
+        {
+            return;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void CreateChamberChannelHandle(BinaryReader reader)
+        {
+            try
+            {
+                var message = reader.ReadMessage<ChamberChannelMessage>();
+                finishflag = true;
+
+                ChamberChannelManager.GetInstance().AddChamberChannel(GlobalDataSingleton.GetInstance().CurrentChamber.Id, GlobalDataSingleton.GetInstance().CreateChamberWaiter, message.ChannelId);
+                RaiseSuccessOperation(SuccessOperationType.CreateChamberChannel, message);
+                RaiseSystemMessage(Constants.PROMOTE_CREATE_CHAMBER_CHANNEL);
+                return;
+            }
+            catch
+            {
+                EnterCostTimeLoggerWithSpikeDebug();
+                return;
+            }
+        }
+
+        /// <summary>
+        /// 获取聊天室频道列表
+        /// </summary>
+        public void GetChamberChannelList(int chamberId)
+        {
+            return;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void GetChamberChannelListHandle(BinaryReader reader)
+        {
+            try
+            {
+                var chamberChannelList = new List<ChamberChannelView>();
+                foreach (var i in Enumerable.Range(0, reader.ReadInt32()))
+                {
+                    chamberChannelList.Add(new ChamberChannelView
+                    {
+                        ChannelId = reader.ReadInt32(),
+                        ChannelName = reader.ReadASCII(),
+                        HasPassword = reader.ReadBool(),
+                    });
+                }
+
+                ((Action)(() => RaiseSuccessOperation(SuccessOperationType.GetChamberChannelList, chamberChannelList))).BeginInvoke(null, null);
+                return;
+
+            }
+            catch
+            {
+                EnterCostTimeLoggerWithSpikeDebug();
+            }
+        }
+
+        /// <summary>
+        /// 解散聊天室
+        /// </summary>
+        public void DisbandChamber(int chamberId)
+        {
+            return;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void DisbandChamberHandle(BinaryReader reader)
+        {
+            try
+            {
+                finishflag = true;
+                RaiseSystemMessage(Constants.OPERATION_COMPLETE);
+                return;
+            }
+            catch
+            {
+                EnterCostTimeLoggerWithSpikeDebug();
+                return;
+            }
+        }
+
+        /// <summary>
+        /// 获取离线消息数量
+        /// </summary>
+        public void GetOfflineMessage()
+        {
+            return;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void GetOfflineMessageHandle(BinaryReader reader)
+        {
+            try
+            {
+                FileLogger.WriteLine("GetOfflineMessageHandle");
+                Response(Result.VALIDATE_OK);
+                var chatList = new List<ContactChat>();
+                int index = 0;
+                var strangerChatList = new List<ContactChat>();
+                int strangerIndex = 0;
+                var chamberChatList = new List<ChamberChat>();
+                foreach (var i in Enumerable.Range(0, reader.ReadInt32()))
+                {
+                    var chatTime = reader.ReadDateTime();
+                    var userId = reader.ReadInt32();
+                    var isBlacklist = reader.ReadBool();
+                    if (isBlacklist)
+                        continue;
+                    var content = reader.ReadBytes(reader.ReadInt32());
+                    var cmc = ChatMessageContent.FromJson(content);
+                    var nickname = RealExperienceSecurityService.DecryptionDesCbc(Manager.m.configuration.SharedKey, 0, cmc.UserName);
+                    ChatMessageContent.EncodeProperty(cmc, cmc.UserName, nickname);
+
+                    if ((((ChamberMessage)userId) & ChamberMessage.IsChamber) != 0)
+                    //聊天室消息
+                    {
+                        Log("chamberId" + userId);
+                        var chamberId = ((ChamberMessage)userId).ToChamberId();
+
+                        using (var dao = new DataAccessEmbeddedDB())
+                        {
+                            var number = (int)dao.GetMax(
+                                "chamberId", chamberId, "CHAMBERCHAT", new SqlParameterEx("@createTime", chatTime));
+                            dao.Insert("INSERT INTO CHAMBERCHAT (chamberid,talker,createTime,content,nickname,number) Values (@chamberid,@talker,@createTime,@content,@nickname,@number)",
+                                new SqlParameterEx("@chamberid", chamberId),
+                                new SqlParameterEx("@talker", cmc.UserName),
+                                new SqlParameterEx("@createTime", chatTime),
+                                new SqlParameterEx("@content", cmc.Content),
+                                new SqlParameterEx("@nickname", cmc.NickName),
+                                new SqlParameterEx("@number", number + 1)
+                                );
+                        }
+
+                        chamberChatList.Add(new ChamberChat
+                        {
+                            SendTime = chatTime,
+                            ChamberId = chamberId,
+                            UserId = cmc.UserName,
+                            Message = cmc.Content,
+                            Nickname = cmc.NickName
+                        });
+                    }
+                    else
+                    {
+                        //好友聊天信息
+                        if (GlobalDataSingleton.GetInstance().ContactList.Find(x => x.Id == (int)userId) != null)
+                        {
+                            using (var dao = new DataAccessEmbeddedDB())
+                            {
+                                var number = (int)dao.GetMax(
+                                    "speaker", userId, string.Format("CHAT{0}", Manager.m.LoginAccount.Id), new SqlParameterEx("@createTime", chatTime));
+                                dao.Insert(string.Format("INSERT INTO CHAT{0} (speaker,createTime,content,nickname,number) VALUES (@speaker,@createTime,@content,@nickname,@number)", Manager.m.LoginAccount.Id),
+                                    new SqlParameterEx("@speaker", userId),
+                                    new SqlParameterEx("@createTime", chatTime),
+                                    new SqlParameterEx("@content", cmc.Content),
+                                    new SqlParameterEx("@nickname", cmc.NickName),
+                                    new SqlParameterEx("@number", number + 1)
+                                    );
+                            }
+
+                            chatList.Add(new ContactChat
+                            {
+                                Id = index++,
+                                ChatTime = chatTime,
+                                SenderId = userId,
+                                ReceiverId = Manager.m.LoginAccount.Id,
+                                Content = cmc.Content,
+                                Sender_NickName = cmc.NickName,
+                                Receiver_NickName = "Anonymous",
+                                IsNew = true
+                            });
+                        }
+                        else
+                        {
+                            using (var dao = new DataAccessEmbeddedDB())
+                            {
+                                var number = (int)dao.GetMax(
+                                    "speaker", userId, "STRANGERCHAT", new SqlParameterEx("@createTime", chatTime));
+                                dao.Insert(string.Format("INSERT INTO STRANGERCHAT (speaker,createTime,content,nickname,number) VALUES (@speaker,@createTime,@content,@nickname,@number)", Manager.m.LoginAccount.Id),
+                                    new SqlParameterEx("@speaker", userId),
+                                    new SqlParameterEx("@createTime", chatTime),
+                                    new SqlParameterEx("@content", cmc.Content),
+                                    new SqlParameterEx("@nickname", cmc.NickName),
+                                    new SqlParameterEx("@number", number + 1)
+                                    );
+                            }
+
+                            strangerChatList.Add(new ContactChat
+                            {
+                                Id = strangerIndex++,
+                                ChatTime = chatTime,
+                                SenderId = userId,
+                                ReceiverId = Manager.m.LoginAccount.Id,
+                                Content = cmc.Content,
+                                Sender_NickName = cmc.NickName,
+                                Receiver_NickName = "Anonymous",
+                                IsNew = true
+                            });
+
+                        }
+                    }
+                }
+
+                ((Action)(() =>
+                {
+                    if (chatList.Count > 0)
+                        RaiseSuccessOperation(SuccessOperationType.GetContactMessage, chatList);
+                    if (chamberChatList.Count > 0)
+                        RaiseSuccessOperation(SuccessOperationType.GetChamberMessage, chamberChatList);
+                    if (strangerChatList.Count > 0)
+                        RaiseSuccessOperation(SuccessOperationType.GetStrangerMessage, strangerChatList);
+                })).BeginInvoke(null, null);
+                return;
+            }
+            catch
+            {
+                EnterCostTimeLoggerWithSpikeDebug();
+            }
+        }
+
+        /// <summary>
+        /// 更改用户头像配置
+        /// </summary>
+        public void UpdateAvatar(long avatar)
+        {
+            return;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void UpdateAvatarHandle(BinaryReader reader)
+        {
+            finishflag = true;
+            Response(Result.VALIDATE_OK);
+            var result = reader.ReadBool();
+            RaiseSuccessOperation(SuccessOperationType.UpdateAvatar, result);
+            return;
+        }
+
+        /// <summary>
+        /// 发送声道行为
+        /// </summary>
+        /// <param name="chamberId">聊天室ID</param>
+        /// <param name="behavior">声道行为</param>
+        /// <param name="position">当前位置</param>
+        public void SendActorBehavior(int chamberId, CharactarBehavior behavior, Float3 position)
+        {
+            return;
+        }
+
+        // 为了区分一个人在聊天室之间走动和进出聊天室
+        public void SendActorBehavior(int chamberId, CharactarBehavior behavior, Float3 position, Float3? direction)
+        {
+            return;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void SendActorBehaviorHandle(BinaryReader reader)
+        {
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void LeaveVirtualScene(int id)
+        {
+            return;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void EnterVirtualScene(int id)
+        {
+            return;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void RenameContactGroup(string oldGroupName, string newGroupName)
+        {
+            return;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void UpdateContactGroup(int userId, string groupName)
+        {
+            return;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void UpdateContactComment(int userId, string comment)
+        {
+            return;
+        }
+
+        #region 去角色
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void RemoveChamberRole(int chamberId, int channelId, int userId)
+        {
+            return;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void RemoveChamberRoleHandle(BinaryReader reader)
+        {
+            try
+            {
+                finishflag = true;
+                RaiseSystemMessage(Constants.OPERATION_COMPLETE);
+                return;
+            }
+            catch
+            {
+                EnterCostTimeLoggerWithSpikeDebug();
+            }
+        }
+
+        #endregion
+
+        #region 加角色
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void AddChamberRole(int chamberId, int channelId, int userId, ChamberUserRole role)
+        {
+            return;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void AddChamberRoleHandle(BinaryReader reader)
+        {
+            try
+            {
+                finishflag = true;
+
+                RaiseSystemMessage(Constants.OPERATION_COMPLETE);
+                return;
+
+            }
+            catch
+            {
+                EnterCostTimeLoggerWithSpikeDebug();
+                return;
+            }
+        }
+
+        #endregion
+
+        #region 获取系统时间
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void GetSystemTimeHandle(BinaryReader reader)
+        {
+            try
+            {
+                Response(Result.VALIDATE_OK);
+                RaiseSuccessOperation(SuccessOperationType.GetSystemTime, reader.ReadDateTime());
+                return;
+            }
+            catch
+            {
+                EnterCostTimeLoggerWithSpikeDebug();
+                return;
+            }
+        }
+
+        #endregion
+
+        #region 聊天室聊天
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void SendChamberMessage(int chamberId, DateTime sendTime, ChatMessageContent cmc, ChamberPermissiblePlaceElement cppe)
+        {
+            return;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void GetChamberUserProfileHandle(BinaryReader reader)
+        {
+            try
+            {
+                var chamberUserProfile = reader.ReadMessage<SerializedChamberUser>();
+                if (chamberUserProfile != null && chamberUserProfile.U != null)
+                {
+                    Manager.m.BufferedData.SetChamberUserProfiles(chamberUserProfile.C, chamberUserProfile.U);
+                    RaiseSuccessOperation(SuccessOperationType.GetChamberUserProfile, chamberUserProfile.C, chamberUserProfile.U);
+                }
+                Response(Result.VALIDATE_OK);
+                return;
+            }
+            catch (Exception e)
+            {
+                EnterCostTimeLoggerWithSpikeDebug();
+                return;
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void GetChamberUserPortraitHandle(BinaryReader reader)
+        {
+            try
+            {
+                var cu = new ChamberUser();
+                cu.Id = reader.ReadInt32();
+                var partraitBytes = reader.ReadBytes(reader.ReadInt32());
+                cu.Portrait = partraitBytes;
+                Manager.m.BufferedData.SetChamberUserPortrait(cu.Id, partraitBytes);
+                RaiseSuccessOperation(SuccessOperationType.GetChamberUserPortrait, cu.Id, partraitBytes);
+                return;
+            }
+            catch (Exception e)
+            {
+                EnterCostTimeLoggerWithSpikeDebug();
+                return;
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void SendChamberMessageHandle(BinaryReader reader)
+        {
+            try
+            {
+                var cm = reader.ReadMessage<ChamberMessage>();
+                using (var dao = new DataAccessEmbeddedDB())
+                {
+                    var chatTime = cm.CreateTime;
+                    var speaker = cm.Source;
+                    var chamberId = cm.BallTarget;
+                    var ccc = cm.Content;
+                    var content = RealExperienceSecurityService.DecryptionDesCbc(Manager.m.configuration.SharedKey, 0, ccc.Content);
+                    var nickname = RealExperienceSecurityService.DecryptionDesCbc(Manager.m.configuration.SharedKey, 0, ccc.NickName);
+                    var pictures = new List<string>();
+                    var number = (int)dao.GetMax(
+                        "chamberId", chamberId, "CHAMBERCHAT", new SqlParameterEx("@createTime", chatTime));
+                    dao.Insert("INSERT INTO CHAMBERCHAT (chamberid,talker,createTime,content,nickname,number) Values (@chamberid,@talker,@createTime,@content,@nickname,@number)",
+                        new SqlParameterEx("@chamberid", chamberId),
+                        new SqlParameterEx("@talker", speaker),
+                        new SqlParameterEx("@createTime", chatTime),
+                        new SqlParameterEx("@content", content),
+                        new SqlParameterEx("@nickname", nickname),
+                        new SqlParameterEx("@number", number + 1)
+                        );
+
+                    var sendTime = chatTime;
+                    var userId = speaker;
+
+                    //聊天室图片
+                    SaveMessagePictures(reader, pictures);
+
+                    //向本地存储添加聊天室聊天记录
+                    ChamberChat chamberChat = new ChamberChat();
+                    chamberChat.SendTime = sendTime;
+                    chamberChat.ChamberId = chamberId;
+                    chamberChat.UserId = userId;
+                    chamberChat.Message = content;
+                    chamberChat.Nickname = nickname;
+                    chamberChat.Pictures = pictures;
+
+                    using (var cnn = Manager.local_connection_setting.getSqlCeConnection())
+                    {
+                        cnn.Open();
+                        SqlCeCommand cmd = new SqlCeCommand("INSERT INTO CHAMBER_CHAT (SendTime,ChamberId,UserId,Message,Nickname,pictures) VALUES (@0,@1,@2,@3,@4,@5)", cnn);
+                        cmd.Parameters.Add(new SqlCeParameter("@0", chamberChat.SendTime));
+                        cmd.Parameters.Add(new SqlCeParameter("@1", chamberChat.ChamberId));
+                        cmd.Parameters.Add(new SqlCeParameter("@2", chamberChat.UserId));
+                        cmd.Parameters.Add(new SqlCeParameter("@3", chamberChat.Message));
+                        cmd.Parameters.Add(new SqlCeParameter("@4", chamberChat.Nickname));
+                        cmd.Parameters.Add(new SqlCeParameter("@5", Torridex.Util.Util.stringSplicingFromList(chamberChat.Pictures)));
+                        cmd.ExecuteNonQuery();
+                    }
+
+                    ((Action)(() => RaiseSuccessOperation(SuccessOperationType.GetChamberMessage, new List<ChamberChat> { chamberChat }))).BeginInvoke(null, null);
+
+                }
+                return;
+            }
+            catch (Exception e)
+            {
+                EnterCostTimeLoggerWithSpikeDebug();
+
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void SaveMessagePictures(BinaryReader reader, List<string> pictures)
+        {
+            if (pictures.Count == 0)
+            {
+                int count = reader.ReadInt32();
+                const string savePath = Constants.CACHE_TEMP;
+                // 图片路径（supports clipboard）
+                Directory.CreateDirectory(savePath);
+                foreach (var i in Enumerable.Range(0, count))
+                {
+                    // 检验Url是否已经写入数据库（保留用）
+                    var url = reader.ReadUTF8();
+                    var bytes = reader.ReadBytes(reader.ReadInt32());
+                    var newFileName = savePath + "\\" + Guid.NewGuid().ToString();
+                    File.WriteAllBytes(newFileName, bytes);
+                    pictures.Add(newFileName);
+
+
+                }
+            }
+        }
+
+        #endregion
+
+        #region 取用户状态
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void SetChamberUserStatus(int userId, int chamberId)
+        {
+            return;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void SetChamberUserHandle(BinaryReader reader)
+        {
+            try
+            {
+                // do nothing
+                return;
+            }
+            catch
+            {
+                EnterCostTimeLoggerWithSpikeDebug();
+            }
+        }
+
+        void SetChamberUserStatusHandle(BinaryReader reader)
+        {
+            try
+            {
+                return;
+            }
+            catch
+            {
+                EnterCostTimeLoggerWithSpikeDebug();
+            }
+        }
+        #endregion
+
+        /// <summary>
+        /// 聊天室搜索
+        /// </summary>
+        /// <param name="userId"></param>
+        public void ChamberSearch(ChamberSearchRequest csr)
+        {
+            return;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void ChamberSearchHandle(BinaryReader reader)
+        {
+            try
+            {
+            }
+            catch
+            {
+                EnterCostTimeLoggerWithSpikeDebug();
+            }
+        }
+
+        /// <summary>
+        /// 离开聊天室
+        /// </summary>
+        /// <remarks>以聊天室Id作为通讯流量管道的通讯目的地代号</remarks>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void LeaveChamber(int id)
+        {
+            return;
+        }
+
+        /// <summary>
+        /// 进入聊天室
+        /// </summary>
+        /// <remarks>以聊天室Id作为通讯流量管道的通讯目的地代号</remarks>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void EnterChamber(int chamberId)
+        {
+            return;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void EnterChamber(int chamberId, int channelId)
+        {
+            return;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void EnterChamber(int chamberId, int channelId, string password)
+        {
+            return;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void EnterChamberHandle(BinaryReader reader)
+        {
+
+        }
+
+        /// <summary>
+        /// 获取聊天室列表
+        /// </summary>
+        public void GetRecommendedChamberList()
+        {
+            // 3. 如果不是的话  生成聊天室列表信息（和客户端本地聊天室列表数据同步）
+            GetRecommendedChamberListHandle(null);
+        }
+
+        /// <summary>
+        /// 获取聊天室列表
+        /// </summary>
+        public void GetChamberList()
+        {
+            return;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void GetRecommendedChamberListHandle(BinaryReader reader)
+        {
+            try
+            {
+                var recommendedChamberViewList = new List<RecommendedChamberView>();
+
+                using (SqlCeConnection cnn = Manager.local_connection_setting.getSqlCeConnection())
+                {
+                    cnn.Open();
+                    SqlCeCommand command = new SqlCeCommand("SELECT * From CHAMBER_CHANNEL order by Count desc", cnn);
+                    SqlCeDataReader reader1 = command.ExecuteReader();
+                    while (reader1.Read() && recommendedChamberViewList.Count < 26)
+                    {
+                        var roomId = reader1.GetInt32(reader1.GetOrdinal("Id"));
+                        var icon = reader1.GetString(reader1.GetOrdinal("Icon"));
+                        var channelId = reader1.GetInt32(reader1.GetOrdinal("ChannelId"));
+                        var chamberRow = new RecommendedChamberView() { Id = roomId, ChannelId = channelId, Icon = icon };
+                        recommendedChamberViewList.Add(chamberRow);
+                    }
+                }
+
+                Manager.m.BufferedData.SetRecommendedChambers(recommendedChamberViewList);
+                Response(Result.VALIDATE_OK);
+                RaiseSuccessOperation(SuccessOperationType.GetRecommendedChamberList, recommendedChamberViewList);
+                return;
+            }
+            catch
+            {
+                EnterCostTimeLoggerWithSpikeDebug();
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void GetChamberListHandle(BinaryReader reader)
+        {
+            return;
+        }
+
+        #region 聊天室创建
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void CreateChamber(Chamber chamber)
+        {
+            return;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void CreateChamberHandle(BinaryReader reader)
+        {
+            try
+            {
+                var cv = reader.ReadMessage<ChamberView>();
+                finishflag = true;
+                var json = cv.ToJson();
+
+                using (var dao = new DataAccessServerDB())
+                {
+                    dao.InsertOrUpdate("CHAMBER", cv.Id, new SqlParameterEx("@json", json));
+
+                }
+
+                RaiseSuccessOperation(SuccessOperationType.CreateChamber, cv);
+
+                RaiseSystemMessage(Constants.PROMOTE_CREATE_CHAMBER);
+                return;
+            }
+            catch
+            {
+                EnterCostTimeLoggerWithSpikeDebug();
+                RaiseSystemMessage(Constants.PROMOTE_CREATE_CHAMBER_FAILED);
+                return;
+            }
+        }
+
+        #endregion
+
+        /// <summary>
+        /// 联系人聊天
+        /// </summary>
+        /// <param name="userId">本地登户的Id</param>
+        /// <param name="cmc">聊天内容</param>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void SendContactMessage(int userId, DateTime sendTime, ChatMessageContent cmc, List<string> pictures)
+        {
+            return;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void SendContactMessage(int userId, DateTime sendTime, ChatMessageContent cmc, List<string> pictures, bool isEncrypted)
+        {
+            return;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void SendContactMessageHandle(BinaryReader reader)
+        {
+            try
+            {
+                var contactStatus = reader.ReadMessage<ContactStatusMessage>();
+                int time_out = 0;
+                if (contactStatus.State == ContactStatusEnum.Offline)
+                    time_out = 1; //对方不在线
+                FileLogger.WriteLine("time_out" + time_out);
+                if (time_out == 0)
+                {
+                    using (var dao = new DataAccessEmbeddedDB())
+                    {
+                        var chatTime = reader.ReadDateTime();
+                        var speaker = Manager.m.LoginAccount.Id;
+                        var receiver = reader.ReadInt32();
+                        var ccc = new ChatMessageContent();
+                        ccc.NickName = reader.ReadUTF8();
+                        ccc.Content = reader.ReadUTF8();
+                        var content = RealExperienceSecurityService.DecryptionDesCbc(Manager.m.configuration.SharedKey, 0, ccc.Content);
+                        var nickname = RealExperienceSecurityService.DecryptionDesCbc(Manager.m.configuration.SharedKey, 0, ccc.NickName);
+                        var pictures = new List<string>();
+                        SaveContactMessagePictures(reader, pictures);
+
+                        var number = (int)dao.GetMax(
+                            "speaker", receiver, "CHAT" + Manager.m.LoginAccount.Id, new SqlParameterEx("@createTime", chatTime));
+                        dao.Insert("INSERT INTO CHAT" + Manager.m.LoginAccount.Id + " (speaker,createTime,content,nickname,number) VALUES (@speaker,@createTime,@content,@nickname,@number)",
+                            new SqlParameterEx("@speaker", receiver),
+                            new SqlParameterEx("@createTime", chatTime),
+                            new SqlParameterEx("@content", content),
+                            new SqlParameterEx("@nickname", nickname),
+                            new SqlParameterEx("@number", number + 1)
+                            );
+
+                        ((Action)(() => RaiseSuccessOperation(SuccessOperationType.GetContactMessage, new List<ContactChat>()
+                            {
+                                new ContactChat()
+                                {
+                                    ChatTime = chatTime,
+                                    SenderId = speaker,
+                                    ReceiverId = receiver,
+                                    Content = content,
+                                    Sender_NickName = Manager.m.LoginAccount.NickName,// 由于设计的问题，直接取系统对象中的NickName
+                                    IsNew = true,
+                                    Pictures = pictures,
+                                }
+                            }))).BeginInvoke(null, null);
+                        return;
+                    }
+                }
+                else
+                {
+                    ((Action)(() =>
+                    {
+                        var cgmo = new ContactGetMessageObject();
+                        cgmo.PromoteMessage = Constants.PROMOTE_NOREPLY;
+                        RaiseSuccessOperation(SuccessOperationType.SendMessageTimeOut, cgmo);
+                    })).BeginInvoke(null, null);
+                    return;
+                }
+
+            }
+            catch (Exception e)
+            {
+                EnterCostTimeLoggerWithSpikeDebug();
+                return;
+
+            }
+        }
+
+        #region 数字资产
+
+        #endregion
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void GetChamberUserPortrait(int id)
+        {
+            return;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void GetPortrait(int id)
+        {
+            return;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void GetPortraitHandle(BinaryReader reader)
+        {
+
+        }
+
+        #region 聊天室取肖像句柄
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void SetContactStatus()
+        {
+            return;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void SetContactStatusHandle(BinaryReader reader)
+        {
+            try
+            {
+                finishflag = true;
+                if (Manager.m.CurrentPageInformationStub.CurrentPageName == PageResource.PreferenceBodyPage && reader != null)
+                {
+                    var result = reader.ReadInt32();
+                    if (result != 0)
+                    {
+                        MessageBoxEx.Show(Constants.MESSSAGE_SETSTATUS_FAILED);
+                        return;
+                    }
+
+                }
+
+                ((Action)(() => RaiseSuccessOperation(SuccessOperationType.SetContactStatus))).BeginInvoke(null, null);
+                return;
+            }
+            catch
+            {
+                EnterCostTimeLoggerWithSpikeDebug();
+            }
+        }
+
+        #endregion
+
+        #region 请求进入双频聊天
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void RequestEnterChamber(int chamberId)
+        {
+            return;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void RequestEnterChamberHandle(BinaryReader reader)
+        {
+
+        }
+
+        #endregion
+
+        #region 联系人档案
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void GetChamberProfile(int chamberId)
+        {
+            return;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void GetChamberProfileHandle(BinaryReader reader)
+        {
+            try
+            {
+                var cv = reader.ReadMessage<ChamberView>();
+                Manager.m.BufferedData.SetChamberViewListStable(cv);
+                RaiseSuccessOperation(SuccessOperationType.GetChamberProfile, cv);
+                return;
+
+            }
+            catch
+            {
+                EnterCostTimeLoggerWithSpikeDebug();
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void GetChamberUserProfile(int id)
+        {
+            return;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void GetContactProfile(int id)
+        {
+            return;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void GetContactProfileHandle(BinaryReader reader)
+        {
+            try
+            {
+                var contact = reader.ReadMessage<Contact>();
+                var chamberViewList = from row in reader.ReadCollection(() => reader.ReadMessage<ChamberView>())
+                                      where (row.Configuration & 1) == 0
+                                      select row;
+                if (Manager.m.BufferedData.Avatars == null)
+                    Manager.m.BufferedData.Avatars = new Dictionary<int, long>();
+                Manager.m.BufferedData.SetContactChamberDictionary(contact.Id, chamberViewList.ToList());
+                Manager.m.BufferedData.SetContact(contact);
+            }
+            catch
+            {
+                EnterCostTimeLoggerWithSpikeDebug();
+            }
+        }
+        #endregion
+
+        #region 设置个人档案
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void SetPersonalProfile(byte[] portraitBytes)
+        {
+            return;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void SetPersonalProfileHandle(BinaryReader reader)
+        {
+            finishflag = true;
+            try
+            {
+                Manager.m.LoginAccount.Portrait = reader.ReadBytes(reader.ReadInt32());
+                Manager.m.configuration.Save();
+                Response(Result.VALIDATE_OK);
+                return;
+            }
+            catch
+            {
+                EnterCostTimeLoggerWithSpikeDebug();
+                return;
+            }
+
+
+        }
+
+        #endregion
+
+        #region 删除联系人
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void DeleteContact(int id)
+        {
+            return;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void DeleteContactHandle(BinaryReader reader)
+        {
+            try
+            {
+                RaiseSystemMessage(Constants.REMOVEDSUCCESS);
+                var id = reader.ReadInt32();
+                using (var dao = new DataAccessEmbeddedDB())
+                {
+                    dao.Delete("CONTACT", id);
+                }
+
+                var contactDeleted = GlobalDataSingleton.GetInstance().ContactList.Find(x => x.Id == id);
+
+                if (contactDeleted != null)
+                {
+                    GlobalDataSingleton.GetInstance().ContactList.Remove(contactDeleted);
+                    Manager.m.BufferedData.SetContactListStable(GlobalDataSingleton.GetInstance().ContactList);
+                    RaiseSuccessOperation(SuccessOperationType.DeleteContact);
+                    return;
+                }
+                return;
+            }
+            catch
+            {
+                EnterCostTimeLoggerWithSpikeDebug();
+                return;
+            }
+        }
+        #endregion
+
+        #region 好友列表
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void GetContactStatus(int id)
+        {
+            return;
+        }
+
+        void GetContactStatusHandle(BinaryReader reader)
+        {
+            try
+            {
+                if (reader.ReadInt32() == 0)
+                {
+                    GlobalDataSingleton.GetInstance().CurrentContact.ContactState = (ContactStatusEnum)reader.ReadInt32();
+                    RaiseSuccessOperation(SuccessOperationType.GetContactStatus);
+                }
+                return;
+            }
+            catch
+            {
+                EnterCostTimeLoggerWithSpikeDebug();
+                return;
+
+            }
+        }
+        #endregion
+
+        #region 聊天室中的双频聊天
+        #endregion
+
+        #region 联系人管理
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void GetContactList()
+        {
+            return;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void GetContactListHandle(BinaryReader reader)
+        {
+            try
+            {
+                Response(Result.VALIDATE_OK);
+
+                var contactList = new List<Contact>();
+                var avatars = new Dictionary<int, long>();
+                foreach (var i in Enumerable.Range(0, reader.ReadInt32()))
+                {
+                    var contact = new Contact
+                        {
+                            Id = reader.ReadInt32(),
+                            NickName = reader.ReadUTF8(),
+                            DisplayName = reader.ReadUTF8(),
+                            Gender = (Gender)reader.ReadInt32(),
+                            ContactGroup = reader.ReadUTF8(),
+                            Comment = reader.ReadUTF8(),
+                            ContactState = (ContactStatusEnum)reader.ReadInt32(),
+                            Stranger = reader.ReadBool(),
+                            ContactDialogContent = reader.ReadInt64()
+                        };
+                    contactList.Add(contact);
+                    avatars[contact.Id] = contact.ContactDialogContent;
+                    
+                    //联系人写入数据库
+                    using (var dao = new DataAccessEmbeddedDB())
+                    {
+                        dao.InsertOrUpdate("CONTACT", contact.Id, new SqlParameterEx("@Id", contact.Id),
+                        new SqlParameterEx("@NickName", contact.NickName),
+                        new SqlParameterEx("@DisplayName", contact.DisplayName),
+                        new SqlParameterEx("@Gender", contact.Gender),
+                        new SqlParameterEx("@ContactGroup", contact.ContactGroup),
+                        new SqlParameterEx("@Comment", contact.Comment),
+                        new SqlParameterEx("@ContactState", contact.ContactState),
+                        new SqlParameterEx("@Stranger", contact.Stranger),
+                        new SqlParameterEx("@ContactDialogContent", contact.ContactDialogContent)
+                        );
+                    }
+                }
+
+
+                // 如果本次本月联系人为空返回上次缓存的联系人
+                // 否则缓存本次发回的联系人
+                if (contactList.Count == 0)
+                {
+                    GlobalDataSingleton.GetInstance().ContactList = Manager.m.BufferedData.ContactList;
+                }
+                else
+                {
+                    Manager.m.BufferedData.SetContactList(contactList);
+                }
+
+                RaiseSuccessOperation(SuccessOperationType.GetContactList);
+                return;
+            }
+            catch
+            {
+                EnterCostTimeLoggerWithSpikeDebug();
+                return;
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void AddContactHandle(BinaryReader reader)
+        {
+            try
+            {
+                var asr = reader.ReadUTF8();
+                switch (asr)
+                {
+                    case MessageEnum.REFUSE:
+                        AddContactRefuseHandle(reader);
+                        break;
+                    case MessageEnum.WAIT:
+                        AddContactConfirmHandle(reader);
+                        break;
+                    case MessageEnum.HANDLE:
+                        AddContactAllowHandle(reader);
+                        break;
+                    case MessageEnum.ALL:
+                        AddContactRequestHandle(reader);
+                        break;
+
+                    case MessageEnum.DUPLICATE:
+                        RaiseSystemMessage(Constants.STATE_ALREADY_ADD_CONTACT);
+                        break;
+                }
+                return;
+            }
+            catch
+            {
+                EnterCostTimeLoggerWithSpikeDebug();
+                return;
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void AddContactAllowHandle(BinaryReader reader)
+        {
+            try
+            {
+                var answerName = reader.ReadUTF8();
+                var answerId = reader.ReadInt32();
+                var target = new Contact
+                {
+                    Id = answerId,
+                    NickName = answerName,
+                    DisplayName = Constants.DEFAULT_CONTACT_DISPLAYNAME,
+                    Gender = Gender.UNKNOWN,
+                    Portrait = null,
+                    ContactGroup = Constants.DEFAULT_CONTACT_GROUP,
+                    Comment = "",
+                    ContactDialogContent = 0,
+                    ContactState = ContactStatusEnum.Published,
+                    Stranger = false
+                };
+                GlobalDataSingleton.GetInstance().ContactList.Add(target);
+
+                ((Action)(() =>
+                {
+                    RaiseSuccessOperation(SuccessOperationType.AddContact, target);
+                    RaiseSystemMessage(Constants.USERPLEASE + target.NickName + Constants.AGREED);
+                })).BeginInvoke(null, null);
+                return;
+            }
+            catch
+            {
+                EnterCostTimeLoggerWithSpikeDebug();
+                return;
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void AddContactRefuseHandle(BinaryReader reader)
+        {
+            try
+            {
+                var answerId = ((ContainsClosure)GlobalDataSingleton.GetInstance().CurrentContact).Context;
+                var answerName = Manager.m.BufferedData.GetRequestReasonAlert(answerId.GetValueOrDefault());
+                Manager.m.BufferedData.RequestReasonAlert.Remove(answerId.GetValueOrDefault());
+
+                RaiseSystemMessage(Constants.USERPLEASE + answerName + Constants.REFUSED);
+                return;
+            }
+            catch
+            {
+                EnterCostTimeLoggerWithSpikeDebug();
+                return;
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void AddContactConfirmHandleCallback(object state)
+        {
+            RaiseSuccessOperation(SuccessOperationType.AddContactRequst);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void AddContactConfirmHandle(BinaryReader reader)
+        {
+            try
+            {
+                var result = reader.ReadInt32();
+                if (result == 0)
+                {
+                    RaiseSystemMessage(Constants.REQUEST_CONTACT_SUBMIT_REQUEST_HAS_SENT + "\r\n" + Constants.REQUEST_CONTACT_WAITFOR_PROPOSAL);
+                }
+                else
+                {
+                    RaiseSystemMessage(Constants.REQUEST_CONTACT_SOMETHING_ERROR);
+                }
+
+                ((ContainsClosure)GlobalDataSingleton.GetInstance().CurrentContact).Context = -1;
+
+                return;
+            }
+            catch
+            {
+                EnterCostTimeLoggerWithSpikeDebug();
+                return;
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void AddContactRequestHandle(BinaryReader reader)
+        {
+            try
+            {
+                finishflag = true;
+                var applyingId = reader.ReadInt32();
+                string applyingName = reader.ReadUTF8();
+                var protmoteMessage = Constants.REQUEST_CONTACT_EARLIER + applyingName + Constants.REQUEST_CONTACT_ADD + "\r\n";
+
+                if (applyingId == 0)
+                {
+                    Log("GetData: Failed!");
+                    EnterCostTimeLoggerWithSpikeDebug();
+                    return;
+                }
+
+                using (var dao = new DataAccessEmbeddedDB())
+                {
+                    dao.Insert("INSERT OR REPLACE INTO ADD_CONTACT_REQUEST (RequesterId, RequesterName, ActionName, Status, ApplyTime, HandleTime) VALUES (@RequesterId, @RequesterName, @ActionName, @Status, @ApplyTime, @HandleTime)"
+                        , new SqlParameterEx("@RequesterId", applyingId)
+                        , new SqlParameterEx("@RequesterName", applyingName)
+                        , new SqlParameterEx("@ActionName", ActionsEnum.Request)
+                        , new SqlParameterEx("@Status", (int)RequestEnum.Pending)
+                        , new SqlParameterEx("@ApplyTime", DateTime.Now)
+                        , new SqlParameterEx("@HandleTime", DateTime.Now)
+                        );
+                }
+
+                ((Action)(() => RaiseSystemMessage(protmoteMessage))).BeginInvoke(null, null);
+                return;
+            }
+            catch
+            {
+                EnterCostTimeLoggerWithSpikeDebug();
+                return;
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void AddContact(AddContactState state, AddContactData data)
+        {
+            return;
+        }
+
+        #endregion
+
+        #region 找联系人、聊天室
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void ContactSearchHandle(BinaryReader reader)
+        {
+            try
+            {
+                var csr = new ContactSearchResult();
+
+                var chamberRows = new List<RecommendedChamberView>();
+                foreach (var i in Enumerable.Range(0, reader.ReadInt32()))
+                {
+                    chamberRows.Add(new RecommendedChamberView
+                    {
+                        Id = reader.ReadInt32(),
+                        Name = reader.ReadUTF8(),
+                        Icon = reader.ReadASCII()
+                    });
+                }
+
+                csr.ChamberSearchResult = chamberRows;
+
+                var contactList = new List<Contact>();
+                foreach (var i in Enumerable.Range(0, reader.ReadInt32()))
+                {
+                    var contact = new Contact();
+                    contact.Id = reader.ReadInt32();
+                    contact.NickName = reader.ReadUTF8();
+                    contact.DisplayName = Constants.DEFAULT_CONTACT_DISPLAYNAME;
+                    contact.Gender = (Gender)reader.ReadInt32();
+                    ContactStatusEnum commended = reader.ReadByte() == 0 ? ContactStatusEnum.Deleted : ContactStatusEnum.Published;
+
+                    if (contact.Id == Manager.m.LoginAccount.Id)
+                    {
+                        continue;
+                    }
+
+                    contact.ContactGroup = Constants.DEFAULT_CONTACT_GROUP;
+                    contact.ContactState = commended;
+                    contact.Stranger = true;
+
+                    // 判断该用户是否已在当前用户的好友列表中
+                    bool isContactExist = false;
+
+                    if (GlobalDataSingleton.GetInstance().ContactList != null)
+                    {
+                        for (int i2 = 0; i2 < GlobalDataSingleton.GetInstance().ContactList.LongCount(); i2++)
+                        {
+                            if (GlobalDataSingleton.GetInstance().ContactList.ToArray()[i2].Id == contact.Id)
+                            {
+                                isContactExist = true;
+                                break;
+                            }
+                            else
+                            {
+                                isContactExist = false;
+                            }
+                        }
+                    }
+
+                    if (isContactExist == false)
+                    {
+                        contactList.Add(contact);
+                    }
+                }
+
+
+                csr.ContactSearchResult = contactList;
+
+                RaiseSuccessOperation(SuccessOperationType.ContactSearch, csr);
+
+                return;
+
+            }
+            catch
+            {
+                EnterCostTimeLoggerWithSpikeDebug();
+                return;
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void ContactSearch(ContactSearchRequest data)
+        {
+            return;
+        }
+
+        #endregion
+
+        #region 注册
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void SignupHandle(BinaryReader reader)
+        {
+            try
+            {
+                var asr = reader.ReadUTF8();
+                if (asr == ((uint)ActionResultEnum.OK).ToString())
+                {
+                    RaiseSystemMessage(Constants.OPERATION_COMPLETE + Constants.MESSAGE_REGISTER_SUCCESSFULLY);
+                    finishflag = true;
+                    RaiseSuccessOperation(SuccessOperationType.Signup, reader.ReadInt32());
+                }
+                else
+                {
+                    RaiseSystemMessage((uint)ActionResultEnum.ACTION_RESULT_OK__MAP + asr.ToUInt32());
+                    bool ret = Manager.m.local_connection_setting.SetProxy(ref asr);  //如果非内网可用的句柄则返回错误
+                    if (!ret)
+                        RaiseSuccessOperation(SuccessOperationType.ConnectFail);
+                }
+                return;
+            }
+            catch (Exception e)
+            {
+                EnterCostTimeLoggerWithSpikeDebug();
+                return;
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void Signup(RegigsterData data)
+        {
+            return;
+        }
+
+        #endregion
+
+        #region 登录
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void SigninHandle(BinaryReader reader)
+        {
+            try
+            {
+                var result = reader.ReadByte();
+                FileLogger.WriteLine("SigninHandle:" + result);
+                var content = reader.ReadBytes(reader.ReadInt32());
+                if (result == 0)
+                {
+                    FileLogger.WriteLine("先执行了?");
+                    SigninSuccessHandle(content);
+                }
+                else
+                    RaiseSuccessOperation(SuccessOperationType.SigninFailed, result, content);
+                return;
+            }
+            catch (Exception ex)
+            {
+                EnterCostTimeLoggerWithSpikeDebug();
+                temp = false;
+                return;
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void LoadPersonalSettings()
+        {
+            Manager.m.userofconfiguration = Manager.m.LoginAccount.Id;
+            Manager.m.configuration.Load();
+
+            var appSetting = GlobalDataSingleton.GetInstance().AppData;
+            appSetting.StartWithSystem = true;
+            appSetting.Save();
+            Manager.m.configuration.Save();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void SigninSuccessHandle(byte[] content)
+        {
+            var result = new SigninResult
+            {
+                Account = Manager.m.LoginAccount,
+                Cryptography = new NetCryptography(Manager.m.LoginAccount.RsaKeyPair),
+                MyChamberList = new List<RecommendedChamberView>(),
+            };
+
+            LoadPersonalSettings();
+            Manager.m.BufferedData.Avatars = new Dictionary<int, long>();
+
+            using (var dao = new DataAccessEmbeddedDB())
+            {
+                var pwd = RealExperienceSecurityService.DecryptionDesCbc(RealExperienceSecurityService.CacheKeyDes, content);
+
+                result.Account.Password = pwd;
+                RealExperienceSecurityService.UpdateLocalPassword(pwd);
+                var inLineTypeList = new List<InLineTypeEnum>().CastFrom(reader[InLineTypeEnum.Default, InLineTypeEnum.Default]);
+                var mycrouseRes = reader.ReadLines();
+                result.InLineType = inLineTypeList[0];
+                result.MessageQueuedIsNotEmpty = inLineTypeList[1] == InLineTypeEnum.InLine || inLineTypeList[1] == InLineTypeEnum.Ready;
+                foreach (var i in mycrouseRes)
+                {
+                    result.MyChamberList.Add(new RecommendedChamberView()
+                    {
+                        Id = int.Parse(i.Split(';')[0]),
+                        Icon = i.Split(';')[1],
+                        ChannelId = int.Parse(i.Split(';')[2])
+                    });
+                }
+
+                Manager.m.BufferedData.StoreAccount(new LoginAccount()
+                {
+                    Id = result.Account.Id,
+                    Password = result.Account.Password,
+                    RsaKeyPair = result.Account.RsaKeyPair,
+                });
+            }
+
+            RaiseSuccessOperation(SuccessOperationType.Signin, result);
+            finishflag = true;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void Signin()
+        {
+            return;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void GetSystemTime()
+        {
+            try
+            {
+                GetSystemTimeHandle(null);
+            }
+            catch
+            {
+                EnterCostTimeLoggerWithSpikeDebug();
+                return;
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void PeerConnected(int userId)
+        {
+            return;
+        }
+
+        #endregion
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void ProcessSystemMessage(SystemMessage message)
+        {
+            OfflineNoticeMap meaning = OfflineNoticeMap.SET_OFFLINE;
+
+            FileLogger.WriteLine("message: " + message.AlertCode1 + "----" + message.AlertCode2 + "----" + message.AlertCode3 + "----" + message.AlertCode4);
+
+            switch (message.AlertCode1)
+            {
+                case 0x10:
+                    meaning = OfflineNoticeMap.REAL_NAME_CERTIFICATION;
+                    break;
+                default:
+                    break;
+            }
+            // 反馈信息分类：根据反馈级别（决定是Dialog/Notification展现形式）/反馈内容（决定输出的信息内容）
+
+            // 如果是对话框
+            if ((message.AlertCode2 & (uint)OfflineNoticeMap.TIP_DIALOG) == (uint)OfflineNoticeMap.TIP_DIALOG)
+            {
+                MessageBoxEx.Show(meaning.ToString());
+                return;
+            }
+
+            // 如果是通知栏提示
+            if ((message.AlertCode2 & (uint)OfflineNoticeMap.TIP_NOTIFY) == (uint)OfflineNoticeMap.TIP_NOTIFY)
+            {
+                RaiseSystemMessage((uint)(0x1000 + message.AlertCode1));
+
+                GlobalDataSingleton.GetInstance().OtherData.NewMessageArrival(
+                    new TipMessageView()
+                    {
+                        Variation = message.AlertCode1,
+                        Title = meaning.ToString(),
+                        Summary = (uint)(0x1000 + message.AlertCode1),
+                        Icon = GlobalDataSingleton.GetInstance().CurrentContact.Portrait,
+                        ContentType = Torridex.Service.Data.MessageType.CONTACT,
+                        ContentDisplayName = Manager.m.LoginAccount.Id.ToString(),
+                        MessageTime = DateTime.Now,
+                        NewMessageNumber = 1
+                    });
+                return;
+            }
+            if ((message.AlertCode2 & (uint)OfflineNoticeMap.TIP_MESSAGE) == (uint)OfflineNoticeMap.TIP_MESSAGE)
+            {
+                RaiseSystemMessage((uint)(0x1000 + message.AlertCode1));
+                return;
+            }
+        }
+
+        #region Test
+
+        /// <summary>
+        /// 剩余Test网络流量操作的占位符（剩余流量）
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal void TestDataSend()
+        {
+            ((Action)(() =>
+            {
+                Random r = new Random((int)Environment.TickCount);
+                int sleepTime = 500 + r.Next(300);
+
+                for (int i = 0; ; i++)
+                {
+                    List<Thread> threadList1 = new List<Thread>();
+                    List<Thread> threadList2 = new List<Thread>();
+                    for (int j = 0; j < 4; j++)
+                    {
+                        var t1 = new Thread(() => { testsocket(r, sleepTime); });
+                        var t2 = new Thread(() => { testsocket1(r, sleepTime); });
+                        threadList1.Add(t1);
+                        threadList2.Add(t2);
+                        t1.Start();
+                        t2.Start();
+                    }
+                    foreach (var t in threadList1)
+                    {
+                        t.Join();
+                    }
+                    foreach (var t in threadList2)
+                    {
+                        t.Join();
+                    }
+                    Thread.Sleep(1000);
+                    GC.Collect();
+                    Log("完成第" + i + "轮");
+                }
+
+            })).BeginInvoke(null, null);
+        }
+
+        void testsocket(Random r, int sleepTime)
+        {
+            ((Action)(() =>
+            {
+                object balancerKey = new object();
+                lock (balancerKey)
+                {
+                    for (int i = 0; ; i++)
+                    {
+                        while (this.socketState != SocketState.Connected)
+                            Thread.Sleep(1000);
+
+                        this.SetMessage1(new SimpleMessage()
+                        {
+                            Version = Constants.CURRENT_VERSION,
+                            Source = Manager.m.LoginAccount.Id,
+                            TargetList = new List<int>() { 112268 },
+                            Word = 11
+                        });
+                        this.SendMessage1(null);
+                    }
+                }
+            })).BeginInvoke(null, null);
+        }
+
+        void testsocket1(Random r, int sleepTime)
+        {
+            ((Action)(() =>
+            {
+                var data = ReadFile("1");
+                for (int i = 0; ; i++)
+                {
+                    while (this.socketState != SocketState.Connected)
+                        Thread.Sleep(1000);
+                    Thread.Sleep(sleepTime);
+                    this.SetMessage1(new SimpleMessage()
+                    {
+                        Version = Constants.CURRENT_VERSION,
+                        Source = Manager.m.LoginAccount.Id,
+                        TargetList = new List<int>() { 112268 },
+                        Word = 11
+                    });
+                    this.SendMessage1(data);
+                }
+            })).BeginInvoke(null, null);
+        }
+
+        public void SetMessage1(Torridex.Service.Data.Message message)
+        {
+            byte[] data = message.Encode();
+
+            try
+            {
+
+                data = RealExperienceSecurityService.EncryptionDesCbc(Manager.m.configuration.SharedKey, 0, this.m.ms.ToArray());
+                int len = data.Length;
+                this._writer1.Write(IPAddress.HostToNetworkOrder(len));
+                this._writer1.Write(data);
+                this._writer1.Flush();
+                this.m.Reset();
+            }
+            catch
+            {
+                EnterCostTimeLoggerWithSpikeDebug();
+            }
+        }
+
+        public void SendMessage1(byte[] data)
+        {
+            if (this._netIsClosed) return;
+
+            byte[] messages = data;
+            this._writer1.Write(messages);
+            this._writer1.Flush();
+        }
+
+        public void SetMessage(Torridex.Service.Data.Message message)
+        {
+            byte[] data = message.Encode();
+
+            try
+            {
+                data = RealExperienceSecurityService.EncryptionDesCbc(Manager.m.configuration.SharedKey, 0, this.m.ms.ToArray());
+                int len = data.Length;
+                this._writer.Write(IPAddress.HostToNetworkOrder(len));
+                this._writer.Write(data);
+                this._writer.Flush();
+                this.m.Reset();
+            }
+            catch
+            {
+                EnterCostTimeLoggerWithSpikeDebug();
+            }
+        }
+
+        public byte[] GetMessage()
+        {
+            return null;
+        }
+
+        /// <summary>
+        /// 发送多播消息（函数直接对自行编码到流中的数据发送，外部不需要发送数据）
+        /// </summary>
+        public void SendMessage()
+        {
+            var messages = this.m.ms.ToArray();
+            this._writer.Write(messages);
+            this._writer.Flush();
+            this.m.Reset();
+        }
+
+        /// <summary>
+        /// 发送多播消息，消息的数据由data指定
+        /// </summary>
+        /// <param name="data">发送数据</param>
+        public void SendMessage(byte[] data)
+        {
+            if (this._netIsClosed) return;
+
+            this._writer.Write(data);
+            this._writer.Flush();
+        }
+
+        /// <summary>
+        /// 发送单点消息（函数直接对自行编码到流中的数据发送，外部不需要发送数据）
+        /// </summary>
+        public void SendMessage(int userId, byte[] data)
+        {
+            return;
+        }
+
+        public void SendMessage(int userId)
+        {
+            return;
+        }
+
+        /// <summary>
+        /// 单点数据转发（函数直接对自行编码到流中的数据发送，外部不需要发送数据）
+        /// </summary>
+        public void ForwardMessage(int userId)
+        {
+            return;
+        }
+
+        private void ForwardMessage(int userId, byte[] data)
+        {
+            return;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void KeyAgreementSendPrivateKey(int userId, byte[] encryptedPrivateKey)
+        {
+            return;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void KeyAgreementSendPublicKey(int userId, string publicKey)
+        {
+            return;
+        }
+
+        #endregion
+
+        #region 文件传输
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void FileTransferHandle(BinaryReader reader)
+        {
+            try
+            {
+
+            }
+            catch
+            {
+                EnterCostTimeLoggerWithSpikeDebug();
+
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void FileTransferSendHandle(BinaryReader reader)
+        {
+            return;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void FileTransferReceiveHandle(BinaryReader reader)
+        {
+            return;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void FileTransferRefuseHandle(BinaryReader reader)
+        {
+            return;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void FileTransferCancelHandle(BinaryReader reader)
+        {
+            return;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        static void FileTransferRequestHandle(BinaryReader reader)
+        {
+            return;
+        }
+
+        // 发送文件请求
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void FileTransferReceive(int userId, Guid id)
+        {
+            return;
+        }
+
+        // 发送文件数据，仅数据正文，需要先开始
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void FileTransferSend(int userId, Guid id, byte[] buffer, int length)
+        {
+            return;
+        }
+
+        // 发送文件拒绝
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void FileTransferRefuse(int userId, Guid id)
+        {
+            return;
+        }
+
+        // 发送文件取消
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void FileTransferCancel(int userId, Guid id)
+        {
+            return;
+        }
+
+        // 发送文件传输连接请求
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void FileTransferRequest(int userId, Guid id, string filename, long fileSize)
+        {
+            return;
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,117 @@
+using System;
+using System.Security.Cryptography;
+using Torridex.ServiceModel;
+using System.IO;
+using Microsoft.Win32;
+
+namespace Torridex.Client
+{
+	public class NetCryptography
+	{
+		static RSACryptoServiceProvider RSA;
+
+		private KeyAgreementProgress _progress;
+		/// <summary>
+		/// It is used for check KeyAgreement key progress.
+		/// </summary>
+		public KeyAgreementProgress Progress
+		{
+			get
+			{
+				return _progress;
+			}
+			set { _progress = value; }
+		}
+		
+		private string _publicKey;
+		/// <summary>
+		/// PublicKey for call KeyAgreementClient service. After initialized this has Xml of RSAParameters.
+		/// </summary>
+		public string PublicKey
+		{
+			get { return _publicKey; }
+			set { _publicKey = value; }
+		}
+
+		private Aes _aes;
+		public Aes Aes
+		{
+			get { return _aes; }
+		}
+
+		/// <summary>
+		/// Return PublicKey of RSAParameters. This is useful when encrypting with KeyAgreement.
+		/// </summary>
+		/// <returns>Xml of RSAParameters.</returns>
+		public string GetPublicKey()
+		{
+			RSA = new RSACryptoServiceProvider();
+			var result = RSA.ToXmlString(false);
+
+			return result;
+		}
+
+		public void InitializeAes()
+		{
+			if (RSA == null)
+			{
+				throw new TypeLoadException("RSACryptoServiceProvider is null.");
+			}
+			_aes = Aes.Create();
+			_aes.KeySize = 256;
+			_aes.Mode = CipherMode.ECB;
+			_aes.GenerateKey();
+		}
+
+		/// <summary>
+		/// Return EncryptedPrivateKey of RSAParameters. This is useful when KeyAgreement.
+		/// Do not use this when encrypting.
+		/// </summary>
+		/// <returns>EncryptedPrivateKey of RSAParameters.</returns>
+		internal byte[] GetEncryptedPrivateKey()
+		{
+			byte[] result;
+			result = ProtectedData.Protect(RSA.ExportCspBlob(true), null, DataProtectionScope.CurrentUser);
+			return result;
+		}
+
+		/// <summary>
+		/// Assign EncryptedPrivateKey of RSAParameters.
+		/// </summary>
+		/// <param name="encryptedData">EncryptedPrivateKey of RSAParameters.</param>
+		internal void GeneratePrivateKey(byte[] encryptedData)
+		{
+			byte[] privateKey = ProtectedData.Unprotect(encryptedData, null, DataProtectionScope.CurrentUser);
+			RSA.ImportCspBlob(privateKey);
+		}
+
+		/// <summary>
+		/// Encryption target data using Aes. You should already have initialized Aes and KeyAgreemented to use this.
+		/// </summary>
+		/// <param name="data">Target to encryption</param>
+		/// <returns>Result of encryption.</returns>
+		public byte[] Encrypt(byte[] data)
+		{
+			byte[] result = null;
+			var enco = this.Aes.CreateEncryptor(this.Aes.Key, this.Aes.IV);
+			result = enco.TransformFinalBlock(data, 0, data.Length);
+
+			return result;
+		}
+
+		/// <summary>
+		/// Decryption target data using Aes. You should already have initialized Aes and KeyAgreemented to use this.
+		/// </summary>
+		/// <param name="data">Target to decryption</param>
+		/// <returns>Result of decryption.</returns>
+		public byte[] Decrypt(byte[] data)
+		{
+			byte[] result = null;
+
+			var deco = this.Aes.CreateDecryptor(this.Aes.Key, this.Aes.IV);
+			result = deco.TransformFinalBlock(data, 0, data.Length);
+
+			return result;
+		}
+	}
+}

@@ -1,0 +1,20 @@
+using System.Linq;
+using System.IO;
+using Torridex.ImageProcessing;
+
+namespace Torridex.Client
+{
+    public static class NetExtensionMethods
+    {
+        /// <summary>
+        /// Returns a copy of every byte in the underlying MemoryStream, whatever its position. It
+        /// throws when the base stream is not a MemoryStream.
+        /// </summary>
+        public static byte[] GetData(this BinaryWriter writer)
+        {
+            var ms = writer.BaseStream as MemoryStream;
+            byte[] data = ms.ToArray();
+            return data;
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media.Animation;
+
+namespace Torridex.Client
+{
+    /// <summary>
+    /// 离线时显示的信息页
+    /// </summary>
+    public partial class OfflinePage : Page
+    {
+        public OfflinePage()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,75 @@
+namespace Torridex.Client {
+	using System.Windows;
+	using System.Windows.Data;
+	using System.Windows.Controls;
+	using Torridex.Service.Data;
+
+	public partial class PersonalPanel : UserControl {
+		public static PersonalPanel Instance;
+
+		public PersonalPanel() {
+			InitializeComponent();
+			Instance = this;
+
+			// 从分页的资源中寻找资源键
+			EditStatus.Resources = this.Resources;
+
+			// LoginAccount.Instance must be set before this panel is built.
+			ButtonPortrait.Content = HypertextButton.Create(LoginAccount.Instance.Name);
+			BindingEditStatus();
+		}
+
+		/// <summary>
+		/// 绑定状态选择器
+		/// </summary>
+		internal void BindingEditStatus() {
+			// Text follows LoginAccount.Instance.Mood, writing back on every change and showing
+			// IDataErrorInfo errors.
+			Binding binding = new Binding();
+			binding.Source = LoginAccount.Instance;
+			binding.Path = new PropertyPath("Mood");
+			binding.ValidatesOnDataErrors = true;
+			binding.UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged;
+
+			EditStatus.SetBinding(ContactStatusSelector.TextProperty, binding);
+		}
+
+		private void ButtonGold_Click(object sender, RoutedEventArgs e) {
+		}
+		private void ButtonMailbox_Click(object sender, RoutedEventArgs e) {
+		}
+		private void ButtonTheme_Click(object sender, RoutedEventArgs e) {
+		}
+
+		private void ButtonPortrait_Click(object sender, RoutedEventArgs e) {
+		}
+
+		private void EditStatus_SelectionChanged(object sender, SelectionChangedEventArgs e) {
+			// Matches on the exact item text, so any renamed item must be renamed here too. An
+			// empty or unknown selection changes neither status nor icon. Status and icon are
+			// always set together.
+			switch (e.AddedItems.Count > 0 ? e.AddedItems[0] as string : null) {
+				case "在线": {
+					EditStatus.SetValue(ContactStatusSelector.StatusProperty, ContactStatus.Online);
+					EditStatus.SetValue(ContactStatusSelector.IconProperty, ContactStatusSelector.OnlineImage);
+					break;
+				}
+				case "在线(手机在线)": {
+					EditStatus.SetValue(ContactStatusSelector.StatusProperty, ContactStatus.OnlineMobile);
+					EditStatus.SetValue(ContactStatusSelector.IconProperty, ContactStatusSelector.OnlineMobileImage);
+					break;
+				}
+				case "忙碌": {
+					EditStatus.SetValue(ContactStatusSelector.StatusProperty, ContactStatus.OnlineBusy);
+					EditStatus.SetValue(ContactStatusSelector.IconProperty, ContactStatusSelector.OnlineBusyImage);
+					break;
+				}
+				case "隐身": {
+					EditStatus.SetValue(ContactStatusSelector.StatusProperty, ContactStatus.OnlineHide);
+					EditStatus.SetValue(ContactStatusSelector.IconProperty, ContactStatusSelector.OnlineHideImage);
+					break;
+				}
+			}
+		}
+	}
+}

@@ -1,0 +1,149 @@
+using System.Windows;
+
+using Torridex.Renderer.SpecialEntity;
+using Torridex.Renderer.SpecialEntity.State;
+
+namespace Torridex.Client
+{
+    public partial class PictureFrameAllSettings : IWindowContent
+    {
+        /// <summary>
+        /// _sem is set by Show before the content is displayed. Loaded reads it, so Show must be
+        /// the entry point.
+        /// </summary>
+        private SpecialEntityManager _sem;
+
+        ////////////////////////////////////////////////////////////////////
+        // Singleton
+        public static PictureFrameAllSettings Instance;
+
+        //****************************************************************
+        // Computed Properties
+        //****************************************************************
+        #region Computed Properties
+        #endregion Computed Properties
+
+        //****************************************************************
+        // Constructors
+        //****************************************************************
+        #region Constructors
+
+        public PictureFrameAllSettings()
+        {
+            // InitializeComponent must run before the Loaded handler touches the radio buttons.
+            InitializeComponent();
+
+            this.Loaded += PictureFrameAllSettings_Loaded;
+        }
+        #endregion Constructors
+
+        //****************************************************************
+        // Event Handlers
+        //****************************************************************
+        #region Event Handlers
+        private void PictureFrameAllSettings_Loaded(object sender, RoutedEventArgs e)
+        {
+            // The direct cast throws if the current entity is some other type. A null entity
+            // passes the cast and is handled below.
+            PictureFrame pf = (PictureFrame)_sem.CurEntity;
+
+            if (pf == null)
+            {
+                RadioButtonClear.IsChecked = false;
+                return;
+            }
+
+            // Without an ImageController, no state can be read, so the dialog only clears the
+            // Clear option.
+            var imageIController = pf.IController as ImageController;
+
+            if (imageIController == null)
+            {
+                RadioButtonClear.IsChecked = false;
+                return;
+            }
+
+            // Any state other than Locked or Unlocked is shown as Clear.
+            if (imageIController.CurState is PictureFrameLocked)
+            {
+                RadioButtonLock.IsChecked = true;
+            }
+            else if (imageIController.CurState is PictureFrameUnlocked)
+            {
+                RadioButtonUnlock.IsChecked = true;
+            }
+            else
+            {
+                RadioButtonClear.IsChecked = true;
+            }
+        }
+
+        private void ButtonOk_Click(object sender, RoutedEventArgs e)
+        {
+            // Close is subscribed to the next Opening event rather than called directly. Both OK
+            // and Cancel close the dialog this way. Each click adds one subscription, and each
+            // Close call removes one.
+            WindowContentManager.Instance.Opening += Close;
+
+            if (RadioButtonLock.IsChecked == true)
+            {
+                MainProxy.GameInterface.PictureFrameChangeStateAll(
+                    PROTOCOL.PICTUREFRAME_ALL_CHANGESTATE, 
+                    PictureFrameState.LOCKED);
+            }
+            else if (RadioButtonUnlock.IsChecked == true)
+            {
+                MainProxy.GameInterface.PictureFrameChangeStateAll(
+                    PROTOCOL.PICTUREFRAME_ALL_CHANGESTATE, 
+                    PictureFrameState.UNLOCKED);
+            }
+            else
+            {
+                MainProxy.GameInterface.PictureFrameChangeStateAll(
+                    PROTOCOL.PICTUREFRAME_ALL_CHANGESTATE, 
+                    PictureFrameState.CLEAR);
+            }
+        }
+
+        private void ButtonCancel_Click(object sender, RoutedEventArgs e)
+        {
+            WindowContentManager.Instance.Opening += Close;
+        }
+        #endregion Event Handlers
+
+        //****************************************************************
+        // Private Methods
+        //****************************************************************
+        #region Private Methods
+
+        private static void Close()
+        {
+            // Close is static, so the `-=` below matches the delegate added in the click handlers
+            // and the handler unsubscribes itself after one run.
+            WindowContentManager.Instance.ModalContent = null;
+            WindowContentManager.Instance.Opening -= Close;
+        }
+        #endregion Private Methods
+
+        //****************************************************************
+        // Public Methods
+        //****************************************************************
+        #region Public Methods
+        public static void Show(SpecialEntityManager sem)
+        {
+            // Instance must already be assigned before Show is called. _sem is set before
+            // ModalContent so that Loaded sees it.
+            Instance._sem = sem;
+            WindowContentManager.Instance.ModalContent = Instance;
+        }
+
+        public void LoadContent()
+        {
+        }
+
+        public void UnloadContent()
+        {
+        }
+        #endregion Public Methods
+    }
+}

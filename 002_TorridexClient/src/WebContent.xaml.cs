@@ -1,0 +1,210 @@
+namespace Torridex.Client
+{
+	using System;
+	using System.Collections.Generic;
+	using System.Windows;
+	using System.Windows.Controls;
+	using System.Windows.Media;
+	using System.Windows.Media.Animation;
+	using Torridex.Service.Data;
+	using Torridex.WebServiceClient;
+
+	public partial class WebContent : UserControl, IWindowContent
+	{
+		#region Members
+
+		private WebBrowser _browser;
+		private string _instanceName;
+
+		public string InstanceName
+		{
+			get { return _instanceName; }
+			set { _instanceName = value; }
+		}
+
+		private string _url;
+
+		public string Url
+		{
+			get { return _url; }
+			set { _url = value; }
+		}
+
+		private ScriptingHelper _scriptingHelper;
+
+		public ScriptingHelper ScriptingHelper
+		{
+			get { return _scriptingHelper; }
+		}
+		#endregion
+
+		#region Constructor
+
+		public WebContent(string instanceName, string url)
+		{
+			InitializeComponent();
+			this.InstanceName = instanceName;
+			this.Url = url;
+		}
+
+		public WebContent(WebInstanceName win, string url)
+		{
+			InitializeComponent();
+			this.Url = url;
+			switch (win)
+			{
+				case WebInstanceName.ChamberUserManager:
+					this.InstanceName = "ChamberUserManager";
+					break;
+				default:
+					break;
+			}
+		}
+		#endregion
+
+		#region Methods
+		internal void Navigate(string url)
+		{
+			HtmlFrame.FlowDirection = System.Windows.FlowDirection.LeftToRight;
+			HtmlFrame.Navigate(new Uri(url, UriKind.RelativeOrAbsolute), null, null);
+		}
+
+		private void HtmlFrame_LoadCompleted(object sender, System.Windows.Navigation.NavigationEventArgs e)
+		{
+			if (_browser == null)
+			{
+				_browser = Skeleton.GetInternetExplorerWebBrowser(HtmlFrame);
+			}
+			
+			{
+				_scriptingHelper = new ScriptingHelper(this);
+				_browser.ObjectForScripting = _scriptingHelper;
+			}
+		}
+		#endregion
+
+		#region Public static
+
+		public static string GetTitle(WebInstanceName win)
+		{
+			string result = null;
+			
+			return result;
+		}
+
+		public static Dictionary<string, WebContent> InstanceList = new Dictionary<string, WebContent>();
+
+		public static void Navigate(string instanceName, string url)
+		{
+			var window = Renderer.Current.Owner;
+			window.Dispatcher.Invoke(new Action(() =>
+			{
+				if (InstanceList[instanceName].Url == url)
+				{
+					// refresh is needed
+
+					InstanceList[instanceName].Navigate("about:blank");
+				}
+
+				InstanceList[instanceName].Url = url;
+				InstanceList[instanceName].Navigate(url);
+			}));
+		}
+
+		internal static void Show(string instanceName, string title, string url, int width, int height)
+		{
+			var window = Renderer.Current.Owner;
+			var scrollHeight = (window.Height / 100) * 5;
+			if (InstanceList.ContainsKey(instanceName) == false)
+			{
+				InstanceList.Add(instanceName, new WebContent(instanceName, url));
+			}
+			window.Dispatcher.Invoke(new Action(() =>
+			{
+				var a = InstanceList[instanceName];
+				a.Url = url;
+
+				a.Height = height;
+				a.Width = width;
+
+
+				var margin = new Thickness(((window.ActualWidth - a.Width) / 2), scrollHeight, 0, 0);
+				((Grid)window.Content).Children.Add(a);
+				a.Margin = margin;
+				a.Visibility = Visibility.Visible;
+			}));
+			var ctrl = new ActionDelayedForSkip
+			{
+				Window = window,
+				Action = () =>
+				{
+					InstanceList[instanceName].Navigate(url);
+				}
+			};
+		}
+
+		public static void Show(WebInstanceName win, string url, int width, int height)
+		{
+			switch (win)
+			{
+				case WebInstanceName.Help:
+					Show("Help", R.Instance.String("commonHelpTitle"), url, width, height);
+					break;
+				default:
+					break;
+			}
+		}
+		#endregion
+
+		#region Front Event Handle
+
+		public void LoadContent()
+		{
+			var scrollHeight = (Renderer.Current.Owner.Height / 100) * 5;
+
+			var margin = new Thickness((Renderer.Current.Owner.ActualWidth - Width) / 2, scrollHeight, 0, 0);
+			((Grid)Renderer.Current.Owner.Content).Children.Add(this);
+			Visibility = Visibility.Visible;
+			Margin = margin;
+
+			var sb = new Storyboard();
+			if (FlowDirection == FlowDirection.LeftToRight)
+			{
+				Animation.Transform(sb, this, TorridexBaseClient.Instance.UseCompositionTargetRendering, MfTransitionType.SlideInFromRight, TimeSpan.FromMilliseconds(500));
+			}
+			else
+			{
+				Animation.Transform(sb, this, TorridexBaseClient.Instance.UseCompositionTargetRendering, MfTransitionType.SlideInFromLeft, TimeSpan.FromMilliseconds(500));
+			}
+			var ctrl = new ActionDelayedForSkip
+			{
+				Window = Renderer.Current.Owner,
+				Action = () =>
+				{
+					HtmlFrame.FlowDirection = FlowDirection;
+					HtmlFrame.Navigate(new Uri(Url, UriKind.RelativeOrAbsolute), null, null);
+				}
+			};
+		}
+
+		public void UnloadContent()
+		{
+			Renderer.Current.ForceRedraw();
+			var sb = new Storyboard();
+			Animation.Transform(sb, this, TorridexBaseClient.Instance.UseCompositionTargetRendering, MfTransitionType.FadeOut, TimeSpan.FromMilliseconds(500));
+			var ctrl = new ActionDelayedForSkip
+			{
+				Window = Renderer.Current.Owner,
+				Action = () =>
+				{
+					Visibility = Visibility.Hidden;
+					if (HtmlFrame != null)
+					{
+						HtmlFrame.Navigate(new Uri("about:blank", UriKind.Absolute));
+					}
+				}
+			};
+		}
+		#endregion
+	}
+}
