@@ -86,7 +86,7 @@ namespace Torridex.SkeletalAnimation
 
         public Skin GetSkin(UInt32 level)
         {
-            foreach (var skin in _skin_collection)
+            foreach (Skin skin in _skin_collection)
             {
                 if (skin.Level == level) return skin;
             }
@@ -98,7 +98,7 @@ namespace Torridex.SkeletalAnimation
         {
             _fog = new Fog(fog.Color, fog.FogStart, fog.FogEnd);
 
-            foreach (var skin in _skin_collection)
+            foreach (Skin skin in _skin_collection)
             {
                 skin.SetFog(fog);
             }
