@@ -160,32 +160,6 @@ namespace Torridex.Client
     }
 
     /// <summary>
-    /// 对话框确认模式
-    /// </summary>
-    public enum ConfirmerMode
-    {
-        /// <summary>
-        /// 没有对话框
-        /// </summary>
-        None,
-
-        /// <summary>
-        /// 是与否中选择
-        /// </summary>
-        YesAndNo,
-
-        /// <summary>
-        /// 确认
-        /// </summary>
-        Ok,
-
-        /// <summary>
-        /// Single line input for name.(Like a rename)
-        /// </summary>
-        SingleLineInput,
-    }
-
-    /// <summary>
     /// 右边图标面板中的图标的类型。
     /// </summary>
     public enum PanelIconType
@@ -259,58 +233,6 @@ namespace Torridex.Client
         /// 语音合成与识别
         /// </summary>
         PhoneIdentity
-    }
-
-    /// <summary>
-    /// 消息体类型
-    /// </summary>
-    public enum MessageHolderType
-    {
-        /// <summary>
-        /// 传输数据
-        /// </summary>
-        Data,
-        
-        /// <summary>
-        /// 传输聊天消息
-        /// </summary>
-        Chat,
-        
-        /// <summary>
-        /// 传输消息通知
-        /// </summary>
-        Notification
-    }
-
-    /// <summary>
-    /// 展示主窗口的初始页
-    /// </summary>
-    public enum StartFramePage
-    {
-        /// <summary>
-        /// 自动识别
-        /// </summary>
-        AutoIdentity,
-        /// <summary>
-        /// 赛区介绍
-        /// </summary>
-        FairIntroduction,
-        /// <summary>
-        /// 展商活动
-        /// </summary>
-        ShowCommercial,
-        /// <summary>
-        /// 展品中心
-        /// </summary>
-        ShowObject,
-        /// <summary>
-        /// 行政服务
-        /// </summary>
-        Administration,
-        /// <summary>
-        /// 企业文档
-        /// </summary>
-        EnterpriseDocument
     }
 
     /// <summary>

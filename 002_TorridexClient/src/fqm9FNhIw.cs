@@ -5,20 +5,12 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 using Torridex.Renderer;
-using SceneObject = Torridex.Renderer.SceneObject;
-using Torridex.Zdh;
-using FileUtil = Torridex.Util.FileUtil;
-using MathUtil = Torridex.Util.MathUtil;
-using Torridex.Util;
-using FiveD = Torridex.Util.FiveD;
-using Line2d = Torridex.Util.Line2d;
 using Torridex.Service.Data;
 using Torridex.SkeletalAnimation;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Controls;
 using Microsoft.Win32;
-using Hardcodet.Wpf.TaskbarNotification;
 using System.Windows.Media.Animation;
 using System.Media;
 using System.Drawing;
@@ -29,12 +21,8 @@ using ComboBox = System.Windows.Controls.ComboBox;
 using Brushes = System.Windows.Media.Brushes;
 using Brush = System.Windows.Media.Brush;
 using Pen = System.Windows.Media.Pen;
-using MatrixGround = Torridex.Renderer.Voxel.SceneObject.Ground;
-using MatrixMountain = Torridex.Renderer.Voxel.SceneObject.Mountain;
-using MatrixWeather = Torridex.Renderer.Voxel.SceneObject.Weather;
 using System.Windows.Interop;
 using MenuItem = System.Windows.Controls.MenuItem;
-using Torridex.Renderer.Animation;
 
 namespace Torridex.Client
 {
@@ -104,39 +92,4 @@ namespace Torridex.Client
     }
 
 
-    /// <summary>
-    /// 确认框类型
-    /// </summary>
-    public enum ConfirmerMode
-    {
-        /// <summary>
-        /// 确认。
-        /// </summary>
-        Ok, 
-
-        /// <summary>
-        /// 信息。
-        /// </summary>
-        Info, 
-
-        /// <summary>
-        /// 询问。
-        /// </summary>
-        Confirm, 
-
-        /// <summary>
-        /// 警告。
-        /// </summary>
-        Alert, 
-
-        /// <summary>
-        /// 错误。
-        /// </summary>
-        Error,
-
-        /// <summary>
-        /// 选择。
-        /// </summary>
-        Option
-    }
 }
