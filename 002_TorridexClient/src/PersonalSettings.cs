@@ -3,12 +3,13 @@ using System.Windows.Media;
 using Torridex.Service.Data;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
+using System.IO;
+using System.Xml.Serialization;
 
 namespace Torridex.Client
 {
 	/// <summary>
-	/// Only OnPropertyChanged raises PropertyChanged, and no setter here calls it, so bindings to
-	/// these properties do not refresh on change.
+	/// 个人设置：每个帐户一份，登录后由 Load 读入 AppData.PersonalSettings，改动由 Save 写回。
 	/// </summary>
 	public class PersonalSettings : INotifyPropertyChanged
 	{
@@ -41,7 +42,7 @@ namespace Torridex.Client
 		public TextContentStyle MessageTextContentStyle
 		{
 			get { return _messageTextContentStyle; }
-			set { _messageTextContentStyle = value; }
+			set { _messageTextContentStyle = value; OnPropertyChanged("MessageTextContentStyle"); }
 		}
 
 		private MessageSendMode _sendMode;
@@ -49,7 +50,7 @@ namespace Torridex.Client
 		public MessageSendMode MessageSendMode
 		{
 			get { return _sendMode; }
-			set { _sendMode = value; }
+			set { _sendMode = value; OnPropertyChanged("MessageSendMode"); }
 		}
 
 		private Boolean _closeSound;
@@ -57,7 +58,7 @@ namespace Torridex.Client
 		public Boolean CloseSound
 		{
 			get { return _closeSound; }
-			set { _closeSound = value; }
+			set { _closeSound = value; OnPropertyChanged("CloseSound"); }
 		}
 
 		private Boolean _allowAntialiasing;
@@ -65,7 +66,7 @@ namespace Torridex.Client
 		public Boolean AllowAntialiasing
 		{
 			get { return _allowAntialiasing; }
-			set { _allowAntialiasing = value; }
+			set { _allowAntialiasing = value; OnPropertyChanged("AllowAntialiasing"); }
 		}
 
 		private Boolean _allowAnisotropicFiltering;
@@ -73,7 +74,7 @@ namespace Torridex.Client
 		public Boolean AllowAnisotropicFiltering
 		{
 			get { return _allowAnisotropicFiltering; }
-			set { _allowAnisotropicFiltering = value; }
+			set { _allowAnisotropicFiltering = value; OnPropertyChanged("AllowAnisotropicFiltering"); }
 		}
 
 		private bool _cryptoMessage;
@@ -81,7 +82,7 @@ namespace Torridex.Client
 		public bool CryptoMessage
 		{
 			get { return _cryptoMessage; }
-			set { _cryptoMessage = value; }
+			set { _cryptoMessage = value; OnPropertyChanged("CryptoMessage"); }
 		}
 
 		private bool _renderSystemRunned;
@@ -89,7 +90,7 @@ namespace Torridex.Client
 		public bool RenderSystemRunned
 		{
 			get { return _renderSystemRunned; }
-			set { _renderSystemRunned = value; }
+			set { _renderSystemRunned = value; OnPropertyChanged("RenderSystemRunned"); }
 		}
 
 		/// <summary>
@@ -98,7 +99,7 @@ namespace Torridex.Client
 		public bool ExhibitConvertUrl
 		{
 			get { return _exhibitConvertUrl; }
-			set { _exhibitConvertUrl = value; }
+			set { _exhibitConvertUrl = value; OnPropertyChanged("ExhibitConvertUrl"); }
 		}
 
 		/// <summary>
@@ -107,7 +108,7 @@ namespace Torridex.Client
 		public bool ExhibitConvertVideo
 		{
 			get { return _exhibitConvertVideo; }
-			set { _exhibitConvertVideo = value; }
+			set { _exhibitConvertVideo = value; OnPropertyChanged("ExhibitConvertVideo"); }
 		}
 
 		/// <summary>
@@ -116,7 +117,7 @@ namespace Torridex.Client
 		public bool ExhibitConvertAudio
 		{
 			get { return _exhibitConvertAudio; }
-			set { _exhibitConvertAudio = value; }
+			set { _exhibitConvertAudio = value; OnPropertyChanged("ExhibitConvertAudio"); }
 		}
 
 		/// <summary>
@@ -125,7 +126,7 @@ namespace Torridex.Client
 		public bool ExhibitConvertPicture
 		{
 			get { return _exhibitConvertPicture; }
-			set { _exhibitConvertPicture = value; }
+			set { _exhibitConvertPicture = value; OnPropertyChanged("ExhibitConvertPicture"); }
 		}
 
 		/// <summary>
@@ -134,7 +135,7 @@ namespace Torridex.Client
 		public int MaxRenderWindow
 		{
 			get { return _maxRenderWindow; }
-			set { _maxRenderWindow = value; }
+			set { _maxRenderWindow = value; OnPropertyChanged("MaxRenderWindow"); }
 		}
 
 		/// <summary>
@@ -143,7 +144,7 @@ namespace Torridex.Client
 		public int RenderFps
 		{
 			get { return _renderFps; }
-			set { _renderFps = value; }
+			set { _renderFps = value; OnPropertyChanged("RenderFps"); }
 		}
 
 		/// <summary>
@@ -152,7 +153,7 @@ namespace Torridex.Client
 		public bool CloseChamberMessageSound
 		{
 			get { return _closeChamberMessageSound; }
-			set { _closeChamberMessageSound = value; }
+			set { _closeChamberMessageSound = value; OnPropertyChanged("CloseChamberMessageSound"); }
 		}
 
 		/// <summary>
@@ -161,7 +162,7 @@ namespace Torridex.Client
 		public bool CloseContactMessageSound
 		{
 			get { return _closeContactMessageSound; }
-			set { _closeContactMessageSound = value; }
+			set { _closeContactMessageSound = value; OnPropertyChanged("CloseContactMessageSound"); }
 		}
 
 		/// <summary>
@@ -170,7 +171,7 @@ namespace Torridex.Client
 		public bool SimplyCreature
 		{
 			get { return _simplyCreature; }
-			set { _simplyCreature = value; }
+			set { _simplyCreature = value; OnPropertyChanged("SimplyCreature"); }
 		}
 
 		/// <summary>
@@ -179,7 +180,7 @@ namespace Torridex.Client
 		public RenderLevel RenderLevel
 		{
 			get { return _renderLevel; }
-			set { _renderLevel = value; }
+			set { _renderLevel = value; OnPropertyChanged("RenderLevel"); }
 		}
 
 		/// <summary>
@@ -188,7 +189,7 @@ namespace Torridex.Client
 		public int GraphicMastercontrolLevel
 		{
 			get { return _graphicMastercontrolLevel; }
-			set { _graphicMastercontrolLevel = value; }
+			set { _graphicMastercontrolLevel = value; OnPropertyChanged("GraphicMastercontrolLevel"); }
 		}
 
         /// <summary>
@@ -202,7 +203,7 @@ namespace Torridex.Client
 		public String ThemeBackground
 		{
 			get { return _themeBackground; }
-			set { _themeBackground = value; }
+			set { _themeBackground = value; OnPropertyChanged("ThemeBackground"); }
 		}
 
 		/// <summary>
@@ -211,7 +212,42 @@ namespace Torridex.Client
 		public Color ThemeForeground
 		{
 			get { return _themeForeground; }
-			set { _themeForeground = value; }
+			set { _themeForeground = value; OnPropertyChanged("ThemeForeground"); }
+		}
+
+		/// <summary>
+		/// 帐户个人设置文件的路径
+		/// </summary>
+		public static String GetPath(String account)
+		{
+			return Path.Combine(GApp.ApplicationConfigPath, String.Format("{0}.personal.config", account));
+		}
+
+		/// <summary>
+		/// 读取个人设置，文件不存在或无法读取时使用默认设置
+		/// </summary>
+		public static PersonalSettings Load(String path)
+		{
+			try
+			{
+				using (FileStream fs = new FileStream(path, FileMode.Open))
+				{
+					return (PersonalSettings)new XmlSerializer(typeof(PersonalSettings)).Deserialize(fs);
+				}
+			}
+			catch { }
+			return new PersonalSettings();
+		}
+
+		/// <summary>
+		/// 保存个人设置
+		/// </summary>
+		public void Save(String path)
+		{
+			using (FileStream fs = new FileStream(path, FileMode.Create))
+			{
+				new XmlSerializer(typeof(PersonalSettings)).Serialize(fs, this);
+			}
 		}
 
 		/// <summary>

@@ -22,6 +22,25 @@ namespace Torridex.Client
         private bool _isCloseClicked;
         private bool _leftMouseDown;
         private ThemeBase _themeBase;
+        private FrameworkElement _placementTarget;
+        private TextBlock _tBlockTitle;
+        #endregion
+
+        #region Dependency Properties
+        public static readonly DependencyProperty CannedWidthProperty =
+            DependencyProperty.Register("CannedWidth", typeof(double), typeof(ThemeWindowBase), new PropertyMetadata(double.NaN));
+
+        public static readonly DependencyProperty IsMaximizedProperty =
+            DependencyProperty.Register("IsMaximized", typeof(bool), typeof(ThemeWindowBase), new PropertyMetadata(false));
+
+        public static readonly DependencyProperty CanMaximizeProperty =
+            DependencyProperty.Register("CanMaximize", typeof(bool), typeof(ThemeWindowBase), new PropertyMetadata(true));
+
+        public static readonly DependencyProperty CanMinimizeProperty =
+            DependencyProperty.Register("CanMinimize", typeof(bool), typeof(ThemeWindowBase), new PropertyMetadata(true));
+
+        public static readonly DependencyProperty CanResizeProperty =
+            DependencyProperty.Register("CanResize", typeof(bool), typeof(ThemeWindowBase), new PropertyMetadata(true));
         #endregion
 
 
@@ -85,13 +104,31 @@ namespace Torridex.Client
             get { return _themeBase; }
             set { _themeBase = value; }
         }
+
+        /// <summary>
+        /// The element the resize grip keeps the window inside: the owner window unless set.
+        /// </summary>
+        public FrameworkElement PlacementTarget
+        {
+            get { return _placementTarget ?? Owner; }
+            set { _placementTarget = value; }
+        }
+
+        /// <summary>
+        /// The title text block of the window template.
+        /// </summary>
+        protected TextBlock TBlockTitle
+        {
+            get { return _tBlockTitle; }
+        }
         #endregion
 
         /// <summary>
-        /// The static constructor does nothing.
+        /// Every themed window takes its chrome from the ThemeWindowBase style in Themes/Generic.xaml.
         /// </summary>
         static ThemeWindowBase()
         {
+            DefaultStyleKeyProperty.OverrideMetadata(typeof(ThemeWindowBase), new FrameworkPropertyMetadata(typeof(ThemeWindowBase)));
         }
 
         /// <summary>
@@ -100,27 +137,74 @@ namespace Torridex.Client
         /// </summary>
         public ThemeWindowBase()
         {
+            _themeBase = new ThemeBase(ThemeWindowMode.Default);
             //for attaching the resizegrip
             LocationChanged += new EventHandler(CustomWindow_LocationChanged);
             Loaded += new RoutedEventHandler(LoadedHandle);
         }
         public ThemeWindowBase(ThemeWindowMode twm)
         {
+            _themeBase = new ThemeBase(twm);
+            if (twm == ThemeWindowMode.DisallowsTransparency)
+                DisableTransparency();
             LocationChanged += new EventHandler(CustomWindow_LocationChanged);
             Loaded += new RoutedEventHandler(LoadedHandle);
         }
 
         #region Private Methods
-        /// <summary>
-        /// This override does not call the base method, so LocationChanged is not raised through it
-        /// and the CustomWindow_LocationChanged handler may never run.
-        /// </summary>
         protected override void OnLocationChanged(EventArgs e)
         {
+            base.OnLocationChanged(e);
         }
 
+        /// <summary>
+        /// Keeps the placement of a normal (not maximized) window, so ThemeManager restores it.
+        /// </summary>
+        private void CustomWindow_LocationChanged(object sender, EventArgs e)
+        {
+            if (!_isLoaded || IsMaximized || WindowState != System.Windows.WindowState.Normal)
+                return;
+
+            ThemeWindowProperties properties = ThemeManager.ThemeWindowProperties(this.GetType());
+            properties.Left = Left;
+            properties.Top = Top;
+            properties.Width = ActualWidth;
+            properties.Height = ActualHeight;
+        }
+
+        /// <summary>
+        /// Windows that host native content (web pages, the 3D view) cannot be layered.
+        /// </summary>
         private void DisableTransparency()
         {
+            AllowsTransparency = false;
+        }
+
+        /// <summary>
+        /// Wires the title section, the min/max/close buttons and the resize grip of the template.
+        /// </summary>
+        public override void OnApplyTemplate()
+        {
+            base.OnApplyTemplate();
+
+            _layoutRoot = GetTemplateChild("PART_LayoutRoot") as Grid;
+            _tBlockTitle = GetTemplateChild("PART_Title") as TextBlock;
+
+            UIElement title = GetTemplateChild("PART_TitleSection") as UIElement;
+            if (title != null)
+                title.MouseLeftButtonDown += TitleSection_MouseLeftButtonDown;
+            ButtonBase minimize = GetTemplateChild("PART_Minimize") as ButtonBase;
+            if (minimize != null)
+                minimize.Click += ButtonMinimize_Click;
+            ButtonBase maximize = GetTemplateChild("PART_Maximize") as ButtonBase;
+            if (maximize != null)
+                maximize.Click += ButtonMaximize_Click;
+            ButtonBase close = GetTemplateChild("PART_Close") as ButtonBase;
+            if (close != null)
+                close.Click += ButtonClose_Click;
+            Thumb resize = GetTemplateChild("PART_ResizeSection") as Thumb;
+            if (resize != null)
+                resize.DragDelta += ResizeSection_DragDelta;
         }
         /// <summary>
         /// Loads the window into view.
@@ -129,8 +213,6 @@ namespace Torridex.Client
         /// <param name="e"></param>
         private void LoadedHandle(object sender, RoutedEventArgs e)
         {
-            // _themeBase must be assigned before the window loads, otherwise this line throws a
-            // NullReferenceException.
             if (_themeBase.MainWindowManaged)
                 Topmost = true;
 
@@ -162,8 +244,8 @@ namespace Torridex.Client
         /// <param name="e"></param>
         private void ButtonMaximize_Click(object sender, RoutedEventArgs e)
         {
-            // This acts as a toggle. Restoring takes size and position from ThemeManager, not from
-            // the values kept below.
+            // This acts as a toggle. Restoring takes size and position from ThemeManager, which
+            // keeps the last normal placement.
             if (IsMaximized)
             {
                 IsMaximized = false;
@@ -307,9 +389,9 @@ namespace Torridex.Client
         /// </summary>
         public void Maximize()
         {
-            // This goes through the toggle, so calling Maximize on a window that is already
-            // maximized restores it instead.
-            ButtonMaximize_Click(null, null);
+            // An already maximized window stays maximized.
+            if (!IsMaximized)
+                ButtonMaximize_Click(null, null);
         }
 
         #endregion
