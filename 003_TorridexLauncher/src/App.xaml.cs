@@ -24,6 +24,7 @@ namespace Torridex.Launcher
                 Process[] Processes = Process.GetProcessesByName(Process.GetCurrentProcess().ProcessName);
                 if(Processes.Length > 1)
                 {
+                    AppCommon.StartupHandled = true;
                     this.Shutdown();return;
                 }
             }
@@ -177,10 +178,11 @@ namespace Torridex.Launcher
                         {
                             var fileStream = File.Open(fn, FileMode.Open, FileAccess.Read, FileShare.Read);
                             hash = sha256.ComputeHash(fileStream);
+                            fileStream.Close();
                             break;
                         }
                     }
-                    var lastWriteTime = File.GetLastWriteTime(fn);
+                    var lastWriteTime = File.GetLastWriteTimeUtc(fn);
                     var relativeFilename = fn.Substring(AppCommon.ExecutablePath.Length + 1);
 
                     var info = new FileInformation(){

@@ -31,7 +31,7 @@ namespace Torridex.Launcher
             Dispatcher.Invoke(action);
         }
 
-        public static string ExecutableFullname = Assembly.GetExecutingAssembly().Location;
+        public static string ExecutableFullname = Environment.ProcessPath;
         public static string ExecutablePath = Path.GetDirectoryName(ExecutableFullname);
         public static string ExecutableFilename = Path.GetFileName(ExecutableFullname);
         public static string UpdatedExecutableFilename = "Update." + ExecutableFilename;

@@ -205,8 +205,9 @@ namespace Torridex.Launcher
                     File.Delete(localFullname);
                     
                     // main file version check
-                    hash = _sha256.ComputeHash(
-                        File.Open(AppCommon.ExecutableFullname, FileMode.Open, FileAccess.Read, FileShare.Read));
+                    using(FileStream fs = File.Open(AppCommon.ExecutableFullname, FileMode.Open, FileAccess.Read, FileShare.Read)){
+                        hash = _sha256.ComputeHash(fs);
+                    }
                         if( !hash.SequenceEqual(lfl.LauncherInformation.Hash) )
                         {
                             SetTextLog(AppCommon.GetLocalizationString("_UpdatingMainFile"));
@@ -279,7 +280,7 @@ namespace Torridex.Launcher
             while(false);
         }
         
-        private void UpdateFile(FileInformation fileInformation , string fullname )
+        private void UpdateFile(FileInformation fileInformation , string fullname , int retry = 3 )
         {
             this.DispatchShow();
             var filename = Path.GetFileName(fullname);
@@ -305,8 +306,12 @@ namespace Torridex.Launcher
 
             if(!hash.SequenceEqual(fileInformation.Hash))
             {
+                if(retry == 0)
+                {
+                    throw new InvalidDataException("Downloaded file does not match the file list: " + fileInformation.Name);
+                }
                 Thread.Sleep(255);
-                this.UpdateFile(fileInformation , fullname);
+                this.UpdateFile(fileInformation , fullname , retry - 1);
             }
         }
 
