@@ -2,6 +2,7 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Graphics;
+using Scalar2 = Microsoft.Xna.Framework.Vector2;
 
 namespace Torridex.Renderer
 {
