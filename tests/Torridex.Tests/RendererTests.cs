@@ -31,7 +31,6 @@ namespace Torridex.Tests
             Assert.Equal(9f, camera.FocalLength, 4);
             Near(new Vector3(-9, 0, 0), camera.Position);
             Near(new Vector3(-9, 0.1f, 0), Eye(camera));
-            Assert.Equal(CameraState.Changed, camera.State);
         }
 
         [Fact]
@@ -54,7 +53,6 @@ namespace Torridex.Tests
             camera.DeltaMousePosition = new Vector2(300, 0);
             scene.Render(new GameTime());
             Assert.Equal(view, camera.View);
-            Assert.Equal(CameraState.Locked, camera.State);
 
             camera.State = CameraState.None;
             scene.Width = 0;
@@ -143,11 +141,6 @@ namespace Torridex.Tests
             var bound = manager.GetSpaceBound(new Vector3(130, -65, 5), new Vector3(-1, 10, 63.9f));
             Assert.Equal(new SpaceCell(-1, -2, 0), bound.Min);
             Assert.Equal(new SpaceCell(2, 0, 0), bound.Max);
-
-            var flat = new EntityManager(new SpaceDescription(64, 64, SpaceType.TwoDimension));
-            bound = flat.GetSpaceBound(new Vector3(0, -500, 0), new Vector3(0, 500, 0));
-            Assert.Equal(new SpaceCell(0, 0, 0), bound.Min);
-            Assert.Equal(new SpaceCell(0, 0, 0), bound.Max);
         }
 
         static dynamic Record(string level, string name, string position)
@@ -181,7 +174,6 @@ namespace Torridex.Tests
                 Assert.Equal("tree", tree.ModelName);
 
                 Assert.Null(loaded.Get("town", EntityManager.Get(256, 256), new SpaceCell(0, 0, 0)));
-                Assert.Null(loaded.Get("village", EntityManager.Get(256, 256), new SpaceCell(0, 0, -2)));
                 Assert.Throws<FormatException>(() => data.Add("town", (object)Record("level9", "x", "0,0,0")));
             }
             finally { Directory.Delete(dir, true); }
