@@ -714,6 +714,7 @@ namespace Torridex.SkeletalAnimation
                         for (int k = 0; k < keyframe_transo.Length; ++k)
                             _boneTransforms[bone_indics[k]] = keyframe_transo[k];
 
+                        control.TimeCouter = time_count;
                         return;
                     default:
                         if (time_count > control.DurationTime)

@@ -206,7 +206,7 @@ namespace Torridex.SkeletalAnimation
                 SourceManager<Texture2DSource> texMan = _animator.Tex2DManager;
                 foreach (Texture2DSource tex in _tex2d_list)
                 {
-                    texMan.Recycle(tex);
+                    if (null != tex) texMan.Recycle(tex);
                 }
                 _tex2d_list.Clear();
             }

@@ -43,7 +43,7 @@ namespace Torridex.SkeletalAnimation
         {
             // Fade in and out arguments are passed as 0, inherit is always true, so replaying an
             // action already running on a layer is ignored.
-            _animationPlayer.ActivateAction(actionName, arm, (UInt32)layer, playSpeed, 0, 0, true, disableInterpolation);
+            _animationPlayer.ActivateAction(actionName, arm, (UInt32)layer, 1 / playSpeed, 0, 0, true, disableInterpolation);
         }
         public float GetActionDurationTime(string actionName)
         {

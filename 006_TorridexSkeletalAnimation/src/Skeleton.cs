@@ -49,7 +49,7 @@ namespace Torridex.SkeletalAnimation
             try
             {
                 // Any failure while reading yields null, which SourceManager would then cache.
-                using (FileStream stream = File.Open(AppDomain.CurrentDomain.BaseDirectory + @"\" + src_id, FileMode.Open, FileAccess.Read, FileShare.Read))
+                using (FileStream stream = File.Open(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, src_id), FileMode.Open, FileAccess.Read, FileShare.Read))
                 {
                     using (BinaryReader reader = new BinaryReader(stream))
                     {
@@ -99,9 +99,7 @@ namespace Torridex.SkeletalAnimation
             AnimationContent animation_content = null;
             try
             {
-                // Unlike LoadSkeleton, no separator is added here; callers pass a path beginning
-                // with one.
-                using (FileStream stream = File.Open(AppDomain.CurrentDomain.BaseDirectory + src_id, FileMode.Open, FileAccess.Read, FileShare.Read))
+                using (FileStream stream = File.Open(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, src_id), FileMode.Open, FileAccess.Read, FileShare.Read))
                 {
                     using (BinaryReader reader = new BinaryReader(stream))
                     {
@@ -109,7 +107,7 @@ namespace Torridex.SkeletalAnimation
                     }
                 }
             }
-            catch (LackSrcException){ return null; }
+            catch (IOException){ return null; }
 
             return new Animation(animation_content.AnimationName,
                 animation_content.ParentSkeID,
@@ -187,7 +185,7 @@ namespace Torridex.SkeletalAnimation
             ani.Counter -= 1;
             if (0 == ani.Counter)
             {
-                _animationDic.Remove(ani.Name);
+                _exAnimationDic.Remove(ani.Name);
 
                 // Newest release goes to the front, so trimming below drops the oldest.
                 _exAniRecList.Insert(0, ani);
@@ -216,7 +214,7 @@ namespace Torridex.SkeletalAnimation
             {
                 // Loads from disk on a miss; the reuse list is searched only when loading yields
                 // null.
-                ani = LoadAnimation(ani_folder_path + @"\" + AnimationName + Animator.AnimationExt);
+                ani = LoadAnimation(Path.Combine(ani_folder_path, AnimationName + Animator.AnimationExt));
                 if (null != ani)
                 {
                     // An animation made for another skeleton is rejected and not cached.

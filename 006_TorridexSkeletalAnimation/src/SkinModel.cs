@@ -23,7 +23,7 @@ namespace Torridex.SkeletalAnimation
         {
             List<SkinModelMesh> mesh_list = new List<SkinModelMesh>();
             SkinModelContent skinModel_content = null;
-            using (FileStream stream = File.Open(AppDomain.CurrentDomain.BaseDirectory + @"\" + src_name, FileMode.Open, FileAccess.Read, FileShare.Read))
+            using (FileStream stream = File.Open(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, src_name), FileMode.Open, FileAccess.Read, FileShare.Read))
             {
                 using (BinaryReader reader = new BinaryReader(stream))
                 {
