@@ -107,10 +107,10 @@ namespace NorneTo.TalkBubble {
             var sum_height = (int)y_pos + str_height;
             final_height = sum_height;
 
-            // With no wrap, no line was measured inside the loop, so the single line's end is its
-            // width.
-            if ( 0 == y_pos ) {
-                str_width = (int)line_end;
+            // The last line (the only one with no wrap) is not measured inside the loop, so its
+            // end is compared here.
+            if ( x_pos > str_width ) {
+                str_width = (int)x_pos;
             }
 
             return out_pos;
