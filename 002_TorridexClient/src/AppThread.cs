@@ -44,15 +44,15 @@ namespace Torridex.Client {
 				// Only the most recent poll or send thread is stored, so earlier ones started by
 				// BeginPoll or BeginSend are not aborted here.
 				if (IOThread != null) {
-					IOThread.Abort();
+					IOThread.Interrupt();
 				}
 
 				if (PollThread != null) {
-					PollThread.Abort();
+					PollThread.Interrupt();
 				}
 
 				if (SendThread != null) {
-					SendThread.Abort();
+					SendThread.Interrupt();
 				}
 			}
 		}

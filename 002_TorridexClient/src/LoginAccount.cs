@@ -1,3 +1,6 @@
+using System;
+using Torridex.Service.Data;
+
 namespace Torridex.Client
 {
     /// <summary>
@@ -65,6 +68,42 @@ namespace Torridex.Client
             set { 
                 _isRememberPassword = value; 
             }
+        }
+
+        /// <summary>
+        /// 当前登录的账户。
+        /// </summary>
+        public static LoginAccount Instance = new LoginAccount();
+
+        /// <summary>
+        /// 用户号（数字账号）。
+        /// </summary>
+        public int Id { get; set; }
+
+        public string NickName { get; set; }
+
+        public byte[] Portrait { get; set; }
+
+        /// <summary>
+        /// 登录时选择的在线状态。
+        /// </summary>
+        public ContactStatus Status { get; set; }
+
+        /// <summary>
+        /// 是否还未在本机登录过（新保存的账户）。
+        /// </summary>
+        public bool IsOutSide { get; set; }
+
+        public DateTime LastTime { get; set; }
+
+        private RsaKeyPair _rsaKeyPair;
+
+        /// <summary>
+        /// 本账户的 RSA 密钥对（密钥交换用），第一次用到时生成。
+        /// </summary>
+        public RsaKeyPair RsaKeyPair {
+            get { return _rsaKeyPair ?? (_rsaKeyPair = RsaKeyPair.Create()); }
+            set { _rsaKeyPair = value; }
         }
     }
 }

@@ -1,6 +1,6 @@
 using System;
 using System.Security.Cryptography;
-using Torridex.ServiceModel;
+using Torridex.Service.Data;
 using System.IO;
 using Microsoft.Win32;
 
@@ -9,6 +9,27 @@ namespace Torridex.Client
 	public class NetCryptography
 	{
 		static RSACryptoServiceProvider RSA;
+
+		/// <summary>
+		/// 以登录账户的密钥对创建，并生成本端的共享密钥。
+		/// </summary>
+		public NetCryptography(RsaKeyPair rsaKeyPair)
+		{
+			RsaKeyPair = rsaKeyPair;
+			SharedKey = RandomNumberGenerator.GetInt32(1, int.MaxValue);
+		}
+
+		public RsaKeyPair RsaKeyPair { get; private set; }
+
+		/// <summary>
+		/// Xml of RSAParameters with the private part (AsymmetricEncryptionUtility.Rsa.DecodePrivateKeyCrtKey).
+		/// </summary>
+		public string PrivateKey { get; set; }
+
+		/// <summary>
+		/// 密钥协商得到的共享密钥（DES 密钥，见 RealExperienceSecurityService）。
+		/// </summary>
+		public int SharedKey { get; set; }
 
 		private KeyAgreementProgress _progress;
 		/// <summary>

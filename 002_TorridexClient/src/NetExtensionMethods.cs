@@ -1,6 +1,5 @@
 using System.Linq;
 using System.IO;
-using Torridex.ImageProcessing;
 
 namespace Torridex.Client
 {

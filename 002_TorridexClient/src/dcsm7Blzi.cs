@@ -4,20 +4,12 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Torridex.Renderer;
-using SceneObject = Torridex.Renderer.SceneObject;
-using Torridex.Zdh;
-using FileUtil = Torridex.Util.FileUtil;
-using MathUtil = Torridex.Util.MathUtil;
-using Torridex.Util;
-using FiveD = Torridex.Util.FiveD;
-using Line2d = Torridex.Util.Line2d;
 using Torridex.Service.Data;
 using Torridex.SkeletalAnimation;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Controls;
 using Microsoft.Win32;
-using Hardcodet.Wpf.TaskbarNotification;
 using System.Windows.Media.Animation;
 using System.Media;
 using System.Drawing;
@@ -28,12 +20,8 @@ using ComboBox = System.Windows.Controls.ComboBox;
 using Brushes = System.Windows.Media.Brushes;
 using Brush = System.Windows.Media.Brush;
 using Pen = System.Windows.Media.Pen;
-using MatrixGround = Torridex.Renderer.Voxel.SceneObject.Ground;
-using MatrixMountain = Torridex.Renderer.Voxel.SceneObject.Mountain;
-using MatrixWeather = Torridex.Renderer.Voxel.SceneObject.Weather;
 using System.Windows.Interop;
 using MenuItem = System.Windows.Controls.MenuItem;
-using Torridex.Renderer.Animation;
 
 namespace Torridex.Client
 {
@@ -79,39 +67,6 @@ namespace Torridex.Client
         Present
     }
 
-
-    /// <summary>
-    /// Connection and sign-in steps, declared in the order they happen, so a step later in the
-    /// sequence has a larger value. Keep that order if code compares these values with &lt; or
-    /// &gt;.
-    /// </summary>
-    public enum NetProgress
-    {
-        /// <summary>
-        /// 默认值。
-        /// </summary>
-        None,
-
-        /// <summary>
-        /// 正在尝试连接。
-        /// </summary>
-        AttemptConnect,
-
-        /// <summary>
-        /// 已经连接。
-        /// </summary>
-        Connected,
-
-        /// <summary>
-        /// 正在登陆。
-        /// </summary>
-        Signin,
-
-        /// <summary>
-        /// 登陆完成。
-        /// </summary>
-        SigninCompleted
-    }
 
     /// <summary>
     /// Key exchange steps between requester and responder, in order: both public keys are swapped

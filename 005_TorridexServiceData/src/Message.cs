@@ -4,7 +4,7 @@ namespace Torridex.Service.Data {
     /// The high byte groups codes: 0x00 protocol, 0x01 account, 0x02 contact, 0x03 chamber, 0x04
     /// gallery.
     /// </summary>
-    public enum Message {
+    public enum MessageCode {
         //Protocol
         VersionCheck = 0x0001,
         /// <summary>

@@ -1,11 +1,13 @@
 namespace Torridex.Service.Data {
 
 	/// <summary>
-	/// Values 1 and 2 coincide with Message VersionCheck and Forward.
+	/// 系统消息（SYSTEM_MESSAGE）：AlertCode1 为内容（0x10 实名认证），AlertCode2 为展现形式的标志
+	/// （OfflineNoticeMap.TIP_DIALOG / TIP_NOTIFY / TIP_MESSAGE）。
 	/// </summary>
-	public enum SystemMessage {
-		None = 0,
-		ConnectionAttemptFailed = 1,
-		ConnectionRequestAccepted = 2
+	public class SystemMessage {
+		public uint AlertCode1 { get; set; }
+		public uint AlertCode2 { get; set; }
+		public uint AlertCode3 { get; set; }
+		public uint AlertCode4 { get; set; }
 	}
 }
