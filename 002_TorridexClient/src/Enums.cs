@@ -234,27 +234,4 @@ namespace Torridex.Client
         /// </summary>
         PhoneIdentity
     }
-
-    /// <summary>
-    /// 密钥协商进度。
-    /// </summary>
-    public enum KeyAgreementProgress
-    {
-        /// <summary>
-        /// 密钥协商完成。
-        /// </summary>
-        None,
-        /// <summary>
-        /// 初始化密钥协商，即将协商。
-        /// </summary>
-        Initialized,
-        /// <summary>
-        /// 正在生成随机数。
-        /// </summary>
-        RandomGeneration,
-        /// <summary>
-        /// 正在协商完成。
-        /// </summary>
-        Completed
-    }
 }
