@@ -298,11 +298,11 @@ namespace Torridex.Service.Data
             }
         }
         /// <summary>
-        /// EndPoint is also not mapped to the model. It is marked DataMember, so it is part of the
-        /// serialized contract along with the rest of the contact.
+        /// EndPoint is also not mapped to the model. It is part of the serialized contract along
+        /// with the rest of the contact, as its "address:port" text: IPEndPoint itself is no data
+        /// contract type on .NET.
         /// </summary>
         private System.Net.IPEndPoint _endPoint;
-        [DataMember()]
         public System.Net.IPEndPoint EndPoint
         {
             get
@@ -313,6 +313,18 @@ namespace Torridex.Service.Data
             {
                 _endPoint = value;
                 OnPropertyChanged("EndPoint");
+            }
+        }
+        [DataMember(Name="EndPoint")]
+        private string EndPointText
+        {
+            get
+            {
+                return _endPoint == null ? null : _endPoint.ToString();
+            }
+            set
+            {
+                _endPoint = value == null ? null : System.Net.IPEndPoint.Parse(value);
             }
         }
     }
