@@ -34,6 +34,15 @@ namespace Torridex.Client
         public List<string> Message { get; set; }
 
         /// <summary>
+        /// Message content as one text, its lines joined by "\r\n".
+        /// 消息内容的文本。
+        /// </summary>
+        public string Content {
+            get { return Message == null ? null : string.Join("\r\n", Message); }
+            set { Message = value == null ? new List<string>() : new List<string>(value.Split(new[] { "\r\n" }, System.StringSplitOptions.None)); }
+        }
+
+        /// <summary>
         /// Get the byte array of the current object for serialization and transmission.
         /// 获取当前对象的字节数组，以便于序列化和传输。
         /// </summary>

@@ -9,7 +9,7 @@ namespace Torridex.Client
     /// 本地数据库连接设置: the database file in the client's local data folder,
     /// created with its tables (LocalDatabase.sql) on first use.
     /// </summary>
-    public class LocalConnectionSetting
+    public partial class LocalConnectionSetting
     {
         readonly string dataSource;
         bool created;

@@ -105,5 +105,27 @@ namespace Torridex.Client
             get { return _rsaKeyPair ?? (_rsaKeyPair = RsaKeyPair.Create()); }
             set { _rsaKeyPair = value; }
         }
+
+        /// <summary>
+        /// 登录：连接服务器（Net.Current，没有则创建）并发送登录请求；结果由 Net.SuccessOperation
+        /// 交给界面（Signin、SigninFailed、ConnectFail）。
+        /// </summary>
+        public void Login() {
+            Id = int.Parse(LoginName);
+            var net = Net.Current ?? new Net();
+            net.Connect();
+            net.Signin();
+        }
+
+        /// <summary>
+        /// 把 Password 设为新密码；没有连接时返回 false。
+        /// </summary>
+        public bool ModifyPassword() {
+            var net = Net.Current;
+            if (net == null || !net.IsConnected)
+                return false;
+            net.ChangePassword(Password);
+            return true;
+        }
     }
 }

@@ -3,7 +3,7 @@ using System.IO;
 
 namespace Torridex.Client
 {
-    public class Manager
+    public partial class Manager
     {
         /// <summary>
         /// 本地数据库: LocalData\Torridex.db beside the program (GApp.ApplicationLocalDataFolderName).

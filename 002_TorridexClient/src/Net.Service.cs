@@ -7,6 +7,9 @@ using Torridex.Util;
 using System.Windows;
 using System.Net.Sockets;
 using System.Runtime.CompilerServices;
+using System.Net;
+using System.Security.Cryptography;
+using Torridex.Security;
 namespace Torridex.Client {
     public partial class Net {
         #region 处理消息
@@ -14,7 +17,7 @@ namespace Torridex.Client {
         [MethodImpl(MethodImplOptions.NoInlining)]
         void ProcessMessage(BinaryReader reader) {
             try {
-                switch ((ModuleType)(reader.ReadUInt16())) {
+                switch (_module = (ModuleType)(reader.ReadUInt16())) {
                     /* 基本模块 */
                     case ModuleType.KEY_AGREEMENT:
                         KeyAgreementHandle(reader);
@@ -306,7 +309,7 @@ namespace Torridex.Client {
                         break;
 
                     case ModuleType.CHAMBER_USER_PROFILES:
-                        GetChamberUserProfilesHandle(reader);
+                        GetChamberUserProfileHandle(reader);
                         break;
 
                     case ModuleType.SET_PERSONAL_PROFILE:
@@ -338,6 +341,10 @@ namespace Torridex.Client {
                         break;
 
                     // Mixin用户登录/注册/数字资产视界
+                    case ModuleType.SIGNIN:
+                        SigninHandle(reader);
+                        break;
+
                     case ModuleType.USER_REGISTER:
                         SignupHandle(reader);
                         break;
@@ -380,36 +387,92 @@ namespace Torridex.Client {
 
         #endregion
         internal bool Disconnected { get; set; }
-        void PollHandle() {
-
+        /// <summary>
+        /// 接收循环：读到流结束或出错为止，然后按连接断开处理。
+        /// </summary>
+        internal void PollHandle() {
+            var buffer = new byte[8192];
+            try {
+                int count;
+                while ((count = _stream.Read(buffer, 0, buffer.Length)) > 0) {
+                    _pb.Append(buffer, count);
+                    while (true) {
+                        if (_resolver.State == PacketResolverState.GetLength) {
+                            if (!ResolveReceivedLength(_pb, _resolver))
+                                break;
+                        } else if (_pb.Count >= _resolver.Length) {
+                            ResolveReceivedData(_pb, _resolver);
+                        } else {
+                            break;
+                        }
+                    }
+                }
+            } catch (IOException) {
+            } catch (ObjectDisposedException) {
+            } catch (InvalidDataException e) {
+                Log(e.Message);
+            }
+            ConnectionLost();
         }
 
+        /// <summary>
+        /// 取出包长（4 字节大端）；不足 4 字节时返回 false。
+        /// </summary>
         bool ResolveReceivedLength(PacketBuffer pb, PacketResolver resolver) {
+            if (pb.Count < 4)
+                return false;
+            var length = IPAddress.NetworkToHostOrder(BitConverter.ToInt32(pb.Take(4), 0));
+            if (length <= 0 || length > PacketBuffer.MaxLength)
+                throw new InvalidDataException("wrong packet length " + length);
+            resolver.Length = length;
+            resolver.State = PacketResolverState.GetData;
             return true;
         }
 
+        /// <summary>
+        /// 取出正文，以共享密钥解密后处理；不能解密的包丢弃。
+        /// </summary>
         void ResolveReceivedData(PacketBuffer pb, PacketResolver resolver) {
-
+            var data = pb.Take(resolver.Length);
+            resolver.State = PacketResolverState.GetLength;
+            try {
+                data = RealExperienceSecurityService.DecryptionDesCbc(Manager.m.configuration.SharedKey, 0, data);
+            } catch (CryptographicException) {
+                Log("packet not decrypted");
+                return;
+            }
+            ProcessMessage(new BinaryReader(new MemoryStream(data)));
         }
         public NetProgress Progress {
-            get { return _progress ?? (_progress = new NetProgress()); }
-            set { }
+            get { return (_progress ?? (_progress = new NetProgress())).Value; }
+            set { _progress = value; }
         }
         #region Tools
 
         public Net() {
-
+            Current = this;
         }
 
+        /// <summary>
+        /// 开始接收（AppThread 的接收线程）。
+        /// </summary>
         internal void Start() {
-
+            AppThread.Run();
+            AppThread.BeginPoll(PollHandle);
         }
 
         /// <summary>
         /// Closes this instance.
         /// </summary>
         public void Close() {
-
+            _netIsClosed = true;
+            Disconnected = true;
+            socketState = SocketState.Closed;
+            Progress = NetProgress.EndSession;
+            if (_stream != null)
+                _stream.Close();
+            if (_socket != null)
+                _socket.Close();
         }
 
         Socket _socket;
@@ -418,14 +481,23 @@ namespace Torridex.Client {
         PacketResolver _resolver;
         Dictionary<int, NetCryptography> _ncs;
         Dictionary<Torridex.Service.Data.Message, bool> _queuedMessages;
-        NetProgress _progress;
+        NetProgress? _progress;
         int _connectCount;
         int _testValue;
         /// <summary>
         /// Connects this instance.
         /// </summary>
         internal void Connect() {
-
+            Progress = NetProgress.BeginSession;
+            _connectCount++;
+            try {
+                _socket = OpenSocket();
+            } catch (SocketException) {
+                RaiseSuccessOperation(SuccessOperationType.ConnectFail);
+                return;
+            }
+            Start(new NetworkStream(_socket, true));
+            Start();
         }
 
         /// <summary>
@@ -433,7 +505,7 @@ namespace Torridex.Client {
         /// </summary>
         /// <param name="userId">The user id.</param>
         internal void Remove(int userId) {
-
+            CryptographyDictionary.Remove(userId);
         }
 
         /// <summary>
@@ -441,7 +513,7 @@ namespace Torridex.Client {
         /// </summary>
         /// <param name="userId">The user id.</param>
         internal bool CreateCryptography(int userId) {
-
+            KeyAgreementSendPublicKey(userId, AsymmetricEncryptionUtility.Rsa.DecodePublicKey(m.LoginAccount.RsaKeyPair));
             return true;
         }
 

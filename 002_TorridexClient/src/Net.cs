@@ -9,6 +9,9 @@ using System.Net;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Data.SqlServerCe;
+using System.Threading.Tasks;
+using Torridex.Security;
+using Torridex.Service;
 
 namespace Torridex.Client
 {
@@ -21,7 +24,7 @@ namespace Torridex.Client
             var message = reader.ReadMessage<KeyAgreementMessage>();
             if (message == null) return;
             var userId = message.UserId;
-            FileLogger.WriteLine("处理密钥交换");
+            LogFile.WriteLine("处理密钥交换");
 
             if (m.HasLoginAccount)
             {
@@ -47,7 +50,8 @@ namespace Torridex.Client
                                 PrivateKey = privateKey,
                             });
                     }
-                    KeyAgreementSendPrivateKey(message.UserId, m.LoginAccount.RsaKeyPair.Encrypt(CryptographyDictionary[message.UserId].SharedKey.ToBytes()));
+                    KeyAgreementSendPrivateKey(message.UserId, message.Key.Encrypt(CryptographyDictionary[message.UserId].SharedKey.ToBytes()));
+                    Manager.m.configuration.SharedKey = CryptographyDictionary[message.UserId].SharedKey;
                 }
                 else if ((message.State & KeyAgreementStateEnum.EncryptedSharedKey) > 0)
                 {
@@ -58,8 +62,9 @@ namespace Torridex.Client
 
                     var eskMessage = reader.ReadMessage<BinaryDataMessage>();
                     var sharedKey = RealExperienceSecurityService.DecryptionRsaPkcs8(m.LoginAccount.RsaKeyPair, eskMessage.Data).ToAsInt32();
-                    FileLogger.WriteLine("接收到发起者发送的共享密钥");
+                    LogFile.WriteLine("接收到发起者发送的共享密钥");
                     CryptographyDictionary[userId].SharedKey = sharedKey;
+                    Manager.m.configuration.SharedKey = sharedKey;
                 }
                 return;
             }
@@ -72,7 +77,8 @@ namespace Torridex.Client
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void FinishShareEmbeddedMedia(int chamberId)
         {
-            return;
+            m.Writer.Write(chamberId);
+            SetMessage(MessageCode.FinishShareEmbeddedMedia);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -92,7 +98,10 @@ namespace Torridex.Client
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void ShareGalleryEmbeddedMedia(int chamberId, int channelId, int number)
         {
-            return;
+            m.Writer.Write(chamberId);
+            m.Writer.Write(channelId);
+            m.Writer.Write(number);
+            SetMessage(MessageCode.ShareGalleryEmbeddedMedia);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -114,13 +123,16 @@ namespace Torridex.Client
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void ChangeChamberChannelSort(int channelId1, int channelId2)
         {
-            return;
+            m.Writer.Write(channelId1);
+            m.Writer.Write(channelId2);
+            SetMessage(MessageCode.ChangeChamberChannelSort);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void UploadMicroblogImage(string filename)
         {
-            return;
+            m.Writer.WriteMessage(new ImageMessage { Data = File.ReadAllBytes(filename) });
+            SetMessage(MessageCode.UploadMicroblogImage);
         }
 
         /// <summary>
@@ -187,7 +199,10 @@ namespace Torridex.Client
         /// </summary>
         public void SetSpecialGalleryGlobal(int chamberId, int channelId, int token)
         {
-            return;
+            m.Writer.Write(chamberId);
+            m.Writer.Write(channelId);
+            m.Writer.Write(token);
+            SetMessage(MessageCode.SetGalleryAll);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -219,7 +234,7 @@ namespace Torridex.Client
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         void UpdateGalleryDataHandle(BinaryReader reader) {
-            FileLogger.WriteLine("UpdateGalleryDataHandle");
+            LogFile.WriteLine("UpdateGalleryDataHandle");
             // 取出路径并存储
             var preferencePath = Constants.CACHE_TEMP;
             Directory.CreateDirectory(preferencePath);
@@ -239,7 +254,7 @@ namespace Torridex.Client
                 {
                     int length = reader.ReadInt32();
                     byte[] imageBytes = reader.ReadBytes(length);
-                    string filename = Constants.CACHE_TEMP + "\\" + Guid.NewGuid().ToString();
+                    string filename = Path.Combine(Constants.CACHE_TEMP, Guid.NewGuid().ToString());
                     FileStream fs = new FileStream(filename, FileMode.Create);
                     fs.Write(imageBytes, 0, imageBytes.Length);
                     fs.Close();
@@ -273,7 +288,7 @@ namespace Torridex.Client
                     );
             }
 
-            ((Action)(() => RaiseSystemMessage(Constants.CHAMBER_DELETED))).BeginInvoke(null, null);
+            Task.Run((Action)(() => RaiseSystemMessage(Constants.CHAMBER_DELETED)));
 
         }
 
@@ -290,7 +305,11 @@ namespace Torridex.Client
         /// <param name="updatedPicture">更新图片的名字（含频道信息）</param>
         public void UpdateGalleryData(SpecialGallery sg, string updatedPicture)
         {
-            return;
+            m.Writer.Write(GlobalDataSingleton.GetInstance().CurrentChamber.Id);
+            m.Writer.Write(GlobalDataSingleton.GetInstance().CurrentChamber.ChannelId);
+            m.Writer.Write(sg.Number);
+            m.Writer.WriteUTF8(updatedPicture);
+            SetMessage(MessageCode.UpdateGalleryData);
         }
 
         /// <summary>
@@ -305,7 +324,9 @@ namespace Torridex.Client
         /// </response>
         public void GetGalleryElements(int chamberId, int channelId)
         {
-            return;
+            m.Writer.Write(chamberId);
+            m.Writer.Write(channelId);
+            SetMessage(MessageCode.GetGalleryElements);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -384,7 +405,8 @@ namespace Torridex.Client
         /// <param name="chamberId"></param>
         public void DisjoinChamber(int chamberId)
         {
-            return;
+            m.Writer.Write(chamberId);
+            SetMessage(MessageCode.DisjoinChamber);
         }
 
         /// <summary>
@@ -393,7 +415,8 @@ namespace Torridex.Client
         /// <param name="chamberId"></param>
         public void GetChamberPetition(int chamberId)
         {
-            return;
+            m.Writer.Write(chamberId);
+            SetMessage(MessageCode.GetChamberPetition);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -408,7 +431,7 @@ namespace Torridex.Client
                     chamberPetition.Add(reader.ReadInt32());
                 }
 
-                ((Action)(() => RaiseSuccessOperation(SuccessOperationType.GetChamberPetition, chamberPetition))).BeginInvoke(null, null);
+                Task.Run((Action)(() => RaiseSuccessOperation(SuccessOperationType.GetChamberPetition, chamberPetition)));
                 Log("GetChamberPetition OK!");
                 return;
             }
@@ -425,7 +448,8 @@ namespace Torridex.Client
         /// <param name="chamberId"></param>
         public void GetChamberBlacklist(int chamberId)
         {
-            return;
+            m.Writer.Write(chamberId);
+            SetMessage(MessageCode.GetChamberBlacklist);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -450,7 +474,7 @@ namespace Torridex.Client
                     chamberBlackList.Add(passiveUserId);
                 }
 
-                ((Action)(() => RaiseSuccessOperation(SuccessOperationType.GetChamberBlackList, chamberBlackList))).BeginInvoke(null, null);
+                Task.Run((Action)(() => RaiseSuccessOperation(SuccessOperationType.GetChamberBlackList, chamberBlackList)));
 
                 return;
             }
@@ -467,7 +491,9 @@ namespace Torridex.Client
         /// <param name="chamberId"></param>
         public void AllowChamberPetition(int chamberId, List<int> petitions)
         {
-            return;
+            m.Writer.Write(chamberId);
+            m.Writer.WriteCollection(petitions, m.Writer.Write);
+            SetMessage(MessageCode.AllowChamberPetition);
         }
 
         /// <summary>
@@ -475,7 +501,9 @@ namespace Torridex.Client
         /// </summary>
         public void RemoveChamberBlacklist(int chamberId, List<int> frees)
         {
-            return;
+            m.Writer.Write(chamberId);
+            m.Writer.WriteCollection(frees, m.Writer.Write);
+            SetMessage(MessageCode.RemoveChamberBlacklist);
         }
 
         /// <summary>
@@ -483,7 +511,9 @@ namespace Torridex.Client
         /// </summary>
         public void ChamberPetition(int chamberId, string reason)
         {
-            return;
+            m.Writer.Write(chamberId);
+            m.Writer.WriteUTF8(reason);
+            SetMessage(MessageCode.ChamberPetition);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -515,7 +545,9 @@ namespace Torridex.Client
         /// </summary>
         public void ChamberKick(int chamberId, int userId)
         {
-            return;
+            m.Writer.Write(chamberId);
+            m.Writer.Write(userId);
+            SetMessage(MessageCode.ChamberKick);
         }
 
         void ChamberKickHandle(BinaryReader reader)
@@ -528,7 +560,8 @@ namespace Torridex.Client
         /// </summary>
         public void ChangePassword(string password)
         {
-            return;
+            m.Writer.WriteUTF8(RealExperienceSecurityService.EncryptionDesCbc(RealExperienceSecurityService.CacheKeyDes, 0, password));
+            SetMessage(MessageCode.ChangePassword);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -552,7 +585,8 @@ namespace Torridex.Client
         /// </summary>
         public void GetChamberCreator(int chamberId)
         {
-            return;
+            m.Writer.Write(chamberId);
+            SetMessage(MessageCode.GetChamberCreator);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -577,7 +611,15 @@ namespace Torridex.Client
         /// </summary>
         public void UpdateChamberChannelProfile(int channelId, string name, string comment, int scene, int color, int access, int userLimit, string password)
         {
-            return;
+            m.Writer.Write(channelId);
+            m.Writer.WriteUTF8(name);
+            m.Writer.WriteUTF8(comment);
+            m.Writer.Write(scene);
+            m.Writer.Write(color);
+            m.Writer.Write(access);
+            m.Writer.Write(userLimit);
+            m.Writer.WriteUTF8(password);
+            SetMessage(MessageCode.UpdateChamberChannelProfile);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -601,7 +643,14 @@ namespace Torridex.Client
         /// </summary>
         public void UpdateChamberProfile(int chamberId, string name, string comment, int category0, int category1, int category2, string icon)
         {
-            return;
+            m.Writer.Write(chamberId);
+            m.Writer.WriteUTF8(name);
+            m.Writer.WriteUTF8(comment);
+            m.Writer.Write(category0);
+            m.Writer.Write(category1);
+            m.Writer.Write(category2);
+            m.Writer.WriteASCII(icon);
+            SetMessage(MessageCode.UpdateChamberProfile);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -622,7 +671,7 @@ namespace Torridex.Client
 
         public void RecordingGold()
         {
-            return;
+            SetMessage(MessageCode.RecordingGold);
         }
 
         /// <summary>
@@ -630,14 +679,15 @@ namespace Torridex.Client
         /// </summary>
         public void ChamberInvite(int userId, ChamberView chamberView, int channelId, string channelName)
         {
-            return;
+            m.Writer.WriteMessage(new ChamberInvitationMessage { UserId = userId, ChamberView = chamberView, ChannelId = channelId, ChannelName = channelName });
+            SetMessage(MessageCode.ChamberInvite);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         void ChamberInviteHandle(BinaryReader reader)
         {
             var message = reader.ReadMessage<ChamberInvitationMessage>();
-            ((Action)(() => RaiseSuccessOperation(SuccessOperationType.ChamberInvite, message))).BeginInvoke(null, null);
+            Task.Run((Action)(() => RaiseSuccessOperation(SuccessOperationType.ChamberInvite, message)));
             return;
         }
 
@@ -646,7 +696,9 @@ namespace Torridex.Client
         /// </summary>
         public void DeleteChamberChannel(int chamberId, int channelId)
         {
-            return;
+            m.Writer.Write(chamberId);
+            m.Writer.Write(channelId);
+            SetMessage(MessageCode.DeleteChamberChannel);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -669,7 +721,10 @@ namespace Torridex.Client
         /// </summary>
         public void ChangeChamberChannel(int chamberId, int channelId, string password)
         {
-            return;
+            m.Writer.Write(chamberId);
+            m.Writer.Write(channelId);
+            m.Writer.WriteUTF8(password);
+            SetMessage(MessageCode.ChangeChamberChannel);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -683,7 +738,10 @@ namespace Torridex.Client
         /// </summary>
         public void CreateChamberChannel(int chamberId, string channelName)
         {
-            return;
+            GlobalDataSingleton.GetInstance().CreateChamberWaiter = channelName;
+            m.Writer.Write(chamberId);
+            m.Writer.WriteUTF8(channelName);
+            SetMessage(MessageCode.CreateChamberChannel);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -711,7 +769,8 @@ namespace Torridex.Client
         /// </summary>
         public void GetChamberChannelList(int chamberId)
         {
-            return;
+            m.Writer.Write(chamberId);
+            SetMessage(MessageCode.GetChamberChannelList);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -730,7 +789,7 @@ namespace Torridex.Client
                     });
                 }
 
-                ((Action)(() => RaiseSuccessOperation(SuccessOperationType.GetChamberChannelList, chamberChannelList))).BeginInvoke(null, null);
+                Task.Run((Action)(() => RaiseSuccessOperation(SuccessOperationType.GetChamberChannelList, chamberChannelList)));
                 return;
 
             }
@@ -745,7 +804,8 @@ namespace Torridex.Client
         /// </summary>
         public void DisbandChamber(int chamberId)
         {
-            return;
+            m.Writer.Write(chamberId);
+            SetMessage(MessageCode.DisbandChamber);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -769,7 +829,7 @@ namespace Torridex.Client
         /// </summary>
         public void GetOfflineMessage()
         {
-            return;
+            SetMessage(MessageCode.GetOfflineMessage);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -777,7 +837,7 @@ namespace Torridex.Client
         {
             try
             {
-                FileLogger.WriteLine("GetOfflineMessageHandle");
+                LogFile.WriteLine("GetOfflineMessageHandle");
                 Response(Result.VALIDATE_OK);
                 var chatList = new List<ContactChat>();
                 int index = 0;
@@ -792,15 +852,15 @@ namespace Torridex.Client
                     if (isBlacklist)
                         continue;
                     var content = reader.ReadBytes(reader.ReadInt32());
-                    var cmc = ChatMessageContent.FromJson(content);
-                    var nickname = RealExperienceSecurityService.DecryptionDesCbc(Manager.m.configuration.SharedKey, 0, cmc.UserName);
-                    ChatMessageContent.EncodeProperty(cmc, cmc.UserName, nickname);
+                    var cmc = ChatMessageContent.FromBytes(content);
+                    var nickname = RealExperienceSecurityService.DecryptionDesCbc(Manager.m.configuration.SharedKey, 0, cmc.Name);
+                    cmc.Name = nickname;
 
-                    if ((((ChamberMessage)userId) & ChamberMessage.IsChamber) != 0)
+                    if ((((ChamberMessageFlag)userId) & ChamberMessageFlag.IsChamber) != 0)
                     //聊天室消息
                     {
                         Log("chamberId" + userId);
-                        var chamberId = ((ChamberMessage)userId).ToChamberId();
+                        var chamberId = ((ChamberMessageFlag)userId).ToChamberId();
 
                         using (var dao = new DataAccessEmbeddedDB())
                         {
@@ -808,10 +868,10 @@ namespace Torridex.Client
                                 "chamberId", chamberId, "CHAMBERCHAT", new SqlParameterEx("@createTime", chatTime));
                             dao.Insert("INSERT INTO CHAMBERCHAT (chamberid,talker,createTime,content,nickname,number) Values (@chamberid,@talker,@createTime,@content,@nickname,@number)",
                                 new SqlParameterEx("@chamberid", chamberId),
-                                new SqlParameterEx("@talker", cmc.UserName),
+                                new SqlParameterEx("@talker", cmc.Id),
                                 new SqlParameterEx("@createTime", chatTime),
                                 new SqlParameterEx("@content", cmc.Content),
-                                new SqlParameterEx("@nickname", cmc.NickName),
+                                new SqlParameterEx("@nickname", cmc.Name),
                                 new SqlParameterEx("@number", number + 1)
                                 );
                         }
@@ -820,15 +880,15 @@ namespace Torridex.Client
                         {
                             SendTime = chatTime,
                             ChamberId = chamberId,
-                            UserId = cmc.UserName,
+                            UserId = cmc.Id,
                             Message = cmc.Content,
-                            Nickname = cmc.NickName
+                            Nickname = cmc.Name
                         });
                     }
                     else
                     {
                         //好友聊天信息
-                        if (GlobalDataSingleton.GetInstance().ContactList.Find(x => x.Id == (int)userId) != null)
+                        if (GlobalDataSingleton.GetInstance().ContactList.Find(x => x.ID == (int)userId) != null)
                         {
                             using (var dao = new DataAccessEmbeddedDB())
                             {
@@ -838,7 +898,7 @@ namespace Torridex.Client
                                     new SqlParameterEx("@speaker", userId),
                                     new SqlParameterEx("@createTime", chatTime),
                                     new SqlParameterEx("@content", cmc.Content),
-                                    new SqlParameterEx("@nickname", cmc.NickName),
+                                    new SqlParameterEx("@nickname", cmc.Name),
                                     new SqlParameterEx("@number", number + 1)
                                     );
                             }
@@ -850,7 +910,7 @@ namespace Torridex.Client
                                 SenderId = userId,
                                 ReceiverId = Manager.m.LoginAccount.Id,
                                 Content = cmc.Content,
-                                Sender_NickName = cmc.NickName,
+                                Sender_NickName = cmc.Name,
                                 Receiver_NickName = "Anonymous",
                                 IsNew = true
                             });
@@ -865,7 +925,7 @@ namespace Torridex.Client
                                     new SqlParameterEx("@speaker", userId),
                                     new SqlParameterEx("@createTime", chatTime),
                                     new SqlParameterEx("@content", cmc.Content),
-                                    new SqlParameterEx("@nickname", cmc.NickName),
+                                    new SqlParameterEx("@nickname", cmc.Name),
                                     new SqlParameterEx("@number", number + 1)
                                     );
                             }
@@ -877,7 +937,7 @@ namespace Torridex.Client
                                 SenderId = userId,
                                 ReceiverId = Manager.m.LoginAccount.Id,
                                 Content = cmc.Content,
-                                Sender_NickName = cmc.NickName,
+                                Sender_NickName = cmc.Name,
                                 Receiver_NickName = "Anonymous",
                                 IsNew = true
                             });
@@ -886,7 +946,7 @@ namespace Torridex.Client
                     }
                 }
 
-                ((Action)(() =>
+                Task.Run((Action)(() =>
                 {
                     if (chatList.Count > 0)
                         RaiseSuccessOperation(SuccessOperationType.GetContactMessage, chatList);
@@ -894,7 +954,7 @@ namespace Torridex.Client
                         RaiseSuccessOperation(SuccessOperationType.GetChamberMessage, chamberChatList);
                     if (strangerChatList.Count > 0)
                         RaiseSuccessOperation(SuccessOperationType.GetStrangerMessage, strangerChatList);
-                })).BeginInvoke(null, null);
+                }));
                 return;
             }
             catch
@@ -908,7 +968,8 @@ namespace Torridex.Client
         /// </summary>
         public void UpdateAvatar(long avatar)
         {
-            return;
+            m.Writer.Write(avatar);
+            SetMessage(MessageCode.UpdateAvatar);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -929,13 +990,25 @@ namespace Torridex.Client
         /// <param name="position">当前位置</param>
         public void SendActorBehavior(int chamberId, CharactarBehavior behavior, Float3 position)
         {
-            return;
+            SendActorBehavior(chamberId, behavior, position, null);
         }
 
         // 为了区分一个人在聊天室之间走动和进出聊天室
         public void SendActorBehavior(int chamberId, CharactarBehavior behavior, Float3 position, Float3? direction)
         {
-            return;
+            m.Writer.Write(chamberId);
+            m.Writer.Write((int)behavior);
+            m.Writer.Write(position.X);
+            m.Writer.Write(position.Y);
+            m.Writer.Write(position.Z);
+            m.Writer.WriteBool(direction.HasValue);
+            if (direction.HasValue)
+            {
+                m.Writer.Write(direction.Value.X);
+                m.Writer.Write(direction.Value.Y);
+                m.Writer.Write(direction.Value.Z);
+            }
+            SetMessage(MessageCode.SendActorBehavior);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -946,31 +1019,39 @@ namespace Torridex.Client
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void LeaveVirtualScene(int id)
         {
-            return;
+            m.Writer.Write(id);
+            SetMessage(MessageCode.LeaveVirtualScene);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void EnterVirtualScene(int id)
         {
-            return;
+            m.Writer.Write(id);
+            SetMessage(MessageCode.EnterVirtualScene);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void RenameContactGroup(string oldGroupName, string newGroupName)
         {
-            return;
+            m.Writer.WriteUTF8(oldGroupName);
+            m.Writer.WriteUTF8(newGroupName);
+            SetMessage(MessageCode.RenameContactGroup);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void UpdateContactGroup(int userId, string groupName)
         {
-            return;
+            m.Writer.Write(userId);
+            m.Writer.WriteUTF8(groupName);
+            SetMessage(MessageCode.UpdateContactGroup);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void UpdateContactComment(int userId, string comment)
         {
-            return;
+            m.Writer.Write(userId);
+            m.Writer.WriteUTF8(comment);
+            SetMessage(MessageCode.UpdateContactComment);
         }
 
         #region 去角色
@@ -978,7 +1059,10 @@ namespace Torridex.Client
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void RemoveChamberRole(int chamberId, int channelId, int userId)
         {
-            return;
+            m.Writer.Write(chamberId);
+            m.Writer.Write(channelId);
+            m.Writer.Write(userId);
+            SetMessage(MessageCode.RemoveChamberRole);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -1003,7 +1087,11 @@ namespace Torridex.Client
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void AddChamberRole(int chamberId, int channelId, int userId, ChamberUserRole role)
         {
-            return;
+            m.Writer.Write(chamberId);
+            m.Writer.Write(channelId);
+            m.Writer.Write(userId);
+            m.Writer.Write((int)role);
+            SetMessage(MessageCode.AddChamberRole);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -1051,7 +1139,21 @@ namespace Torridex.Client
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void SendChamberMessage(int chamberId, DateTime sendTime, ChatMessageContent cmc, ChamberPermissiblePlaceElement cppe)
         {
-            return;
+            m.Writer.WriteMessage(new ChamberMessage
+            {
+                CreateTime = sendTime,
+                Source = Manager.m.LoginAccount.Id,
+                BallTarget = chamberId,
+                Content = new ChatMessageContent
+                {
+                    Id = cmc.Id,
+                    Name = RealExperienceSecurityService.EncryptionDesCbc(Manager.m.configuration.SharedKey, 0, cmc.Name),
+                    Content = RealExperienceSecurityService.EncryptionDesCbc(Manager.m.configuration.SharedKey, 0, cmc.Content),
+                    TextContentStyle = cmc.TextContentStyle
+                }
+            });
+            m.Writer.Write((int)cppe);
+            SetMessage(MessageCode.SendChamberMessage);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -1108,7 +1210,7 @@ namespace Torridex.Client
                     var chamberId = cm.BallTarget;
                     var ccc = cm.Content;
                     var content = RealExperienceSecurityService.DecryptionDesCbc(Manager.m.configuration.SharedKey, 0, ccc.Content);
-                    var nickname = RealExperienceSecurityService.DecryptionDesCbc(Manager.m.configuration.SharedKey, 0, ccc.NickName);
+                    var nickname = RealExperienceSecurityService.DecryptionDesCbc(Manager.m.configuration.SharedKey, 0, ccc.Name);
                     var pictures = new List<string>();
                     var number = (int)dao.GetMax(
                         "chamberId", chamberId, "CHAMBERCHAT", new SqlParameterEx("@createTime", chatTime));
@@ -1149,7 +1251,7 @@ namespace Torridex.Client
                         cmd.ExecuteNonQuery();
                     }
 
-                    ((Action)(() => RaiseSuccessOperation(SuccessOperationType.GetChamberMessage, new List<ChamberChat> { chamberChat }))).BeginInvoke(null, null);
+                    Task.Run((Action)(() => RaiseSuccessOperation(SuccessOperationType.GetChamberMessage, new List<ChamberChat> { chamberChat })));
 
                 }
                 return;
@@ -1175,7 +1277,7 @@ namespace Torridex.Client
                     // 检验Url是否已经写入数据库（保留用）
                     var url = reader.ReadUTF8();
                     var bytes = reader.ReadBytes(reader.ReadInt32());
-                    var newFileName = savePath + "\\" + Guid.NewGuid().ToString();
+                    var newFileName = Path.Combine(savePath, Guid.NewGuid().ToString());
                     File.WriteAllBytes(newFileName, bytes);
                     pictures.Add(newFileName);
 
@@ -1191,7 +1293,9 @@ namespace Torridex.Client
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void SetChamberUserStatus(int userId, int chamberId)
         {
-            return;
+            m.Writer.Write(userId);
+            m.Writer.Write(chamberId);
+            SetMessage(MessageCode.SetChamberUserStatus);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -1227,7 +1331,8 @@ namespace Torridex.Client
         /// <param name="userId"></param>
         public void ChamberSearch(ChamberSearchRequest csr)
         {
-            return;
+            m.Writer.WriteMessage(csr);
+            SetMessage(MessageCode.ChamberSearch);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -1249,7 +1354,8 @@ namespace Torridex.Client
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void LeaveChamber(int id)
         {
-            return;
+            m.Writer.Write(id);
+            SetMessage(MessageCode.LeaveChamber);
         }
 
         /// <summary>
@@ -1259,20 +1365,23 @@ namespace Torridex.Client
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void EnterChamber(int chamberId)
         {
-            return;
+            EnterChamber(chamberId, 0);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void EnterChamber(int chamberId, int channelId)
         {
-            return;
+            EnterChamber(chamberId, channelId, null);
         }
 
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void EnterChamber(int chamberId, int channelId, string password)
         {
-            return;
+            m.Writer.Write(chamberId);
+            m.Writer.Write(channelId);
+            m.Writer.WriteUTF8(password);
+            SetMessage(MessageCode.EnterChamber);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -1295,7 +1404,7 @@ namespace Torridex.Client
         /// </summary>
         public void GetChamberList()
         {
-            return;
+            SetMessage(MessageCode.GetChamberList);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -1342,7 +1451,8 @@ namespace Torridex.Client
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void CreateChamber(Chamber chamber)
         {
-            return;
+            m.Writer.WriteMessage(chamber);
+            SetMessage(MessageCode.CreateChamber);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -1356,7 +1466,7 @@ namespace Torridex.Client
 
                 using (var dao = new DataAccessServerDB())
                 {
-                    dao.InsertOrUpdate("CHAMBER", cv.Id, new SqlParameterEx("@json", json));
+                    dao.InsertOrUpdate("CHAMBER", cv.ID, new SqlParameterEx("@json", json));
 
                 }
 
@@ -1383,13 +1493,24 @@ namespace Torridex.Client
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void SendContactMessage(int userId, DateTime sendTime, ChatMessageContent cmc, List<string> pictures)
         {
-            return;
+            SendContactMessage(userId, sendTime, cmc, pictures, true);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void SendContactMessage(int userId, DateTime sendTime, ChatMessageContent cmc, List<string> pictures, bool isEncrypted)
         {
-            return;
+            m.Writer.Write(userId);
+            m.Writer.WriteDateTime(sendTime);
+            m.Writer.WriteUTF8(isEncrypted ? RealExperienceSecurityService.EncryptionDesCbc(Manager.m.configuration.SharedKey, 0, cmc.Name) : cmc.Name);
+            m.Writer.WriteUTF8(isEncrypted ? RealExperienceSecurityService.EncryptionDesCbc(Manager.m.configuration.SharedKey, 0, cmc.Content) : cmc.Content);
+            m.Writer.WriteCollection(pictures, picture =>
+            {
+                var bytes = File.ReadAllBytes(picture);
+                m.Writer.WriteUTF8(Path.GetFileName(picture));
+                m.Writer.Write(bytes.Length);
+                m.Writer.Write(bytes);
+            });
+            SetMessage(MessageCode.SendContactMessage);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -1401,7 +1522,7 @@ namespace Torridex.Client
                 int time_out = 0;
                 if (contactStatus.State == ContactStatusEnum.Offline)
                     time_out = 1; //对方不在线
-                FileLogger.WriteLine("time_out" + time_out);
+                LogFile.WriteLine("time_out" + time_out);
                 if (time_out == 0)
                 {
                     using (var dao = new DataAccessEmbeddedDB())
@@ -1410,12 +1531,12 @@ namespace Torridex.Client
                         var speaker = Manager.m.LoginAccount.Id;
                         var receiver = reader.ReadInt32();
                         var ccc = new ChatMessageContent();
-                        ccc.NickName = reader.ReadUTF8();
+                        ccc.Name = reader.ReadUTF8();
                         ccc.Content = reader.ReadUTF8();
                         var content = RealExperienceSecurityService.DecryptionDesCbc(Manager.m.configuration.SharedKey, 0, ccc.Content);
-                        var nickname = RealExperienceSecurityService.DecryptionDesCbc(Manager.m.configuration.SharedKey, 0, ccc.NickName);
+                        var nickname = RealExperienceSecurityService.DecryptionDesCbc(Manager.m.configuration.SharedKey, 0, ccc.Name);
                         var pictures = new List<string>();
-                        SaveContactMessagePictures(reader, pictures);
+                        SaveMessagePictures(reader, pictures);
 
                         var number = (int)dao.GetMax(
                             "speaker", receiver, "CHAT" + Manager.m.LoginAccount.Id, new SqlParameterEx("@createTime", chatTime));
@@ -1427,7 +1548,7 @@ namespace Torridex.Client
                             new SqlParameterEx("@number", number + 1)
                             );
 
-                        ((Action)(() => RaiseSuccessOperation(SuccessOperationType.GetContactMessage, new List<ContactChat>()
+                        Task.Run((Action)(() => RaiseSuccessOperation(SuccessOperationType.GetContactMessage, new List<ContactChat>()
                             {
                                 new ContactChat()
                                 {
@@ -1439,18 +1560,18 @@ namespace Torridex.Client
                                     IsNew = true,
                                     Pictures = pictures,
                                 }
-                            }))).BeginInvoke(null, null);
+                            })));
                         return;
                     }
                 }
                 else
                 {
-                    ((Action)(() =>
+                    Task.Run((Action)(() =>
                     {
                         var cgmo = new ContactGetMessageObject();
                         cgmo.PromoteMessage = Constants.PROMOTE_NOREPLY;
                         RaiseSuccessOperation(SuccessOperationType.SendMessageTimeOut, cgmo);
-                    })).BeginInvoke(null, null);
+                    }));
                     return;
                 }
 
@@ -1470,13 +1591,15 @@ namespace Torridex.Client
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void GetChamberUserPortrait(int id)
         {
-            return;
+            m.Writer.Write(id);
+            SetMessage(MessageCode.GetChamberUserPortrait);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void GetPortrait(int id)
         {
-            return;
+            m.Writer.Write(id);
+            SetMessage(MessageCode.GetPortrait);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -1490,7 +1613,8 @@ namespace Torridex.Client
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void SetContactStatus()
         {
-            return;
+            m.Writer.Write((int)Manager.m.LoginAccount.Status);
+            SetMessage(MessageCode.SetContactStatus);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -1510,7 +1634,7 @@ namespace Torridex.Client
 
                 }
 
-                ((Action)(() => RaiseSuccessOperation(SuccessOperationType.SetContactStatus))).BeginInvoke(null, null);
+                Task.Run((Action)(() => RaiseSuccessOperation(SuccessOperationType.SetContactStatus)));
                 return;
             }
             catch
@@ -1526,7 +1650,8 @@ namespace Torridex.Client
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void RequestEnterChamber(int chamberId)
         {
-            return;
+            m.Writer.Write(chamberId);
+            SetMessage(MessageCode.RequestEnterChamber);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -1542,7 +1667,8 @@ namespace Torridex.Client
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void GetChamberProfile(int chamberId)
         {
-            return;
+            m.Writer.Write(chamberId);
+            SetMessage(MessageCode.GetChamberProfile);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -1565,13 +1691,15 @@ namespace Torridex.Client
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void GetChamberUserProfile(int id)
         {
-            return;
+            m.Writer.Write(id);
+            SetMessage(MessageCode.GetChamberUserProfile);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void GetContactProfile(int id)
         {
-            return;
+            m.Writer.Write(id);
+            SetMessage(MessageCode.GetContactProfile);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -1585,7 +1713,7 @@ namespace Torridex.Client
                                       select row;
                 if (Manager.m.BufferedData.Avatars == null)
                     Manager.m.BufferedData.Avatars = new Dictionary<int, long>();
-                Manager.m.BufferedData.SetContactChamberDictionary(contact.Id, chamberViewList.ToList());
+                Manager.m.BufferedData.SetContactChamberDictionary(contact.ID, chamberViewList.ToList());
                 Manager.m.BufferedData.SetContact(contact);
             }
             catch
@@ -1600,7 +1728,9 @@ namespace Torridex.Client
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void SetPersonalProfile(byte[] portraitBytes)
         {
-            return;
+            m.Writer.Write(portraitBytes.Length);
+            m.Writer.Write(portraitBytes);
+            SetMessage(MessageCode.SetPersonalProfile);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -1630,7 +1760,8 @@ namespace Torridex.Client
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void DeleteContact(int id)
         {
-            return;
+            m.Writer.Write(id);
+            SetMessage(MessageCode.DeleteContact);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -1645,7 +1776,7 @@ namespace Torridex.Client
                     dao.Delete("CONTACT", id);
                 }
 
-                var contactDeleted = GlobalDataSingleton.GetInstance().ContactList.Find(x => x.Id == id);
+                var contactDeleted = GlobalDataSingleton.GetInstance().ContactList.Find(x => x.ID == id);
 
                 if (contactDeleted != null)
                 {
@@ -1669,7 +1800,8 @@ namespace Torridex.Client
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void GetContactStatus(int id)
         {
-            return;
+            m.Writer.Write(id);
+            SetMessage(MessageCode.GetContactStatus);
         }
 
         void GetContactStatusHandle(BinaryReader reader)
@@ -1700,7 +1832,7 @@ namespace Torridex.Client
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void GetContactList()
         {
-            return;
+            SetMessage(MessageCode.GetContactList);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -1716,27 +1848,27 @@ namespace Torridex.Client
                 {
                     var contact = new Contact
                         {
-                            Id = reader.ReadInt32(),
-                            NickName = reader.ReadUTF8(),
+                            ID = reader.ReadInt32(),
+                            Name = reader.ReadUTF8(),
                             DisplayName = reader.ReadUTF8(),
-                            Gender = (Gender)reader.ReadInt32(),
-                            ContactGroup = reader.ReadUTF8(),
+                            Sex = reader.ReadInt32(),
+                            GroupName = reader.ReadUTF8(),
                             Comment = reader.ReadUTF8(),
                             ContactState = (ContactStatusEnum)reader.ReadInt32(),
                             Stranger = reader.ReadBool(),
                             ContactDialogContent = reader.ReadInt64()
                         };
                     contactList.Add(contact);
-                    avatars[contact.Id] = contact.ContactDialogContent;
+                    avatars[contact.ID] = contact.ContactDialogContent;
                     
                     //联系人写入数据库
                     using (var dao = new DataAccessEmbeddedDB())
                     {
-                        dao.InsertOrUpdate("CONTACT", contact.Id, new SqlParameterEx("@Id", contact.Id),
-                        new SqlParameterEx("@NickName", contact.NickName),
+                        dao.InsertOrUpdate("CONTACT", contact.ID, new SqlParameterEx("@Id", contact.ID),
+                        new SqlParameterEx("@NickName", contact.Name),
                         new SqlParameterEx("@DisplayName", contact.DisplayName),
-                        new SqlParameterEx("@Gender", contact.Gender),
-                        new SqlParameterEx("@ContactGroup", contact.ContactGroup),
+                        new SqlParameterEx("@Gender", contact.Sex),
+                        new SqlParameterEx("@ContactGroup", contact.GroupName),
                         new SqlParameterEx("@Comment", contact.Comment),
                         new SqlParameterEx("@ContactState", contact.ContactState),
                         new SqlParameterEx("@Stranger", contact.Stranger),
@@ -1810,12 +1942,12 @@ namespace Torridex.Client
                 var answerId = reader.ReadInt32();
                 var target = new Contact
                 {
-                    Id = answerId,
-                    NickName = answerName,
+                    ID = answerId,
+                    Name = answerName,
                     DisplayName = Constants.DEFAULT_CONTACT_DISPLAYNAME,
-                    Gender = Gender.UNKNOWN,
+                    Sex = (int)Gender.UNKNOWN,
                     Portrait = null,
-                    ContactGroup = Constants.DEFAULT_CONTACT_GROUP,
+                    GroupName = Constants.DEFAULT_CONTACT_GROUP,
                     Comment = "",
                     ContactDialogContent = 0,
                     ContactState = ContactStatusEnum.Published,
@@ -1823,11 +1955,11 @@ namespace Torridex.Client
                 };
                 GlobalDataSingleton.GetInstance().ContactList.Add(target);
 
-                ((Action)(() =>
+                Task.Run((Action)(() =>
                 {
                     RaiseSuccessOperation(SuccessOperationType.AddContact, target);
-                    RaiseSystemMessage(Constants.USERPLEASE + target.NickName + Constants.AGREED);
-                })).BeginInvoke(null, null);
+                    RaiseSystemMessage(Constants.USERPLEASE + target.Name + Constants.AGREED);
+                }));
                 return;
             }
             catch
@@ -1917,7 +2049,7 @@ namespace Torridex.Client
                         );
                 }
 
-                ((Action)(() => RaiseSystemMessage(protmoteMessage))).BeginInvoke(null, null);
+                Task.Run((Action)(() => RaiseSystemMessage(protmoteMessage)));
                 return;
             }
             catch
@@ -1930,7 +2062,9 @@ namespace Torridex.Client
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void AddContact(AddContactState state, AddContactData data)
         {
-            return;
+            m.Writer.Write((int)state);
+            m.Writer.WriteMessage(data);
+            SetMessage(MessageCode.AddContact);
         }
 
         #endregion
@@ -1961,18 +2095,18 @@ namespace Torridex.Client
                 foreach (var i in Enumerable.Range(0, reader.ReadInt32()))
                 {
                     var contact = new Contact();
-                    contact.Id = reader.ReadInt32();
-                    contact.NickName = reader.ReadUTF8();
+                    contact.ID = reader.ReadInt32();
+                    contact.Name = reader.ReadUTF8();
                     contact.DisplayName = Constants.DEFAULT_CONTACT_DISPLAYNAME;
-                    contact.Gender = (Gender)reader.ReadInt32();
+                    contact.Sex = reader.ReadInt32();
                     ContactStatusEnum commended = reader.ReadByte() == 0 ? ContactStatusEnum.Deleted : ContactStatusEnum.Published;
 
-                    if (contact.Id == Manager.m.LoginAccount.Id)
+                    if (contact.ID == Manager.m.LoginAccount.Id)
                     {
                         continue;
                     }
 
-                    contact.ContactGroup = Constants.DEFAULT_CONTACT_GROUP;
+                    contact.GroupName = Constants.DEFAULT_CONTACT_GROUP;
                     contact.ContactState = commended;
                     contact.Stranger = true;
 
@@ -1983,7 +2117,7 @@ namespace Torridex.Client
                     {
                         for (int i2 = 0; i2 < GlobalDataSingleton.GetInstance().ContactList.LongCount(); i2++)
                         {
-                            if (GlobalDataSingleton.GetInstance().ContactList.ToArray()[i2].Id == contact.Id)
+                            if (GlobalDataSingleton.GetInstance().ContactList.ToArray()[i2].ID == contact.ID)
                             {
                                 isContactExist = true;
                                 break;
@@ -2002,7 +2136,7 @@ namespace Torridex.Client
                 }
 
 
-                csr.ContactSearchResult = contactList;
+                csr.ContactList = contactList;
 
                 RaiseSuccessOperation(SuccessOperationType.ContactSearch, csr);
 
@@ -2019,7 +2153,8 @@ namespace Torridex.Client
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void ContactSearch(ContactSearchRequest data)
         {
-            return;
+            m.Writer.WriteMessage(data);
+            SetMessage(MessageCode.ContactSearch);
         }
 
         #endregion
@@ -2041,7 +2176,7 @@ namespace Torridex.Client
                 else
                 {
                     RaiseSystemMessage((uint)ActionResultEnum.ACTION_RESULT_OK__MAP + asr.ToUInt32());
-                    bool ret = Manager.m.local_connection_setting.SetProxy(ref asr);  //如果非内网可用的句柄则返回错误
+                    bool ret = Manager.local_connection_setting.SetProxy(ref asr);  //如果非内网可用的句柄则返回错误
                     if (!ret)
                         RaiseSuccessOperation(SuccessOperationType.ConnectFail);
                 }
@@ -2057,7 +2192,8 @@ namespace Torridex.Client
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void Signup(RegigsterData data)
         {
-            return;
+            m.Writer.WriteMessage(data);
+            SetMessage(MessageCode.Signup);
         }
 
         #endregion
@@ -2070,12 +2206,12 @@ namespace Torridex.Client
             try
             {
                 var result = reader.ReadByte();
-                FileLogger.WriteLine("SigninHandle:" + result);
+                LogFile.WriteLine("SigninHandle:" + result);
                 var content = reader.ReadBytes(reader.ReadInt32());
                 if (result == 0)
                 {
-                    FileLogger.WriteLine("先执行了?");
-                    SigninSuccessHandle(content);
+                    LogFile.WriteLine("先执行了?");
+                    SigninSuccessHandle(reader, content);
                 }
                 else
                     RaiseSuccessOperation(SuccessOperationType.SigninFailed, result, content);
@@ -2102,7 +2238,7 @@ namespace Torridex.Client
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        void SigninSuccessHandle(byte[] content)
+        void SigninSuccessHandle(BinaryReader reader, byte[] content)
         {
             var result = new SigninResult
             {
@@ -2120,7 +2256,7 @@ namespace Torridex.Client
 
                 result.Account.Password = pwd;
                 RealExperienceSecurityService.UpdateLocalPassword(pwd);
-                var inLineTypeList = new List<InLineTypeEnum>().CastFrom(reader[InLineTypeEnum.Default, InLineTypeEnum.Default]);
+                var inLineTypeList = new List<InLineTypeEnum>().CastFrom(reader.ReadBytes(2));
                 var mycrouseRes = reader.ReadLines();
                 result.InLineType = inLineTypeList[0];
                 result.MessageQueuedIsNotEmpty = inLineTypeList[1] == InLineTypeEnum.InLine || inLineTypeList[1] == InLineTypeEnum.Ready;
@@ -2149,7 +2285,12 @@ namespace Torridex.Client
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void Signin()
         {
-            return;
+            Progress = NetProgress.Logon;
+            m.Writer.WriteUTF8(Manager.m.LoginAccount.LoginName);
+            m.Writer.WriteUTF8(RealExperienceSecurityService.EncryptionDesCbc(RealExperienceSecurityService.CacheKeyDes, 0, Manager.m.LoginAccount.Password ?? ""));
+            m.Writer.Write((int)Manager.m.LoginAccount.Status);
+            m.Writer.WriteUTF8(Constants.CURRENT_VERSION);
+            SetMessage(MessageCode.Signin);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -2157,7 +2298,7 @@ namespace Torridex.Client
         {
             try
             {
-                GetSystemTimeHandle(null);
+                SetMessage(MessageCode.GetSystemTime);
             }
             catch
             {
@@ -2169,7 +2310,8 @@ namespace Torridex.Client
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void PeerConnected(int userId)
         {
-            return;
+            m.Writer.Write(userId);
+            SetMessage(MessageCode.PeerConnected);
         }
 
         #endregion
@@ -2179,7 +2321,7 @@ namespace Torridex.Client
         {
             OfflineNoticeMap meaning = OfflineNoticeMap.SET_OFFLINE;
 
-            FileLogger.WriteLine("message: " + message.AlertCode1 + "----" + message.AlertCode2 + "----" + message.AlertCode3 + "----" + message.AlertCode4);
+            LogFile.WriteLine("message: " + message.AlertCode1 + "----" + message.AlertCode2 + "----" + message.AlertCode3 + "----" + message.AlertCode4);
 
             switch (message.AlertCode1)
             {
@@ -2232,7 +2374,9 @@ namespace Torridex.Client
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal void TestDataSend()
         {
-            ((Action)(() =>
+            _socket1 = OpenSocket();
+            _writer1 = new BinaryWriter(new NetworkStream(_socket1, true));
+            Task.Run((Action)(() =>
             {
                 Random r = new Random((int)Environment.TickCount);
                 int sleepTime = 500 + r.Next(300);
@@ -2263,12 +2407,12 @@ namespace Torridex.Client
                     Log("完成第" + i + "轮");
                 }
 
-            })).BeginInvoke(null, null);
+            }));
         }
 
         void testsocket(Random r, int sleepTime)
         {
-            ((Action)(() =>
+            Task.Run((Action)(() =>
             {
                 object balancerKey = new object();
                 lock (balancerKey)
@@ -2288,12 +2432,12 @@ namespace Torridex.Client
                         this.SendMessage1(null);
                     }
                 }
-            })).BeginInvoke(null, null);
+            }));
         }
 
         void testsocket1(Random r, int sleepTime)
         {
-            ((Action)(() =>
+            Task.Run((Action)(() =>
             {
                 var data = ReadFile("1");
                 for (int i = 0; ; i++)
@@ -2310,7 +2454,7 @@ namespace Torridex.Client
                     });
                     this.SendMessage1(data);
                 }
-            })).BeginInvoke(null, null);
+            }));
         }
 
         public void SetMessage1(Torridex.Service.Data.Message message)
@@ -2320,11 +2464,14 @@ namespace Torridex.Client
             try
             {
 
-                data = RealExperienceSecurityService.EncryptionDesCbc(Manager.m.configuration.SharedKey, 0, this.m.ms.ToArray());
+                data = RealExperienceSecurityService.EncryptionDesCbc(Manager.m.configuration.SharedKey, 0, data.Concat(this.m.ms.ToArray()).ToArray());
                 int len = data.Length;
-                this._writer1.Write(IPAddress.HostToNetworkOrder(len));
-                this._writer1.Write(data);
-                this._writer1.Flush();
+                lock (this._writer1)
+                {
+                    this._writer1.Write(IPAddress.HostToNetworkOrder(len));
+                    this._writer1.Write(data);
+                    this._writer1.Flush();
+                }
                 this.m.Reset();
             }
             catch
@@ -2337,7 +2484,7 @@ namespace Torridex.Client
         {
             if (this._netIsClosed) return;
 
-            byte[] messages = data;
+            byte[] messages = data ?? new byte[0];
             this._writer1.Write(messages);
             this._writer1.Flush();
         }
@@ -2348,11 +2495,14 @@ namespace Torridex.Client
 
             try
             {
-                data = RealExperienceSecurityService.EncryptionDesCbc(Manager.m.configuration.SharedKey, 0, this.m.ms.ToArray());
+                data = RealExperienceSecurityService.EncryptionDesCbc(Manager.m.configuration.SharedKey, 0, data.Concat(this.m.ms.ToArray()).ToArray());
                 int len = data.Length;
-                this._writer.Write(IPAddress.HostToNetworkOrder(len));
-                this._writer.Write(data);
-                this._writer.Flush();
+                lock (this._writer)
+                {
+                    this._writer.Write(IPAddress.HostToNetworkOrder(len));
+                    this._writer.Write(data);
+                    this._writer.Flush();
+                }
                 this.m.Reset();
             }
             catch
@@ -2394,12 +2544,12 @@ namespace Torridex.Client
         /// </summary>
         public void SendMessage(int userId, byte[] data)
         {
-            return;
+            ForwardMessage(userId, data);
         }
 
         public void SendMessage(int userId)
         {
-            return;
+            ForwardMessage(userId);
         }
 
         /// <summary>
@@ -2407,24 +2557,32 @@ namespace Torridex.Client
         /// </summary>
         public void ForwardMessage(int userId)
         {
-            return;
+            var data = this.m.ms.ToArray();
+            this.m.Reset();
+            ForwardMessage(userId, data);
         }
 
         private void ForwardMessage(int userId, byte[] data)
         {
-            return;
+            m.Writer.Write(userId);
+            m.Writer.Write(data.Length);
+            m.Writer.Write(data);
+            SetMessage(MessageCode.Forward);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         void KeyAgreementSendPrivateKey(int userId, byte[] encryptedPrivateKey)
         {
-            return;
+            m.Writer.WriteMessage(new KeyAgreementMessage { UserId = userId, State = KeyAgreementStateEnum.EncryptedSharedKey });
+            m.Writer.WriteMessage(new BinaryDataMessage { Data = encryptedPrivateKey });
+            SetMessage(MessageCode.KeyAgreement);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void KeyAgreementSendPublicKey(int userId, string publicKey)
         {
-            return;
+            m.Writer.WriteMessage(new KeyAgreementMessage { UserId = userId, State = KeyAgreementStateEnum.PublicKey, Key = new RsaKeyPair { PublicKey = publicKey } });
+            SetMessage(MessageCode.KeyAgreement);
         }
 
         #endregion
@@ -2479,35 +2637,54 @@ namespace Torridex.Client
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void FileTransferReceive(int userId, Guid id)
         {
-            return;
+            m.Writer.Write(userId);
+            m.Writer.Write((byte)4); // FileTransferNetOperate.Receive
+            m.Writer.Write(id.ToByteArray());
+            SetMessage(MessageCode.FileTransfer);
         }
 
         // 发送文件数据，仅数据正文，需要先开始
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void FileTransferSend(int userId, Guid id, byte[] buffer, int length)
         {
-            return;
+            m.Writer.Write(userId);
+            m.Writer.Write((byte)3); // FileTransferNetOperate.Send
+            m.Writer.Write(id.ToByteArray());
+            m.Writer.Write(length);
+            m.Writer.Write(buffer, 0, length);
+            SetMessage(MessageCode.FileTransfer);
         }
 
         // 发送文件拒绝
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void FileTransferRefuse(int userId, Guid id)
         {
-            return;
+            m.Writer.Write(userId);
+            m.Writer.Write((byte)2); // FileTransferNetOperate.Refuse
+            m.Writer.Write(id.ToByteArray());
+            SetMessage(MessageCode.FileTransfer);
         }
 
         // 发送文件取消
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void FileTransferCancel(int userId, Guid id)
         {
-            return;
+            m.Writer.Write(userId);
+            m.Writer.Write((byte)1); // FileTransferNetOperate.Cancel
+            m.Writer.Write(id.ToByteArray());
+            SetMessage(MessageCode.FileTransfer);
         }
 
         // 发送文件传输连接请求
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void FileTransferRequest(int userId, Guid id, string filename, long fileSize)
         {
-            return;
+            m.Writer.Write(userId);
+            m.Writer.Write((byte)0); // FileTransferNetOperate.Request
+            m.Writer.Write(id.ToByteArray());
+            m.Writer.WriteUTF8(Path.GetFileName(filename));
+            m.Writer.Write(fileSize);
+            SetMessage(MessageCode.FileTransfer);
         }
         #endregion
     }

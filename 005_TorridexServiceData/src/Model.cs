@@ -14,7 +14,7 @@ namespace Torridex.Service.Data
     [EdmEntityType(NamespaceName="Torridex.Database", Name="Contact")]
     [Serializable()]
     [DataContract(IsReference=true)]
-    public class Contact : EntityObject
+    public partial class Contact : EntityObject
     {
         /// <summary>
         /// Factory that sets every property mapped as non-nullable. The optional profile fields
@@ -336,7 +336,7 @@ namespace Torridex.Service.Data
     [EdmEntityType(NamespaceName="Torridex.Database", Name="ChamberView")]
     [Serializable()]
     [DataContract(IsReference=true)]
-    public class ChamberView : EntityObject
+    public partial class ChamberView : EntityObject
     {
         /// <summary>
         /// Sets the non-nullable key members. Name, Comment, Icon and the three categories start
@@ -987,7 +987,7 @@ namespace Torridex.Service.Data
     [EdmEntityType(NamespaceName="Torridex.Database", Name="ChamberChannel")]
     [Serializable()]
     [DataContract(IsReference=true)]
-    public class ChamberChannel : EntityObject
+    public partial class ChamberChannel : EntityObject
     {
         /// <summary>
         /// Sets only the required members. Access, Scene, Color, UserLimit and the string fields

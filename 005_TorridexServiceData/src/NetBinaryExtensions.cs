@@ -134,5 +134,15 @@ namespace Torridex.Service.Data {
             }
             return list;
         }
+
+        /// <summary>
+        /// 聊天室的 JSON：它的 DataMember 属性（名称和值）。
+        /// </summary>
+        public static string ToJson(this ChamberView chamberView) {
+            var values = typeof(ChamberView).GetProperties()
+                .Where(p => p.IsDefined(typeof(DataMemberAttribute), false))
+                .ToDictionary(p => p.Name, p => p.GetValue(chamberView));
+            return System.Text.Json.JsonSerializer.Serialize(values);
+        }
     }
 }

@@ -125,6 +125,29 @@ namespace Torridex.Service.Data {
         public List<string> Pictures { get; set; }
     }
 
+    /// <summary>
+    /// 邀请某用户进入聊天室的频道（ChamberManager.ChamberInvite 的参数）。
+    /// </summary>
+    public class ChamberInvitationMessage {
+        public int UserId { get; set; }
+        public ChamberView ChamberView { get; set; }
+        public int ChannelId { get; set; }
+        public string ChannelName { get; set; }
+    }
+
+    /// <summary>
+    /// 聊天室（C）的用户档案（U）。
+    /// </summary>
+    public class SerializedChamberUser {
+        public int C { get; set; }
+        public List<ChamberUserView> U { get; set; }
+    }
+
+    public class ContactSearchResult {
+        public List<RecommendedChamberView> ChamberSearchResult { get; set; }
+        public List<Contact> ContactList { get; set; }
+    }
+
     public class ChamberUser {
         public int Id { get; set; }
         public byte[] Portrait { get; set; }

@@ -1,0 +1,90 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Runtime.Serialization;
+using Torridex.Service.Data;
+
+namespace Torridex.Client
+{
+    /// <summary>
+    /// 网络层与界面共用的当前数据：当前聊天室、好友列表、当前联系人、提示消息。
+    /// </summary>
+    public class GlobalDataSingleton
+    {
+        static readonly GlobalDataSingleton _instance = new GlobalDataSingleton();
+
+        public static GlobalDataSingleton GetInstance()
+        {
+            return _instance;
+        }
+
+        public CurrentChamber CurrentChamber = new CurrentChamber();
+
+        public List<Contact> ContactList = new List<Contact>();
+
+        /// <summary>
+        /// 当前操作的联系人；加好友时它带着请求的对方号（ContainsClosure.Context）。
+        /// </summary>
+        public Contact CurrentContact;
+
+        /// <summary>
+        /// 正在创建的频道名（CreateChamberChannel 的回复把它加入频道列表）。
+        /// </summary>
+        public string CreateChamberWaiter;
+
+        public OtherData OtherData = new OtherData();
+
+        public AppSetting AppData = new AppSetting();
+    }
+
+    /// <summary>
+    /// 带有一个待回复请求号的对象。
+    /// </summary>
+    public interface ContainsClosure
+    {
+        int? Context { get; set; }
+    }
+
+    public class CurrentChamber
+    {
+        public int Id { get; set; }
+        public int ChannelId { get; set; }
+    }
+
+    public class OtherData
+    {
+        public string ChamberCommend { get; set; }
+
+        public event Action<TipMessageView> MessageArrived;
+
+        /// <summary>
+        /// 收到一条提示消息（托盘提示）。
+        /// </summary>
+        public void NewMessageArrival(TipMessageView message)
+        {
+            var handler = MessageArrived;
+            if (handler != null)
+                handler(message);
+        }
+    }
+
+    /// <summary>
+    /// 程序的开机启动设置，保存在本地数据目录。
+    /// </summary>
+    [DataContract]
+    public class AppSetting
+    {
+        [DataMember]
+        public bool StartWithSystem { get; set; }
+
+        public void Save()
+        {
+            var path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "LocalData", "AppSetting.xml");
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            using (var fs = File.Create(path))
+            {
+                new DataContractSerializer(typeof(AppSetting)).WriteObject(fs, this);
+            }
+        }
+    }
+}
