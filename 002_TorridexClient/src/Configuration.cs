@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Runtime.Serialization;
 
 namespace Torridex.Client
 {
@@ -15,13 +14,6 @@ namespace Torridex.Client
         /// </summary>
         public int SharedKey { get; set; }
 
-        [DataContract]
-        class Profile
-        {
-            [DataMember] public string NickName;
-            [DataMember] public byte[] Portrait;
-        }
-
         string FileName
         {
             get
@@ -35,24 +27,28 @@ namespace Torridex.Client
         {
             if (!File.Exists(FileName))
                 return;
-            using (var fs = File.OpenRead(FileName))
+            using (var reader = new BinaryReader(File.OpenRead(FileName)))
             {
-                var profile = (Profile)new DataContractSerializer(typeof(Profile)).ReadObject(fs);
-                Manager.m.LoginAccount.NickName = profile.NickName;
-                Manager.m.LoginAccount.Portrait = profile.Portrait;
+                Manager.m.LoginAccount.NickName = reader.ReadBoolean() ? reader.ReadString() : null;
+                Manager.m.LoginAccount.Portrait = reader.ReadBoolean() ? reader.ReadBytes(reader.ReadInt32()) : null;
             }
         }
 
         public void Save()
         {
             Directory.CreateDirectory(Path.GetDirectoryName(FileName));
-            using (var fs = File.Create(FileName))
+            using (var writer = new BinaryWriter(File.Create(FileName)))
             {
-                new DataContractSerializer(typeof(Profile)).WriteObject(fs, new Profile
+                var account = Manager.m.LoginAccount;
+                writer.Write(account.NickName != null);
+                if (account.NickName != null)
+                    writer.Write(account.NickName);
+                writer.Write(account.Portrait != null);
+                if (account.Portrait != null)
                 {
-                    NickName = Manager.m.LoginAccount.NickName,
-                    Portrait = Manager.m.LoginAccount.Portrait
-                });
+                    writer.Write(account.Portrait.Length);
+                    writer.Write(account.Portrait);
+                }
             }
         }
     }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Runtime.Serialization;
 using Torridex.Service.Data;
 
 namespace Torridex.Client
@@ -71,20 +70,15 @@ namespace Torridex.Client
     /// <summary>
     /// 程序的开机启动设置，保存在本地数据目录。
     /// </summary>
-    [DataContract]
     public class AppSetting
     {
-        [DataMember]
         public bool StartWithSystem { get; set; }
 
         public void Save()
         {
-            var path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "LocalData", "AppSetting.xml");
+            var path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "LocalData", "AppSetting.txt");
             Directory.CreateDirectory(Path.GetDirectoryName(path));
-            using (var fs = File.Create(path))
-            {
-                new DataContractSerializer(typeof(AppSetting)).WriteObject(fs, this);
-            }
+            File.WriteAllText(path, "StartWithSystem=" + StartWithSystem);
         }
     }
 }

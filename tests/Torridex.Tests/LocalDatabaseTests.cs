@@ -7,6 +7,7 @@ using Torridex.Service.Data;
 using Xunit;
 
 // The client's local database (DataAccessEmbeddedDB, SqlCe* over the stand-in), with the statements as Net.cs writes them.
+[Collection("Manager.local_connection_setting")]
 public class LocalDatabaseTests : IDisposable
 {
     readonly string folder;

@@ -6,8 +6,8 @@ using Torridex.Service.Data;
 namespace Torridex.Security
 {
     /// <summary>
-    /// 通讯加密：正文与聊天字段用 DES-CBC，密钥为 Int32 共享密钥（其四个字节重复两次），
-    /// 向量由 iv 同样得出；加密的字符串以 Base64 传输。
+    /// 通讯加密：正文与聊天字段用 DES-CBC，DES 密钥为 Int32 共享密钥四个字节的 SHA-256 的前八个
+    /// 字节，向量为 iv 的四个字节重复两次；加密的字符串以 Base64 传输。
     /// </summary>
     public static class RealExperienceSecurityService
     {
@@ -30,7 +30,7 @@ namespace Torridex.Security
         static DES CreateDes(int key, int iv)
         {
             var des = DES.Create();
-            des.Key = ToDesBytes(key);
+            des.Key = SHA256.HashData(BitConverter.GetBytes(key)).AsSpan(0, 8).ToArray();
             des.IV = ToDesBytes(iv);
             des.Mode = CipherMode.CBC;
             des.Padding = PaddingMode.PKCS7;

@@ -1,0 +1,171 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using Torridex.Client;
+using Torridex.Security;
+using Torridex.Service.Data;
+using Xunit;
+
+// Net over a stream in place of the socket: what it writes is read as the server reads it,
+// and frames are fed to it as the server sends them (4-byte big-endian length, DES body).
+[Collection("Manager.local_connection_setting")]
+public class NetTests : IDisposable
+{
+    // Reads come from the frames given, at most Chunk bytes a time; writes are kept.
+    class ServerStream : MemoryStream
+    {
+        public readonly MemoryStream Sent = new MemoryStream();
+        public int Chunk = int.MaxValue;
+        public ServerStream(byte[] frames) : base(frames) { }
+        public override int Read(byte[] buffer, int offset, int count) => base.Read(buffer, offset, Math.Min(count, Chunk));
+        public override void Write(byte[] buffer, int offset, int count) => Sent.Write(buffer, offset, count);
+    }
+
+    readonly List<(SuccessOperationType, object[])> operations = new List<(SuccessOperationType, object[])>();
+    readonly List<uint> notices = new List<uint>();
+    int disconnections;
+    readonly string folder = Path.Combine(Path.GetTempPath(), "torridex-" + Guid.NewGuid().ToString("N"));
+
+    public NetTests()
+    {
+        Manager.local_connection_setting = new LocalConnectionSetting(Path.Combine(folder, "Torridex.db"));
+        Manager.m.configuration.SharedKey = 0;
+        LoginAccount.Instance.Id = 1001;
+        LoginAccount.Instance.LoginName = "1001";
+        Net.SuccessOperation += OnOperation;
+        Net.SystemMessageRaised += OnNotice;
+        Net.OnDisconnection += OnDisconnection;
+    }
+
+    public void Dispose()
+    {
+        Net.SuccessOperation -= OnOperation;
+        Net.SystemMessageRaised -= OnNotice;
+        Net.OnDisconnection -= OnDisconnection;
+        try { Directory.Delete(folder, true); } catch (IOException) { }
+    }
+
+    void OnOperation(SuccessOperationType type, object[] args) => operations.Add((type, args));
+    void OnNotice(uint code, string text) => notices.Add(code);
+    void OnDisconnection() => disconnections++;
+
+    static byte[] Frame(int key, ushort module, Action<BinaryWriter> body)
+    {
+        var ms = new MemoryStream();
+        var w = new BinaryWriter(ms);
+        w.Write(module);
+        body(w);
+        var data = RealExperienceSecurityService.EncryptionDesCbc(key, 0, ms.ToArray());
+        return BitConverter.GetBytes(IPAddress.HostToNetworkOrder(data.Length)).Concat(data).ToArray();
+    }
+
+    static byte[] Notice(int key, uint code) => Frame(key, (ushort)ModuleType.SYSTEM_MESSAGE,
+        w => w.WriteMessage(new SystemMessage { AlertCode1 = code, AlertCode2 = (uint)OfflineNoticeMap.TIP_MESSAGE }));
+
+    // Runs Net's receive loop over the frames to their end; returns what Net sent, as the server reads it.
+    static List<BinaryReader> Run(Net net, int chunk, params byte[][] frames)
+    {
+        var stream = new ServerStream(frames.SelectMany(f => f).ToArray()) { Chunk = chunk };
+        net.Start(stream);
+        net.PollHandle();
+        var sent = new BinaryReader(new MemoryStream(stream.Sent.ToArray()));
+        var requests = new List<BinaryReader>();
+        while (sent.BaseStream.Position < sent.BaseStream.Length)
+        {
+            var data = sent.ReadBytes(IPAddress.NetworkToHostOrder(sent.ReadInt32()));
+            requests.Add(new BinaryReader(new MemoryStream(RealExperienceSecurityService.DecryptionDesCbc(0, 0, data))));
+        }
+        return requests;
+    }
+
+    [Fact]
+    public void SigninRequestIsFramedAndEncrypted()
+    {
+        LoginAccount.Instance.Password = "secret";
+        var net = new Net();
+        var stream = new ServerStream(new byte[0]);
+        net.Start(stream);
+        net.Signin();
+
+        var sent = new BinaryReader(new MemoryStream(stream.Sent.ToArray()));
+        var length = IPAddress.NetworkToHostOrder(sent.ReadInt32());
+        var body = new BinaryReader(new MemoryStream(RealExperienceSecurityService.DecryptionDesCbc(0, 0, sent.ReadBytes(length))));
+        Assert.Equal(stream.Sent.Length, 4 + length);
+        Assert.Equal((ushort)MessageCode.Signin, body.ReadUInt16());
+        Assert.Equal("1001", body.ReadUTF8());
+        Assert.Equal("secret", RealExperienceSecurityService.DecryptionDesCbc(RealExperienceSecurityService.CacheKeyDes, 0, body.ReadUTF8()));
+    }
+
+    [Fact]
+    public void SigninReplyIsHandedOnAsResultOrFailure()
+    {
+        var password = RealExperienceSecurityService.EncryptionDesCbc(RealExperienceSecurityService.CacheKeyDes, 0, System.Text.Encoding.UTF8.GetBytes("pw"));
+        Run(new Net(), int.MaxValue,
+            Frame(0, (ushort)ModuleType.SIGNIN, w =>
+            {
+                w.Write((byte)0);
+                w.Write(password.Length);
+                w.Write(password);
+                w.Write(new byte[] { (byte)InLineTypeEnum.Ready, (byte)InLineTypeEnum.InLine });
+                w.WriteLines(new List<string> { "5;room.png;7" });
+            }),
+            Frame(0, (ushort)ModuleType.SIGNIN, w => { w.Write((byte)Torridex.Service.Data.SigninResult.Kicked); w.Write(0); }));
+
+        var result = (Torridex.Client.SigninResult)operations.Single(o => o.Item1 == SuccessOperationType.Signin).Item2[0];
+        Assert.Equal("pw", result.Account.Password);
+        Assert.Equal(InLineTypeEnum.Ready, result.InLineType);
+        Assert.True(result.MessageQueuedIsNotEmpty);
+        Assert.Equal(new[] { 5, 7 }, new[] { result.MyChamberList[0].Id, result.MyChamberList[0].ChannelId });
+        var failed = operations.Single(o => o.Item1 == SuccessOperationType.SigninFailed).Item2;
+        Assert.Equal((byte)Torridex.Service.Data.SigninResult.Kicked, failed[0]);
+    }
+
+    [Fact]
+    public void FramesSplitAcrossReadsAreDispatched()
+    {
+        Run(new Net(), 3, Notice(0, 0x10), Notice(0, 0x11));
+        Assert.Equal(new uint[] { 0x1010, 0x1011 }, notices);
+        Assert.Equal(1, disconnections);
+    }
+
+    [Fact]
+    public void KeyAgreementSetsTheKeyTheFramingUses()
+    {
+        // 1: a peer's public key comes; Net answers with its shared key encrypted by that key.
+        var peer = RsaKeyPair.Create();
+        var requests = Run(new Net(), int.MaxValue, Frame(0, (ushort)ModuleType.KEY_AGREEMENT,
+            w => w.WriteMessage(new KeyAgreementMessage { UserId = 9, State = KeyAgreementStateEnum.PublicKey, Key = new RsaKeyPair { PublicKey = peer.PublicKey } })));
+        var reply = requests.Single();
+        Assert.Equal((ushort)MessageCode.KeyAgreement, reply.ReadUInt16());
+        Assert.Equal(KeyAgreementStateEnum.EncryptedSharedKey, reply.ReadMessage<KeyAgreementMessage>().State);
+        var shared = RealExperienceSecurityService.DecryptionRsaPkcs8(peer, reply.ReadMessage<BinaryDataMessage>().Data).ToAsInt32();
+        Assert.Equal(shared, Manager.m.configuration.SharedKey);
+
+        // 2: a peer's shared key comes encrypted by our public key; frames after it use that key.
+        var next = shared + 1;
+        Run(new Net(), int.MaxValue,
+            Frame(shared, (ushort)ModuleType.KEY_AGREEMENT, w =>
+            {
+                w.WriteMessage(new KeyAgreementMessage { UserId = 10, State = KeyAgreementStateEnum.EncryptedSharedKey });
+                w.WriteMessage(new BinaryDataMessage { Data = LoginAccount.Instance.RsaKeyPair.Encrypt(next.ToBytes()) });
+            }),
+            Notice(next, 0x10));
+        Assert.Equal(next, Manager.m.configuration.SharedKey);
+        Assert.Equal(new uint[] { 0x1010 }, notices);
+    }
+
+    [Fact]
+    public void UnknownModuleIsSkippedAndWrongLengthDropsTheConnection()
+    {
+        Run(new Net(), int.MaxValue, Frame(0, 0x7777, w => w.Write(1)), Notice(0, 0x10));
+        Assert.Equal(new uint[] { 0x1010 }, notices);
+
+        var net = new Net();
+        Run(net, int.MaxValue, BitConverter.GetBytes(IPAddress.HostToNetworkOrder(-8)), Notice(0, 0x11));
+        Assert.Equal(new uint[] { 0x1010 }, notices);
+        Assert.False(net.IsConnected);
+        Assert.Equal(2, disconnections);
+    }
+}
