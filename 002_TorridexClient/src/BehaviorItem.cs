@@ -10,18 +10,18 @@ namespace Torridex.Client
         private string description;
         public Torridex.Client.CharactarBehavior Behavior
         {
-            get { return null; }
-            set { }
+            get { return behavior; }
+            set { behavior = value; }
         }
         public string Text
         {
-            get { return null; }
-            set { }
+            get { return text; }
+            set { text = value; }
         }
         public string Description
         {
-            get { return null; }
-            set { }
+            get { return description; }
+            set { description = value; }
         }
 
     }

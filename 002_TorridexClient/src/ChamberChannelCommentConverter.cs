@@ -2,7 +2,6 @@ using System;
 using System.Windows.Data;
 using System.Globalization;
 using Torridex.Service.Data;
-using Torridex.Client.Utilities;
 
 namespace Torridex.Client
 {

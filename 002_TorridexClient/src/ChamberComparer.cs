@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Torridex.Service.Data;
-using Torridex.Client.Utilities;
 
 namespace Torridex.Client
 {

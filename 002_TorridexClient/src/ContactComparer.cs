@@ -10,14 +10,13 @@ using System.Windows.Interop;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Effects;
-using Hardcodet.Wpf.TaskbarNotification;
+using H.NotifyIcon;
 using File = System.IO.File;
 using Form = System.Windows.Forms.Form;
 using FormsApplication = System.Windows.Forms.Application;
 using Bitmap = System.Drawing.Bitmap;
 using Point = System.Drawing.Point;
 using Torridex.Service.Data;
-using Torridex.Service.Model;
 using Torridex.Zdh;
 
 using Application = System.Windows.Application;

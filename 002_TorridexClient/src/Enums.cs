@@ -29,21 +29,6 @@ namespace Torridex.Client
     }
 
     /// <summary>
-    /// 载入进度
-    /// </summary>
-    public enum ChamberEnterState
-    {
-        /// <summary>
-        /// 连接到服务器
-        /// </summary>
-        Connecting,
-        /// <summary>
-        /// 情理缓慢
-        /// </summary>
-        ClearMapPermissiblePlacePrompt
-    }
-
-    /// <summary>
     /// 绘制渲染工作区状态
     /// </summary>
     public enum ChamberRendererState
@@ -106,57 +91,6 @@ namespace Torridex.Client
         /// 排队执行行为
         /// </summary>
         Queued
-    }
-
-    /// <summary>
-    /// 角色指令类型
-    /// </summary>
-    public enum CharactarInstruction
-    {
-        /// <summary>
-        /// 走
-        /// </summary>
-        Walk,
-
-        /// <summary>
-        /// 傻傻的站。（无交互内容时）
-        /// </summary>
-        StandBy,
-
-        /// <summary>
-        /// 傻傻的站。（有交互内容时）
-        /// </summary>
-        TalkingBy,
-
-        /// <summary>
-        /// 无聊等待
-        /// </summary>
-        UnChartBy,
-
-        /// <summary>
-        /// 猜拳输了
-        /// </summary>
-        Lose,
-
-        /// <summary>
-        /// 猜拳赢了
-        /// </summary>
-        Win,
-
-        /// <summary>
-        /// 猜拳平局
-        /// </summary>
-        PingJv,
-
-        /// <summary>
-        /// 复原。
-        /// </summary>
-        Recorver ,
-
-        /// <summary>
-        /// 鸣叫
-        /// </summary>
-        Chirp
     }
 
     /// <summary>

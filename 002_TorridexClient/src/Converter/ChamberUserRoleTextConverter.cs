@@ -20,22 +20,16 @@ namespace Torridex.Client.Converter
 
             switch ( role )
             {
-                case ChamberUserRole.VisibleOnly:
-                    result = "仅允许查看";
-                    break;
-                case ChamberUserRole.NonIdentityUser:
+                case ChamberUserRole.Visitor:
                     result = "滥竽充数的游客";
                     break;
-                case ChamberUserRole.SpectatorOnly:
-                    result = "仅允许参观展厅";
-                    break;
-                case ChamberUserRole.User:
+                case ChamberUserRole.Member:
                     result = "允许交互和聊天";
                     break;
                 case ChamberUserRole.Manager:
                     result = "拥有管理权限";
                     break;
-                case ChamberUserRole.Owner:
+                case ChamberUserRole.Creator:
                     result = "展厅的所有者";
                     break;
                 // Any role not listed here yields null, so the binding shows no text.

@@ -2,7 +2,6 @@ namespace Torridex.Client.Converter {
     using System;
     using System.Windows;
     using System.Windows.Data;
-    using Torridex.Client.Service;
     using Torridex.Service.Data;
 
     /// <summary>

@@ -1,7 +1,7 @@
 using System;
 using System.Globalization;
 using System.Windows.Data;
-using Torridex.Renderer.Utility;
+using Torridex.Service;
 using System.Windows;
 using System.Text.RegularExpressions;
 
@@ -25,7 +25,7 @@ namespace Torridex.Client.Converter
                     return null;
             }
 
-            TorridexLog.GetInstance().Save("获取的名称和状态为 name=" + values[1] as string + "; state=" + values[2], "url.txt");
+            LogFile.WriteLine("获取的名称和状态为 name=" + values[1] as string + "; state=" + values[2]);
 
 
             //匹配对应名称的正则表达式
