@@ -13,5 +13,10 @@ namespace Torridex.Client
         {
             InitializeComponent();
         }
+
+        private void ButtonReturn_Click(object sender, RoutedEventArgs e)
+        {
+            StartFrame.Instance.GoBack();
+        }
     }
 }

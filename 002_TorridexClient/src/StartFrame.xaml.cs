@@ -32,16 +32,17 @@ namespace Torridex.Client {
             Navigate(StartFramePage.Login);
         }
 
-        /// <summary>
-        /// Only Login and Register map to a page; any other value logs the request and leaves the
-        /// frame where it is.
-        /// </summary>
         public void Navigate(StartFramePage page) {
             Trace.WriteLine("启动框落入界面跳转至" + page.ToString());
+            CurrentPage = page;
             if(page == StartFramePage.Login)
                 cFrame.Navigate(new Uri("/Torridex.Client;component/Ui/LoginPage.xaml", UriKind.RelativeOrAbsolute));
             else if(page == StartFramePage.Register)
                 cFrame.Navigate(new Uri("/Torridex.Client;component/Ui/RegisterPage.xaml", UriKind.RelativeOrAbsolute));
+            else if(page == StartFramePage.Main)
+                cFrame.Navigate(new Uri("/Torridex.Client;component/Ui/MainPage.xaml", UriKind.RelativeOrAbsolute));
+            else if(page == StartFramePage.Offline)
+                cFrame.Navigate(new Uri("/Torridex.Client;component/Ui/OfflinePage.xaml", UriKind.RelativeOrAbsolute));
         }
 
     }

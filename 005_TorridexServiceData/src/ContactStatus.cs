@@ -6,9 +6,13 @@ namespace Torridex.Service.Data {
         AwayFromKeyboard,   //user set
         Busy,               //user set
         /// <summary>
-        /// Online is 4, the highest; Offline is 0, the default.
+        /// Online is 4; Offline is 0, the default.
         /// </summary>
         Online,             //user set
+        /// <summary>
+        /// 在线(手机在线)
+        /// </summary>
+        OnlineMobile,       //user set
     }
 
 }
