@@ -15,7 +15,8 @@ namespace Torridex.Client.Extensions
 	public sealed class HotKey : IDisposable
 	{
 		private const int WM_HOTKEY = 0x312; // This is the interop-code of the Windows-Message for WM_HOTKEY
-		private readonly int _id;        // The id of the HotKey
+		private static int _lastId;      // The last id handed to a HotKey
+		private readonly int _id = ++_lastId;        // The id of the HotKey
 		private bool _isKeyRegistered;     // indicates if the Key of this HotKey is currently registered
 		private readonly IntPtr _handle;       // The Handle of the Window for which the hotkey was registered
 		private bool _disposed;              // Indicates if the WpfHotKey is disposed
