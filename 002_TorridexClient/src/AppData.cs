@@ -23,16 +23,22 @@ namespace Torridex.Client
 		/// </summary>
 		static AppData()
 		{
-			LoginData = new LoginData();
+			LoginData = new SigninResult();
 			ChamberList = new System.Collections.ObjectModel.ObservableCollection<ChamberGroup>();
 			ChatMessageCache = new List<ChatMessageHolder>();
 			ContactGroupNames = new System.Collections.ObjectModel.ObservableCollection<string>();
 			ServiceSettings = new ServiceSettings();
 		}
 
-		static public LoginData LoginData;
+		/// <summary>
+		/// 登录结果
+		/// </summary>
+		static public SigninResult LoginData;
 
-		static public Personal Personal;
+		/// <summary>
+		/// 当前帐户
+		/// </summary>
+		static public Account Personal;
 
 		/// <summary>
 		/// 个人设置
@@ -57,7 +63,7 @@ namespace Torridex.Client
 		/// <summary>
 		/// 当前个人资料
 		/// </summary>
-		static public PersonalData PersonalData;
+		static public AccountView PersonalData;
 
 		/// <summary>
 		/// 资源路径字典 资源编号 -> 资源路径

@@ -19,6 +19,16 @@ namespace Torridex.Client
             set { _channelId = value; }
         }
 
+        public int Id { get; set; }
+
+        public int GroupId { get; set; }
+
+        public string Name { get; set; }
+
+        public string CellphoneNumbers { get; set; }
+
+        public string Comment { get; set; }
+
         private string _password = "";
         public string Password
         {

@@ -21,6 +21,55 @@ namespace Torridex.Client
         }
 
         #endregion
+        #region Methods
+
+        /// <summary>
+        /// Parses the parts of a message ("&lt;html/&gt;" text, a picture path followed by its extension,
+        /// a file name followed by "&lt;a_filename&gt;") to visual elements, in order.
+        /// </summary>
+        public ContentList Receive(List<string> data)
+        {
+            ContentList result = new ContentList();
+            _updatedPictures = new List<string>();
+
+            for (int i = 0; i < data.Count; i++)
+            {
+                string item = data[i];
+                string next = i + 1 < data.Count ? data[i + 1] : null;
+
+                if (item.StartsWith("<html/>"))
+                {
+                    result.Add(new TextBlock() { Text = item.Substring("<html/>".Length), TextWrapping = TextWrapping.Wrap });
+                }
+                else if (next == "<a_filename>")
+                {
+                    result.Add(new TextBlock() { Text = item, TextDecorations = TextDecorations.Underline });
+                    i++;
+                }
+                else if (next == ".png" || next == ".jpg" || next == ".x-ms-bmp")
+                {
+                    string path = item + next;
+                    if (System.IO.File.Exists(path))
+                    {
+                        _updatedPictures.Add(path);
+                        result.Add(new Image() { Source = new System.Windows.Media.Imaging.BitmapImage(new Uri(path)), MaxWidth = 200 });
+                    }
+                    else
+                    {
+                        result.Add(new TextBlock() { Text = System.IO.Path.GetFileName(path) });
+                    }
+                    i++;
+                }
+                else
+                {
+                    result.Add(new TextBlock() { Text = item, TextWrapping = TextWrapping.Wrap });
+                }
+            }
+
+            return result;
+        }
+
+        #endregion
     }
     public class ChamberAutoEqualityComparer : IEqualityComparer<ChamberAuto>
     {

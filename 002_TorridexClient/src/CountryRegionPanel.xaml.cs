@@ -9,6 +9,21 @@ namespace Torridex.Client {
     public partial class CountryRegionPanel : UserControl {
 		public CountryRegionPanel() {
 			this.InitializeComponent();
+
+			if (AppData.Location == null) {
+				LoadData();
+			}
+		}
+
+		/// <summary>
+		/// 频道状态（注册页由资源 ReceiveOnly 设置）。
+		/// </summary>
+		public static readonly System.Windows.DependencyProperty ChannelStatusProperty =
+			System.Windows.DependencyProperty.Register("ChannelStatus", typeof(string), typeof(CountryRegionPanel));
+
+		public string ChannelStatus {
+			get { return (string)GetValue(ChannelStatusProperty); }
+			set { SetValue(ChannelStatusProperty, value); }
 		}
 
 		private class ComboBoxItemData {
@@ -50,22 +65,21 @@ namespace Torridex.Client {
 		public static void GetText(string countryRegionCode, string stateCode, string cityCode,
 								   out string countryRegion, out string state, out string city) {
 
-			// The lookup always uses device[0], so that entry must exist and hold every country.
-			LocationCountryRegion dbpCountryRegion = (from c in LocationData.data.device[0].country
-											   where c.value == countryRegionCode
+			LocationCountryRegion dbpCountryRegion = (from c in AppData.Location.CountryRegion
+											   where c.Code == countryRegionCode
 											   select c).First();
 
-			countryRegion = dbpCountryRegion.name;
-			LocationCountryRegionState dbpCoutnryRegionState = (from d in dbpCountryRegion.state
-													 where d.value == stateCode
+			countryRegion = dbpCountryRegion.Name;
+			LocationCountryRegionState dbpCoutnryRegionState = (from d in dbpCountryRegion.State
+													 where d.Code == stateCode
 													 select d).First();
 
-			state = dbpCoutnryRegionState.name;
-			LocationCountryRegionStateCity dbpState = (from g in dbpCoutnryRegionState.city
-												where g.value == cityCode
+			state = dbpCoutnryRegionState.Name;
+			LocationCountryRegionStateCity dbpState = (from g in dbpCoutnryRegionState.City
+												where g.Code == cityCode
 												select g).First();
 
-			city = dbpState.name;
+			city = dbpState.Name;
 		}
 
 		private void EditState_SelectionChanged(object sender, SelectionChangedEventArgs e) {
@@ -92,23 +106,23 @@ namespace Torridex.Client {
 
 			// Clear before filling, so that repeated state changes do not pile up cities.
 			this.EditCity.Items.Clear();
-			LocationCountryRegion dbpCountryRegion = (from c in LocationData.data.device[0].country
-											   where c.value == countryRegionItem.Code
+			LocationCountryRegion dbpCountryRegion = (from c in AppData.Location.CountryRegion
+											   where c.Code == countryRegionItem.Code
 											   select c).First();
 
-			LocationCountryRegionState dbpCountryRegionState = (from d in dbpCountryRegion.state
-													 where d.value == stateItem.Code
+			LocationCountryRegionState dbpCountryRegionState = (from d in dbpCountryRegion.State
+													 where d.Code == stateItem.Code
 													 select d).First();
 
-			foreach (LocationCountryRegionStateCity item in dbpCountryRegionState.city) {
+			foreach (LocationCountryRegionStateCity item in dbpCountryRegionState.City) {
 				ComboBoxItem comboBoxItemCity = new ComboBoxItem();
 				ComboBoxItemData comboBoxItemDataCity = new ComboBoxItemData();
 
-				comboBoxItemDataCity.Name = item.name;
-				comboBoxItemDataCity.Code = item.value;
+				comboBoxItemDataCity.Name = item.Name;
+				comboBoxItemDataCity.Code = item.Code;
 
 				comboBoxItemCity.Tag = comboBoxItemDataCity;
-				comboBoxItemCity.Content = item.name;
+				comboBoxItemCity.Content = item.Name;
 
 				this.EditCity.Items.Add(comboBoxItemCity);
 				if (comboBoxItemCity.Content.Equals("广州市")) {
@@ -140,19 +154,19 @@ namespace Torridex.Client {
 			this.EditState.Items.Clear();
 			this.EditCity.Items.Clear();
 
-			LocationCountryRegion dbpCountryRegion = (from c in LocationData.data.device[0].country
-											   where c.value == countryRegionItem.Code
+			LocationCountryRegion dbpCountryRegion = (from c in AppData.Location.CountryRegion
+											   where c.Code == countryRegionItem.Code
 											   select c).First();
 
-			foreach (LocationCountryRegionState item in dbpCountryRegion.state) {
+			foreach (LocationCountryRegionState item in dbpCountryRegion.State) {
 				ComboBoxItem comboBoxItemState = new ComboBoxItem();
 				ComboBoxItemData comboBoxItemDataState = new ComboBoxItemData();
 
-				comboBoxItemDataState.Name = item.name;
-				comboBoxItemDataState.Code = item.value;
+				comboBoxItemDataState.Name = item.Name;
+				comboBoxItemDataState.Code = item.Code;
 
 				comboBoxItemState.Tag = comboBoxItemDataState;
-				comboBoxItemState.Content = item.name;
+				comboBoxItemState.Content = item.Name;
 
 				this.EditState.Items.Add(comboBoxItemState);
 
@@ -183,15 +197,15 @@ namespace Torridex.Client {
 
 			this.EditCountryRegion.Items.Clear();
 
-			foreach (LocationCountryRegion item in LocationData.data.device[0].country) {
+			foreach (LocationCountryRegion item in AppData.Location.CountryRegion) {
 				ComboBoxItem comboBoxItemCountryRegion = new ComboBoxItem();
 				ComboBoxItemData comboBoxItemDataCountryRegion = new ComboBoxItemData();
 
-				comboBoxItemDataCountryRegion.Name = item.name;
-				comboBoxItemDataCountryRegion.Code = item.value;
+				comboBoxItemDataCountryRegion.Name = item.Name;
+				comboBoxItemDataCountryRegion.Code = item.Code;
 
 				comboBoxItemCountryRegion.Tag = comboBoxItemDataCountryRegion;
-				comboBoxItemCountryRegion.Content = item.name;
+				comboBoxItemCountryRegion.Content = item.Name;
 
 				this.EditCountryRegion.Items.Add(comboBoxItemCountryRegion);
 
@@ -213,19 +227,19 @@ namespace Torridex.Client {
 
 				// GetCountryRegionCode reads back the item just selected, so this equals
 				// countryRegionCode.
-				LocationCountryRegion dbpCountryRegion = (from c in LocationData.data.device[0].country
-												   where c.value == this.GetCountryRegionCode()
+				LocationCountryRegion dbpCountryRegion = (from c in AppData.Location.CountryRegion
+												   where c.Code == this.GetCountryRegionCode()
 												   select c).First();
 
-				foreach (LocationCountryRegionState item in dbpCountryRegion.state) {
+				foreach (LocationCountryRegionState item in dbpCountryRegion.State) {
 					ComboBoxItem comboBoxItemState = new ComboBoxItem();
 					ComboBoxItemData comboBoxItemDataState = new ComboBoxItemData();
 
-					comboBoxItemDataState.Name = item.name;
-					comboBoxItemDataState.Code = item.value;
+					comboBoxItemDataState.Name = item.Name;
+					comboBoxItemDataState.Code = item.Code;
 
 					comboBoxItemState.Tag = comboBoxItemDataState;
-					comboBoxItemState.Content = item.name;
+					comboBoxItemState.Content = item.Name;
 
 					this.EditState.Items.Add(comboBoxItemState);
 
@@ -245,19 +259,19 @@ namespace Torridex.Client {
 
 					this.EditCity.Items.Clear();
 
-					LocationCountryRegionState dbpState = (from d in dbpCountryRegion.state
-												where d.value == this.GetStateCode()
+					LocationCountryRegionState dbpState = (from d in dbpCountryRegion.State
+												where d.Code == this.GetStateCode()
 												select d).First();
 
-					foreach (LocationCountryRegionStateCity item in dbpState.city) {
+					foreach (LocationCountryRegionStateCity item in dbpState.City) {
 						ComboBoxItem comboBoxItemCity = new ComboBoxItem();
 						ComboBoxItemData comboBoxItemDataCity = new ComboBoxItemData();
 
-						comboBoxItemDataCity.Name = item.name;
-						comboBoxItemDataCity.Code = item.value;
+						comboBoxItemDataCity.Name = item.Name;
+						comboBoxItemDataCity.Code = item.Code;
 
 						comboBoxItemCity.Tag = comboBoxItemDataCity;
-						comboBoxItemCity.Content = item.name;
+						comboBoxItemCity.Content = item.Name;
 
 						this.EditCity.Items.Add(comboBoxItemCity);
 						if (comboBoxItemCity.Content.Equals("广州市")) {
@@ -289,15 +303,15 @@ namespace Torridex.Client {
 
 			this.EditCountryRegion.Items.Clear();
 
-			foreach (LocationCountryRegion item in LocationData.data.device[0].country) {
+			foreach (LocationCountryRegion item in AppData.Location.CountryRegion) {
 				ComboBoxItem comboBoxItemCountryRegion = new ComboBoxItem();
 				ComboBoxItemData comboBoxItemDataCountryRegion = new ComboBoxItemData();
 
-				comboBoxItemDataCountryRegion.Name = item.name;
-				comboBoxItemDataCountryRegion.Code = item.value;
+				comboBoxItemDataCountryRegion.Name = item.Name;
+				comboBoxItemDataCountryRegion.Code = item.Code;
 
 				comboBoxItemCountryRegion.Tag = comboBoxItemDataCountryRegion;
-				comboBoxItemCountryRegion.Content = item.name;
+				comboBoxItemCountryRegion.Content = item.Name;
 
 				this.EditCountryRegion.Items.Add(comboBoxItemCountryRegion);
 
@@ -313,19 +327,19 @@ namespace Torridex.Client {
 
 				this.EditState.Items.Clear();
 
-				LocationCountryRegion dbpCountryRegion = (from c in LocationData.data.device[0].country
-												   where c.value == this.GetCountryRegionCode()
+				LocationCountryRegion dbpCountryRegion = (from c in AppData.Location.CountryRegion
+												   where c.Code == this.GetCountryRegionCode()
 												   select c).First();
 
-				foreach (LocationCountryRegionState item in dbpCountryRegion.state) {
+				foreach (LocationCountryRegionState item in dbpCountryRegion.State) {
 					ComboBoxItem comboBoxItemState = new ComboBoxItem();
 					ComboBoxItemData comboBoxItemDataState = new ComboBoxItemData();
 
-					comboBoxItemDataState.Name = item.name;
-					comboBoxItemDataState.Code = item.value;
+					comboBoxItemDataState.Name = item.Name;
+					comboBoxItemDataState.Code = item.Code;
 
 					comboBoxItemState.Tag = comboBoxItemDataState;
-					comboBoxItemState.Content = item.name;
+					comboBoxItemState.Content = item.Name;
 
 					this.EditState.Items.Add(comboBoxItemState);
 
@@ -341,19 +355,19 @@ namespace Torridex.Client {
 
 					this.EditCity.Items.Clear();
 
-					LocationCountryRegionState dbpState = (from d in dbpCountryRegion.state
-												where d.value == this.GetStateCode()
+					LocationCountryRegionState dbpState = (from d in dbpCountryRegion.State
+												where d.Code == this.GetStateCode()
 												select d).First();
 
-					foreach (LocationCountryRegionStateCity item in dbpState.city) {
+					foreach (LocationCountryRegionStateCity item in dbpState.City) {
 						ComboBoxItem comboBoxItemCity = new ComboBoxItem();
 						ComboBoxItemData comboBoxItemDataCity = new ComboBoxItemData();
 
-						comboBoxItemDataCity.Name = item.name;
-						comboBoxItemDataCity.Code = item.value;
+						comboBoxItemDataCity.Name = item.Name;
+						comboBoxItemDataCity.Code = item.Code;
 
 						comboBoxItemCity.Tag = comboBoxItemDataCity;
-						comboBoxItemCity.Content = item.name;
+						comboBoxItemCity.Content = item.Name;
 
 						this.EditCity.Items.Add(comboBoxItemCity);
 						if (comboBoxItemCity.Content.Equals("广州市")) {
@@ -370,7 +384,7 @@ namespace Torridex.Client {
 		/// 加载总数据
 		/// </summary>
 		private static void LoadData() {
-			WindowsHelper.LoadLocationData();
+			VResourceManager.LoadLocationData();
 		}
 		#endregion
 	}

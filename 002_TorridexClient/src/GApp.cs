@@ -26,6 +26,11 @@ namespace Torridex.Client
         public static bool CouldWrite;
 
         /// <summary>
+        /// 消息图片等临时文件的目录（VResourceManager.InitializeTempPath 设置）。
+        /// </summary>
+        public static string TempPath;
+
+        /// <summary>
         /// 配置文件目录：程序目录下的本地数据目录，不存在时创建。
         /// </summary>
         public static string ApplicationConfigPath

@@ -25,9 +25,28 @@ namespace Torridex.Client {
 		/// 初始化
 		/// </summary>
 		private void Initialize() {
+			// 历史帐户，预先填入上次登录的帐户
+			foreach (var account in Settings.Instance.Accounts) {
+				EditAccount.Items.Add(account.LoginName);
+			}
+			if (!String.IsNullOrEmpty(Settings.Instance.LastAccount)) {
+				EditAccount.Text = Settings.Instance.LastAccount;
+				AccountTextChanged(EditAccount, null);
+			}
 		}
 		
+		/// <summary>
+		/// 帐号改变时带出历史帐户记住的密码和状态
+		/// </summary>
 		private void AccountTextChanged(object sender, TextChangedEventArgs e) {
+			var HistoryAccount = Settings.Instance.Accounts.Find(a => a.LoginName == EditAccount.Text);
+			if (HistoryAccount != null) {
+				FormRememberPassword.IsChecked = HistoryAccount.IsRememberPassword;
+				EditStatus.Status = HistoryAccount.Status;
+				if (HistoryAccount.IsRememberPassword) {
+					SetSecurityPassword(HistoryAccount.Password);
+				}
+			}
 		}
 
 		/// <summary>
@@ -45,9 +64,12 @@ namespace Torridex.Client {
 		/// 安全输入的密码改变时
 		/// </summary>
 		private void EditPassword_PasswordChanged(object sender, RoutedEventArgs e) {
+			// 登录帐户保存的是密码的保存形式
+			LoginAccount.Instance.Password = SecurityPassword.Convert(EditPassword.Password);
 		}
 
 		private void ButtonRegister_Click(object sender, RoutedEventArgs e){
+			StartFrame.Instance.Navigate(StartFramePage.Register);
 		}
 		
 		private void ButtonLogin_Click(object sender, RoutedEventArgs e) {
@@ -58,7 +80,7 @@ namespace Torridex.Client {
 		/// 可能登录
 		/// </summary>
 		private void InternalSignin() {
-			var HistoryAccount = App.TorridexSettings.Accounts.Find(a => a.Account == EditAccount.Text);
+			var HistoryAccount = Settings.Instance.Accounts.Find(a => a.LoginName == EditAccount.Text);
 			if (HistoryAccount != null) {//登录账户存在
 				// The typed password is used only when the saved one converts to empty; otherwise
 				// LoginAccount.Instance.Password is not touched here.
@@ -68,11 +90,11 @@ namespace Torridex.Client {
 						LabelStatus.Text = "密码不能为空";
 						return;
 					}
-					HistoryAccount.Password = EditPassword.Password;
+					HistoryAccount.Password = SecurityPassword.Convert(EditPassword.Password);
 					LoginAccount.Instance.Password = HistoryAccount.Password;
 				}
 			}
-			LoginAccount.Instance.Account = EditAccount.Text;
+			LoginAccount.Instance.LoginName = EditAccount.Text;
 			LoginAccount.Instance.Status = EditStatus.Status;
 			// Statuses other than these four leave the icon unchanged.
 			switch(LoginAccount.Instance.Status) {
@@ -84,11 +106,11 @@ namespace Torridex.Client {
 					EditStatus.Icon = ContactStatusSelector.OnlineMobileImage;
 					break;
 				}
-				case ContactStatus.OnlineBusy: {
+				case ContactStatus.Busy: {
 					EditStatus.Icon = ContactStatusSelector.OnlineBusyImage;
 					break;
 				}
-				case ContactStatus.OnlineHide: {
+				case ContactStatus.Hide: {
 					EditStatus.Icon = ContactStatusSelector.OnlineHideImage;
 					break;
 				}
@@ -97,23 +119,28 @@ namespace Torridex.Client {
 			// account is saved below.
 			Application.Current.Dispatcher.Invoke((Action)(() => Connect()));
 
+			// 不记住密码时历史帐户不保存密码
+			var remember = FormRememberPassword.IsChecked == true;
 			if (HistoryAccount != null) {//登录账户存在
-				HistoryAccount.Password = LoginAccount.Instance.Password;
-				HistoryAccount.RememberPassword = true;
+				HistoryAccount.Password = remember ? LoginAccount.Instance.Password : null;
+				HistoryAccount.IsRememberPassword = remember;
+				HistoryAccount.Status = LoginAccount.Instance.Status;
 			}
 			else {
 				// A new account is stored with IsOutSide true and the current time.
 				var LocalAccount = new LoginAccount() { 
-					Account=LoginAccount.Instance.Account, 
-					Password=LoginAccount.Instance.Password,
+					LoginName=LoginAccount.Instance.LoginName, 
+					Password=remember ? LoginAccount.Instance.Password : null,
+					Status = LoginAccount.Instance.Status,
 					LastTime = DateTime.Now,
 					IsOutSide = true,
-					RememberPassword = true
+					IsRememberPassword = remember
 				};
-				App.TorridexSettings.Accounts.Add(LocalAccount);
+				Settings.Instance.Accounts.Add(LocalAccount);
 			}
+			Settings.Instance.LastAccount = LoginAccount.Instance.LoginName;
 
-			App.TorridexSettings.Save();
+			MainWindow.Instance.SaveConfiguration();
 		}
 		
 		private void Connect() {
@@ -138,10 +165,13 @@ namespace Torridex.Client {
 		/// 完成登录
 		/// </summary>
 		public void Completed() {
-			// 显示登录后的面板
-			MainWindow.Instance?.ShowSignin();
+			// 由网络线程调用时转到界面线程
+			Dispatcher.Invoke((Action)(() => {
+				// 显示登录后的面板
+				MainWindow.Instance?.ShowSignin();
 
-			EnableSubmit();
+				EnableSubmit();
+			}));
 		}
 
 		/// <summary>

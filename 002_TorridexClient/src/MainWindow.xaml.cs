@@ -12,7 +12,7 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
 using Torridex.Service.Data;
-using Hardcodet.Wpf.TaskbarNotification;
+using H.NotifyIcon;
 using Microsoft.Win32;
 using ContextMenu = System.Windows.Controls.ContextMenu;
 using MenuItem = System.Windows.Controls.MenuItem;
@@ -20,6 +20,7 @@ using System.Windows.Media.Imaging;
 using System.Diagnostics;
 using System.IO;
 using Torridex.Client.Extensions;
+using Torridex.Service;
 using System.Windows.Shell;
 using System.Windows.Input;
 using System.Windows.Ink;
@@ -55,7 +56,6 @@ namespace Torridex.Client
         private System.Drawing.Icon _chamberTaskbarIconSource;
         private NotifyIconPopupContent _notifyIconPopupContent;
 
-        private System.Windows.Controls.Image _logo;
         private System.Drawing.Icon _taskbarIconSource;
 
         public double ExpoPanelOffsetX
@@ -102,13 +102,17 @@ namespace Torridex.Client
             MainWindow.Instance = this;
 
             InitializePath();
+            LoadConfiguration();
             InitializeContent();
+            InitializeNet();
             InitializeTaskbarIcon();
             InitializeEvents();
             InitializeTimer();
             AdjustTaskbarIconMenu();
+            LoadData();
 
-            StartFrame.CurrentFrame.Navigate(_startFrame);
+            _startFrameHost.Content = _startFrame;
+            _startFrame.Navigate(StartFramePage.Login);
         }
 
         #endregion
@@ -130,16 +134,16 @@ namespace Torridex.Client
 
         void InitializeContent()
         {
-            NetworkMonitor.OnDisconnection -= this.ServerDisconnection;
+            Net.OnDisconnection -= this.ServerDisconnection;
 
-            _buttonTheme.Click += new RoutedEventHandler((sender, e) => ThemeContainer.Current.Open());
+            _buttonTheme.Click += new RoutedEventHandler((sender, e) => ThemeSelector.Show());
             _buttonHelp.Click += (sender, e) =>
             {
                 SingleHelp.Current.Show();
             };
 
             _startFrame = new StartFrame();
-            _settings = new Settings();
+            _settings = Settings.Instance;
 
             _notifyIconPopupContent = new NotifyIconPopupContent();
             NotifyIconPopup.Instance.Children.Add(_notifyIconPopupContent.GetPanel());
@@ -169,8 +173,9 @@ namespace Torridex.Client
             {
                 this._taskbarIconMenu.Items.RemoveAt(i);
             }
+            this._taskbarIconMenu.Items.Add(new MenuItem() { Header = "打开主窗口", Command = new OpenMainWindowCommand() });
 
-            if (NetworkMonitor.Current.IsConnected)
+            if (Net.Current != null && Net.Current.IsConnected)
             {
                 this._taskbarIconMenu.Items.Add(_notifyIconPopupContent.GetIconMenuItem());
             }
@@ -186,7 +191,7 @@ namespace Torridex.Client
             this.Dispatcher.BeginInvoke(new Action(delegate
             {
                 _taskbarIcon.ToolTipText = NotifyIconPopup.Instance.CurrentMember == null ?
-                GAppLib.CurrentCommission.Name + "-VIP专享" : NotifyIconPopup.Instance.CurrentMember.Name;
+                GApp.ApplicationName + "-VIP专享" : NotifyIconPopup.Instance.CurrentMember.NickName;
             }));
         }
 
@@ -197,20 +202,20 @@ namespace Torridex.Client
             _messageNotifyTimer.Tick += new EventHandler(FlashIcon);
         }
 
-        internal static void ShowMessage(ChamberView target)
+        internal static void ShowMessage(ChatMessageHolder target)
         {
             System.Diagnostics.Trace.WriteLine("收到了消息：");
             if (Instance.TaskbarIcon.CustomBalloon != null)
             {
-                System.Diagnostics.Trace.WriteLine("消息内容：" + ((Message)target.Tag).PlainContent);
-                System.Diagnostics.Trace.WriteLine("消息类型：" + ((Message)target.Tag).Type);
+                System.Diagnostics.Trace.WriteLine("消息内容：" + ((ChatMessage)target.Tag).PlainContent);
+                System.Diagnostics.Trace.WriteLine("消息类型：" + ((ChatMessage)target.Tag).Type);
 
-                if (Instance._messageNotifyTimer.IsEnabled && ((Message)target.Tag).Type == 1)
+                if (Instance._messageNotifyTimer.IsEnabled && ((ChatMessage)target.Tag).Type == 1)
                 {
                     return;
                 }
 
-                Message msg = (Message)target.Tag;
+                ChatMessage msg = (ChatMessage)target.Tag;
 
                 if (!msg.PlainContent.Contains("{") && !msg.PlainContent.Contains("["))
                 {
@@ -303,14 +308,14 @@ namespace Torridex.Client
                         }
                         if (!filter)
                         {
-                            if (ChatFrame.Current.ChatPanel.IsPinned && ChatFrame.Current.ChatPanel.IsVisible && ChatFrame.Current.CurrentMember.Id == ((Message)target.Tag).MemberID)
+                            if (ChatFrame.Current.ChatPanel.IsPinned && ChatFrame.Current.ChatPanel.IsVisible && ChatFrame.Current.CurrentMember.ID == ((ChatMessage)target.Tag).MemberID)
                             {
                                 ChatFrame.Current.ChatPanel.ShowBalloon(result);
                                 ChatFrame.Current.ChatPanel.DisplayMessageAsReaded(target);
                             }
                             else
                             {
-                                ((NotifyIconPopup)Instance.TaskbarIcon.CustomBalloon).ShowBalloon.Invoke(result);
+                                NotifyIconPopup.Instance.ShowBalloon.Invoke(result);
                                 NotificationPanel.Instance.AddOrGetItem(target).ShowMessage(result);
                             }
 
@@ -319,12 +324,6 @@ namespace Torridex.Client
                     }));
                 }
 
-                if (target.IsShown)
-                {
-                    NetworkMonitor.Send(target.GetReadRequest(), (r, s, fault) =>
-                    {
-                    });
-                }
             }
         }
 
@@ -360,12 +359,12 @@ namespace Torridex.Client
         /// </summary>
         public void SetMessageNotifyInBusy()
         {
-            if (ConnectionUpliftment.Current != null)
+            if (Net.Current == null)
             {
                 return;
             }
 
-            if (NetworkMonitor.Current.IsConnected == false)
+            if (Net.Current == null || Net.Current.IsConnected == false)
             {
                 this.Dispatcher.Invoke(new Action(this.SetOfflineTaskbarIconSource));
             }
@@ -395,6 +394,11 @@ namespace Torridex.Client
 
             _taskbarIconMenu = new ContextMenu();
             _taskbarIcon = new TaskbarIcon();
+            _taskbarIcon.IconSource = _taskbarIconSource.ToImageSource();
+            _taskbarIcon.ContextMenu = _taskbarIconMenu;
+            _taskbarIcon.TrayPopup = NotifyIconPopup.Instance;
+            _taskbarIcon.ForceCreate();
+            SystemEvents_TimeChanged(null, null);
 
 
             _taskbarIcon.TrayLeftMouseUp += new RoutedEventHandler((sender, e) =>
@@ -418,7 +422,7 @@ namespace Torridex.Client
 
         void InitializeNet()
         {
-            NetworkMonitor.OnDisconnection += this.ServerDisconnection;
+            Net.OnDisconnection += this.ServerDisconnection;
         }
 
         /// <summary>
@@ -440,7 +444,10 @@ namespace Torridex.Client
                     {
                         Settings s = format.Deserialize(fs) as Settings;
                         Settings.Instance.ApplicationPath = s.ApplicationPath;
-                        Settings.Instance.AutoLogon = s.AutoLogon;
+                        Settings.Instance.AutoSignin = s.AutoSignin;
+                        Settings.Instance.LastAccount = s.LastAccount;
+                        Settings.Instance.DebugMode = s.DebugMode;
+                        Settings.Instance.Accounts = s.Accounts;
                         _settings = Settings.Instance;
                     }
                 }
@@ -502,9 +509,9 @@ namespace Torridex.Client
                 }
                 catch (Exception exp)
                 {
-                    MessageBox.Show(LanguageResourceManager.Current.Find("StringExceptionApplicationLocation"));
+                    MessageBox.Show(StringResources.Instance.Find("StringExceptionApplicationLocation"));
 
-                    Utility.WriteExceptionLog(exp.Message);
+                    LogFile.WriteLine(exp.Message);
                     Application.Current.Shutdown();
                 }
             }
@@ -518,9 +525,9 @@ namespace Torridex.Client
                 }
                 catch (Exception exp)
                 {
-                    MessageBox.Show(LanguageResourceManager.Current.Find("StringExceptionApplicationLocation"));
+                    MessageBox.Show(StringResources.Instance.Find("StringExceptionApplicationLocation"));
 
-                    Utility.WriteExceptionLog(exp.Message);
+                    LogFile.WriteLine(exp.Message);
                     Application.Current.Shutdown();
                 }
             }
@@ -529,6 +536,8 @@ namespace Torridex.Client
         protected override void OnClosing(CancelEventArgs e)
         {
             this.Hide();
+            SaveConfiguration();
+            _taskbarIcon.Dispose();
 
             base.OnClosing(e);
         }
@@ -558,14 +567,20 @@ namespace Torridex.Client
         }
         public void ServerDisconnection()
         {
-            this.ShowNotification(Strings.ServerDisconnection, null, null);
+            this.ShowNotification(StringResources.Instance.ServerDisconnection, null, null);
 
-            this.SetOfflineTaskbarIconSource();
+            this.Dispatcher.Invoke(new Action(delegate
+            {
+                this.SetOfflineTaskbarIconSource();
+                this.AdjustTaskbarIconMenu();
+                _startFrame.Navigate(StartFramePage.Offline);
+            }));
         }
 
         private void __ButtonClose_Click(object sender, RoutedEventArgs e)
         {
             _taskbarIcon.Visibility = Visibility.Visible;
+            this.Close();
         }
 
         /// <summary>
@@ -664,6 +679,58 @@ namespace Torridex.Client
             (ChatFrame.Current.Content.Children[0] as System.Windows.Controls.ListView).SelectedIndex =
                 (MainFrame.Current.Content.Children[0] as System.Windows.Controls.ListView).SelectedIndex = 4;
         }
+
+        /// <summary>
+        /// 显示登录、注册的状态
+        /// </summary>
+        public void ShowStatus(string status)
+        {
+            _status.Text = status;
+        }
+
+        /// <summary>
+        /// 登录完成：读入帐户的个人设置，进入登录后的主页面（LoginCompletedHandler）
+        /// </summary>
+        public void ShowSignin()
+        {
+            AppData.PersonalSettings = PersonalSettings.Load(PersonalSettings.GetPath(LoginAccount.Instance.LoginName));
+            ShowStatus(null);
+            LoginCompletedHandler();
+        }
+
+        /// <summary>
+        /// 回到登录页面（被踢下线或注销）
+        /// </summary>
+        public void Cancel()
+        {
+            if (AppData.PersonalSettings != null)
+            {
+                AppData.PersonalSettings.Save(PersonalSettings.GetPath(LoginAccount.Instance.LoginName));
+            }
+            NotifyIconPopup.Instance.CurrentMember = null;
+            SetDefaultTaskbarIconSource();
+            AdjustTaskbarIconMenu();
+            SystemEvents_TimeChanged(null, null);
+            _startFrame.Navigate(StartFramePage.Login);
+        }
+
+        /// <summary>
+        /// 注册成功（新帐号已记为上次登录的帐号）：自动登录，回到登录页面
+        /// </summary>
+        internal void setAutoLogin(AccountView personalData)
+        {
+            Settings.Instance.AutoSignin = true;
+            SaveConfiguration();
+            Dispatcher.Invoke(new Action(() => _startFrame.Navigate(StartFramePage.Login)));
+        }
+
+        /// <summary>
+        /// 关闭标题栏的标志
+        /// </summary>
+        internal void CloseLogoBoard()
+        {
+            _logo.Visibility = Visibility.Collapsed;
+        }
         #endregion
 
         private class OpenMainWindowCommand : ICommand
@@ -677,6 +744,9 @@ namespace Torridex.Client
 
             public void Execute(object parameter)
             {
+                MainWindow.Instance.Visibility = Visibility.Visible;
+                MainWindow.Instance.WindowState = WindowState.Normal;
+                MainWindow.Instance.Activate();
             }
         }
 

@@ -15,6 +15,42 @@ namespace Torridex.Client
         /// </summary>
         public NotifyIconPopupContent() {
             InitializeComponent();
+            SetStatusPanel();
+        }
+
+        /// <summary>
+        /// 放进托盘弹出面板的内容。
+        /// </summary>
+        public UIElement GetPanel() {
+            return this;
+        }
+
+        /// <summary>
+        /// 按登录状态显示状态、声音和注销；登录后取帐户的状态和声音设置。
+        /// </summary>
+        public void SetStatusPanel() {
+            var signedIn = NotifyIconPopup.Instance.CurrentMember != null;
+            StatusPanel.Visibility = signedIn ? Visibility.Visible : Visibility.Collapsed;
+            SettingsPanel.Visibility = signedIn ? Visibility.Visible : Visibility.Collapsed;
+            ButtonClose.Visibility = signedIn ? Visibility.Visible : Visibility.Collapsed;
+            if (signedIn) {
+                EditStatus.Status = LoginAccount.Instance.Status;
+                CheckCloseSound.IsChecked = AppData.PersonalSettings != null && AppData.PersonalSettings.CloseSound;
+            }
+        }
+
+        /// <summary>
+        /// 托盘菜单里的在线状态（连接时才有）。
+        /// </summary>
+        public MenuItem GetIconMenuItem() {
+            var menu = new MenuItem() { Header = "在线状态" };
+            for (int i = 0; i < EditStatus.Items.Count; i++) {
+                var index = i;
+                var item = new MenuItem() { Header = EditStatus.Items[i], IsChecked = EditStatus.SelectedIndex == i };
+                item.Click += (sender, e) => EditStatus.SelectedIndex = index;
+                menu.Items.Add(item);
+            }
+            return menu;
         }
 
         #endregion
@@ -36,11 +72,7 @@ namespace Torridex.Client
         }
 
         private void Close() {
-            // Only closes when this control sits directly in a Popup; otherwise it does nothing.
-            var popup = Parent as Popup;
-            if (popup != null) {
-                popup.IsOpen = false;
-            }
+            NotifyIconPopup.Instance.HideAtClose();
         }
 
         private void ButtonOpen_Click(object sender, RoutedEventArgs e) {
@@ -51,23 +83,30 @@ namespace Torridex.Client
 
         private void ButtonClose_Click(object sender, RoutedEventArgs e) {
             // 登录窗口
-            Client.Instance.ShowLoginWindow();
+            if (Net.Current != null) {
+                Net.Current.Signout();
+            }
+            MainWindow.Instance.Cancel();
             
             Close();
         }
 
         private void CheckBox_Click(object sender, RoutedEventArgs e) {
             var checkbox = (CheckBox)sender;
-            checkbox.IsChecked = checkbox.IsChecked == false;
+            if (AppData.PersonalSettings != null) {
+                AppData.PersonalSettings.CloseSound = checkbox.IsChecked == true;
+                AppData.PersonalSettings.Save(PersonalSettings.GetPath(LoginAccount.Instance.LoginName));
+            }
         }
 
         private void EditStatus_SelectionChanged(object sender, SelectionChangedEventArgs e) {
             // Status changes before login are ignored, since there is no account to save them to.
-            if (Client.Instance.Account == null) {
+            if (NotifyIconPopup.Instance.CurrentMember == null) {
                 return;
             }
+            LoginAccount.Instance.Status = EditStatus.Status;
             UIBehavior.UpdateAccountStatus();
-            Client.Instance.SaveCurrentAccount();
+            UIBehavior.SaveCurrentAccount();
         }
 
         #endregion

@@ -8,6 +8,7 @@ using System.Net;
 using Torridex.Service.Data;
 using System.Data.SqlServerCe;
 using Torridex.Zdh;
+using Torridex.Service;
 
 namespace Torridex.Client {
     /// <summary>
@@ -38,7 +39,7 @@ namespace Torridex.Client {
         }
 
         private void Initialize() {
-            XmlData.Configuration conf = AppConfiguration.Settings;
+            Settings conf = Settings.Instance;
 
             // Without loaded settings the page skips watermark, channel status and focus setup.
             if(conf == null)
@@ -46,6 +47,7 @@ namespace Torridex.Client {
 
             EditEmail.SetResourceReference(TextBoxWatermarkManager.WatermarkProperty, "RegisterEmailWatermark");
             EditCountryRegion.SetResourceReference(CountryRegionPanel.ChannelStatusProperty, "ReceiveOnly");
+            EditCountryRegion.GetCountryRegionData();
 
             EditEmail.Focus();
         }
@@ -80,17 +82,20 @@ namespace Torridex.Client {
             // Reads both country and region keys; the panel must have a selection for each.
             _data = new RegigsterData();
             _data.Email = EditEmail.Text;
-            _data.Nickname = EditName.Text;
+            _data.Name = EditName.Text;
             _data.Password = EditPassword.Password;
-            _data.CountryCode = EditCountryRegion.Country.Key;
-            _data.RegionCode = EditCountryRegion.Region.Key;
+            _data.ConfirmPassword = EditConfirmPassword.Password;
+            _data.CountryRegion = EditCountryRegion.GetCountryRegionCode();
+            _data.State = EditCountryRegion.GetStateCode();
+            _data.City = EditCountryRegion.GetCityCode();
 
-            // The registration endpoint is fixed to the loopback address on port 57200.
-            var endPoint = new IPEndPoint(IPAddress.Parse("127.0.0.1"), 57200);
-
-            var status = new RegisterStatus(_data, endPoint);
-            RemoteRegister.Instance.Login(status);
-            Status.RunProgress(StatusType.Progressing, Strings.Info_Login_Attempt);
+            // 注册请求经 Net 发往设置中的服务器（AppData.ServiceSettings）
+            var net = Net.Current ?? new Net();
+            if (!net.IsConnected)
+                net.Connect();
+            if (net.IsConnected)
+                net.Signup(_data);
+            ShowStatus(StringResources.Instance.Info_Login_Attempt);
 
             // The button stays disabled until Completed reports failure; Submit checks this to
             // prevent duplicate requests.
@@ -108,12 +113,12 @@ namespace Torridex.Client {
         /// </summary>
         public void Completed(bool result) {
             if (result) {
-                SQLiteExec.UpdateLastUser(Program.PersonalData);
-                MainWindow.Instance.setAutoLogin(Program.PersonalData);
+                Settings.Instance.LastAccount = AppData.PersonalData.ID.ToString();
+                MainWindow.Instance.setAutoLogin(AppData.PersonalData);
                 
             } else {
                 Dispatcher.BeginInvoke(new Action(delegate {
-                    Status.RunProgress(StatusType.Failure, Strings.Info_Login_Failure);
+                    ShowStatus(StringResources.Instance.Info_Login_Failure);
                     EnableSubmit();
                 }), System.Windows.Threading.DispatcherPriority.Normal);
 
@@ -142,6 +147,7 @@ namespace Torridex.Client {
         /// 显示状态。
         /// </summary>
         internal void ShowStatus(string message) {
+            MainWindow.Instance.ShowStatus(message);
         }
 
         #endregion

@@ -6,6 +6,29 @@ namespace Torridex.Client
     /// </summary>
     public class Settings
     {
+        /// <summary>
+        /// 程序设置，启动时由 MainWindow.LoadConfiguration 从配置文件读入。
+        /// </summary>
+        public static Settings Instance = new Settings();
+
+        private string _applicationPath = null;
+        private System.Collections.Generic.List<LoginAccount> _accounts = new System.Collections.Generic.List<LoginAccount>();
+
+        public string ApplicationPath
+        {
+            get { return _applicationPath; }
+            set { _applicationPath = value; }
+        }
+
+        /// <summary>
+        /// 登录帐户历史（记住的密码为 SecurityPassword 的保存形式）。
+        /// </summary>
+        public System.Collections.Generic.List<LoginAccount> Accounts
+        {
+            get { return _accounts; }
+            set { _accounts = value; }
+        }
+
         private string _lastAccount = null;
         private bool _autoSignin = true;
         private int _debugMode = 0;

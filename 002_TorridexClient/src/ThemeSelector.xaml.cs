@@ -162,12 +162,12 @@ namespace Torridex.Client
 
         private static void Close()
         {
-            ApplicationText.Current.CloseWindowContent(ThemeSelector.Instance);
+            ((ThemeWindow)Window.GetWindow(ThemeSelector.Instance)).CloseWindow(ThemeSelector.Instance);
         }
 
         public static void Show()
         {
-            ApplicationText.Current.ShownWindowContent(ThemeSelector.Instance);
+            new ThemeWindow() { Title = "主题" }.ShowWindow(ThemeSelector.Instance ?? new ThemeSelector());
         }
 
         public void LoadContent()

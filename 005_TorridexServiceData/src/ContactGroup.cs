@@ -20,6 +20,13 @@ namespace Torridex.Service.Data {
             set { _name = value; OnPropertyChanged("Name"); }
         }
 
+        private int _id;
+
+        public int Id {
+            get { return _id; }
+            set { _id = value; OnPropertyChanged("Id"); }
+        }
+
         public int TotalNumber {
             get { return _totalNumber; }
             set { _totalNumber = value; OnPropertyChanged("TotalNumber"); }

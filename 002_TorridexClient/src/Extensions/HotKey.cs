@@ -15,6 +15,7 @@ namespace Torridex.Client.Extensions
 	public sealed class HotKey : IDisposable
 	{
 		private const int WM_HOTKEY = 0x312; // This is the interop-code of the Windows-Message for WM_HOTKEY
+		private static int _lastId;          // The last id given to a HotKey
 		private readonly int _id;        // The id of the HotKey
 		private bool _isKeyRegistered;     // indicates if the Key of this HotKey is currently registered
 		private readonly IntPtr _handle;       // The Handle of the Window for which the hotkey was registered
@@ -62,6 +63,8 @@ namespace Torridex.Client.Extensions
 		{
 			Key = key;
 			KeyModifier = modifierKeys;
+			_id = ++_lastId;
+			_handle = new WindowInteropHelper(window).Handle;
 
 			// The static ThreadPreprocessMessage event holds a delegate to this instance, keeping
 			// it alive until Dispose removes the handler.
@@ -75,6 +78,8 @@ namespace Torridex.Client.Extensions
 		{
 			Key = key;
 			KeyModifier = modifierKeys;
+			_id = ++_lastId;
+			_handle = window.Handle;
 
 			ComponentDispatcher.ThreadPreprocessMessage += ThreadPreprocessMessageMethod;
 		}
@@ -86,6 +91,7 @@ namespace Torridex.Client.Extensions
 		{
 			Key = key;
 			KeyModifier = modifierKeys;
+			_id = ++_lastId;
 
 			_handle = windowHandle;
 			ComponentDispatcher.ThreadPreprocessMessage += ThreadPreprocessMessageMethod;

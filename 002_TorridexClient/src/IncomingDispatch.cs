@@ -1,0 +1,70 @@
+using System;
+using System.Windows;
+using Torridex.Service;
+
+namespace Torridex.Client
+{
+    /// <summary>
+    /// 把服务器的回复（Net.SuccessOperation、Net.SystemMessageRaised）交给界面：登录、注册、连接失败、系统消息。
+    /// </summary>
+    public class IncomingDispatch
+    {
+        public static readonly IncomingDispatch Current = new IncomingDispatch();
+
+        public void Initialize()
+        {
+            Net.SuccessOperation -= OnSuccessOperation;
+            Net.SuccessOperation += OnSuccessOperation;
+            Net.SystemMessageRaised -= OnSystemMessage;
+            Net.SystemMessageRaised += OnSystemMessage;
+        }
+
+        private void OnSuccessOperation(SuccessOperationType type, object[] args)
+        {
+            Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+            {
+                switch (type)
+                {
+                    case SuccessOperationType.Signin:
+                        AppData.LoginData = args.Length > 0 ? args[0] as SigninResult : null;
+                        LoginPage.Instance.Completed();
+                        break;
+                    case SuccessOperationType.SigninFailed:
+                        if ((Torridex.Service.Data.SigninResult)(byte)args[0] == Torridex.Service.Data.SigninResult.Kicked)
+                        {
+                            LoginPage.Instance.Kicked();
+                        }
+                        LoginPage.Instance.ShowStatus(StringResources.Instance.Find("SigninResult_" + (Torridex.Service.Data.SigninResult)(byte)args[0]));
+                        LoginPage.Instance.EnableSubmit();
+                        break;
+                    case SuccessOperationType.ConnectFail:
+                        if (StartFrame.Instance.CurrentPage == StartFramePage.Register)
+                        {
+                            RegisterPage.Instance.Completed(false);
+                        }
+                        else
+                        {
+                            if (LoginPage.Instance != null)
+                            {
+                                LoginPage.Instance.EnableSubmit();
+                            }
+                            StartFrame.Instance.Navigate(StartFramePage.Offline);
+                        }
+                        break;
+                    case SuccessOperationType.Signup:
+                        AppData.PersonalData = new Torridex.Service.Data.AccountView() { ID = (int)args[0] };
+                        RegisterPage.Instance.Completed(true);
+                        break;
+                }
+            }));
+        }
+
+        private void OnSystemMessage(uint code, string text)
+        {
+            if (text != null)
+            {
+                Application.Current.Dispatcher.BeginInvoke(new Action(() => MainWindow.Instance.ShowStatus(text)));
+            }
+        }
+    }
+}

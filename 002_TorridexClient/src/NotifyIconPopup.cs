@@ -1,0 +1,74 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Media;
+
+namespace Torridex.Client
+{
+    /// <summary>
+    /// 托盘图标的弹出面板（单击托盘图标时打开），放着 NotifyIconPopupContent；
+    /// 也负责新消息的托盘气球。
+    /// </summary>
+    public class NotifyIconPopup : UserControl
+    {
+        private static NotifyIconPopup _instance;
+
+        private readonly StackPanel _panel = new StackPanel();
+
+        public NotifyIconPopup()
+        {
+            Content = _panel;
+            ShowBalloon = ShowMessageBalloon;
+        }
+
+        public static NotifyIconPopup Instance
+        {
+            get { return _instance ?? (_instance = new NotifyIconPopup()); }
+        }
+
+        public UIElementCollection Children
+        {
+            get { return _panel.Children; }
+        }
+
+        /// <summary>
+        /// 登录的帐户；未登录时为 null。
+        /// </summary>
+        public LoginAccount CurrentMember { get; set; }
+
+        /// <summary>
+        /// 显示新消息内容的托盘气球。
+        /// </summary>
+        public Action<ContentList> ShowBalloon;
+
+        public void ResetMember()
+        {
+            CurrentMember = LoginAccount.Instance;
+        }
+
+        /// <summary>
+        /// 按登录的帐户刷新面板（状态）。
+        /// </summary>
+        public void Refresh()
+        {
+            MainWindow.Instance.SetNotifyIconPopupContentStatusPanel();
+        }
+
+        public void HideAtClose()
+        {
+            MainWindow.Instance.TaskbarIcon.CloseTrayPopup();
+        }
+
+        private void ShowMessageBalloon(ContentList content)
+        {
+            StackPanel panel = new StackPanel();
+            foreach (UIElement element in content)
+            {
+                panel.Children.Add(element);
+            }
+            Border balloon = new Border() { Background = Brushes.White, BorderBrush = Brushes.Gray, BorderThickness = new Thickness(1), Padding = new Thickness(6), Child = panel };
+            MainWindow.Instance.TaskbarIcon.ShowCustomBalloon(balloon, PopupAnimation.Fade, 5000);
+        }
+    }
+}
