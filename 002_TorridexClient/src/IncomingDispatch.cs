@@ -17,6 +17,8 @@ namespace Torridex.Client
             Net.SuccessOperation += OnSuccessOperation;
             Net.SystemMessageRaised -= OnSystemMessage;
             Net.SystemMessageRaised += OnSystemMessage;
+            GlobalDataSingleton.GetInstance().OtherData.MessageArrived -= OnTipMessage;
+            GlobalDataSingleton.GetInstance().OtherData.MessageArrived += OnTipMessage;
         }
 
         private void OnSuccessOperation(SuccessOperationType type, object[] args)
@@ -61,10 +63,17 @@ namespace Torridex.Client
 
         private void OnSystemMessage(uint code, string text)
         {
+            // 提示号的文字在字符串资源 SystemMessage_<号> 中
+            text = text ?? StringResources.Instance.Find("SystemMessage_" + code);
             if (text != null)
             {
                 Application.Current.Dispatcher.BeginInvoke(new Action(() => MainWindow.Instance.ShowStatus(text)));
             }
+        }
+
+        private void OnTipMessage(Torridex.Service.Data.TipMessageView tip)
+        {
+            OnSystemMessage(tip.Summary, null);
         }
     }
 }

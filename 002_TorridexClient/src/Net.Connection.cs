@@ -72,14 +72,9 @@ namespace Torridex.Client
             socketState = SocketState.Connected;
         }
 
-        /// <summary>
-        /// 服务器地址与端口（客户端设置 AppData.ServiceSettings，默认 127.0.0.1）。
-        /// </summary>
-        public ServiceSettings ServiceSettings { get; set; } = new ServiceSettings();
-
         Socket OpenSocket()
         {
-            var settings = ServiceSettings;
+            var settings = AppData.ServiceSettings;
             var socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
             socket.Connect(IPAddress.Parse(settings.Address), settings.Port);
             return socket;
