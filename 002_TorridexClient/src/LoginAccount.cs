@@ -99,8 +99,9 @@ namespace Torridex.Client
         private RsaKeyPair _rsaKeyPair;
 
         /// <summary>
-        /// 本账户的 RSA 密钥对（密钥交换用），第一次用到时生成。
+        /// 本账户的 RSA 密钥对（密钥交换用），第一次用到时生成；不随账户历史保存。
         /// </summary>
+        [System.Xml.Serialization.XmlIgnore]
         public RsaKeyPair RsaKeyPair {
             get { return _rsaKeyPair ?? (_rsaKeyPair = RsaKeyPair.Create()); }
             set { _rsaKeyPair = value; }
