@@ -22,6 +22,11 @@ namespace Torridex.Client
 
         private void Application_Startup(object sender, StartupEventArgs e)
         {
+            LoadStringResources();
+
+            var window = new MainWindow();
+            MainWindow = window;
+            window.Show();
         }
 
         private void LoadStringResources()
@@ -39,11 +44,6 @@ namespace Torridex.Client
                 // The app cannot run without its strings, so a load failure ends the application.
                 Application.Current.Shutdown();
             }
-        }
-
-        [STAThread]
-        public static void Main()
-        {
         }
     }
 }
