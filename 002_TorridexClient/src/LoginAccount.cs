@@ -101,6 +101,7 @@ namespace Torridex.Client
         /// <summary>
         /// 本账户的 RSA 密钥对（密钥交换用），第一次用到时生成。
         /// </summary>
+        [System.Xml.Serialization.XmlIgnore]
         public RsaKeyPair RsaKeyPair {
             get { return _rsaKeyPair ?? (_rsaKeyPair = RsaKeyPair.Create()); }
             set { _rsaKeyPair = value; }

@@ -42,7 +42,9 @@ namespace Torridex.Client {
 			var HistoryAccount = Settings.Instance.Accounts.Find(a => a.LoginName == EditAccount.Text);
 			if (HistoryAccount != null) {
 				FormRememberPassword.IsChecked = HistoryAccount.IsRememberPassword;
-				EditStatus.Status = HistoryAccount.Status;
+				if (HistoryAccount.Status != ContactStatus.Offline) {
+					EditStatus.Status = HistoryAccount.Status;
+				}
 				if (HistoryAccount.IsRememberPassword) {
 					SetSecurityPassword(HistoryAccount.Password);
 				}

@@ -696,6 +696,7 @@ namespace Torridex.Client
             AppData.PersonalSettings = PersonalSettings.Load(PersonalSettings.GetPath(LoginAccount.Instance.LoginName));
             ShowStatus(null);
             LoginCompletedHandler();
+            SystemEvents_TimeChanged(null, null);
         }
 
         /// <summary>

@@ -227,6 +227,7 @@ namespace Torridex.Client
 
             // Show checks this flag to reapply the saved placement when the window is shown again.
             _isLoaded = true;
+            CustomWindow_LocationChanged(this, null);
         }
         /// <summary>
         /// Handles the clicking of the minimise button in the resource dictionary.
