@@ -15,6 +15,11 @@ namespace Torridex.Client {
 		/// </summary>
 		public static LoginPage Instance;
 
+		/// <summary>
+		/// 自动登录只在程序启动后的第一个登录页做一次（被踢下线回到登录页时不再自动登录）
+		/// </summary>
+		private static bool _autoSignedIn;
+
 		public LoginPage() {
 			InitializeComponent();
 			Instance = this;
@@ -32,6 +37,11 @@ namespace Torridex.Client {
 			if (!String.IsNullOrEmpty(Settings.Instance.LastAccount)) {
 				EditAccount.Text = Settings.Instance.LastAccount;
 				AccountTextChanged(EditAccount, null);
+			}
+			// 自动登录：上次的帐户记住了密码
+			if (Settings.Instance.AutoSignin && !_autoSignedIn && !String.IsNullOrEmpty(EditPassword.Password)) {
+				_autoSignedIn = true;
+				Dispatcher.BeginInvoke((Action)Submit, System.Windows.Threading.DispatcherPriority.Loaded);
 			}
 		}
 		

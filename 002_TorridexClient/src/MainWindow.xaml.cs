@@ -537,6 +537,10 @@ namespace Torridex.Client
         {
             this.Hide();
             SaveConfiguration();
+            if (AppData.PersonalSettings != null)
+            {
+                AppData.PersonalSettings.Save(PersonalSettings.GetPath(LoginAccount.Instance.LoginName));
+            }
             _taskbarIcon.Dispose();
 
             base.OnClosing(e);
@@ -716,10 +720,18 @@ namespace Torridex.Client
         }
 
         /// <summary>
-        /// 注册成功（新帐号已记为上次登录的帐号）：自动登录，回到登录页面
+        /// 注册成功（新帐号已记为上次登录的帐号）：新帐号记住密码加入帐户历史，回到登录页面自动登录
         /// </summary>
         internal void setAutoLogin(AccountView personalData)
         {
+            Settings.Instance.Accounts.Add(new LoginAccount()
+            {
+                LoginName = personalData.ID.ToString(),
+                Password = SecurityPassword.Convert(personalData.Password),
+                IsRememberPassword = true,
+                Status = ContactStatus.Online,
+                LastTime = DateTime.Now
+            });
             Settings.Instance.AutoSignin = true;
             SaveConfiguration();
             Dispatcher.Invoke(new Action(() => _startFrame.Navigate(StartFramePage.Login)));

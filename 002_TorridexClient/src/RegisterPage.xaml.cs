@@ -113,6 +113,8 @@ namespace Torridex.Client {
         /// </summary>
         public void Completed(bool result) {
             if (result) {
+                AppData.PersonalData.Name = _data.Name;
+                AppData.PersonalData.Password = _data.Password;
                 Settings.Instance.LastAccount = AppData.PersonalData.ID.ToString();
                 MainWindow.Instance.setAutoLogin(AppData.PersonalData);
                 
