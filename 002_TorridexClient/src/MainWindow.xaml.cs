@@ -205,7 +205,7 @@ namespace Torridex.Client
         internal static void ShowMessage(ChatMessageHolder target)
         {
             System.Diagnostics.Trace.WriteLine("收到了消息：");
-            if (Instance.TaskbarIcon.CustomBalloon != null)
+            if (NotifyIconPopup.Instance.ShowBalloon != null)
             {
                 System.Diagnostics.Trace.WriteLine("消息内容：" + ((ChatMessage)target.Tag).PlainContent);
                 System.Diagnostics.Trace.WriteLine("消息类型：" + ((ChatMessage)target.Tag).Type);
@@ -711,6 +711,7 @@ namespace Torridex.Client
             if (AppData.PersonalSettings != null)
             {
                 AppData.PersonalSettings.Save(PersonalSettings.GetPath(LoginAccount.Instance.LoginName));
+                AppData.PersonalSettings = null;
             }
             NotifyIconPopup.Instance.CurrentMember = null;
             SetDefaultTaskbarIconSource();
