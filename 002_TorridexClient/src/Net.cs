@@ -2287,7 +2287,7 @@ namespace Torridex.Client
         {
             Progress = NetProgress.Logon;
             m.Writer.WriteUTF8(Manager.m.LoginAccount.LoginName);
-            m.Writer.WriteUTF8(RealExperienceSecurityService.EncryptionDesCbc(RealExperienceSecurityService.CacheKeyDes, 0, Manager.m.LoginAccount.Password ?? ""));
+            m.Writer.WriteUTF8(RealExperienceSecurityService.EncryptionDesCbc(RealExperienceSecurityService.CacheKeyDes, 0, SecurityPassword.Convert(Manager.m.LoginAccount.Password)));
             m.Writer.Write((int)Manager.m.LoginAccount.Status);
             m.Writer.WriteUTF8(Constants.CURRENT_VERSION);
             SetMessage(MessageCode.Signin);

@@ -83,7 +83,7 @@ public class NetTests : IDisposable
     [Fact]
     public void SigninRequestIsFramedAndEncrypted()
     {
-        LoginAccount.Instance.Password = "secret";
+        LoginAccount.Instance.Password = SecurityPassword.Convert("secret"); // stored form, as LoginPage keeps it
         var net = new Net();
         var stream = new ServerStream(new byte[0]);
         net.Start(stream);
