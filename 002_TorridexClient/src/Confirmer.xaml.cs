@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
+using System.Windows.Media.Imaging;
 using Torridex.Service.Data;
 using Torridex.Renderer;
 
@@ -35,27 +36,37 @@ namespace Torridex.Client
         /// </summary>
         public static void Show(string text, ConfirmerMode mode, Window owner, bool synchronous)
         {
+            Show(text, mode, owner, synchronous, null, null);
+        }
+
+        /// <summary>
+        /// OK runs callback (with null state) and Cancel runs cancelHandler before the dialog closes.
+        /// </summary>
+        public static void Show(string text, ConfirmerMode mode, Window owner, bool synchronous, Action<object> callback, Action cancelHandler)
+        {
             if (synchronous == true)
             {
-                InternalShow(text, mode, owner);
+                InternalShow(text, mode, owner, callback, cancelHandler);
             }
             else
             {
-                ThreadManager.Instance.Invoke(() =>
+                Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                 {
-                    InternalShow(text, mode, owner);
-                });
+                    InternalShow(text, mode, owner, callback, cancelHandler);
+                }));
             }
         }
 
-        private static void InternalShow(string text, ConfirmerMode mode, Window owner)
+        private static void InternalShow(string text, ConfirmerMode mode, Window owner, Action<object> callback, Action cancelHandler)
         {
             // The dialog must be built on the UI dispatcher thread.
-            GlobalDispatcher.CheckAccess();
+            Application.Current.Dispatcher.CheckAccess();
 
             Confirmer client = new Confirmer();
             client.Message = text;
             client.Mode = mode;
+            client.Callback = callback;
+            client.CancelHandler = cancelHandler;
 
             // Both modes make OK the default button and give neither button the cancel role, so
             // Esc does not trigger Cancel.
@@ -118,7 +129,7 @@ namespace Torridex.Client
         void Confirmer_Loaded(object sender, RoutedEventArgs e)
         {
             BrushConverter convert = new BrushConverter();
-            this.ImageMark.Source = BitmapImageHelper.GetImageFromResource("Resources/qicon.png");
+            this.ImageMark.Source = new BitmapImage(new Uri("pack://application:,,,/Torridex.Client;component/Resources/qicon.png"));
             this.ConfirmContent.FontWeight = FontWeights.Normal;
             this.ConfirmContent.Foreground = (Brush)convert.ConvertFromString("#667891");
             this.ConfirmContent.Text = this.Message;

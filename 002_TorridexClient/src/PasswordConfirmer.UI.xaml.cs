@@ -115,8 +115,7 @@ namespace Torridex.Client
 
             if (dependencyObject != null)
             {
-                // A non-Window object here makes win null, and ActualWidth then throws.
-                Window win = dependencyObject as Window;
+                Window win = Window.GetWindow(dependencyObject);
                 width = (int) win.ActualWidth;
             }
 

@@ -6,7 +6,7 @@ namespace Torridex.Service
     /// 界面字符串。App 启动时载入 Client/Resources/StringResources_CN.xaml，并并入程序资源，
     /// 使 XAML 中的 DynamicResource 与 SetResourceReference 也能找到这些键。
     /// </summary>
-    public class StringResources
+    public partial class StringResources
     {
         public static readonly StringResources Instance = new StringResources();
 
