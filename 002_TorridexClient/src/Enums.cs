@@ -78,22 +78,6 @@ namespace Torridex.Client
     
 
     /// <summary>
-    /// 角色操作类型
-    /// </summary>
-    public enum CharactarBehavior
-    {
-        /// <summary>
-        /// 立即执行行为
-        /// </summary>
-        NowToDo,
-
-        /// <summary>
-        /// 排队执行行为
-        /// </summary>
-        Queued
-    }
-
-    /// <summary>
     /// 右边图标面板中的图标的类型。
     /// </summary>
     public enum PanelIconType

@@ -27,8 +27,7 @@ namespace Torridex.Client
         }
 
         private static string GetFilename() {
-            // UserPath is joined as is, so it must already end with a separator.
-            return Client.Instance.UserPath + "Chamber.config";
+            return Path.Combine(AppPath.User, "Chamber.config");
         }
 
         /// <summary>
@@ -54,7 +53,7 @@ namespace Torridex.Client
         }
 
         public static bool IsSameDayClick() {
-            return true;
+            return Instance != null && Instance.ClickDate.Date == DateTime.Today;
         }
     }
 }
