@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
+using Torridex.Service;
 using Torridex.Service.Data;
 
 namespace Torridex.Client

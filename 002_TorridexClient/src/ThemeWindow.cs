@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
@@ -29,6 +30,25 @@ namespace Torridex.Client
             : this()
         {
             BorderBrush = shadow;
+        }
+
+        private bool _allowClose = true;
+        private bool _closingByContent;
+
+        /// <summary>
+        /// 为 false 时窗口不能从标题栏或 Alt+F4 关闭，只能由内容（CloseWindow）关闭。
+        /// </summary>
+        public bool AllowClose
+        {
+            get { return _allowClose; }
+            set { _allowClose = value; }
+        }
+
+        protected override void OnClosing(CancelEventArgs e)
+        {
+            if (!_allowClose && !_closingByContent)
+                e.Cancel = true;
+            base.OnClosing(e);
         }
 
         /// <summary>
@@ -106,6 +126,7 @@ namespace Torridex.Client
         /// </summary>
         internal void CloseWindow(IWindowContent content)
         {
+            _closingByContent = true;
             Close();
         }
 
