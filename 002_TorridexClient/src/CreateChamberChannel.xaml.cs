@@ -1,8 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Torridex.Client.Service;
-using TorridexVersion1Service;
 using Torridex.Renderer;
 
 namespace Torridex.Client
@@ -39,8 +37,8 @@ namespace Torridex.Client
             if (EditName.Text != "")
             {
                 // Not awaited, so the channel name is selected before the server replies.
-                WebServiceProxy.GetService().AddChannelAsync(EditName.Text, ChamberId, "");
-                Match.Instance.SelectChannelName = EditName.Text;
+                Net.Current.CreateChamberChannel(ChamberId, EditName.Text);
+                GlobalDataSingleton.GetInstance().CreateChamberWaiter = EditName.Text;
                 Close();
             }
         }
@@ -48,8 +46,9 @@ namespace Torridex.Client
         private static void Close()
         {
             // Cleared before popping so the next Show builds a fresh dialog.
+            var content = Instance;
             Instance = null;
-            Popup.Instance.PopFromContainer();
+            ThemeWindow.GetCurrentAccessWindow(content).CloseWindow(content);
         }
 
 
@@ -59,8 +58,10 @@ namespace Torridex.Client
             if (Instance == null)
             {
                 Instance = new CreateChamberChannel();
-                Popup.Instance.SetContent(Instance);
+                ThemeWindow host = new ThemeWindow();
+                host.ShowWindow(Instance);
                 Instance.ChamberId = chamberId;
+                host.Show();
             }
             else
             {
@@ -73,7 +74,9 @@ namespace Torridex.Client
         }
         public void UnloadContent()
         {
-
+            // 从标题栏关闭时也清空，下次 Show 重新打开
+            if (Instance == this)
+                Instance = null;
         }
 
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
