@@ -1,5 +1,4 @@
 namespace Torridex.Client {
-    using Torridex.SkeletalAnimation.Graphics;
     using System;
     using System.Windows;
     using System.Windows.Controls;

@@ -2,7 +2,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 
-using Torridex.Renderer;
 using Torridex.Service.Data;
 
 namespace Torridex.Client
@@ -24,22 +23,22 @@ namespace Torridex.Client
 
         private void MenuDisjoinChamber_Click(object sender, RoutedEventArgs e)
         {
-            DataGateway.Chamber.DisjoinChamber(_chamberView.Id, CurrentUser.Instance.DbId);
+            Net.Current.DisjoinChamber(_chamberView.ID);
         }
 
         private void MenuChamberProfile_Click(object sender, RoutedEventArgs e)
         {
-            ThemeWindow.Instance.HomeDisplayer.ShowChamberProfileDisplayer(_chamberView);
+            ChamberProfile.Show(_chamberView);
         }
 
         private void MenuDisbandChamber_Click(object sender, RoutedEventArgs e)
         {
-            DataGateway.Chamber.DisbandChamber(_chamberView.Id, CurrentUser.Instance.DbId);
+            Net.Current.DisbandChamber(_chamberView.ID);
         }
 
         private void MenuEnterChamber_Click(object sender, RoutedEventArgs e)
         {
-            ChamberViewer.Instance.ChamberListPanel.BrowseChamberDetail(_chamberView.Id);
+            Net.Current.EnterChamber(_chamberView.ID);
         }
 
         /// <summary>
@@ -48,10 +47,9 @@ namespace Torridex.Client
         /// </summary>
         private void ChamberItem_Loaded(object sender, RoutedEventArgs e)
         {
-            if (_chamberView.CreaterDbId == CurrentUser.Instance.DbId)
+            if (_chamberView.AccountID == Manager.m.LoginAccount.Id)
             {
-                // For the creator the leave item is relabelled and still calls DisjoinChamber with
-                // the creator's id.
+                // For the creator the leave item is relabelled and still calls DisjoinChamber.
                 MenuDisjoinChamber.Header = "删除";
                 MenuDisbandChamber.Visibility = System.Windows.Visibility.Visible;
 
@@ -59,9 +57,8 @@ namespace Torridex.Client
             }
             else
             {
-                // The predicate that always returns true makes FindAll copy every entry, and Any
-                // then matches on the chamber group id.
-                bool isSelfMember = DataGateway.Base.ChamberDatas.FindAll(a => { return true; }).Any(a => a.ChamberGroup.Id == _chamberView.Id);
+                // The view carries the own role in the chamber; a visitor is not a member.
+                bool isSelfMember = (ChamberUserRole)_chamberView.Role != ChamberUserRole.Visitor;
 
                 if (isSelfMember)
                 {

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using Torridex.ImageProcessing;
 using System.IO;
 using Torridex.Service.Data;
 
@@ -66,14 +65,12 @@ namespace Torridex.Client
             if (IsEditMode)
             {
                 // A selection of -1, meaning nothing chosen, is saved as it stands.
-                _chamberView.IconIndex = cIconSelector.SelectedIndex;
+                _chamberView.Icon = cIconSelector.SelectedIndex.ToString();
                 _chamberView.Name = tChamberName.Text;
                 _chamberView.Comment = tChamberComment.Text;
 
-                using (var con = Workspace.OperationContractProvider.GetClient())
-                {
-                    con.ChamberViewUpdate(_chamberView);
-                }
+                Net.Current.UpdateChamberProfile(_chamberView.ID, _chamberView.Name, _chamberView.Comment,
+                    _chamberView.Category0 ?? 0, _chamberView.Category1 ?? 0, _chamberView.Category2 ?? 0, _chamberView.Icon);
 
                 Close();
             }
@@ -81,18 +78,16 @@ namespace Torridex.Client
             {
                 var cv = new ChamberView();
 
-                cv.IconIndex = cIconSelector.SelectedIndex;
+                cv.Icon = cIconSelector.SelectedIndex.ToString();
                 cv.Name = tChamberName.Text;
                 cv.Comment = tChamberComment.Text;
                 // int.Parse throws when tCreator is empty or not a number, for example if
                 // SetCreator was never called.
-                cv.Creator = int.Parse(tCreator.Text);
+                cv.AccountID = int.Parse(tCreator.Text);
 
-                using (var con = Workspace.OperationContractProvider.GetClient())
-                {
-                    con.ChamberViewAdd(cv);
-                    Workspace.This.ContactConsole.Refresh();
-                }
+                // 创建者即登录的帐户；回复（CreateChamber）之后重新取聊天室列表
+                Net.Current.CreateChamber(new Chamber() { Name = cv.Name, Comment = cv.Comment });
+                Net.Current.GetChamberList();
 
                 Close();
             }
@@ -106,8 +101,9 @@ namespace Torridex.Client
 
         private static void Close()
         {
+            var content = ChamberProfile.Instance;
             ChamberProfile.Instance = null;
-            MainWindow.ContentSlideInFromLeft(Entry.MainWindow.DefaultContent);
+            ThemeWindow.GetCurrentAccessWindow(content).CloseWindow(content);
         }
 
         /// <summary>
@@ -117,7 +113,9 @@ namespace Torridex.Client
         {
             var window = new ChamberProfile();
             window._chamberView = cv;
-            int iconIndex = cv.IconIndex;
+            int iconIndex;
+            if (!int.TryParse(cv.Icon, out iconIndex))
+                iconIndex = -1;
             // An index outside the icon list falls back to 8. With fewer than 9 icons that is also
             // out of range.
             if (iconIndex < 0 || iconIndex >= Workspace.ToolIcons.Length)
@@ -125,17 +123,19 @@ namespace Torridex.Client
                 iconIndex = 8;
             }
 
-            window.tChamberId.Text = cv.Id.ToString();
+            window.tChamberId.Text = cv.ID.ToString();
             // This runs before Loaded fills the combo box, so the selected index is set while the
             // box still has no items.
             window.cIconSelector.SelectedIndex = iconIndex;
-            window.tCreator.Text = cv.Creator.ToString();
+            window.tCreator.Text = cv.AccountID.ToString();
             window.tChamberName.Text = cv.Name;
             window.tChamberComment.Text = cv.Comment;
 
             window.IsEditMode = true;
 
-            MainWindow.ContentSlideOutFromTop(window);
+            ThemeWindow host = new ThemeWindow();
+            host.ShowWindow(window);
+            host.Show();
         }
 
         #region IWindowContent

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 
-using Torridex.Renderer;
 using Torridex.Service.Data;
 
 namespace Torridex.Client
@@ -26,15 +25,15 @@ namespace Torridex.Client
         /// </summary>
         private void MenuChamberProfile_Click(object sender, RoutedEventArgs e)
         {
-            ThemeWindow.Instance.HomeDisplayer.ShowChamberProfileDisplayer(_chamberView);
+            ChamberProfile.Show(_chamberView);
         }
 
         /// <summary>
-        /// Only the chamber id is passed; the list panel opens that chamber's detail from it.
+        /// Only the chamber id is passed; the server's reply to EnterChamber opens the chamber.
         /// </summary>
         private void MenuEnterChamber_Click(object sender, RoutedEventArgs e)
         {
-            ChamberViewer.Instance.ChamberListPanel.BrowseChamberDetail(_chamberView.Id);
+            Net.Current.EnterChamber(_chamberView.ID);
         }
 
         private void ChamberItem_Loaded(object sender, RoutedEventArgs e)
