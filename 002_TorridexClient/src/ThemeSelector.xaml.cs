@@ -162,12 +162,14 @@ namespace Torridex.Client
 
         private static void Close()
         {
-            ApplicationText.Current.CloseWindowContent(ThemeSelector.Instance);
+            ((ThemeWindow)Window.GetWindow(ThemeSelector.Instance)).CloseWindow(ThemeSelector.Instance);
         }
 
         public static void Show()
         {
-            ApplicationText.Current.ShownWindowContent(ThemeSelector.Instance);
+            ThemeWindow host = new ThemeWindow() { Title = "主题" };
+            host.ShowWindow(ThemeSelector.Instance ?? new ThemeSelector());
+            host.Show();
         }
 
         public void LoadContent()
