@@ -1,5 +1,4 @@
 namespace Torridex.Client {
-    using Torridex.Client.Service;
     using System.Windows;
     using System.Windows.Controls;
 
