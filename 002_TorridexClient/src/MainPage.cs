@@ -13,6 +13,13 @@ namespace Torridex.Client
     {
         public static MainPage Instance;
 
+        private Dispatcher dispatcher;
+
+        /// <summary>
+        /// 展厅树的根（ChamberViewer 唯一的顶层项）。
+        /// </summary>
+        private ChamberGroup chamberManager;
+
         //****************************************************************
         // Computed Properties
         //****************************************************************
@@ -30,7 +37,7 @@ namespace Torridex.Client
         {
             // The cursor position in the event args is relative to ContactViewer. It is converted
             // to screen coordinates before being handed to ClickUp.
-            System.Windows.Point point = ContactViewer.PointToScreen(e.CursorLeft, e.CursorTop);
+            System.Windows.Point point = ContactViewer.PointToScreen(new Point(e.CursorLeft, e.CursorTop));
             Point pointInfo = new Point(point.X, point.Y);
             
             ContactViewer.ClickUp(pointInfo);
@@ -192,13 +199,9 @@ namespace Torridex.Client
 
                 if (c != null)
                 {
-                    Profile profile = c.Profile;
-
-                    if (profile != null)
-                    {
-                        // Only a selected contact that has a profile and is inactive disables
-                        // every entry. A contact without a profile leaves Search and Add enabled.
-                        if (!c.Active)
+                        // Only a selected contact whose relation was deleted disables every
+                        // entry. Any other contact leaves Search and Add enabled.
+                        if (c.ContactState == ContactStatusEnum.Deleted)
                         {
                             #region Torridex Standard
                             MenuContactSearch.IsEnabled = false;
@@ -211,7 +214,6 @@ namespace Torridex.Client
                             (bContactViewerHeader.ContextMenu.FindName("MenuDeleteContactGroup") as MenuItem).IsEnabled = false;
                             #endregion Torridex Standard
                         }
-                    }
                 }
             }));
 
@@ -265,6 +267,43 @@ namespace Torridex.Client
             System.Diagnostics.Debug.WriteLine("MainPage_Loaded");
             Initialize();
         }
+
+        /// <summary>
+        /// 页面载入后：记下实例与调度器，让两个标题菜单能以 FindName 找到本页的菜单项，建立展厅树的根。
+        /// </summary>
+        private void Initialize()
+        {
+            Instance = this;
+            dispatcher = Dispatcher;
+
+            NameScope.SetNameScope(cmContactViewerHeader, NameScope.GetNameScope(this));
+            NameScope.SetNameScope(cmChamberViewerHeader, NameScope.GetNameScope(this));
+
+            if (chamberManager == null)
+            {
+                chamberManager = new ChamberGroup() { Name = "展厅" };
+                ChamberViewer.ItemContainerGenerator.StatusChanged += new EventHandler(ChamberViewer_ItemContainerGenerator_StatusChanged);
+                ChamberViewer.ItemsSource = new[] { chamberManager };
+                PopulateChamberGroup();
+            }
+        }
+
+        /// <summary>
+        /// 重建展厅树的分组：三个顶层分组，分别含 Personal、Moderation Required 以及各自的 Default
+        /// （SetChamberList 的四条放置规则按这些名称查找）。
+        /// </summary>
+        private void PopulateChamberGroup()
+        {
+            chamberManager.Childs.Clear();
+            foreach (string name in new[] { "Personal", "Moderation Required", "Default" })
+            {
+                var top = new ChamberGroup() { Name = name };
+                if (name != "Default")
+                    top.AppendChild(new ChamberGroup() { Name = name });
+                top.AppendChild(new ChamberGroup() { Name = "Default" });
+                chamberManager.AppendChild(top);
+            }
+        }
         #endregion MainPage Event Handlers
         #region MessageHistoryPanel Event Handlers
         #endregion MessageHistoryPanel Event Handlers
@@ -299,7 +338,7 @@ namespace Torridex.Client
                     List<ChamberGroup> uncategorizedRecommandList = new List<ChamberGroup>();
                     foreach (ChamberView chamberView in chamberList)
                     {
-                        uncategorizedRecommandList.Add(new ChamberGroup() { Name = chamberView.ChamberName});
+                        uncategorizedRecommandList.Add(new ChamberGroup() { Name = chamberView.Name});
                     }
 
                     // This makes a shallow copy of the uncategorized list. The `where true` filter
@@ -318,8 +357,8 @@ namespace Torridex.Client
                             {
                                 // Only active chambers whose id matches the current top id are
                                 // picked. Null entries are skipped.
-                                if (chamberView.ChamberStatus == ChamberStatus.Active && topChamberId == chamberView.ChamberId)
-                                    selectedList.Add(new ChamberGroup() { Name = chamberView.ChamberName });
+                                if (chamberView.ChamberStatus == ChamberStatus.Active && topChamberId == chamberView.ID)
+                                    selectedList.Add(new ChamberGroup() { Name = chamberView.Name });
                             }
                         }
 
@@ -406,7 +445,7 @@ namespace Torridex.Client
                             bool isExist = false;
                             // Rule 1 covers chambers with no owner, that are not community and
                             // have status 3. They go under Moderation Required.
-                            if( isExist == false && chamberView.OwnerId == 0 && chamberView.IsComunity == 0 && chamberView.ChamberStatus == 3)
+                            if( isExist == false && chamberView.AccountID == 0 && chamberView.IsComunity == 0 && chamberView.ChamberStatus == 3)
                             {
                                 // This Invoke runs on the dispatcher's own thread, so it executes
                                 // inline. The isExist value it sets is therefore visible to rule 2
@@ -433,9 +472,9 @@ namespace Torridex.Client
                                                             // later rules.
                                                             isExist = true;
                                                             
-                                                            if (personalGroup.IsExistChild(chamberView.ChamberId) == false)
+                                                            if (personalGroup.IsExistChild(chamberView.ID) == false)
                                                             {
-                                                                if (personalGroup.IsContainHangedChild(chamberView.ChamberId))
+                                                                if (personalGroup.IsContainHangedChild(chamberView.ID))
                                                                 {
                                                                     // Both branches call SetChamberView, so a chamber
                                                                     // that is already hanged is refreshed the same way
@@ -478,8 +517,8 @@ namespace Torridex.Client
                                                         ChamberGroup personalGroup = obj as ChamberGroup;
                                                         if (personalGroup != null && personalGroup.Name.Equals("Default"))
                                                         {
-                                                            personalGroup.RemoveChild(chamberView.ChamberId);
-                                                            personalGroup.RemoveHangedChild(chamberView.ChamberId);
+                                                            personalGroup.RemoveChild(chamberView.ID);
+                                                            personalGroup.RemoveHangedChild(chamberView.ID);
                                                         }
                                                     }
                                                 }
@@ -492,7 +531,7 @@ namespace Torridex.Client
 
                             // Rule 2 covers chambers owned by the current user whose status is
                             // neither 3 nor 4. They go under Personal.
-                            if (isExist == false && chamberView.OwnerId == MainProxy.GameInterface.UserId && chamberView.ChamberStatus != 3 && chamberView.ChamberStatus != 4)
+                            if (isExist == false && chamberView.AccountID == MainProxy.GameInterface.UserId && chamberView.ChamberStatus != 3 && chamberView.ChamberStatus != 4)
                             {                                
                                 foreach (ChamberGroup child in this.chamberManager.Childs)
                                 {
@@ -507,9 +546,9 @@ namespace Torridex.Client
                                                 {
                                                     isExist = true;
 
-                                                    if (personalGroup.IsExistChild(chamberView.ChamberId) == false)
+                                                    if (personalGroup.IsExistChild(chamberView.ID) == false)
                                                     {
-                                                        if (personalGroup.IsContainHangedChild(chamberView.ChamberId))
+                                                        if (personalGroup.IsContainHangedChild(chamberView.ID))
                                                         {
                                                             if (chamberView.Active() || (MainProxy.GameInterface.GameMode == GameMode.Game && chamberView.Frozen()))
                                                             {
@@ -545,8 +584,8 @@ namespace Torridex.Client
                                                 ChamberGroup personalGroup = obj as ChamberGroup;
                                                 if (personalGroup != null && personalGroup.Name.Equals("Default"))
                                                 {
-                                                    personalGroup.RemoveChild(chamberView.ChamberId);
-                                                    personalGroup.RemoveHangedChild(chamberView.ChamberId);
+                                                    personalGroup.RemoveChild(chamberView.ID);
+                                                    personalGroup.RemoveHangedChild(chamberView.ID);
                                                 }
                                             }
                                         }
@@ -557,7 +596,7 @@ namespace Torridex.Client
 
                             // Rule 3 covers non-community chambers owned by someone else. They go
                             // under Moderation Required.
-                            if (isExist == false && chamberView.OwnerId != MainProxy.GameInterface.UserId && chamberView.IsComunity == 0)
+                            if (isExist == false && chamberView.AccountID != MainProxy.GameInterface.UserId && chamberView.IsComunity == 0)
                             {
                                 foreach (ChamberGroup child in this.chamberManager.Childs)
                                 {
@@ -572,9 +611,9 @@ namespace Torridex.Client
                                                 {
                                                     isExist = true;
 
-                                                    if (personalGroup.IsExistChild(chamberView.ChamberId) == false)
+                                                    if (personalGroup.IsExistChild(chamberView.ID) == false)
                                                     {
-                                                        if (personalGroup.IsContainHangedChild(chamberView.ChamberId))
+                                                        if (personalGroup.IsContainHangedChild(chamberView.ID))
                                                         {
                                                             if (chamberView.Active() || (MainProxy.GameInterface.GameMode == GameMode.Game && chamberView.Frozen()))
                                                             {
@@ -607,8 +646,8 @@ namespace Torridex.Client
                                                 ChamberGroup personalGroup = obj as ChamberGroup;
                                                 if (personalGroup != null && personalGroup.Name.Equals("Default"))
                                                 {
-                                                    personalGroup.RemoveChild(chamberView.ChamberId);
-                                                    personalGroup.RemoveHangedChild(chamberView.ChamberId);
+                                                    personalGroup.RemoveChild(chamberView.ID);
+                                                    personalGroup.RemoveHangedChild(chamberView.ID);
                                                 }
                                             }
                                         }
@@ -635,9 +674,9 @@ namespace Torridex.Client
                                                 {                                                    
                                                     isExist = true;
 
-                                                    if (personalGroup.IsExistChild(chamberView.ChamberId) == false)
+                                                    if (personalGroup.IsExistChild(chamberView.ID) == false)
                                                     {
-                                                        if (personalGroup.IsContainHangedChild(chamberView.ChamberId))
+                                                        if (personalGroup.IsContainHangedChild(chamberView.ID))
                                                         {
                                                             // As in the other rules, a hanged chamber is
                                                             // refreshed through SetChamberView in both branches.

@@ -1,0 +1,97 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Torridex.Client
+{
+    /// <summary>
+    /// 联系人树（MainPage.ContactViewer）：分组为 ContactGroup，联系人为 Contact。
+    /// </summary>
+    public class ContactListView : TreeView
+    {
+        public static ContactListView Instance;
+
+        public ContactListView()
+        {
+            Instance = this;
+        }
+
+        /// <summary>
+        /// 选中的项：读取时为数据项；可设为数据项或其行元素（ContactItem）。
+        /// </summary>
+        public new object SelectedItem
+        {
+            get { return base.SelectedItem; }
+            set { TreeViewHelper.Select(this, value); }
+        }
+
+        /// <summary>
+        /// 右键：选中光标（屏幕坐标）下的行，随后弹出的菜单作用于它。
+        /// </summary>
+        public void ClickUp(Point screenPoint)
+        {
+            var hit = InputHitTest(PointFromScreen(screenPoint)) as DependencyObject;
+            var container = GameUtil.FindParent<TreeViewItem>(hit);
+            if (container != null)
+                container.IsSelected = true;
+        }
+
+        /// <summary>
+        /// 双击一行：选中它。
+        /// </summary>
+        public void ClickDouble(object item)
+        {
+            SelectedItem = item;
+        }
+    }
+
+    /// <summary>
+    /// 展厅树（MainPage.ChamberViewer）：分组为 ChamberGroup，展厅为 ChamberView。
+    /// </summary>
+    public class ChamberViewer : TreeView
+    {
+        public new object SelectedItem
+        {
+            get { return base.SelectedItem; }
+            set { TreeViewHelper.Select(this, value); }
+        }
+
+        /// <summary>
+        /// 双击一行：选中它。
+        /// </summary>
+        public void ClickDouble(object item)
+        {
+            SelectedItem = item;
+        }
+    }
+
+    static class TreeViewHelper
+    {
+        /// <summary>
+        /// 选中 item（数据项或行内元素）所在的行；未生成的行不处理。
+        /// </summary>
+        public static void Select(ItemsControl parent, object item)
+        {
+            var container = item is DependencyObject ? GameUtil.FindParent<TreeViewItem>((DependencyObject)item) : null;
+            if (container != null)
+                container.IsSelected = true;
+            else
+                SelectData(parent, item);
+        }
+
+        static void SelectData(ItemsControl parent, object item)
+        {
+            foreach (object child in parent.Items)
+            {
+                var tvi = parent.ItemContainerGenerator.ContainerFromItem(child) as TreeViewItem;
+                if (tvi == null)
+                    continue;
+                if (child == item)
+                {
+                    tvi.IsSelected = true;
+                    return;
+                }
+                SelectData(tvi, item);
+            }
+        }
+    }
+}
