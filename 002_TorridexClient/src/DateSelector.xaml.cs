@@ -2,7 +2,6 @@ namespace Torridex.Client {
     using System;
     using System.Windows;
     using System.Windows.Controls;
-    using XmlData;
 
     /// <summary>
     /// DateSelector.xaml 的交互逻辑
@@ -34,6 +33,8 @@ namespace Torridex.Client {
         /// <param name="sender"></param>
         /// <param name="e"></param>
         private void Calendar_SelectedDatesChanged(object sender, SelectionChangedEventArgs e) {
+            // 选中日期后才能确定
+            this.ButtonOk.IsEnabled = this.Calendar.SelectedDate.HasValue;
         }
 
         /// <summary>
@@ -93,7 +94,18 @@ namespace Torridex.Client {
         /// <param name="callback"></param>
         /// <param name="caller"></param>
         public static void Show(DateTime date, Action<object> callback, DependencyObject caller) {
+            // 选取器作为调用者所在窗口的附属面板弹出，确定或取消时关闭
+            DateSelector selector = new DateSelector { Callback = callback };
+            selector.Calendar.SelectedDate = date;
+            selector.Calendar.DisplayDate = date;
 
+            ThemeWindow window = new ThemeWindow { Content = selector };
+            ThemeWindow.ChangeShape(selector, window);
+            window.Owner = caller == null ? null : Window.GetWindow(caller);
+            window.WindowStartupLocation = window.Owner == null ? WindowStartupLocation.CenterScreen : WindowStartupLocation.CenterOwner;
+            window.SizeToContent = SizeToContent.WidthAndHeight;
+            window.ShowInTaskbar = false;
+            window.Show();
         }
         #endregion
     }

@@ -48,7 +48,13 @@ namespace Torridex.Client
             // for it.
             Instance.Dispatcher.Invoke(new Action(() =>
                 {
-                    ThemeWindow.Instance.Content = Instance;
+                    if (Instance._host == null)
+                    {
+                        Instance._host = new ThemeWindow { Content = Instance, Title = "Debug", Width = 480, Height = 320 };
+                        Instance._host.ShowWindow(Instance);
+                        Instance._host.Show();
+                    }
+                    Instance._host.Activate();
                 }));
         }
 
@@ -104,6 +110,8 @@ namespace Torridex.Client
 
         public void UnloadContent()
         {
+            // 窗口已关闭，再次 Show 时新建
+            _host = null;
         }
         #endregion
 

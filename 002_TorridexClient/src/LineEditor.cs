@@ -44,6 +44,11 @@ namespace Torridex.Client {
         /// <param name="sender"></param>
         /// <param name="e"></param>
         private void LineContent_KeyDown(object sender, KeyEventArgs e) {
+            // 回车确定，Esc 取消
+            if (e.Key == Key.Enter)
+                ButtonOk_Click(null, null);
+            else if (e.Key == Key.Escape)
+                ButtonCancel_Click(null, null);
         }
 
         #region 公共接口
@@ -51,6 +56,10 @@ namespace Torridex.Client {
         /// 应用
         /// </summary>
         private void Apply() {
+            // 回调收到编辑后的文字
+            this.CallbackState = this.LineContent.Text;
+            if (this.Callback != null)
+                this.Callback(this.CallbackState);
         }
 
         /// <summary>
@@ -73,12 +82,15 @@ namespace Torridex.Client {
         /// <param name="sender"></param>
         /// <param name="e"></param>
         private void ButtonOk_Click(object sender, RoutedEventArgs e) {
+            Apply();
+            Close();
         }
 
         /// <summary>
         /// 关闭
         /// </summary>
         private static void Close() {
+            ((ThemeWindow)Instance.Parent).CloseWindow(Instance);
         }
 
         /// <summary>
@@ -89,12 +101,24 @@ namespace Torridex.Client {
         /// <param name="lineContent"></param>
         /// <param name="callback"></param>
         public static void Show(string title, string lineTitle, string lineContent, Action<object> callback) {
+            Instance = new LineEditor { Callback = callback };
+            Instance.LineTitle.Text = lineTitle;
+            Instance.LineContent.Text = lineContent;
+
+            ThemeWindow c = new ThemeWindow { Content = Instance, Title = title };
+            ThemeWindow.ChangeShape(Instance, c);
+            c.SizeToContent = SizeToContent.WidthAndHeight;
+            c.WindowStartupLocation = WindowStartupLocation.CenterScreen;
+            c.ShowWindow(Instance);
+            c.ShowDialog();
         }
 
         /// <summary>
         /// 接口
         /// </summary>
         public void LoadContent() {
+            this.LineContent.Focus();
+            this.LineContent.SelectAll();
         }
 
         /// <summary>

@@ -1,4 +1,5 @@
 namespace Torridex.Client {
+    using System.IO;
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Media.Animation;
@@ -60,6 +61,7 @@ namespace Torridex.Client {
         /// <param name="sender"></param>
         /// <param name="e"></param>
         private void ButtonOk_Click(object sender, RoutedEventArgs e) {
+            Close();
         }
 
         /// <summary>
@@ -68,6 +70,15 @@ namespace Torridex.Client {
         /// <param name="sender"></param>
         /// <param name="e"></param>
         private void ButtonSave_Click(object sender, RoutedEventArgs e) {
+            // 从上次保存快照的目录开始
+            Microsoft.Win32.SaveFileDialog dialog = new Microsoft.Win32.SaveFileDialog();
+            dialog.Filter = "PNG (*.png)|*.png";
+            dialog.DefaultExt = ".png";
+            dialog.InitialDirectory = AppData.PersonalSettings.SaveFileDialogInitialDirectory;
+            if (dialog.ShowDialog() == true) {
+                this.SaveImage(dialog.FileName);
+                AppData.PersonalSettings.SaveFileDialogInitialDirectory = Path.GetDirectoryName(dialog.FileName);
+            }
         }
 
         /// <summary>
@@ -75,12 +86,19 @@ namespace Torridex.Client {
         /// </summary>
         /// <param name="filename"></param>
         private void SaveImage(string filename) {
+            PngBitmapEncoder encoder = new PngBitmapEncoder();
+            encoder.Frames.Add(BitmapFrame.Create(this._snapshot));
+            using (FileStream stream = new FileStream(filename, FileMode.Create)) {
+                encoder.Save(stream);
+            }
+            this._snapshotFilename = filename;
         }
 
         /// <summary>
         /// 关闭
         /// </summary>
         private static void Close() {
+            ((ThemeWindow)Instance.Parent).CloseWindow(Instance);
         }
 
         /// <summary>
@@ -107,6 +125,15 @@ namespace Torridex.Client {
         /// <param name="bs"></param>
         /// <param name="chamberId"></param>
         public static void Show(BitmapSource bs, int chamberId) {
+            Instance = new MicroblogShare();
+            Instance.Snapshot = bs;
+
+            ThemeWindow c = new ThemeWindow { Content = Instance };
+            ThemeWindow.ChangeShape(Instance, c);
+            c.SizeToContent = SizeToContent.WidthAndHeight;
+            c.WindowStartupLocation = WindowStartupLocation.CenterScreen;
+            c.ShowWindow(Instance);
+            c.Show();
         }
 
         /// <summary>
