@@ -25,14 +25,14 @@ namespace Torridex.Client
                 case "getclientconfig":
                     // Returns a JSON object; gbuzzLogOn is "1" only when the password is
                     // remembered.
-                    result = "{\"geny\":\"" + (Torridex.Client.Core.BasePathDefiner.GetRuntimeMode() == Torridex.Client.Core.RuntimeMode.Current ? "current" : "future") + "\",\"gbuzzLogOn\":\"" + (Settings.Instance.IsRememberPassword ? "1" : "0") + "\",\"gbuzzApp\":\"fair\",\"hallDir\":\"birmingham\"}";
+                    result = "{\"geny\":\"" + (Torridex.Client.Core.BasePathDefiner.GetRuntimeMode() == Torridex.Client.Core.RuntimeMode.Current ? "current" : "future") + "\",\"gbuzzLogOn\":\"" + (LoginAccount.Instance.IsRememberPassword ? "1" : "0") + "\",\"gbuzzApp\":\"fair\",\"hallDir\":\"birmingham\"}";
                     break;
                 case "getonlinetime":
                     result = GetOnlineTimeHandle();
                     break;
                 case "openchamber":
                     // Convert.ToInt32 throws on a missing or non-numeric value.
-                    new Core.ChamberDispatcher().RequestEnterChamber(Convert.ToInt32(request.geny));
+                    Net.Current.RequestEnterChamber(Convert.ToInt32(request.geny));
                     break;
                 case "showwindow":
                     int width = 0;
@@ -70,9 +70,9 @@ namespace Torridex.Client
         /// <returns></returns>
         private static string GetOnlineTimeHandle()
         {
-            // Elapsed time since the stored online time, in TimeSpan's default format, e.g.
+            // Elapsed time since the account signed in, in TimeSpan's default format, e.g.
             // "01:02:03".
-            TimeSpan ts = DateTime.Now - Settings.Instance.OnlineTime;
+            TimeSpan ts = DateTime.Now - LoginAccount.Instance.LastTime;
             return ts.ToString();
         }
 
@@ -84,12 +84,10 @@ namespace Torridex.Client
             // Both values at -1 mean the browser window's size is used.
             if (width.Equals(-1) && height.Equals(-1))
             {
-                width = FrameUtility.BrowserWindow.Width;
-                height = FrameUtility.BrowserWindow.Height;
+                width = (int)MainWindow.Instance.ActualWidth;
+                height = (int)MainWindow.Instance.ActualHeight;
             }
-            ChildWindowHost cwh = new ChildWindowHost(instanceName, title, url, width, height, true);
-            cwh.IsFixed = false;
-            cwh.Show();
+            WebContent.Show(instanceName, title, url, width, height);
         }
 
         /// <summary>
@@ -97,6 +95,8 @@ namespace Torridex.Client
         /// </summary>
         private static void OpenContactProfileHandle(int userId)
         {
+            // 资料由服务器返回后交给界面
+            Net.Current.GetContactProfile(userId);
         }
 
         /// <summary>
@@ -104,8 +104,7 @@ namespace Torridex.Client
         /// </summary>
         private static void AddContactRequestHandle(int userId, string email, string name)
         {
-            FriendRequestSender sender = new FriendRequestSender(userId, name, email, false);
-            sender.Send();
+            Net.Current.AddContact(AddContactState.Request, new AddContactData { AskerId = LoginAccount.Instance.Id, AskerName = LoginAccount.Instance.NickName, AnswerId = userId, AnswerName = name });
         }
 
         /// <summary>
@@ -113,7 +112,7 @@ namespace Torridex.Client
         /// </summary>
         private static void EnterChamberHandle(int chamberId)
         {
-            
+            Net.Current.EnterChamber(chamberId);
         }
 
         /// <summary>
@@ -143,7 +142,7 @@ namespace Torridex.Client
 
         private static void ShowMessageHandle(string text, int dialogMode)
         {
-       
+            Confirmer.Show(text, (ConfirmerMode)dialogMode);
         }
     }
 }

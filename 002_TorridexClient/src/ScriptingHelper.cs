@@ -23,6 +23,12 @@ namespace Torridex.Client
             }
         }
 
+        public ScriptingHelper(WebContent webContent)
+        {
+            _Url = webContent.Url;
+            _InstanceName = webContent.InstanceName;
+        }
+
         public string InstanceName
         {
             get
@@ -36,8 +42,8 @@ namespace Torridex.Client
         }
 
         /// <summary>
-        /// Always returns an empty string, because the queued action runs later on the current
-        /// thread's dispatcher.
+        /// Runs the call on the page's (UI) thread and returns its JSON result; action methods
+        /// return an empty string.
         /// </summary>
         public string BeginInvoke(string json)
         {
@@ -47,14 +53,14 @@ namespace Torridex.Client
             {
                 Action<string> action = new Action<string>((jsonString) =>
                 {
-                   
+                    InvokeParser.Parse(jsonString, InstanceName, Url, ref returnJson);
                 });
-                // If the calling thread has no running message loop, the queued action never runs.
-                Dispatcher.CurrentDispatcher.BeginInvoke(action, json);
+                // The page calls on the UI thread, so the call runs inline and its result is returned.
+                Dispatcher.CurrentDispatcher.Invoke(action, json);
             }
             catch (Exception er)
             {
-               
+                DebugViewer.ShowException(er);
             }
 
             return returnJson;

@@ -6,6 +6,7 @@ namespace Torridex.Client
 	using System.Windows.Controls;
 	using System.Windows.Media;
 	using System.Windows.Media.Animation;
+	using Torridex.Service;
 	using Torridex.Service.Data;
 	using Torridex.WebServiceClient;
 
@@ -66,20 +67,35 @@ namespace Torridex.Client
 		internal void Navigate(string url)
 		{
 			HtmlFrame.FlowDirection = System.Windows.FlowDirection.LeftToRight;
-			HtmlFrame.Navigate(new Uri(url, UriKind.RelativeOrAbsolute), null, null);
+			HtmlFrame.Navigate(new Uri(url, UriKind.RelativeOrAbsolute), null);
 		}
 
 		private void HtmlFrame_LoadCompleted(object sender, System.Windows.Navigation.NavigationEventArgs e)
 		{
 			if (_browser == null)
 			{
-				_browser = Skeleton.GetInternetExplorerWebBrowser(HtmlFrame);
+				_browser = GetInternetExplorerWebBrowser(HtmlFrame);
 			}
 			
 			{
 				_scriptingHelper = new ScriptingHelper(this);
 				_browser.ObjectForScripting = _scriptingHelper;
 			}
+		}
+
+		/// <summary>
+		/// Frame 显示网页时在其中建立的 IE WebBrowser。
+		/// </summary>
+		private static WebBrowser GetInternetExplorerWebBrowser(DependencyObject parent)
+		{
+			for (int i = 0; i < VisualTreeHelper.GetChildrenCount(parent); i++)
+			{
+				DependencyObject child = VisualTreeHelper.GetChild(parent, i);
+				WebBrowser browser = child as WebBrowser ?? GetInternetExplorerWebBrowser(child);
+				if (browser != null)
+					return browser;
+			}
+			return null;
 		}
 		#endregion
 
@@ -88,7 +104,15 @@ namespace Torridex.Client
 		public static string GetTitle(WebInstanceName win)
 		{
 			string result = null;
-			
+			switch (win)
+			{
+				case WebInstanceName.Help:
+					result = StringResources.Instance.Find("commonHelpTitle");
+					break;
+				case WebInstanceName.ChamberUserManager:
+					result = StringResources.Instance.Find("chamberUserManagerTitle");
+					break;
+			}
 			return result;
 		}
 
@@ -96,7 +120,7 @@ namespace Torridex.Client
 
 		public static void Navigate(string instanceName, string url)
 		{
-			var window = Renderer.Current.Owner;
+			var window = MainWindow.Instance;
 			window.Dispatcher.Invoke(new Action(() =>
 			{
 				if (InstanceList[instanceName].Url == url)
@@ -113,7 +137,7 @@ namespace Torridex.Client
 
 		internal static void Show(string instanceName, string title, string url, int width, int height)
 		{
-			var window = Renderer.Current.Owner;
+			var window = MainWindow.Instance;
 			var scrollHeight = (window.Height / 100) * 5;
 			if (InstanceList.ContainsKey(instanceName) == false)
 			{
@@ -129,7 +153,8 @@ namespace Torridex.Client
 
 
 				var margin = new Thickness(((window.ActualWidth - a.Width) / 2), scrollHeight, 0, 0);
-				((Grid)window.Content).Children.Add(a);
+				if (a.Parent == null)
+					((Grid)window.Content).Children.Add(a);
 				a.Margin = margin;
 				a.Visibility = Visibility.Visible;
 			}));
@@ -141,6 +166,7 @@ namespace Torridex.Client
 					InstanceList[instanceName].Navigate(url);
 				}
 			};
+			ctrl.Start();
 		}
 
 		public static void Show(WebInstanceName win, string url, int width, int height)
@@ -148,7 +174,7 @@ namespace Torridex.Client
 			switch (win)
 			{
 				case WebInstanceName.Help:
-					Show("Help", R.Instance.String("commonHelpTitle"), url, width, height);
+					Show("Help", StringResources.Instance.Find("commonHelpTitle"), url, width, height);
 					break;
 				default:
 					break;
@@ -160,10 +186,10 @@ namespace Torridex.Client
 
 		public void LoadContent()
 		{
-			var scrollHeight = (Renderer.Current.Owner.Height / 100) * 5;
+			var scrollHeight = (MainWindow.Instance.Height / 100) * 5;
 
-			var margin = new Thickness((Renderer.Current.Owner.ActualWidth - Width) / 2, scrollHeight, 0, 0);
-			((Grid)Renderer.Current.Owner.Content).Children.Add(this);
+			var margin = new Thickness((MainWindow.Instance.ActualWidth - Width) / 2, scrollHeight, 0, 0);
+			((Grid)MainWindow.Instance.Content).Children.Add(this);
 			Visibility = Visibility.Visible;
 			Margin = margin;
 
@@ -178,23 +204,24 @@ namespace Torridex.Client
 			}
 			var ctrl = new ActionDelayedForSkip
 			{
-				Window = Renderer.Current.Owner,
+				Window = MainWindow.Instance,
 				Action = () =>
 				{
 					HtmlFrame.FlowDirection = FlowDirection;
-					HtmlFrame.Navigate(new Uri(Url, UriKind.RelativeOrAbsolute), null, null);
+					HtmlFrame.Navigate(new Uri(Url, UriKind.RelativeOrAbsolute), null);
 				}
 			};
+			ctrl.Start();
 		}
 
 		public void UnloadContent()
 		{
-			Renderer.Current.ForceRedraw();
+			MainWindow.Instance.InvalidateVisual();
 			var sb = new Storyboard();
 			Animation.Transform(sb, this, TorridexBaseClient.Instance.UseCompositionTargetRendering, MfTransitionType.FadeOut, TimeSpan.FromMilliseconds(500));
 			var ctrl = new ActionDelayedForSkip
 			{
-				Window = Renderer.Current.Owner,
+				Window = MainWindow.Instance,
 				Action = () =>
 				{
 					Visibility = Visibility.Hidden;
@@ -204,6 +231,7 @@ namespace Torridex.Client
 					}
 				}
 			};
+			ctrl.Start();
 		}
 		#endregion
 	}

@@ -64,7 +64,17 @@ namespace Torridex.Client
         /// <summary>
         /// 备案中心(POST方式)
         /// </summary>
-        Present
+        Present,
+
+        /// <summary>
+        /// 帮助。
+        /// </summary>
+        Help,
+
+        /// <summary>
+        /// 展厅用户管理。
+        /// </summary>
+        ChamberUserManager
     }
 
 
