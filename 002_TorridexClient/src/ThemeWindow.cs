@@ -6,13 +6,15 @@ using System.Windows.Media;
 namespace Torridex.Client
 {
     /// <summary>
-    /// 承载 IWindowContent 的主题窗口：ShowWindow 放入并加载内容，之后由调用者 Show 或 ShowDialog；
-    /// 窗口关闭时卸载内容。
+    /// 承载一个窗体内容（IWindowContent）的主题窗口：ShowWindow 放入并加载内容，之后由调用者
+    /// Show 或 ShowDialog；窗口关闭时卸载内容。
     /// </summary>
     public class ThemeWindow : ThemeWindowBase
     {
         public ThemeWindow()
         {
+            SizeToContent = SizeToContent.WidthAndHeight;
+            CanMaximize = false;
             Closed += (sender, e) =>
             {
                 IWindowContent content = Content as IWindowContent;
@@ -24,7 +26,7 @@ namespace Torridex.Client
         }
 
         /// <summary>
-        /// 以指定的边框色创建窗口。
+        /// 窗口边框（阴影）颜色。
         /// </summary>
         public ThemeWindow(SolidColorBrush shadow)
             : this()
@@ -111,13 +113,16 @@ namespace Torridex.Client
         }
 
         /// <summary>
-        /// 放入内容并加载。
+        /// 放入内容并加载；窗口由调用者 Show 或 ShowDialog。
         /// </summary>
         internal void ShowWindow(IWindowContent content)
         {
             if (content == null)
                 return;
-            Content = content;
+            if (Content != content)
+            {
+                Content = content;
+            }
             content.LoadContent();
         }
 
