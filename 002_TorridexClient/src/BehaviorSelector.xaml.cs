@@ -133,7 +133,7 @@ namespace Torridex.Client
                     _behaviorList.Add(new BehaviorItem
                     {
                         Text = GetBehaviorDescription(cb),
-                        Tag = cb
+                        Behavior = cb
                     });
                 }
                 this.BehaviorList.ItemsSource = _behaviorList;
@@ -158,7 +158,7 @@ namespace Torridex.Client
                     return "惊愕状态: 脸上表现出不可思议的样子";
                 case CharactarBehavior.HandShake:
                     return "握手礼貌: 身体表现出礼貌的伸手与人打招呼";
-                case CharactarBehavior.Hello:
+                case CharactarBehavior.hello:
                     return "问候礼貌: 身体表现出彬彬有礼的问候";
                 case CharactarBehavior.HiThere:
                     return "打招呼: 身体表现出不拘谨的打招呼";
@@ -195,7 +195,7 @@ namespace Torridex.Client
             if (Settings.Instance.ShowActions.Value != CharactarBehavior.Normal)
             {
                 BehaviorItem bi = (from o in _behaviorList
-                                   where (CharactarBehavior)o.Tag == Settings.Instance.ShowActions.Value
+                                   where o.Behavior == Settings.Instance.ShowActions.Value
                                    select o).FirstOrDefault();
                 if (bi != null)
                     this.BehaviorList.SelectedItem = bi;

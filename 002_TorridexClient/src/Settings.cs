@@ -48,5 +48,16 @@ namespace Torridex.Client
             get { return _debugMode; }
             set { _debugMode = value; }
         }
+
+        private ActionSetting _showActions = new ActionSetting();
+
+        /// <summary>
+        /// 行为选择器列出的动作和选定的动作。
+        /// </summary>
+        public ActionSetting ShowActions
+        {
+            get { return _showActions; }
+            set { _showActions = value; }
+        }
     }
 }
