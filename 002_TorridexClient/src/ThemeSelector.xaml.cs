@@ -167,7 +167,9 @@ namespace Torridex.Client
 
         public static void Show()
         {
-            new ThemeWindow() { Title = "主题" }.ShowWindow(ThemeSelector.Instance ?? new ThemeSelector());
+            ThemeWindow host = new ThemeWindow() { Title = "主题" };
+            host.ShowWindow(ThemeSelector.Instance ?? new ThemeSelector());
+            host.Show();
         }
 
         public void LoadContent()
