@@ -3,6 +3,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using Torridex.Service;
 using Torridex.Service.Data;
 
 namespace Torridex.Client
@@ -10,7 +11,7 @@ namespace Torridex.Client
     public partial class AddContactGroup : UserControl, IWindowContent
     {
         /// <summary>
-        /// The constructor never sets this, so it stays null unless other code assigns it.
+        /// The dialog Show opened; Close clears it.
         /// </summary>
         public static AddContactGroup Instance;
 
@@ -45,8 +46,8 @@ namespace Torridex.Client
             string groupName = TextBoxGroupName.Text;
             ContactGroup cg = new ContactGroup();
             cg.Name = groupName;
-            var c = AppOperationContract.GetClient();
-            var ret = from a in c.GetContactGroup(cg)
+            var c = AppData.ContactList;
+            var ret = from a in c
                       where a.Name == groupName
                       select a;
             
@@ -54,24 +55,26 @@ namespace Torridex.Client
             // it.
             if (ret.Count() != 0)
             {
-                Util.ShowMessageBoxError(S.GetLanguageValue("ExistNameMsg"));
+                Util.ShowMessageBoxError(StringResources.Instance.ExistNameMsg);
                 return;
             }
 
-            c.AddContactGroup(cg);
-            Workspace.This.ContactConsole.Refresh();
+            c.Add(cg);
+            ContactListView.Instance.Items.Refresh();
             Close();
         }
 
         private static void Close()
         {
+            ThemeWindow.GetCurrentAccessWindow(AddContactGroup.Instance).CloseWindow(AddContactGroup.Instance);
             AddContactGroup.Instance = null;
-            MainWindow.ContentSlideInFromRight(Entry.MainWindow.DefaultContent);
         }
 
         public static void Show()
         {
-            MainWindow.ContentSlideOutFromBottom(new AddContactGroup());
+            ThemeWindow window = new ThemeWindow();
+            window.ShowWindow(Instance = new AddContactGroup());
+            window.Show();
         }
 
         #region IWindowContent

@@ -11,7 +11,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using Torridex.Service.Data;
-using Torridex.Service.Model;
 using Application = System.Windows.Application;
 using Button = System.Windows.Controls.Button;
 using UserControl = System.Windows.Controls.UserControl;
@@ -30,6 +29,11 @@ namespace Torridex.Client
         public ThemeWindow Host { get; set; }
 
         public UserControl ChatInterface { get; set; }
+
+        /// <summary>
+        /// 聊天对象。
+        /// </summary>
+        public Contact ContactData { get; set; }
 
         public Button ButtonSend { get; set; }
 
@@ -142,21 +146,21 @@ namespace Torridex.Client
                 return;
 
             // TryParse always overwrites this value, and sets it to 0 on failure.
-            var pageIndex = _historyPageViewData.PageIndex;
+            var pageIndex = _historyPageViewData.Index;
 
             if (!(int.TryParse(TextBoxHistoryPageIndex.Text.Trim(), out pageIndex) && 0 < pageIndex))
             {
-                TextBoxHistoryPageIndex.Text = _historyPageViewData.PageIndex.ToString(CultureInfo.InvariantCulture);
+                TextBoxHistoryPageIndex.Text = _historyPageViewData.Index.ToString(CultureInfo.InvariantCulture);
                 return;
             }
 
-            if (pageIndex <= _historyPageViewData.PageCount)
+            if (pageIndex <= _historyPageViewData.Count)
             {
-                _historyPageViewData.PageIndex = pageIndex;
+                _historyPageViewData.Index = pageIndex;
             }
             else
             {
-                TextBoxHistoryPageIndex.Text = _historyPageViewData.PageIndex.ToString(CultureInfo.InvariantCulture);
+                TextBoxHistoryPageIndex.Text = _historyPageViewData.Index.ToString(CultureInfo.InvariantCulture);
                 return;
             }
 
@@ -172,7 +176,7 @@ namespace Torridex.Client
             if (_historyPageViewData == null)
                 return;
 
-            _historyPageViewData.PageIndex = _historyPageViewData.PageCount;
+            _historyPageViewData.Index = _historyPageViewData.Count;
 
             SetHistoryPageNavigation();
         }
@@ -182,7 +186,7 @@ namespace Torridex.Client
             if (_historyPageViewData == null)
                 return;
 
-            _historyPageViewData.PageIndex = 1;
+            _historyPageViewData.Index = 1;
 
             SetHistoryPageNavigation();
         }
@@ -194,8 +198,8 @@ namespace Torridex.Client
 
             // The index never moves past PageCount, so repeated clicks stay on the last page, but
             // navigation is still refreshed.
-            if (_historyPageViewData.PageIndex < _historyPageViewData.PageCount)
-                _historyPageViewData.PageIndex++;
+            if (_historyPageViewData.Index < _historyPageViewData.Count)
+                _historyPageViewData.Index++;
 
             SetHistoryPageNavigation();
         }
@@ -206,8 +210,8 @@ namespace Torridex.Client
                 return;
 
             // The index never goes below 1.
-            if (1 < _historyPageViewData.PageIndex)
-                _historyPageViewData.PageIndex--;
+            if (1 < _historyPageViewData.Index)
+                _historyPageViewData.Index--;
 
             SetHistoryPageNavigation();
         }
@@ -231,6 +235,20 @@ namespace Torridex.Client
         {
         }
 
+        /// <summary>
+        /// 把图片文件放入编辑框（拖放或选取的文件；null 时不做什么）。
+        /// </summary>
+        public void PostInterface_SendImageBySourceFile(string[] filenames)
+        {
+            if (filenames == null)
+                return;
+
+            foreach (string filename in filenames)
+            {
+                MessageEditor.InsertPicture(filename);
+            }
+        }
+
         public static void ClearText(FlowDocument document)
         {
             // ToList takes a copy first, because removing blocks while enumerating the live
@@ -243,7 +261,7 @@ namespace Torridex.Client
 
         internal void ButtonImage_Click(object sender, RoutedEventArgs e)
         {
-            var share = new PictureShare();
+            var share = new PictureShare(this);
 
             share.ShowMe();
         }
@@ -335,8 +353,8 @@ namespace Torridex.Client
             }
 
             var sendMessage = new SendMessage();
-            sendMessage.SpeakerId = Host.WindowState.SpeakerId;
-            sendMessage.ListenerId = Host.WindowState.ListenerId;
+            sendMessage.SpeakerId = LoginAccount.Instance.Id;
+            sendMessage.ListenerId = ContactData.ID;
             sendMessage.FontStyle = string.Empty;
             sendMessage.Message = new List<string>();
             sendMessage.Pictures = new List<string>();
@@ -351,34 +369,6 @@ namespace Torridex.Client
                 sendMessage.Pictures.Count == 0)
             {
                 return;
-            }
-
-            var contact = Host.GetContact(sendMessage.ListenerId);
-
-            // Screening applies only to listeners of type Contact. Other listener types go
-            // straight to the send.
-            if (contact.ContactType == ContactType.Contact)
-            {
-                if (Host.WindowState.ListenerContactInGroup == false)
-                {
-                    // A false screening result cancels the send before the event is raised.
-                    if (contact.ScreeningBlockAllButContact() == false)
-                        return;
-                }
-
-                if (contact.UserDocument.ContactInBar == false)
-                {
-                    if (contact.ScreeningBlockAllButContact() == false)
-                        return;
-
-                    // ChatInterface.Tag must hold an IChatClient, and the contact needs at least
-                    // one assignment for Assignments[0].
-                    var chatClient = (IChatClient) ChatInterface.Tag;
-                    chatClient.AssignContact(new AssignContactRequest(new AssignContact[]
-                        {
-                            new AssignContact(Host.WindowState.ListenerId, contact.Assignments[0].GroupName)
-                        }));
-                }
             }
 
             processSendMessage(this,
@@ -618,16 +608,16 @@ namespace Torridex.Client
             ButtonHistoryPageEnd.IsEnabled = true;
 
             // An index of 0 or below leaves the text box as it was.
-            if (0 < _historyPageViewData.PageIndex)
-                TextBoxHistoryPageIndex.Text = _historyPageViewData.PageIndex.ToString(CultureInfo.InvariantCulture);
+            if (0 < _historyPageViewData.Index)
+                TextBoxHistoryPageIndex.Text = _historyPageViewData.Index.ToString(CultureInfo.InvariantCulture);
 
-            if (_historyPageViewData.PageIndex <= 1)
+            if (_historyPageViewData.Index <= 1)
             {
                 ButtonHistoryPageBegin.IsEnabled = false;
                 ButtonHistoryPagePrevious.IsEnabled = false;
             }
 
-            if (_historyPageViewData.PageIndex >= _historyPageViewData.PageCount)
+            if (_historyPageViewData.Index >= _historyPageViewData.Count)
             {
                 ButtonHistoryPageNext.IsEnabled = false;
                 ButtonHistoryPageEnd.IsEnabled = false;

@@ -81,6 +81,14 @@ namespace Torridex.Client
         }
 
         /// <summary>
+        /// The message as text (its bytes in Base64), for caches kept as strings.
+        /// 消息的文本形式（字节数组的 Base64），用于以字符串保存的缓存。
+        /// </summary>
+        public string ToDataString() {
+            return System.Convert.ToBase64String(GetBytes());
+        }
+
+        /// <summary>
         /// Build a new instance from a byte array.
         /// 从字节数组构建一个新实例。
         /// </summary>

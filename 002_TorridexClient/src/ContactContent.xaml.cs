@@ -42,7 +42,7 @@ namespace Torridex.Client {
 
                 if (value != null) {
                     if (_host != null)
-                        _host.Title = String.Format("{0} {1}", _contact.Name, _contact.ConnectionIP);
+                        _host.Title = String.Format("{0} {1}", _contact.Name, _contact.EndPoint == null ? null : _contact.EndPoint.Address);
                     this.LayoutWindow();
                 }
 
@@ -56,24 +56,25 @@ namespace Torridex.Client {
         /// </summary>
         public static Queue<Tuple<int, DateTime, ChatMessageContent, List<string>>> MessageCacheQueue = new Queue<Tuple<int, DateTime, ChatMessageContent, List<string>>>();
         /// <summary>
-        /// [DatabasePK, ContactContent]
+        /// [ID, ContactContent]
         /// </summary>
         public static Dictionary<int, ContactContent> InstanceList = new Dictionary<int, ContactContent>();
+
+        /// <summary>
+        /// 没有打开会话窗口的联系人的消息，每条为 "联系人号;ISO 时间;消息数据"。
+        /// </summary>
+        public static List<string> HistoryCache = new List<string>();
 
         /// <summary>
         /// 初始化一个新的会话窗口内容。
         /// </summary>
         public ContactContent() {
-            // The shared chat data center and the task home both point at the newest panel, so
-            // constructing a second panel redirects them.
             InitializeComponent();
-            ChatDataCenterYes.YesChatData.SettingThis = this;
             LayoutRoot.Focusable = true;
             InitializeDrop();
-            MainWindow.Instance.TaskHome.ShownedContactContent = this;
 
             _chatInterfaceHandler = new ChatInterfaceHandler();
-            _chatInterfaceHandler.Content = this;
+            _chatInterfaceHandler.ChatInterface = this;
             _chatInterfaceHandler.ProcessSendMessage += _chatInterfaceHandler_ProcessSendMessage;
 
             MessageEditor.AcceptsReturn = true;
@@ -124,14 +125,11 @@ namespace Torridex.Client {
         /// </summary>
         private void _chatInterfaceHandler_ProcessSendMessage(object sender, ProcessSendMessageEventArgs e) {
             // Messages over 50000 characters are dropped without notice.
-            if (e.Cmc.Text.Length > 50000) {
+            if (e.Cmc.Content.Length > 50000) {
                 return;
             }
 
-            // Retries until the data center accepts the message, yielding the thread between
-            // attempts; this blocks the caller for as long as sending keeps failing.
-            while (!ChatDataCenterYes.YesChatData.Send(e.Cmc))
-                Thread.Sleep(0);
+            Net.Current.SendContactMessage(_contact.ID, e.SendTime, e.Cmc, e.Pictures);
         }
 
         /// <summary>
@@ -153,24 +151,24 @@ namespace Torridex.Client {
                             var fd = MessageCacheQueue.Dequeue();
                             if (fd.Item3 == null) continue;
                             ContactItem cont;
-                            if (MainWindow.Instance.TaskHome.ExsitWindow(MainWindow.Instance.ContactDictionary[fd.Item1], out cont)) {
+                            if (ContactWindowManager.ExsitWindow(MainWindow.Instance.ContactDictionary[fd.Item1], out cont)) {
                                 if (cont != null) cont.ImageStatus.SetResourceReference(Image.SourceProperty, "chat32x32");
                             }
                             // Messages for a shown window go to both the history and the live
                             // view; otherwise they are cached in the same format as above.
-                            if (MainWindow.Instance.TaskHome.ExsitWindow(MainWindow.Instance.ContactDictionary[fd.Item1])) {
-                                DLog.Debug(MainWindow.Instance.ContactDictionary[fd.Item1].DatabasePK + " 添加");
+                            if (ContactWindowManager.ExsitWindow(MainWindow.Instance.ContactDictionary[fd.Item1])) {
+                                System.Diagnostics.Debug.WriteLine(MainWindow.Instance.ContactDictionary[fd.Item1].ID + " 添加");
                                 InstanceList[fd.Item1].AppendToHistory(fd.Item3);
                                 InstanceList[fd.Item1].Append(fd.Item3);
                             }
                             else {
-                                DLog.Debug(MainWindow.Instance.ContactDictionary[fd.Item1].DatabasePK + " 暂存");
-                                if (fd.Item3 != null) ChatDataCenterYes.YesChatData.HistoryCache.Add(fd.Item1 + ";" + fd.Item2.ToIsoString() + ";" + fd.Item3.ToDataString());
+                                System.Diagnostics.Debug.WriteLine(MainWindow.Instance.ContactDictionary[fd.Item1].ID + " 暂存");
+                                if (fd.Item3 != null) HistoryCache.Add(fd.Item1 + ";" + fd.Item2.ToIsoString() + ";" + fd.Item3.ToDataString());
                             }
                         }
                     }
                     else {
-                        if(tp.Item3 != null) ChatDataCenterYes.YesChatData.HistoryCache.Add(tp.Item1 + ";" + tp.Item2.ToIsoString() + ";" + tp.Item3.ToDataString());
+                        if(tp.Item3 != null) HistoryCache.Add(tp.Item1 + ";" + tp.Item2.ToIsoString() + ";" + tp.Item3.ToDataString());
                         MessageCacheQueue.Dequeue();
                     }
                 }
@@ -179,7 +177,8 @@ namespace Torridex.Client {
         }
 
         private void ButtonClose_Click(object sender, RoutedEventArgs e) {
-            MainWindow.Instance.TaskHome.ShellContent = null;
+            if (_host != null)
+                _host.Close();
         }
 
         private void ContactContent_Loaded(object sender, RoutedEventArgs e) {
@@ -188,7 +187,7 @@ namespace Torridex.Client {
             // still the shown content.
             Dispatcher.Invoke(DispatcherPriority.Background, 
                 new Action(delegate { 
-                    if(MainWindow.Instance.TaskHome.ShellContent == this) {
+                    if(_host != null) {
                         MessageEditor.Focus();
                     }
                 }));
@@ -253,11 +252,15 @@ namespace Torridex.Client {
         #region IWindowContent 成员
 
         public void LoadContent() {
+            _host = Parent as ThemeWindow;
+            _chatInterfaceHandler.Host = _host;
             LayoutWindow();
         }
 
         public void UnloadContent() {
             _host = null;
+            if (_contact != null && InstanceList.ContainsKey(_contact.ID) && InstanceList[_contact.ID] == this)
+                InstanceList.Remove(_contact.ID);
         }
 
         #endregion

@@ -13,6 +13,14 @@ namespace Torridex.Client {
         private string _contactPortrait;
 
         /// <summary>
+        /// 这一行的联系人；没有设置时为行的数据（DataContext）。
+        /// </summary>
+        public Contact Contact {
+            get { return _contact ?? DataContext as Contact; }
+            set { _contact = value; }
+        }
+
+        /// <summary>
         /// 初始化一个新的联系人项。
         /// </summary>
         public ContactItem() {
@@ -22,16 +30,17 @@ namespace Torridex.Client {
         }
 
         /// <summary>
-        /// A DatabasePK of zero disables every entry except sending a message, which stays
+        /// An ID of zero disables every entry except sending a message, which stays
         /// available for any contact.
         /// </summary>
         private void ContactItem_ContextMenuOpening(object sender, ContextMenuEventArgs e) {
-            MenuDeleteContact.IsEnabled = _contact.DatabasePK != 0;
+            _contact = Contact;
+            MenuDeleteContact.IsEnabled = _contact.ID != 0;
             MenuEditMessage.IsEnabled = true;
-            MenuContactProfile.IsEnabled = _contact.DatabasePK != 0;
-            MenuUpdateContactGroup.IsEnabled = _contact.DatabasePK != 0;
-            MenuUpdateContactComment.IsEnabled = _contact.DatabasePK != 0;
-            MenuMoveBlacklist.IsEnabled = _contact.DatabasePK != 0;
+            MenuContactProfile.IsEnabled = _contact.ID != 0;
+            MenuUpdateContactGroup.IsEnabled = _contact.ID != 0;
+            MenuUpdateContactComment.IsEnabled = _contact.ID != 0;
+            MenuMoveBlacklist.IsEnabled = _contact.ID != 0;
             // The header is recomputed on each opening so it follows the contact's current
             // blacklist status.
             MenuMoveBlacklist.Header = (String)(_contact.UserStatus == MessengerStatus.BlackList ? "从黑名单移除..." : "加入黑名单...");
@@ -54,9 +63,8 @@ namespace Torridex.Client {
         /// selection is only set when it differs, avoiding a redundant change notification.
         /// </summary>
         private void MenuEditMessage_Click(object sender, RoutedEventArgs e) {
-            MainWindow.Instance.audio.PlayYout();
-            var w = new ContactContent() { Contact = _contact };
-            MainWindow.Instance.TaskHome.ShellContent = w;
+            Graphics.AudioManager.Singleton.uiSoundSound(Sounds.Message.ToString());
+            ContactWindowManager.OpenContactWindow(_contact);
 
             if(ContactListView.Instance.SelectedItem != this)
                 ContactListView.Instance.SelectedItem = this;
@@ -71,7 +79,8 @@ namespace Torridex.Client {
         /// enters the visual tree.
         /// </summary>
         private void ContactItem_Loaded(object sender, RoutedEventArgs e) {
-            contactportrait = _contact.PortraitUri;
+            _contact = Contact;
+            contactportrait = _contact.Portrait;
         }
 
 

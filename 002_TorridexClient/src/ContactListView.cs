@@ -1,5 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Media;
+using Torridex.Service.Data;
 
 namespace Torridex.Client
 {
@@ -36,11 +38,37 @@ namespace Torridex.Client
         }
 
         /// <summary>
-        /// 双击一行：选中它。
+        /// 双击一行：选中它；是联系人时打开与他的会话窗口。
         /// </summary>
         public void ClickDouble(object item)
         {
             SelectedItem = item;
+            Contact contact = item as Contact;
+            if (contact != null)
+                ContactWindowManager.OpenContactWindow(contact);
+        }
+
+        /// <summary>
+        /// 联系人在树中的行；没有显示时为 null。
+        /// </summary>
+        public ContactItem FindContactItem(Contact contact)
+        {
+            return FindContactItem(this, contact);
+        }
+
+        static ContactItem FindContactItem(DependencyObject parent, Contact contact)
+        {
+            for (int i = 0; i < VisualTreeHelper.GetChildrenCount(parent); i++)
+            {
+                DependencyObject child = VisualTreeHelper.GetChild(parent, i);
+                ContactItem item = child as ContactItem;
+                if (item != null && item.Contact == contact)
+                    return item;
+                item = FindContactItem(child, contact);
+                if (item != null)
+                    return item;
+            }
+            return null;
         }
     }
 

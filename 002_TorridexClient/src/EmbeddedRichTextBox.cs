@@ -39,7 +39,7 @@ namespace Torridex.Client
                 var r = (Run)t;
                 if (IsWebLink(r.Text))
                 {
-                    System.Diagnostics.Process.Start (r.Text);
+                    Util.ProcessStart(r.Text);
                 }
             }
         }
@@ -120,55 +120,9 @@ namespace Torridex.Client
                 }
                 else if (messages[index].Contains("<emot/>") == true)
                 {
-                    string path = Utility.NormalizePath(messages[index + 1]);
-                    this.InsertEmotion(EmotionParserUTF8.Current.EmotionPictureResources[path], first);
+                    string path = Util.NormalizePath(messages[index + 1]);
+                    this.InsertEmotion(new Emotion() { Path = path }, first);
                     index += 1;
-                }
-                else if (messages[index].Contains("<comm/>"))
-                {
-                    int id = int.Parse(messages[index + 1]);
-                    {
-                        Commission comm = (Commission)NetworkMonitor.Current[id].Clone();
-                        if (comm != null)
-                        {
-                            comm.Content = Commission.OnlyNonomyous;
-
-                            UIElement it = tcs == TextContentStyle.Company || tcs == TextContentStyle.MeridianCompany ? (UIElement)comm.GetContent().GetContent() : (UIElement)comm.GetSmallContent().GetContent();
-                            UIElement visibility = (UIElement)comm.GetSmallContent().GetContent();
-
-                            if (it is Image)
-                            {
-                                this.InsertUrl(((BitmapImage)((Image)it).Source).UriSource.AbsolutePath, first);
-                                this.InsertText(Environment.NewLine, first);
-                            }
-                            else if (it is Panel)
-                            {
-                                foreach (var t in UiHelper.GetAllChildren((Panel)it))
-                                {
-                                    if (t is Image)
-                                    {
-                                        this.InsertUrl(((BitmapImage)((Image)t).Source).UriSource.AbsolutePath, first);
-                                        this.InsertText(Environment.NewLine, first);
-                                    }
-                                    else if (t is TextBlock)
-                                    {
-                                        this.InsertText(((TextBlock)t).Text, first);
-                                        this.InsertText(Environment.NewLine, first);
-                                    }
-                                    if (visibility.Visibility == Visibility.Visible)
-                                    {
-                                        break;
-                                    }
-                                }
-                            }
-                            else if (it is TextBlock)
-                            {
-                                this.InsertText(((TextBlock)it).Text, first);
-                                this.InsertText(Environment.NewLine, first);
-                            }
-                        }
-                    }
-                    index = index + 1;
                 }
                 index = index + 1;
             }
@@ -178,7 +132,7 @@ namespace Torridex.Client
         {
             Hyperlink h = new Hyperlink(new Run(url));
             h.NavigateUri = new Uri(url);
-            h.Click += delegate(object sender, RoutedEventArgs e) { System.Diagnostics.Process.Start(url); };
+            h.Click += delegate(object sender, RoutedEventArgs e) { Util.ProcessStart(url); };
             paragraph.Inlines.Add(h);
         }
 
@@ -207,48 +161,9 @@ namespace Torridex.Client
                 }
                 else if (data[index].Contains("<emot/>") == true)
                 {
-                    string path = Utility.NormalizePath(data[index + 1]);
-                    this.InsertEmotion(EmotionParserUTF8.Current.EmotionPictureResources[path]);
+                    string path = Util.NormalizePath(data[index + 1]);
+                    this.InsertEmotion(new Emotion() { Path = path });
                     index += 1;
-                }
-                else if (data[index].Contains("<comm/>"))
-                {
-                    int id = int.Parse(data[index + 1]);
-                    Commission comm = (Commission)NetworkMonitor.Current[id].Clone();
-                    if (comm != null)
-                    {
-                        comm.Content = Commission.OnlyNonomyous;
-
-                        if (comm.GetContent().GetContent() is Image)
-                        {
-                            this.InsertUrl(((BitmapImage)((Image)comm.GetContent().GetContent()).Source).UriSource.AbsolutePath, this.Selection.End.Paragraph);
-                            this.InsertText(Environment.NewLine);
-                        }
-                        else if (comm.GetContent().GetContent() is System.Windows.Controls.StackPanel)
-                        {
-                            System.Windows.Controls.StackPanel temp = (System.Windows.Controls.StackPanel)comm.GetContent().GetContent();
-                            foreach (var t in UiHelper.GetAllChildren(temp))
-                            {
-                                if (t is Image)
-                                {
-                                    this.InsertUrl(((BitmapImage)((Image)t).Source).UriSource.AbsolutePath, this.Selection.End.Paragraph);
-                                    this.InsertText(Environment.NewLine);
-                                }
-                                else if (t is TextBlock)
-                                {
-                                    this.InsertText(((TextBlock)t).Text);
-                                    this.InsertText(Environment.NewLine);
-                                }
-                                if (((UIElement)comm.GetSmallContent().GetContent()).Visibility == Visibility.Visible) break;
-                            }
-                        }
-                        else if (comm.GetContent().GetContent() is System.Windows.Controls.TextBlock)
-                        {
-                            this.InsertText(((TextBlock)comm.GetContent().GetContent()).Text);
-                            this.InsertText(Environment.NewLine);
-                        }
-                    }
-                    index = index + 1;
                 }
                 index = index + 1;
             }
@@ -335,10 +250,7 @@ namespace Torridex.Client
             try
             {
                 Image image = new Image();
-                VResource src = emotion.LCResource.DeepClone();
-                src.Context = VResource.WpfContext;
-                src.SerialUri();
-                image.Source = src.Uri;
+                image.Source = new BitmapImage(new Uri(emotion.Path, UriKind.RelativeOrAbsolute));
                 image.Stretch = Stretch.None;
                 image.Margin = new Thickness(0, 0, 0, -4);
                 image.Tag = new TextRange(paragraph.Inlines.FirstInline.ContentStart, paragraph.Inlines.FirstInline.ContentEnd);
@@ -399,8 +311,6 @@ namespace Torridex.Client
         private List<string> GetSelectedData()
         {
             List<string> data = new List<string>();
-            var colorAdmin = SkinStorage.GetSkinStorage(SkinUpdater.UpdateClientAdmin).GetSkin("TextColorAdmin").GetValue(this.Background);
-            var colorMemo=SkinStorage.GetSkinStorage(SkinUpdater.UpdateClientAdmin).GetSkin("TextColorMemo").GetValue(this.Background);
             TextPointer caretPosition = this.Selection.Start.Paragraph.ContentStart;
             for (; ; )
             {
@@ -420,40 +330,10 @@ namespace Torridex.Client
                 }
                 else
                 {
-                    string colorUpdatable;
-                    if (Selection.End.Paragraph.Parent is LinkForLogo)
-                    {
-                        colorUpdatable = colorAdmin;
-                    }
-                    else
-                    {
-                        colorUpdatable = colorMemo;
-                    }
                     var emotions = System.Text.RegularExpressions.Regex.Matches(caretPosition.GetTextInRun(LogicalDirection.Forward), @"<emot/>(?<title>([^})]+))");
                     if (emotions.Count == 0)
                     {
-                        if (GAppLib.CurrentCommission.HostId == GAppLib.CurrentMember.CommissionID)
-                        {
-                            if (colorUpdatable == colorAdmin)
-                            {
-                                data.Add("<html/><font color=\"#FFFF9701\">" + caretPosition.GetTextInRun(LogicalDirection.Forward) + "</font>");
-                            }
-                            else
-                            {
-                                data.Add("<html/><font color=\"#FF7E3D76\">" + caretPosition.GetTextInRun(LogicalDirection.Forward) + "</font>");
-                            }
-                        }
-                        else
-                        {
-                            if (Selection.End.Paragraph.Parent is LinkForLogo)
-                            {
-                                data.Add("<html/><font color=\"#FFFF9701\">" + caretPosition.GetTextInRun(LogicalDirection.Forward) + "</font>");
-                            }
-                            else
-                            {
-                                data.Add("<html/><font color=\"" + colorUpdatable + "\">" + caretPosition.GetTextInRun(LogicalDirection.Forward) + "</font>");
-                            }
-                        }
+                        data.Add("<html/>" + caretPosition.GetTextInRun(LogicalDirection.Forward));
                         caretPosition = caretPosition.GetNextContextPosition(LogicalDirection.Forward);
                     }
                     else if (emotions[0].Index == 0)
@@ -465,28 +345,7 @@ namespace Torridex.Client
                     {
                         string emotsTile = emotions[0].Result("${title}");
                         string result = caretPosition.GetTextInRun(LogicalDirection.Forward).Substring(0, emotions[0].Index);
-                        if (GAppLib.CurrentCommission.HostId == GAppLib.CurrentMember.CommissionID)
-                        {
-                            if (colorUpdatable == colorAdmin)
-                            {
-                                data.Add("<html/><font color=\"#FFFF9701\">" + result + "</font>");
-                            }
-                            else
-                            {
-                                data.Add("<html/><font color=\"#FF7E3D76\">" + result + "</font>");
-                            }
-                        }
-                        else
-                        {
-                            if (Selection.End.Paragraph.Parent is LinkForLogo)
-                            {
-                                data.Add("<html/><font color=\"#FFFF9701\">" + result + "</font>");
-                            }
-                            else
-                            {
-                                data.Add("<html/><font color=\"" + colorUpdatable + "\">" + result + "</font>");
-                            }
-                        }
+                        data.Add("<html/>" + result);
                         data.Add(string.Format("<emot/>{0}", emotsTile));
                         caretPosition = caretPosition.GetPositionAtOffset(result.Length + emotsTile.Length - 2);
                     }
@@ -594,7 +453,7 @@ namespace Torridex.Client
                         button.Tag = pictureResourceBar;
                         button.Click += delegate (object sender, RoutedEventArgs e)
                         {
-                            GAppLib.ProcessStart(pictureResourceBar.Uri);
+                            Util.ProcessStart(pictureResourceBar.Uri);
                         };
                         button.Content = "点击查看";
                         InlineUIContainer container = new InlineUIContainer();
@@ -606,7 +465,7 @@ namespace Torridex.Client
             }
             catch (Exception exp)
             {
-                Utility.WriteExceptionLog(exp.Message);
+                Torridex.Service.LogFile.WriteLine(exp.Message);
             }
             return null;
         }

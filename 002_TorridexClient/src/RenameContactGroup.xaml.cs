@@ -3,6 +3,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using Torridex.Service;
 using Torridex.Service.Data;
 
 namespace Torridex.Client
@@ -14,6 +15,11 @@ namespace Torridex.Client
         /// null.
         /// </summary>
         public static RenameContactGroup Instance;
+
+        /// <summary>
+        /// The group being renamed, set by Show.
+        /// </summary>
+        private static ContactGroup Data;
 
         public RenameContactGroup()
         {
@@ -42,56 +48,58 @@ namespace Torridex.Client
 
         /// <summary>
         /// Rejects a name any existing group already has, then renames the group stored in
-        /// GetData2.Data, refreshes the contact console and closes.
+        /// Data, refreshes the contact list and closes.
         /// </summary>
         private void Apply()
         {
             string newGroupName = TextBoxGroupName.Text;
-            var c = AppOperationContract.GetClient();
+            var c = AppData.ContactList;
             ContactGroup cg = new ContactGroup();
             cg.Name = newGroupName;
             // The query runs when Count is called, and the check compares names exactly, including
             // case.
-            var ret = from a in c.GetContactGroup(cg)
+            var ret = from a in c
                       where a.Name == newGroupName
                           select a;
 
             if (ret.Count() != 0)
             {
-                Util.ShowMessageBoxError(S.GetLanguageValue("ExistNameMsg"));
+                Util.ShowMessageBoxError(StringResources.Instance.ExistNameMsg);
                 return;
             }
             
-            // Renames the object Show put in GetData2.Data, not the probe built above, so that
+            // Renames the object Show put in Data, not the probe built above, so that
             // object must still be set when OK or Enter is pressed.
-            ContactGroup contactGroup = GetData2.Data;
+            ContactGroup contactGroup = Data;
+            Net.Current.RenameContactGroup(contactGroup.Name, TextBoxGroupName.Text);
             contactGroup.Name = TextBoxGroupName.Text;
-            c.UpdateContactGroup(contactGroup);
-            Workspace.This.ContactConsole.Refresh();
+            ContactListView.Instance.Items.Refresh();
             Close();
         }
 
         private static void Close()
         {
+            ThemeWindow.GetCurrentAccessWindow(RenameContactGroup.Instance).CloseWindow(RenameContactGroup.Instance);
             RenameContactGroup.Instance = null;
-            MainWindow.ContentSlideInFromRight(Entry.MainWindow.DefaultContent);
         }
 
         /// <summary>
         /// Stores the group before building the dialog, because LoadContent reads the name from
-        /// GetData2.Data.
+        /// Data.
         /// </summary>
         public static void Show(ContactGroup contactGroup)
         {
-            GetData2.Data = contactGroup;
-            MainWindow.ContentSlideOutFromBottom(new RenameContactGroup());
+            Data = contactGroup;
+            ThemeWindow window = new ThemeWindow();
+            window.ShowWindow(new RenameContactGroup());
+            window.Show();
         }
 
         #region IWindowContent
 
         public void LoadContent()
         {
-            TextBoxGroupName.Text = GetData2.Data.Name;
+            TextBoxGroupName.Text = Data.Name;
             TextBoxGroupName.Focus();
         }
 

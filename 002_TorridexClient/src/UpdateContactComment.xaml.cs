@@ -2,6 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
+using Torridex.Service;
 using Torridex.Service.Data;
 
 namespace Torridex.Client
@@ -56,19 +57,18 @@ namespace Torridex.Client
             {
                 contact.Comment = TextBoxComment.Text;
 
-                NetworkMonitor.Send(contact.GetUpdateRequest(), (r, s, fault) =>
+                // The update goes to the server through Net; without a connection it fails.
+                if (Net.Current != null && Net.Current.IsConnected)
                 {
-                    if (!fault)
-                    {
-                        MessageBox.Show(Strings.CommitSuccessful);
-                    }
-                    else
-                    {
-                        MessageBox.Show(Strings.MessageReadFalse);
-                    }
+                    Net.Current.UpdateContactComment(contact.ID, contact.Comment);
+                    MessageBox.Show(StringResources.Instance.CommitSuccessful);
+                }
+                else
+                {
+                    MessageBox.Show(StringResources.Instance.MessageReadFalse);
+                }
 
-                    UpdateContactComment.Close();
-                });
+                UpdateContactComment.Close();
             }
             else
             {
@@ -78,50 +78,20 @@ namespace Torridex.Client
 
         private static void Close()
         {
-            SmoothWindowStateChangeManager.OnAfterClose(delegate
-            {
-                UserControlMediated um = UserControlMediated.Instance;
-                um.Children.Clear();
-                um.Container.RootWindow = null;
-            },
-            0.5);
+            ThemeWindow.GetCurrentAccessWindow(Instance).CloseWindow(Instance);
         }
 
         public static void Show(Contact contact)
         {
-            SmoothWindowStateChangeManager.OnAfterClose(delegate
-            {
-                UserControlMediated um = UserControlMediated.Instance;
-                um.Children.Clear();
-                um.Container.RootWindow = Instance;
-                Instance.DataContext = contact;
-                Instance.TextBoxComment.Text = contact.Comment;
-                Instance.TextBoxComment.Focus();
+            Instance = new UpdateContactComment();
+            Instance.DataContext = contact;
+            Instance.TextBoxComment.Text = contact.Comment;
 
-                TransformationPanel tp = UserControlMediated.PanelWindow;
-                tp.ShadowColor = Colors.White;
-                tp.WindowTitle = Strings.StringAccord;
-                tp.Width = Instance.Width;
-                tp.Height = Instance.Height;
-                tp.ParentInfo = new TransformInfo
-                {
-                    SlopeType = SlopeType.RightToLeft,
-                    Duration = 0.5,
-                    DRatio = 0.9,
-                    DeltaX = -50,
-                    Opacity = 0.9,
-                };
-                tp.ChildInfo = new TransformInfo
-                {
-                    SlopeType = SlopeType.LeftToRight,
-                    Duration = 0.5,
-                    DRatio = 0.5,
-                    DeltaX = 50,
-                    Opacity = 0.9,
-                };
-                UserControlMediated.PanelWindow.WindowTitleChanged(tp.WindowTitle);
-                UserControlMediated.Show();
-            });
+            ThemeWindow tp = new ThemeWindow();
+            tp.Title = StringResources.Instance.StringAccord;
+            tp.ShowWindow(Instance);
+            tp.Show();
+            Instance.TextBoxComment.Focus();
         }
 
         public void LoadContent()

@@ -30,7 +30,7 @@ namespace Torridex.Client
         /// <param name="e">routed event arguments</param>
         private void ButtonAddContactGroup_Click(object sender, RoutedEventArgs e)
         {
-            AddContactGroup.Show(_contact);
+            AddContactGroup.Show();
         }
 
      
@@ -60,10 +60,10 @@ namespace Torridex.Client
             while (true)
             {
                 // Both lookups re-scan ContactGroups on every pass.
-                var group = CGame.Instance.MainWindow._DataContext.ContactGroups.Where(a => a.DisplayName == displayName).FirstOrDefault();
+                var group = AppData.ContactList.Where(a => a.Name == displayName).FirstOrDefault();
                 if (group == null)
                 {
-                    group = CGame.Instance.MainWindow._DataContext.ContactGroups.Where(a => a.Name == groupName).FirstOrDefault();
+                    group = AppData.ContactList.Where(a => a.Name == groupName).FirstOrDefault();
                     if (group != null)
                     {
                         groupName += "1";
@@ -77,6 +77,7 @@ namespace Torridex.Client
                 }
             }
 
+            Apply();
             Close();
         }
 
@@ -89,57 +90,62 @@ namespace Torridex.Client
             UpdateContactGroup showContactAccountInfo =  new UpdateContactGroup();
             showContactAccountInfo._contact = contact;
           
-            showContactAccountInfo.EditGroupName.ItemsSource = contact.ContactGroups;
+            showContactAccountInfo.EditGroupName.ItemsSource = AppData.ContactList;
             showContactAccountInfo.EditGroupName.SelectedValue = "displayName";
-            showContactAccountInfo.EditGroupName.DisplayMemberPath = "DisplayName";
+            showContactAccountInfo.EditGroupName.DisplayMemberPath = "Name";
             showContactAccountInfo.EditGroupName.SelectedValuePath = "Name";
             // This is set after SelectedValuePath so it is matched against Name and not against
             // the whole item.
             showContactAccountInfo.EditGroupName.SelectedValue = groupName;//Name  = groupName
 
-            UIRootWindow.Instance.SetContent(showContactAccountInfo);
+            ThemeWindow window = new ThemeWindow();
+            window.ShowWindow(Instance = showContactAccountInfo);
+            window.Show();
         }
         private void Apply()
         {
             // A contact without a group gets a new group and is moved into it; otherwise only the
             // current group's display name changes.
-            if (string.IsNullOrEmpty(_contact.ContactGroup))
+            if (string.IsNullOrEmpty(_contact.GroupName))
             {
                 // SelectedValue must not be null here, since ToString on null throws.
-                UIRootWindow.Instance.AddContactGroup(EditGroupName.SelectedValue.ToString(), EditGroupName.Text);
-                UIRootWindow.Instance.MoveToGroup(_contact.AccountName, EditGroupName.SelectedValue.ToString());
+                if (!AppData.ContactList.Any(a => a.Name == EditGroupName.SelectedValue.ToString()))
+                    AppData.ContactList.Add(new ContactGroup() { Name = EditGroupName.SelectedValue.ToString() });
+                Net.Current.UpdateContactGroup(_contact.ID, EditGroupName.SelectedValue.ToString());
             }
             else
             {
-                UIRootWindow.Instance.UpdateGroupDisplayName(_contact.ContactGroup, EditGroupName.Text);
+                Net.Current.RenameContactGroup(_contact.GroupName, EditGroupName.Text);
             }
         }
         // This method is called when the user closes the user control
         private static void Close()
         {
-            // Pops whatever content is on top, so it must run only while this control is the
-            // topmost content.
-            UIRootWindow.Instance.PopContent();
+            // Closes the window of the dialog Show opened.
+            ThemeWindow.GetCurrentAccessWindow(Instance).CloseWindow(Instance);
         }
 
         public static void Show(Contact contact)
         {
             string displayGroupName = "";
             string groupName = "";
-            if (contact.ContactGroups.Exists(a => a.Name == contact.ContactGroup))
+            if (AppData.ContactList.Any(a => a.Name == contact.GroupName))
             {
-                // Exists already proved that a match exists, so this never returns null.
-                ContactGroup contactGroup = contact.ContactGroups.Where(a => a.Name == contact.ContactGroup).FirstOrDefault();
-                displayGroupName = contactGroup.DisplayName;
+                // Any already proved that a match exists, so this never returns null.
+                ContactGroup contactGroup = AppData.ContactList.Where(a => a.Name == contact.GroupName).FirstOrDefault();
+                displayGroupName = contactGroup.Name;
                 groupName = contactGroup.Name;
             }
             UpdateContactGroup showContactAccountInfo = new UpdateContactGroup();
             showContactAccountInfo._contact = contact;
-            showContactAccountInfo.EditGroupName.DisplayMemberPath = "DisplayName";
+            showContactAccountInfo.EditGroupName.ItemsSource = AppData.ContactList;
+            showContactAccountInfo.EditGroupName.DisplayMemberPath = "Name";
             showContactAccountInfo.EditGroupName.SelectedValuePath = "Name";
             showContactAccountInfo.EditGroupName.SelectedValue = groupName;
             showContactAccountInfo.EditGroupName.Text = displayGroupName;
-            UIRootWindow.Instance.SetContent(showContactAccountInfo);
+            ThemeWindow window = new ThemeWindow();
+            window.ShowWindow(Instance = showContactAccountInfo);
+            window.Show();
         }
 
         /// <summary>
