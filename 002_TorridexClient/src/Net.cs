@@ -324,9 +324,7 @@ namespace Torridex.Client
         /// </response>
         public void GetGalleryElements(int chamberId, int channelId)
         {
-            m.Writer.Write(chamberId);
-            m.Writer.Write(channelId);
-            SetMessage(MessageCode.GetGalleryElements);
+            GetGalleryElementsHandle(null);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -335,7 +333,7 @@ namespace Torridex.Client
             try
             {
                 var allGElements = new List<SpecialGallery>();
-                ChamberChannel cc = new ChamberChannel();
+                ChamberChannel cc = new ChamberChannel() { ID = GlobalDataSingleton.GetInstance().CurrentChamber.ChannelId, ChamberID = GlobalDataSingleton.GetInstance().CurrentChamber.Id };
                 using (DataAccessEmbeddedDB dao = new DataAccessEmbeddedDB())
                 {
                     var ret = dao.GetData("select password from CHAMBER_CHANNEL where channelId = @channelId and chamberId = @chamberId", new SqlParameterEx("@channelId", GlobalDataSingleton.GetInstance().CurrentChamber.ChannelId),

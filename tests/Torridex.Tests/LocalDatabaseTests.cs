@@ -2,11 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlServerCe;
 using System.IO;
+using System.Linq;
 using Torridex.Client;
 using Torridex.Service.Data;
 using Xunit;
 
-// The client's local database (DataAccessEmbeddedDB, SqlCe* over the stand-in), with the statements as Net.cs writes them.
+// The client's local database (DataAccessEmbeddedDB, SqlCe* over the stand-in): the statements as Net.cs writes them,
+// and the local jobs through Net from a filled table to their result.
 [Collection("Manager.local_connection_setting")]
 public class LocalDatabaseTests : IDisposable
 {
@@ -14,13 +16,22 @@ public class LocalDatabaseTests : IDisposable
 
     public void Dispose()
     {
+        Net.SuccessOperation -= OnOperation;
         try { Directory.Delete(folder, true); } catch (IOException) { }
     }
+
+    readonly List<(SuccessOperationType, object[])> operations = new List<(SuccessOperationType, object[])>();
+    void OnOperation(SuccessOperationType type, object[] args) => operations.Add((type, args));
+    object[] Result(SuccessOperationType type) => operations.Single(o => o.Item1 == type).Item2;
 
     public LocalDatabaseTests()
     {
         folder = Path.Combine(Path.GetTempPath(), "torridex-" + Guid.NewGuid().ToString("N"));
         Manager.local_connection_setting = new LocalConnectionSetting(Path.Combine(folder, "LocalData", "Torridex.db"));
+        Manager.m.configuration.SharedKey = 0;
+        ChamberChannelManager.GetInstance().DataDictionary.Clear();
+        ChamberChannelManager.GetInstance().ChamberChannels.Clear();
+        Net.SuccessOperation += OnOperation;
     }
 
     [Fact]
@@ -59,86 +70,82 @@ public class LocalDatabaseTests : IDisposable
             Assert.Equal(0, dao.GetMax("speaker", 4, "CHAT7", new SqlParameterEx("@createTime", chatTime)));
             Assert.Equal(chatTime, (DateTime)dao.GetData("select createTime from CHAT7 where number = 2"));
         }
-    }
-
-    [Fact]
-    public void GalleryLocalStateAndChannelPassword()
-    {
-        int chamberId = 5, channelId = 2;
-        using (var dao = new DataAccessEmbeddedDB())
-        {
-            dao.Insert("INSERT INTO CHAMBER_CHANNEL (Id, chamberId, ChannelId, Count, password) VALUES (@c, @c, @ch, 1, @p)",
-                new SqlParameterEx("@c", chamberId), new SqlParameterEx("@ch", channelId), new SqlParameterEx("@p", "secret"));
-            for (int i = 1; i < 4; ++i)
-                dao.Insert("INSERT INTO SPECIAL_GALLERY (chamberId, channelId, number) VALUES (@c, @ch, @n)",
-                    new SqlParameterEx("@c", chamberId), new SqlParameterEx("@ch", channelId), new SqlParameterEx("@n", i));
-
-            // Net.cs UpdateGalleryDataHandle, DeleteGalleryPictureHandle
-            dao.Insert("UPDATE SPECIAL_GALLERY SET updated=getdate() WHERE chamberId=@chamberId and channelId=@channelId and number=@number",
-                new SqlParameterEx("@chamberId", chamberId), new SqlParameterEx("@channelId", channelId), new SqlParameterEx("@number", 1));
-            dao.Insert("UPDATE SPECIAL_GALLERY SET hasImage='' ,updated=getdate() WHERE chamberId=@chamberId and channelId=@channelId and number=@number",
-                new SqlParameterEx("@chamberId", chamberId), new SqlParameterEx("@channelId", channelId), new SqlParameterEx("@number", 2));
-
-            // Net.cs GetGalleryElementsHandle, local path
-            var ret = dao.GetData("select password from CHAMBER_CHANNEL where channelId = @channelId and chamberId = @chamberId", new SqlParameterEx("@channelId", channelId),
-                new SqlParameterEx("@chamberId", chamberId));
-            Assert.Equal("secret", ret.ToString());
-            var hasImage = new List<bool>();
-            for (int i = 1; i < 4; ++i)
-            {
-                Object obj = dao.GetData("select updated from SPECIAL_GALLERY where chamberId = @chamberId and channelId = @channelId and number = @number", new SqlParameterEx("@chamberId", chamberId),
-                    new SqlParameterEx("@channelId", channelId), new SqlParameterEx("@number", i));
-                var obj2 = (DateTime)obj;
-                hasImage.Add(obj2.Year != 2048);
-                if (i == 1)
-                    Assert.True((DateTime.Now - obj2).TotalMinutes < 1);
-            }
-            Assert.Equal(new[] { true, true, false }, hasImage);
-            Assert.Equal("", dao.GetData("select hasImage from SPECIAL_GALLERY where number = 2"));
-        }
-    }
-
-    [Fact]
-    public void RecommendedChambersAndChamberChatThroughSqlCe()
-    {
-        using (var dao = new DataAccessEmbeddedDB())
-            foreach (var row in new[] { (1, 10, "a.png", 3), (2, 20, "b.png", 9), (3, 30, "c.png", 5) })
-                dao.Insert("INSERT INTO CHAMBER_CHANNEL (Id, chamberId, ChannelId, Icon, Count) VALUES (@Id, @Id, @ChannelId, @Icon, @Count)",
-                    new SqlParameterEx("@Id", row.Item1), new SqlParameterEx("@ChannelId", row.Item2),
-                    new SqlParameterEx("@Icon", row.Item3), new SqlParameterEx("@Count", row.Item4));
-
-        // Net.cs GetRecommendedChamberListHandle
-        var ids = new List<string>();
-        using (SqlCeConnection cnn = Manager.local_connection_setting.getSqlCeConnection())
-        {
-            cnn.Open();
-            SqlCeCommand command = new SqlCeCommand("SELECT * From CHAMBER_CHANNEL order by Count desc", cnn);
-            SqlCeDataReader reader1 = command.ExecuteReader();
-            while (reader1.Read() && ids.Count < 26)
-            {
-                var roomId = reader1.GetInt32(reader1.GetOrdinal("Id"));
-                var icon = reader1.GetString(reader1.GetOrdinal("Icon"));
-                var channelId = reader1.GetInt32(reader1.GetOrdinal("ChannelId"));
-                ids.Add(roomId + "/" + channelId + "/" + icon);
-            }
-        }
-        Assert.Equal(new[] { "2/20/b.png", "3/30/c.png", "1/10/a.png" }, ids);
 
         // Net.cs SendChamberMessageHandle
         using (var cnn = Manager.local_connection_setting.getSqlCeConnection())
         {
             cnn.Open();
             SqlCeCommand cmd = new SqlCeCommand("INSERT INTO CHAMBER_CHAT (SendTime,ChamberId,UserId,Message,Nickname,pictures) VALUES (@0,@1,@2,@3,@4,@5)", cnn);
-            cmd.Parameters.Add(new SqlCeParameter("@0", new DateTime(2024, 1, 2)));
-            cmd.Parameters.Add(new SqlCeParameter("@1", 5));
-            cmd.Parameters.Add(new SqlCeParameter("@2", 3));
-            cmd.Parameters.Add(new SqlCeParameter("@3", "hello"));
-            cmd.Parameters.Add(new SqlCeParameter("@4", "nick"));
-            cmd.Parameters.Add(new SqlCeParameter("@5", "p1;p2"));
+            foreach (var p in new object[] { chatTime, chamberId, userId, "hello", "nick", "p1;p2" })
+                cmd.Parameters.Add(new SqlCeParameter("@" + cmd.Parameters.Count, p));
             cmd.ExecuteNonQuery();
         }
         using (var dao = new DataAccessEmbeddedDB())
-            Assert.Equal("hello", dao.GetData("select Message from CHAMBER_CHAT where ChamberId = 5 and SendTime = @t", new SqlParameterEx("@t", new DateTime(2024, 1, 2))));
+            Assert.Equal("hello", dao.GetData("select Message from CHAMBER_CHAT where ChamberId = 5 and SendTime = @t", new SqlParameterEx("@t", chatTime)));
+    }
+
+    // CHAMBER_CHANNEL rows: chamber (Id), channel, chamber name, channel name, icon, Count, password
+    static void FillChannels(params (int, int, string, string, string, int, string)[] rows)
+    {
+        using (var dao = new DataAccessEmbeddedDB())
+            foreach (var r in rows)
+                dao.Insert("INSERT INTO CHAMBER_CHANNEL (Id, chamberId, ChannelId, Name, ChannelName, Icon, Count, password) VALUES (@Id, @Id, @ChannelId, @Name, @ChannelName, @Icon, @Count, @password)",
+                    new SqlParameterEx("@Id", r.Item1), new SqlParameterEx("@ChannelId", r.Item2), new SqlParameterEx("@Name", r.Item3),
+                    new SqlParameterEx("@ChannelName", r.Item4), new SqlParameterEx("@Icon", r.Item5), new SqlParameterEx("@Count", r.Item6), new SqlParameterEx("@password", r.Item7));
+    }
+
+    [Fact]
+    public void ChamberShowMessageListsChambersByChannelsAndKeepsPasswords()
+    {
+        FillChannels((1, 10, "A", "a10", "a.png", 1, ""), (2, 20, "B", "b20", "b.png", 1, ""), (2, 21, "B", "b21", "b.png", 1, "pw21"));
+        Manager.m.BufferedData.ChamberCarouseObject.CHAMBER_CAROUSE_RESOUCES_LIST = new List<string> { "c.png;http://127.0.0.1/c" };
+        GlobalDataSingleton.GetInstance().OtherData.ChamberCommend = "cmd";
+
+        new Net().GetChamberShowMessage(0);
+
+        var message = (ChamberShowMessage)Result(SuccessOperationType.GetChamberShowMessage)[0];
+        Assert.Same(Manager.m.BufferedData.ChamberShowMessage, message);
+        Assert.Equal(Constants.CHAMBER_NOTICE, message.ChamberNotice);
+        Assert.Equal("c.png http://127.0.0.1/c cmd", message.ChamberCarouse.Single().Image + " " + message.ChamberCarouse.Single().Url + " " + message.ChamberCommand);
+        Assert.Equal(new[] { "2/20/B/b20/b.png", "1/10/A/a10/a.png" }, message.RecommendedChamber.Select(r => r.Id + "/" + r.ChannelId + "/" + r.Name + "/" + r.ChannelName + "/" + r.Icon));
+        Assert.Equal("pw21", ChamberChannelManager.GetInstance().ChamberChannels[21].Password);
+    }
+
+    [Fact]
+    public void RecommendedChambersComeByCount()
+    {
+        FillChannels((1, 10, "A", "a", "a.png", 3, ""), (2, 20, "B", "b", "b.png", 9, ""), (3, 30, "C", "c", "c.png", 5, ""));
+        var net = new Net();
+        net.Start(new MemoryStream());
+
+        net.GetRecommendedChamberList();
+
+        var list = (List<RecommendedChamberView>)Result(SuccessOperationType.GetRecommendedChamberList)[0];
+        Assert.Equal(new[] { "2/20/b.png", "3/30/c.png", "1/10/a.png" }, list.Select(r => r.Id + "/" + r.ChannelId + "/" + r.Icon));
+        Assert.Same(list, Manager.m.BufferedData.RecommendedChambers);
+    }
+
+    [Fact]
+    public void GalleryPictureUpdatedIsReadBackFromTheLocalState()
+    {
+        GlobalDataSingleton.GetInstance().CurrentChamber.Id = 5;
+        GlobalDataSingleton.GetInstance().CurrentChamber.ChannelId = 2;
+        FillChannels((5, 2, "E", "e2", "e.png", 1, "secret"), (5, 3, "E", "e3", "e.png", 1, "other"));
+        using (var dao = new DataAccessEmbeddedDB())
+            for (int i = 1; i < 26; ++i)
+                foreach (var channelId in new[] { 2, 3 })
+                    dao.Insert("INSERT INTO SPECIAL_GALLERY (chamberId, channelId, number) VALUES (5, @ch, @n)", new SqlParameterEx("@ch", channelId), new SqlParameterEx("@n", i));
+
+        // the server says picture 7 of the current channel changed (no slices): Net marks it updated=getdate() and reads the gallery back
+        NetTests.Run(new Net(), int.MaxValue, NetTests.Frame(0, (ushort)ModuleType.UPDATE_GALLERY_DATA, w => { w.Write(7); w.Write(0); }));
+
+        var gallery = (List<SpecialGallery>)Result(SuccessOperationType.GetGalleryElements)[0];
+        Assert.Equal(Enumerable.Range(1, 25), gallery.Select(g => g.Number));
+        Assert.Equal(new[] { 7 }, gallery.Where(g => g.HasImage).Select(g => g.Number));
+        Assert.Equal(Float3.Value(1, 1, 0), gallery[6].Focus);
+        var saved = ChamberChannelManager.GetInstance().ChamberChannels[2];
+        Assert.Equal("secret", saved.Password);
+        Assert.Same(gallery, saved.SpecialGallery);
     }
 
     [Fact]

@@ -51,7 +51,7 @@ public class NetTests : IDisposable
     void OnNotice(uint code, string text) => notices.Add(code);
     void OnDisconnection() => disconnections++;
 
-    static byte[] Frame(int key, ushort module, Action<BinaryWriter> body)
+    internal static byte[] Frame(int key, ushort module, Action<BinaryWriter> body)
     {
         var ms = new MemoryStream();
         var w = new BinaryWriter(ms);
@@ -65,7 +65,7 @@ public class NetTests : IDisposable
         w => w.WriteMessage(new SystemMessage { AlertCode1 = code, AlertCode2 = (uint)OfflineNoticeMap.TIP_MESSAGE }));
 
     // Runs Net's receive loop over the frames to their end; returns what Net sent, as the server reads it.
-    static List<BinaryReader> Run(Net net, int chunk, params byte[][] frames)
+    internal static List<BinaryReader> Run(Net net, int chunk, params byte[][] frames)
     {
         var stream = new ServerStream(frames.SelectMany(f => f).ToArray()) { Chunk = chunk };
         net.Start(stream);
