@@ -155,6 +155,31 @@ namespace Torridex.Client
 
         private void Apply()
         {
+            // 只保存、应用改动过的一项：背景（颜色或图片名）和字体色；登录前只应用，不保存
+            PersonalSettings settings = AppData.PersonalSettings ?? new PersonalSettings();
+            if (_themeBackground != null)
+                settings.ThemeBackground = _themeBackground;
+            if (this.ThemeFontColorList.SelectedIndex >= 0)
+                settings.ThemeForeground = _themeForegroundColor;
+            ApplyTheme(settings);
+            if (AppData.PersonalSettings != null)
+                settings.Save(PersonalSettings.GetPath(LoginAccount.Instance.LoginName));
+        }
+
+        /// <summary>
+        /// 把个人设置中的主题用到主窗口：背景是颜色（"#AARRGGBB"）或 Resources/Themes 中的图片名。
+        /// </summary>
+        public static void ApplyTheme(PersonalSettings settings)
+        {
+            if (!string.IsNullOrEmpty(settings.ThemeBackground))
+            {
+                if (settings.ThemeBackground.StartsWith("#"))
+                    MainWindow.Instance.Background = new SolidColorBrush((Color)ColorConverter.ConvertFromString(settings.ThemeBackground));
+                else
+                    MainWindow.Instance.Background = new ImageBrush(new BitmapImage(new Uri("pack://application:,,,/Torridex.Client;component/Resources/Themes/" + settings.ThemeBackground + ".png"))) { Stretch = Stretch.UniformToFill };
+            }
+            if (settings.ThemeForeground != default(Color))
+                MainWindow.Instance.SetThemeForeground(settings.ThemeForeground);
         }
         #endregion
 
@@ -167,7 +192,10 @@ namespace Torridex.Client
 
         public static void Show()
         {
-            new ThemeWindow() { Title = "主题" }.ShowWindow(ThemeSelector.Instance ?? new ThemeSelector());
+            // 每次新建：列表项在 Loaded 时加入，重用旧的选择器会重复加入
+            ThemeWindow window = new ThemeWindow() { Title = "主题" };
+            window.ShowWindow(new ThemeSelector());
+            window.Show();
         }
 
         public void LoadContent()
