@@ -13,8 +13,15 @@ namespace Torridex.Client {
 		}
 		
 		private void ButtonCancel_Click(object sender, RoutedEventArgs e) {
-			App.Current.MainWindow.Activate();
+			MainWindow.Instance.Activate();
 			this.Ending(false);
+		}
+
+		/// <summary>
+		/// 结束对话框（修改成功为 true）。
+		/// </summary>
+		private void Ending(bool result) {
+			_host.DialogResult = result;
 		}
 
 		private void ButtonOk_Click(object sender, RoutedEventArgs e) {
@@ -94,7 +101,7 @@ namespace Torridex.Client {
 		public static void Show() {
 			PasswordModifier confirmer = new PasswordModifier();
 			confirmer.Confirmer_Loaded(confirmer, null);
-			confirmer._host.Owner = App.Current.MainWindow;
+			confirmer._host.Owner = MainWindow.Instance;
 			confirmer._host.ShowDialog();
 		}
 	}

@@ -15,7 +15,7 @@ namespace Torridex.Client {
 			EditStatus.Resources = this.Resources;
 
 			// LoginAccount.Instance must be set before this panel is built.
-			ButtonPortrait.Content = HypertextButton.Create(LoginAccount.Instance.Name);
+			ButtonPortrait.Content = HypertextButton.Create(LoginAccount.Instance.NickName);
 			BindingEditStatus();
 		}
 
@@ -35,13 +35,18 @@ namespace Torridex.Client {
 		}
 
 		private void ButtonGold_Click(object sender, RoutedEventArgs e) {
+			// 金币记录由服务器返回后交给界面
+			Net.Current.RecordingGold();
 		}
 		private void ButtonMailbox_Click(object sender, RoutedEventArgs e) {
 		}
 		private void ButtonTheme_Click(object sender, RoutedEventArgs e) {
+			ThemeSelector.Show();
 		}
 
 		private void ButtonPortrait_Click(object sender, RoutedEventArgs e) {
+			// 自己的资料由服务器返回后交给界面
+			Net.Current.GetContactProfile(LoginAccount.Instance.Id);
 		}
 
 		private void EditStatus_SelectionChanged(object sender, SelectionChangedEventArgs e) {
@@ -60,12 +65,12 @@ namespace Torridex.Client {
 					break;
 				}
 				case "忙碌": {
-					EditStatus.SetValue(ContactStatusSelector.StatusProperty, ContactStatus.OnlineBusy);
+					EditStatus.SetValue(ContactStatusSelector.StatusProperty, ContactStatus.Busy);
 					EditStatus.SetValue(ContactStatusSelector.IconProperty, ContactStatusSelector.OnlineBusyImage);
 					break;
 				}
 				case "隐身": {
-					EditStatus.SetValue(ContactStatusSelector.StatusProperty, ContactStatus.OnlineHide);
+					EditStatus.SetValue(ContactStatusSelector.StatusProperty, ContactStatus.Hide);
 					EditStatus.SetValue(ContactStatusSelector.IconProperty, ContactStatusSelector.OnlineHideImage);
 					break;
 				}
