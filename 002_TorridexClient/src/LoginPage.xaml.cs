@@ -15,6 +15,11 @@ namespace Torridex.Client {
 		/// </summary>
 		public static LoginPage Instance;
 
+		/// <summary>
+		/// 自动登录只在程序启动后的第一个登录页做一次（被踢下线回到登录页时不再自动登录）
+		/// </summary>
+		private static bool _autoSignedIn;
+
 		public LoginPage() {
 			InitializeComponent();
 			Instance = this;
@@ -33,6 +38,11 @@ namespace Torridex.Client {
 				EditAccount.Text = Settings.Instance.LastAccount;
 				AccountTextChanged(EditAccount, null);
 			}
+			// 自动登录：上次的帐户记住了密码
+			if (Settings.Instance.AutoSignin && !_autoSignedIn && !String.IsNullOrEmpty(EditPassword.Password)) {
+				_autoSignedIn = true;
+				Dispatcher.BeginInvoke((Action)Submit, System.Windows.Threading.DispatcherPriority.Loaded);
+			}
 		}
 		
 		/// <summary>
@@ -42,7 +52,9 @@ namespace Torridex.Client {
 			var HistoryAccount = Settings.Instance.Accounts.Find(a => a.LoginName == EditAccount.Text);
 			if (HistoryAccount != null) {
 				FormRememberPassword.IsChecked = HistoryAccount.IsRememberPassword;
-				EditStatus.Status = HistoryAccount.Status;
+				if (HistoryAccount.Status != ContactStatus.Offline) {
+					EditStatus.Status = HistoryAccount.Status;
+				}
 				if (HistoryAccount.IsRememberPassword) {
 					SetSecurityPassword(HistoryAccount.Password);
 				}
