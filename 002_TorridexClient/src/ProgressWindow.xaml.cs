@@ -1,6 +1,8 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Media;
+using Torridex.Client.Core;
 
 namespace Torridex.Client
 {
@@ -25,22 +27,22 @@ namespace Torridex.Client
         {
             // Queued on the dispatcher, so it can be called from any thread; the window appears
             // later, not on return.
-            App.Current.BeginInvoke(() => {
-                // While App.Context.IsRunning is set, no progress window is shown.
-                if ( App.Context.IsRunning )
+            App.Current.Dispatcher.BeginInvoke(new Action(() => {
+                // While the 3D scene runs, no progress window is shown.
+                if ( GameBase.Instance.IsRunning )
                     return;
 
                 // Instance is replaced without closing an earlier one, so a second Show leaves the
                 // first window open.
-                App.Current.WindowManager.AddWindow( Instance = new ProgressWindow() { Owner = owner, WindowStartupLocation = WindowStartupLocation.CenterOwner }, owner );
+                Instance = new ProgressWindow() { Owner = owner, WindowStartupLocation = WindowStartupLocation.CenterOwner };
 
-                if ( App.AppConfiguration.CurrentTheme != null )
-                    Instance.ProgressBar.Foreground = App.AppConfiguration.CurrentTheme.ProgressBarBrush;
+                if ( ThemeResourceManager.Current.FindResource("ProgressBarBrush") != null )
+                    Instance.ProgressBar.Foreground = (Brush)ThemeResourceManager.Current.FindResource("ProgressBarBrush");
 
                 Instance.TextBlockInfo.Text = text;
 
                 Instance.Show();
-            });
+            }));
         }
         
         /// <summary>
@@ -48,9 +50,9 @@ namespace Torridex.Client
         /// </summary>
         public static void CloseWindow()
         {
-            App.Current.BeginInvoke(() =>
+            App.Current.Dispatcher.BeginInvoke(new Action(() =>
             {
-                if ( App.Context.IsRunning )
+                if ( GameBase.Instance.IsRunning )
                     return;
 
                 // Safe to call repeatedly; after the first close Instance is null and later calls
@@ -60,10 +62,10 @@ namespace Torridex.Client
                     Instance.Close();
                     Instance = null;
                     
-                    App.Current.MainWindow.Focus();
+                    MainWindow.Instance.Focus();
                 }
 
-            });
+            }));
         }
 
         /// <summary>
@@ -72,9 +74,9 @@ namespace Torridex.Client
         /// <param name="value"></param>
         public static void SetProgress(Double value)
         {
-            App.Current.BeginInvoke(() =>
+            App.Current.Dispatcher.BeginInvoke(new Action(() =>
             {
-                if ( App.Context.IsRunning )
+                if ( GameBase.Instance.IsRunning )
                     return;
 
                 if (Instance != null)
@@ -86,7 +88,7 @@ namespace Torridex.Client
                     if(value >= 100)
                         Instance.ProgressBar.IsIndeterminate = true;
                 }
-            });
+            }));
         }
     }
 }

@@ -5,13 +5,9 @@ using System.Windows.Data;
 using System.Windows.Media;
 using Microsoft.Xna.Framework.Graphics;
 
-using Squared.Game;
-
 using Torridex.Service.Data;
-using Torridex.Service.Model;
 
 using Torridex.Client.Core;
-using Torridex.Core;
 using System.Windows.Media.Animation;
 using Microsoft.Win32;
 using Microsoft.Xna.Framework;
@@ -66,6 +62,7 @@ namespace Torridex.Client
         
         private void SliderGraphicMastercontrolLevel_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
+            GameBase.Instance.GraphicsManager.MasterDetailFactor = e.NewValue;
         }
 
 
@@ -96,9 +93,17 @@ namespace Torridex.Client
             // Antialiasing on expects exactly 2 samples and off expects 0, so any other current
             // count is treated as a change. For example, a device at 4 samples with the box
             // checked gives 4 != 2 and asks for a restart.
-            restartRequired = (GameBase.Instance.GraphicsDevice.PresentationParameters.MultiSampleCount != (CheckBoxAllowAntialiasing.IsChecked??false ? 2 : 0));
+            // Without a running scene the setting is taken up when the scene's device is created.
+            restartRequired = GameBase.Instance.GraphicsDevice != null && (GameBase.Instance.GraphicsDevice.PresentationParameters.MultiSampleCount != (CheckBoxAllowAntialiasing.IsChecked??false ? 2 : 0));
             GameBase.Instance.MultiSampling = (CheckBoxAllowAntialiasing.IsChecked ?? false);
             needRestart = needRestart || restartRequired;
+
+            // 声音开关、画质
+            GameBase.Settings.CloseSound = CheckBoxCloseSound.IsChecked == true;
+            GameBase.Settings.CloseContactMessageSound = CheckBoxCloseContactMessageSound.IsChecked == true;
+            GameBase.Settings.CloseChamberMessageSound = CheckBoxCloseChamberMessageSound.IsChecked == true;
+            if (ComboBoxRenderLevel.SelectedItem != null)
+                GameBase.Instance.RenderLevel = (RenderLevel)ComboBoxRenderLevel.SelectedItem;
 
 
             // Changes are applied before the restart question, so they stay in effect even when
@@ -122,7 +127,12 @@ namespace Torridex.Client
             GameBase.Instance.GraphicsManager.FullSceneAntialiasing = (bool)CheckBoxAllowAntialiasing.IsChecked;
             GameBase.Instance.GraphicsManager.FullSceneAntialiasingQuality = FullSceneAntialiasingQuality.Low;
 
-            if (CheckBoxAllowAnisotropicFiltering.IsChecked == true)
+            GameBase.Settings.AllowAnisotropicFiltering = CheckBoxAllowAnisotropicFiltering.IsChecked == true;
+            if (GameBase.Instance.GraphicsDevice == null)
+            {
+                // No running scene: the filter is set when the scene creates its device.
+            }
+            else if (CheckBoxAllowAnisotropicFiltering.IsChecked == true)
             {
                 // Sampler slot 0 is replaced as a whole. Both branches keep Wrap addressing, so
                 // only the filter differs between them.
@@ -147,6 +157,8 @@ namespace Torridex.Client
             GameBase.Instance.SimplyCreature = (bool)CheckBoxSimplyCreature.IsChecked;
 
             GameBase.Instance.ApplyChanges();
+
+            ((ThemeWindow)Window.GetWindow(this)).CloseWindow(this);
         }
 
 #endregion SutEvents
@@ -178,22 +190,23 @@ namespace Torridex.Client
             try
             {
                 _selectedLanguage = GameBase.Instance.CurrentLanguage.TwoLetterISOLanguageName;
+                // 语言串只有当前这一种
+                ComboBoxLanguage.Items.Add(_selectedLanguage);
+                ComboBoxLanguage.SelectedItem = _selectedLanguage;
                 // The controls are filled later by the dispatched action. The try/catch around it
                 // only covers building and queueing the action, not exceptions raised when it
                 // runs.
                 DispatchedAction da = new DispatchedAction((object state) =>
                 {
-                    // Only the exact string "False" clears a sound box. Any other stored value,
-                    // including "false" in lower case, checks it.
-                    if (LocalSettings.Content.GetOption("CloseSound") != "False")
+                    if (GameBase.Settings.CloseSound)
                         CheckBoxCloseSound.IsChecked = true;
                     else CheckBoxCloseSound.IsChecked = false;
 
-                    if (LocalSettings.Content.GetOption("CloseContactMessageSound") != "False")
+                    if (GameBase.Settings.CloseContactMessageSound)
                         CheckBoxCloseContactMessageSound.IsChecked = true;
                     else CheckBoxCloseContactMessageSound.IsChecked = false;
 
-                    if (LocalSettings.Content.GetOption("CloseChamberMessageSound") != "False")
+                    if (GameBase.Settings.CloseChamberMessageSound)
                     {
                         CheckBoxCloseChamberMessageSound.IsChecked = true;
                     }
@@ -204,12 +217,9 @@ namespace Torridex.Client
 
                     TextBoxRenderFps.Text = GameBase.Instance.MaxAllowedRenderFps.ToString();
                     TextBoxMaxRenderWindow.Text = GameBase.Instance.WindowSize.X.ToString() + " x " + GameBase.Instance.WindowSize.Y.ToString();
-                    // Any sample count above zero shows as antialiasing on, although OK compares
-                    // against 2.
-                    CheckBoxAllowAntialiasing.IsChecked = GameBase.Instance.GraphicsDevice.PresentationParameters.MultiSampleCount > 0;
-                    CheckBoxAllowAnisotropicFiltering.IsChecked = GameBase.Instance.GraphicsDevice.SamplerStates[0].Filter == TextureFilter.Anisotropic;
-
-                    CheckBoxAllowAnisotropicFiltering.IsEnabled = GameBase.Instance.GraphicsDevice.SamplerStates[0].Filter == TextureFilter.Anisotropic;
+                    // The boxes show the kept settings; Close applies them to a running scene.
+                    CheckBoxAllowAntialiasing.IsChecked = GameBase.Instance.MultiSampling;
+                    CheckBoxAllowAnisotropicFiltering.IsChecked = GameBase.Settings.AllowAnisotropicFiltering;
 
 
                     CheckBoxSimplyCreature.IsChecked = GameBase.Instance.SimplyCreature;
