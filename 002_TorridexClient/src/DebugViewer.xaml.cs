@@ -50,7 +50,7 @@ namespace Torridex.Client
                 {
                     if (Instance._host == null)
                     {
-                        Instance._host = new ThemeWindow { Content = Instance, Title = "Debug", Width = 480, Height = 320 };
+                        Instance._host = new ThemeWindow { Content = Instance, Title = "Debug", SizeToContent = SizeToContent.Manual, Width = 480, Height = 320 };
                         Instance._host.ShowWindow(Instance);
                         Instance._host.Show();
                     }
