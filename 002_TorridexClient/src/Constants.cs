@@ -47,7 +47,7 @@ namespace Torridex.Client
     {
         public static void Show(string text)
         {
-            System.Windows.MessageBox.Show(text);
+            Confirmer.Show(text, ConfirmerMode.SingleButton);
         }
     }
 
