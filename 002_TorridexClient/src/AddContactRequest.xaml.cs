@@ -1,7 +1,9 @@
 namespace Torridex.Client {
 	using System.Collections.Generic;
+	using System.Linq;
 	using System.Windows;
 	using System.Windows.Controls;
+	using Torridex.Service;
 	using Torridex.Service.Data;
 	using MessageBox = System.Windows.MessageBox;
 
@@ -28,19 +30,19 @@ namespace Torridex.Client {
 		public static void Show(ContactSearchResponse csrd) {
 
 			// Find returns the first match in list order, or null when the only group is ^陌生人^.
-			ContactGroup group = Contact.Actor.GroupList.Find(delegate(ContactGroup g) {
+			ContactGroup group = AppData.ContactList.FirstOrDefault(delegate(ContactGroup g) {
 				return g.Name != "^陌生人^";
 			});
 			if (group == null) {
-				MessageHelper.ShowInfomation(AccountData.GetLanguage("Request2"));
+				MessageBox.Show(StringResources.Instance.Request2);
 				return;
 			}
 
-			Contact c = Contact.Actor.ContactList.Find(delegate(Contact i) {
-				return csrd.ContactId == i.ContactId;
+			Contact c = GlobalDataSingleton.GetInstance().ContactList.Find(delegate(Contact i) {
+				return csrd.Id == i.ID;
 			});
 			if (c != null) {
-				MessageHelper.ShowInfomation(AccountData.GetLanguage("Request3"));
+				MessageBox.Show(StringResources.Instance.Request3);
 				return;
 			}
 		}

@@ -6,6 +6,7 @@ namespace Torridex.Client
     using System.Windows;
     using System.Windows.Controls;
     using Microsoft.Win32;
+    using Torridex.Service.Data;
 
     /// <summary>
     /// ContactPersonalProfile.xaml 的交互逻辑
@@ -54,7 +55,7 @@ namespace Torridex.Client
             {
                 Submit();
                 // OK submits and then closes. Apply submits and stays open.
-                WindowManager.QueryExit(this);
+                Window.GetWindow(this).Close();
             }
         }
 
@@ -73,7 +74,7 @@ namespace Torridex.Client
 
         private void ButtonCancel_Click(object sender, RoutedEventArgs e)
         {
-            WindowManager.QueryExit(this);
+            Window.GetWindow(this).Close();
         }
 
         private void ContactPersonalProfile_Loaded(object sender, RoutedEventArgs e)
@@ -99,13 +100,12 @@ namespace Torridex.Client
 
         public void LoadContent()
         {
-            EditName.Text = Contact.Root.Nickname;
-            // A missing customization or address shows as empty text.
-            EditSignature.Text = Contact.Root.Customization == null ? "" : Contact.Root.Customization.Signature;
-            EditCountryRegion.TextRegion = Contact.Root.Address == null ? "" : Contact.Root.Address.Region.ToString();
-            EditCountryRegion.Country = Contact.Root.Address == null ? "" : Contact.Root.Address.Country;
+            EditName.Text = AppData.PersonalData.Name;
+            // A missing signature shows as empty text.
+            EditSignature.Text = AppData.PersonalData.Signature == null ? "" : AppData.PersonalData.Signature;
+            EditCountryRegion.GetCountryRegionData(AppData.PersonalData.CountryRegion, AppData.PersonalData.State, AppData.PersonalData.City);
             // The index is the gender's offset from Male in the value-ordered list.
-            EditSex.SelectedIndex = (int)Contact.Root.Gender - (int)Contact.GenderEnum.Male;
+            EditSex.SelectedIndex = AppData.PersonalData.Sex - (int)Contact.GenderEnum.Male;
             // Filling the fields above enables Apply, so it is disabled again afterwards.
             ButtonApply.IsEnabled = false;
         }

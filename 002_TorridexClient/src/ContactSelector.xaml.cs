@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using Torridex.Client.Dialogs;
 using Torridex.Service.Data;
 
 namespace Torridex.Client
@@ -38,7 +37,6 @@ namespace Torridex.Client
         {
             this.LoadData();
             this.cSelectableContactList.ItemsSource = this._source;
-            ThemeUI.RevertAnimationWhenLoaded(this);
         }
 
         private void LoadData()
@@ -46,7 +44,7 @@ namespace Torridex.Client
             // Cleared first so a failed search leaves no stale list behind.
             this._source = null;
 
-            ChamberUserView[] contacts = ChamberUserView.SearchByKey(null).Where(a => !(a.IsBuiltIn)).OrderBy(a => a.Name).ToArray();
+            Contact[] contacts = GlobalDataSingleton.GetInstance().ContactList.Where(a => !(a.Stranger)).OrderBy(a => a.Name).ToArray();
 
             // One 32-pixel row per contact plus one row of slack, capped at 800; e.g. 10 contacts
             // gives 352, 30 or more give 800.
@@ -54,9 +52,9 @@ namespace Torridex.Client
 
             var tmp_selectableContacts = new List<SelectableContact>(contacts.Length);
 
-            foreach (ChamberUserView contact in contacts)
+            foreach (Contact contact in contacts)
             {
-                tmp_selectableContacts.Add(SelectableContact.FromChamberUserView(contact));
+                tmp_selectableContacts.Add(SelectableContact.FromContact(contact));
             }
 
             this._source = tmp_selectableContacts;
@@ -64,8 +62,7 @@ namespace Torridex.Client
 
         private void ButtonCancel_Click(object sender, RoutedEventArgs e)
         {
-            this._host.SetModal(false);
-            ThemeUI.RevertAnimation(this);
+            this._host.Close();
         }
 
         private void ButtonOk_Click(object sender, RoutedEventArgs e)
@@ -104,22 +101,13 @@ namespace Torridex.Client
             star.Callback = callback;
             star.Caller = caller;
 
-            // Caller must be a Suggestion whose Content is a StackPanel inside a ThemeWindow,
-            // otherwise these casts throw.
-            Suggestion suggestion = (Suggestion)caller;
-            var stackPanel = (StackPanel)suggestion.Content;
-            ThemeWindow window = (ThemeWindow)ThemeWindow.GetWindow(suggestion);
+            // The selector is shown modal in its own themed window, owned by the caller's window;
+            // Cancel and OK close it.
+            ThemeWindow window = new ThemeWindow();
+            window.Owner = Window.GetWindow(caller);
             star._host = window;
-            Panel.SetZIndex(stackPanel, 3);
-            stackPanel.Children.Add(star);
-            window.DisableCloseIfModal = true;
-            window.SetModal(true);
-            // The host is made modal before the panel loads and released once it has loaded;
-            // Cancel and OK release it again.
-            star.Loaded += delegate
-            {
-                window.SetModal(false);
-            };
+            window.Content = star;
+            window.ShowDialog();
         }
     }
 }

@@ -43,37 +43,6 @@ namespace Torridex.Client
         ConnectionState
     }
 
-    /// <summary>
-    /// 文件传输状态
-    /// </summary>
-    public enum FileTransferState
-    {
-        /// <summary>
-        /// 等待接受对方。
-        /// 如果是接受方绘制不同的状态
-        /// </summary>
-        WaitForAccept,
-
-        /// <summary>
-        /// 上下传
-        /// </summary>
-        Transfering,
-
-        /// <summary>
-        /// 暂停
-        /// </summary>
-        Pause,
-
-        /// <summary>
-        /// 完成
-        /// </summary>
-        Completed,
-
-        /// <summary>
-        /// 出错
-        /// </summary>
-        Error,
-    }
 
     
 

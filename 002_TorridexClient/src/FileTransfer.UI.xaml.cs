@@ -2,9 +2,9 @@ using System;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using Ft = Torridex.Client.FileTransferManager;
 using Td = Torridex.Client.TransferDirection;
 using System.Collections.ObjectModel;
+using Torridex.Service;
 
 namespace Torridex.Client
 {
@@ -32,23 +32,20 @@ namespace Torridex.Client
 
                 foreach (FileTransferInfo item in list)
                 {
-                    if (item.Peer.UserId == userId)
+                    if (item.UserId == userId)
                     {
                         if (item.Direction == Td.Upload)
                         {
                             // Uploads are flushed before closing, and downloads are only closed.
-                            // Either way the transfer is removed from the participant list.
-                            item.Transfer.Stream.Flush();
-                            item.Transfer.Stream.Close();
-                            item.Transfer.Stream.Dispose();
-                            ParticipantManager.RemoveTransfer(item.Transfer);
+                            item.Stream.Flush();
+                            item.Stream.Close();
+                            item.Stream.Dispose();
                         }
 
                         if (item.Direction == Td.Download)
                         {
-                            item.Transfer.Stream.Close();
-                            item.Transfer.Stream.Dispose();
-                            ParticipantManager.RemoveTransfer(item.Transfer);
+                            item.Stream.Close();
+                            item.Stream.Dispose();
                         }
 
                         FileTransferViewer.Data.Remove(item);

@@ -1,4 +1,3 @@
-using Torridex.Network.Events;
 using System;
 using System.IO;
 
@@ -11,6 +10,16 @@ namespace Torridex.Client
         public int UserId { get; set; }
 
         public string Handler { get; set; }
+
+        /// <summary>
+        /// 上传（发送）或下载（接收）。
+        /// </summary>
+        public TransferDirection Direction { get; set; }
+
+        /// <summary>
+        /// 传输中的文件流；未开始或已结束时为关闭的流或 null。
+        /// </summary>
+        public FileStream Stream { get { return _fileStream; } }
 
 
         public string Filename { get; set; }
@@ -129,14 +138,8 @@ namespace Torridex.Client
             int readBytes = _fileStream.Read(_buffer, 0, blockSize);
             if (readBytes > 0)
             {
-                FileChunkData data = new FileChunkData();
-                data.Id = Id;
-                data.ChunkSize = readBytes;
-                data.ChunkData = new byte[readBytes];
-                Array.Copy(_buffer, data.ChunkData, readBytes);
-
                 // 发送文件数据块
-                Network.Networks.TcpClientNetwork.Instance.Connection.SendFileChunk(data);
+                Net.Current.FileTransferSend(UserId, Id, _buffer, readBytes);
 
                 Position += readBytes;
 
@@ -154,11 +157,8 @@ namespace Torridex.Client
             }
             else // 当作结束位置
             {
-                // 文件已发送信息
-                Network.Networks.TcpClientNetwork.Instance.Connection.SendFileSent(new FileSent
-                {
-                    Id = Id
-                });
+                // 文件已发送信息：一个空的数据块
+                Net.Current.FileTransferSend(UserId, Id, _buffer, 0);
 
                 // 关闭文件发送
                 StopSend();
@@ -170,10 +170,7 @@ namespace Torridex.Client
             if (cancel)
             {
                 // 取消发送文件信息
-                Network.Networks.TcpClientNetwork.Instance.Connection.SendFileCancel(new FileCancel
-                {
-                    Id = Id
-                });
+                Net.Current.FileTransferCancel(UserId, Id);
             }
 
             // 关闭文件发送
@@ -186,7 +183,7 @@ namespace Torridex.Client
             // after StopSend.
             _buffer = null;
             _fileStream.Close();
-            State = FileTransferState.Sent;
+            State = FileTransferState.CompletedSend;
         }
 
         #endregion
@@ -206,23 +203,15 @@ namespace Torridex.Client
             if (cancel)
             {
                 // 取消发送文件信息
-                Network.Networks.TcpClientNetwork.Instance.Connection.SendFileCancel(new FileCancel
-                {
-                    Id = Id
-                });
+                Net.Current.FileTransferCancel(UserId, Id);
             }
             else
             {
-                // 文件已发送信息
-                Network.Networks.TcpClientNetwork.Instance.Connection.SendFileReceived(new FileReceived
-                {
-                    Id = Id
-                });
+                // 文件已接收信息
+                Net.Current.FileTransferReceive(UserId, Id);
             }
             _fileStream.Close();
-            // Every stop, including a normal completion, ends in RefuseReceived; no path in this
-            // class sets Received.
-            State = FileTransferState.RefuseReceived;
+            State = cancel ? FileTransferState.ReceiveCanceled : FileTransferState.CompletedReceive;
         }
     }
 }

@@ -3,8 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.IO;
-using Torridex.Network.Events;
-using Torridex.Network.Networks;
 
 namespace Torridex.Client
 {
@@ -92,7 +90,7 @@ namespace Torridex.Client
                                 this.ButtonOpenFile.IsEnabled = false;
                             };
                             break;
-                        case FileTransferState.Received:
+                        case FileTransferState.CompletedReceive:
                             {
                                 this.ButtonOpenFile.IsEnabled = true;
                                 this.ButtonOpenFolder.IsEnabled = true;
@@ -168,7 +166,7 @@ namespace Torridex.Client
                                 this.ButtonCancel.Visibility = Visibility.Hidden; // can not cancel
                             };
                             break;
-                        case FileTransferState.Received:
+                        case FileTransferState.CompletedReceive:
                             {
                                 this.ButtonCancel.IsEnabled = false;
                                 this.ButtonCancel.Visibility = Visibility.Hidden;

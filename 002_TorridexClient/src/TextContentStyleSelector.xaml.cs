@@ -27,7 +27,7 @@ namespace Torridex.Client
         public void Initialize() {
             // _tcs refers to the client's current style object, so ButtonOk_Click edits that
             // object in place.
-            _tcs = Client.Instance.TextContentStyle;
+            _tcs = AppData.PersonalSettings.MessageTextContentStyle;
 
             // Both lists start on their first entry and stay there when no style is set or no
             // match is found below.
@@ -39,10 +39,10 @@ namespace Torridex.Client
             }
             
             // fontFamily
-            var fontFamily = _tcs.UIntFontFamily;
+            var fontFamily = GetFontFamily(_tcs);
             if (fontFamily.Source == null) {
                 // 从重置过的 _tcs 获取的 fontFamily 可能为 null
-                fontFamily = UIBehavior.DefaultFont;
+                fontFamily = SystemFonts.MessageFontFamily;
             }
             // A font matches only when both Source and the zh-CN family name agree.
             foreach (object item in EditFontFamily.Items) {
@@ -67,12 +67,12 @@ namespace Torridex.Client
             }
 
             // fontItalic
-            if (_tcs.FontItalic == FontStyles.Italic) {
+            if (_tcs.FontItalic) {
                 ButtonFontStyle.IsChecked = true;
             }
 
             // fontBold
-            if (_tcs.FontBold == FontWeights.Bold) {
+            if (_tcs.FontBold) {
                 ButtonFontWeight.IsChecked = true;
             }
 
@@ -126,32 +126,31 @@ namespace Torridex.Client
             // change
             var colorChanged = _tcs.Foreground != foreground;
             var styleChanged
-                = (_tcs.UIntFontFamily.Source != fontFamily.Source)
-                || (_tcs.UIntFontFamily.FamilyNames[XmlLanguage.GetLanguage("zh-CN")]
+                = (GetFontFamily(_tcs).Source != fontFamily.Source)
+                || (GetFontFamily(_tcs).FamilyNames[XmlLanguage.GetLanguage("zh-CN")]
                     != fontFamily.FamilyNames[XmlLanguage.GetLanguage("zh-CN")])
                 || (_tcs.FontSize != double.Parse(fontSize))
-                || (_tcs.FontItalic != fontItalic)
-                || (_tcs.FontBold != fontBold);
+                || (_tcs.FontItalic != (fontItalic == FontStyles.Italic))
+                || (_tcs.FontBold != (fontBold == FontWeights.Bold));
 
             // Assign only after both change flags are computed; they compare against the old
             // values.
             _tcs.FontFamily = fontFamily.Source;
             _tcs.FontSize = double.Parse(fontSize);
-            _tcs.FontItalic = fontItalic;
-            _tcs.FontBold = fontBold;
+            _tcs.FontItalic = fontItalic == FontStyles.Italic;
+            _tcs.FontBold = fontBold == FontWeights.Bold;
             _tcs.Foreground = foreground;
 
-            Client.Instance.TextContentStyle = _tcs;
+            AppData.PersonalSettings.MessageTextContentStyle = _tcs;
 
             // Nothing is saved before login. The actor colour event fires only when the colour
             // itself changed.
-            if (Client.Instance.Account != null) {
+            if (Manager.m.HasLoginAccount) {
                 if (styleChanged || colorChanged) {
-                    Client.Instance.Account.Style = SerializeNet.WriteString(_tcs);
-                    Client.Instance.SaveCurrentAccount();
+                    AppData.PersonalSettings.Save(PersonalSettings.GetPath(LoginAccount.Instance.LoginName));
                 }
                 if (colorChanged) {
-                    AppEvents.OnSetActorColor?.Invoke(Client.Instance.Account.UserName, _tcs.UColorForeground);
+                    AppEvents.OnSetActorColor?.Invoke(LoginAccount.Instance.LoginName, (Color)ColorConverter.ConvertFromString(_tcs.Foreground));
                 }
             }
         }
@@ -196,7 +195,7 @@ namespace Torridex.Client
             #endregion
 
             ColorContainer.Children.Add(colorBlock);
-            QuickstartCreateColor.AppendColor(Client.Instance.UserPath, originColor.ToString());
+            QuickstartCreateColor.AppendColor(AppPath.User, originColor.ToString());
         }
 
         private static void SetColorBlock(Border colorBlock) {
@@ -220,13 +219,22 @@ namespace Torridex.Client
         }
 
         /// <summary>
+        /// 样式的字体（没有字体名时 Source 为 null）。
+        /// </summary>
+        private static FontFamily GetFontFamily(TextContentStyle tcs) {
+            return tcs.FontFamily == null ? new FontFamily() : new FontFamily(tcs.FontFamily);
+        }
+
+        /// <summary>
         /// Show window.
         /// 显示窗口。
         /// </summary>
         public static void Show(DependencyObject caller) {
-            var window = new PopupWindow {
-                Owner = Utility.GetWindowParent(caller),
-                BodyContent = UIBehavior.Quickstart.TextContentStyleSelector
+            var selector = new TextContentStyleSelector();
+            selector.Initialize();
+            var window = new ThemeWindow {
+                Owner = Window.GetWindow(caller),
+                Content = selector
             };
             // Blocks until the popup window is closed.
             window.ShowDialog();

@@ -11,13 +11,13 @@ namespace Torridex.Client.Converter {
     public class FileTransferCompleteConverter : IValueConverter {
 
         /// <summary>
-        /// The value must be a FileTransferState; only Completion is visible, every other state is
-        /// collapsed.
+        /// The value must be a FileTransferState; only a completed send or receive is visible, every
+        /// other state is collapsed.
         /// </summary>
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture) {
             FileTransferState state = (FileTransferState)value;
 
-            return state == FileTransferState.Completion ? Visibility.Visible : Visibility.Collapsed;
+            return state == FileTransferState.CompletedSend || state == FileTransferState.CompletedReceive ? Visibility.Visible : Visibility.Collapsed;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture) {
