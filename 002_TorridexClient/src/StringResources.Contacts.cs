@@ -18,5 +18,11 @@ namespace Torridex.Service
         public string Request2 { get { return Find("Request2"); } }
 
         public string Request3 { get { return Find("Request3"); } }
+
+        public string Boy { get { return Find("Boy"); } }
+
+        public string Girl { get { return Find("Girl"); } }
+
+        public string NoSex { get { return Find("NoSex"); } }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Data;
+using Torridex.Service;
 
 namespace Torridex.Client.Converter {
     /// <summary>
@@ -14,11 +15,11 @@ namespace Torridex.Client.Converter {
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture) {
             switch(System.Convert.ToInt32(value)) {
                 case 1:
-                    return Strings.Boy;
+                    return StringResources.Instance.Boy;
                 case 2:
-                    return Strings.Girl;
+                    return StringResources.Instance.Girl;
                 default:
-                    return Strings.NoSex;
+                    return StringResources.Instance.NoSex;
             }
         }
 
@@ -27,9 +28,9 @@ namespace Torridex.Client.Converter {
         /// </summary>
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture) {
             string sexString = (string)value;
-            if(sexString.Equals(Strings.Boy))
+            if(sexString.Equals(StringResources.Instance.Boy))
                 return 1;
-            if(sexString.Equals(Strings.Girl))
+            if(sexString.Equals(StringResources.Instance.Girl))
                 return 2;
 
             return 0; //无
