@@ -109,7 +109,7 @@ namespace Torridex.Client
         {
             // Only the file name part of Filename is kept, so a path sent by the peer cannot
             // change the target folder.
-            _fileStream = new FileStream(FilePath + "\\" + Path.GetFileName(Filename), FileMode.OpenOrCreate, FileAccess.Write);
+            _fileStream = new FileStream(Path.Combine(FilePath, Path.GetFileName(Filename)), FileMode.OpenOrCreate, FileAccess.Write);
 
             State = FileTransferState.Receiving;
         }
@@ -120,7 +120,7 @@ namespace Torridex.Client
 
         public void StartSend()
         {
-            _fileStream = new FileStream(FilePath + "\\" + Filename, FileMode.Open, FileAccess.Read, FileShare.Read);
+            _fileStream = new FileStream(Path.Combine(FilePath, Filename), FileMode.Open, FileAccess.Read, FileShare.Read);
             // Chunks are at most 255 bytes; a 1000-byte file goes out as three full chunks and one
             // of 235.
             _buffer = new byte[255];
