@@ -324,9 +324,7 @@ namespace Torridex.Client
         /// </response>
         public void GetGalleryElements(int chamberId, int channelId)
         {
-            m.Writer.Write(chamberId);
-            m.Writer.Write(channelId);
-            SetMessage(MessageCode.GetGalleryElements);
+            GetGalleryElementsHandle(null);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -335,7 +333,7 @@ namespace Torridex.Client
             try
             {
                 var allGElements = new List<SpecialGallery>();
-                ChamberChannel cc = new ChamberChannel();
+                ChamberChannel cc = new ChamberChannel() { ID = GlobalDataSingleton.GetInstance().CurrentChamber.ChannelId, ChamberID = GlobalDataSingleton.GetInstance().CurrentChamber.Id };
                 using (DataAccessEmbeddedDB dao = new DataAccessEmbeddedDB())
                 {
                     var ret = dao.GetData("select password from CHAMBER_CHANNEL where channelId = @channelId and chamberId = @chamberId", new SqlParameterEx("@channelId", GlobalDataSingleton.GetInstance().CurrentChamber.ChannelId),
@@ -2287,7 +2285,7 @@ namespace Torridex.Client
         {
             Progress = NetProgress.Logon;
             m.Writer.WriteUTF8(Manager.m.LoginAccount.LoginName);
-            m.Writer.WriteUTF8(RealExperienceSecurityService.EncryptionDesCbc(RealExperienceSecurityService.CacheKeyDes, 0, Manager.m.LoginAccount.Password ?? ""));
+            m.Writer.WriteUTF8(RealExperienceSecurityService.EncryptionDesCbc(RealExperienceSecurityService.CacheKeyDes, 0, SecurityPassword.Convert(Manager.m.LoginAccount.Password)));
             m.Writer.Write((int)Manager.m.LoginAccount.Status);
             m.Writer.WriteUTF8(Constants.CURRENT_VERSION);
             SetMessage(MessageCode.Signin);
