@@ -16,6 +16,11 @@ namespace Torridex.Client
             return _instance;
         }
 
+        /// <summary>
+        /// 打开的频道窗口（按聊天室号）。
+        /// </summary>
+        public static Dictionary<int, ChamberChannelWindow> ChamberChannelList = new Dictionary<int, ChamberChannelWindow>();
+
         public Dictionary<int, List<RecommendedChamberView>> DataDictionary = new Dictionary<int, List<RecommendedChamberView>>();
 
         /// <summary>

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 
@@ -28,5 +29,53 @@ namespace Torridex.Client
         public List<ChamberUserView> MemberList { get; set; }
 
         public ObservableCollection<ChamberChannel> ChannelViewerSource { get; set; }
+
+        /// <summary>
+        /// 收到的消息，按发送时间。
+        /// </summary>
+        public Dictionary<DateTime, ChatMessageContent> ChatMessages = new Dictionary<DateTime, ChatMessageContent>();
+
+        /// <summary>
+        /// 频道列表正在整体替换。
+        /// </summary>
+        public bool SelecteCompare { get; set; }
+
+        /// <summary>
+        /// 某个用户最近一次的移动（UpdateChamberMoveHandle 读取）。
+        /// </summary>
+        public CharactarControl CharactarControl = new CharactarControl();
+
+        public PublicEventHandler PublicEventHandler = new PublicEventHandler();
+
+        public PrivateEventHandler PrivateEventHandler = new PrivateEventHandler();
+
+        public ClientInteractionChamberData ClientInteractionChamberData { get; private set; }
+
+        public ClientEventStatemachine ClientEventStatemachine = new ClientEventStatemachine();
+
+        public PropertyTransfer PropertyTransfer { get; private set; }
+
+        public ChamberData()
+        {
+            ClientInteractionChamberData = new ClientInteractionChamberData(this);
+            PropertyTransfer = new PropertyTransfer(this);
+        }
+
+        /// <summary>
+        /// 聊天室窗口的核心（窗口打开之前为 null）。
+        /// </summary>
+        public ChamberCore ChamberCore
+        {
+            get { return PublicEventHandler.Publishercw == null ? null : PublicEventHandler.Publishercw.ChamberStructureManager.ChamberCore; }
+        }
+
+        /// <summary>
+        /// 离开聊天室。
+        /// </summary>
+        public void Disconnect()
+        {
+            EnterState = ChamberEnterState.None;
+            Net.Current.LeaveChamber(Id);
+        }
     }
 }

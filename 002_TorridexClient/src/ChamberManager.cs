@@ -18,7 +18,7 @@ namespace Torridex.Client {
         /// key값에 ChamberId를 하여 선언하였습니다.
         /// value값에 Window를 하여 선언하였습니다.
         /// </summary>
-        public static Dictionary<int, ThemeWindow> ChamberWindowList = new Dictionary<int, ThemeWindow>();
+        public static Dictionary<int, ChamberClearWindow> ChamberWindowList = new Dictionary<int, ChamberClearWindow>();
 
         /// <summary>
         /// 필요한 ChamberData를 접근할 수 있도록 ChamberDataList에 정보를 저장하며 보관 합니다.
@@ -43,12 +43,12 @@ namespace Torridex.Client {
         /// </summary>
         internal static void TransferChamberRole(ChamberView cv) {
             //공중정원 리스트
-            AppCore.AppStore.MainWindow.ChamberListUserControl.SetItemSource(cv);
+            MainWindow.Instance.ChamberListUserControl.SetItemSource(cv);
 
             //그룹이 확장되어 있는 채널리스트
-            if(AppCore.ContainsKey(CoreKey.ChamberChannel)) ((ChamberChannel)AppCore.Get(CoreKey.ChamberChannel)).MainWindow.ChamberChannlWindow.ChamberChannelUserControl.SetItemSource(cv);
+            if(AppCore.ContainsKey(CoreKey.ChamberChannel)) ((ChamberChannelWindow)AppCore.Get(CoreKey.ChamberChannel)).ChamberChannelUserControl.SetItemSource(cv);
             //공중정원 스트럭쳐 매니저
-            if(ChamberWindowList.ContainsKey(cv.Id)) ChamberWindowList[cv.Id].ChamberStructureManager.SetChamberUsers(cv);
+            if(ChamberWindowList.ContainsKey(cv.ID)) ChamberWindowList[cv.ID].ChamberStructureManager.SetChamberUsers(cv);
         }
 
         /// <summary>
@@ -56,44 +56,44 @@ namespace Torridex.Client {
         /// </summary>
         internal static void TransferChamberRole(IList<ChamberView> source) {
             //공중정원 리스트
-            AppCore.AppStore.MainWindow.ChamberListUserControl.SetItemSource(source);
+            MainWindow.Instance.ChamberListUserControl.SetItemSource(source);
 
             // The list control receives the whole source at once, while the channel list and open
             // windows are updated per view.
             foreach(ChamberView cv in source) {
                 //그룹이 확장되어 있는 채널리스트
-                if(AppCore.ContainsKey(CoreKey.ChamberChannel)) ((ChamberChannel)AppCore.Get(CoreKey.ChamberChannel)).MainWindow.ChamberChannlWindow.ChamberChannelUserControl.SetItemSource(cv);
+                if(AppCore.ContainsKey(CoreKey.ChamberChannel)) ((ChamberChannelWindow)AppCore.Get(CoreKey.ChamberChannel)).ChamberChannelUserControl.SetItemSource(cv);
                 //공중정원 스트럭쳐 매니저
-                if(ChamberWindowList.ContainsKey(cv.Id)) ChamberWindowList[cv.Id].ChamberStructureManager.SetChamberUsers(cv);
+                if(ChamberWindowList.ContainsKey(cv.ID)) ChamberWindowList[cv.ID].ChamberStructureManager.SetChamberUsers(cv);
             }
         }
 
         private static void AddLastVisitedChamber(ChamberView chamberView) {
-            // The record is looked up in DataRecord, but the next LastEntry comes from
-            // Cache.Chamber.ChamberRecentVisitList. With no entries it is 1; with a highest
-            // LastEntry of 4 it becomes 5, so the chamber just entered ranks as most recent.
-            ChamberRecentVisit chamberRecentVisit = ApplicationManager.AppStore.DataRecord.ChamberRecentVisitList.FirstOrDefault(x => x.ChamberId == chamberView.Id);
+            // The record and the next LastEntry both come from DataRecord. With no entries it is 1;
+            // with a highest LastEntry of 4 it becomes 5, so the chamber just entered ranks as most
+            // recent.
+            ChamberRecentVisit chamberRecentVisit = ApplicationManager.AppStore.DataRecord.ChamberRecentVisitList.FirstOrDefault(x => x.ChamberId == chamberView.ID);
 
             if(chamberRecentVisit == null) {
                 chamberRecentVisit = new ChamberRecentVisit() {
-                    ChamberId = chamberView.Id,
-                    LastEntry = Cache.Chamber.ChamberRecentVisitList.Count == 0 ? 1 : Cache.Chamber.ChamberRecentVisitList.Max(x => x.LastEntry) + 1,
-                    Owner = chamberView.Owner
+                    ChamberId = chamberView.ID,
+                    LastEntry = ApplicationManager.AppStore.DataRecord.ChamberRecentVisitList.Count == 0 ? 1 : ApplicationManager.AppStore.DataRecord.ChamberRecentVisitList.Max(x => x.LastEntry) + 1,
+                    Owner = chamberView.AccountID
                 };
 
                 ApplicationManager.AppStore.DataRecord.ChamberRecentVisitList.Add(chamberRecentVisit);
             }
             else {
-                chamberRecentVisit.LastEntry = Cache.Chamber.ChamberRecentVisitList.Count == 0 ? 1 : Cache.Chamber.ChamberRecentVisitList.Max(x => x.LastEntry) + 1;
+                chamberRecentVisit.LastEntry = ApplicationManager.AppStore.DataRecord.ChamberRecentVisitList.Count == 0 ? 1 : ApplicationManager.AppStore.DataRecord.ChamberRecentVisitList.Max(x => x.LastEntry) + 1;
             }
 
             AppResourceManager.SaveChamberRecentVisit();
 
             // The recent-visit list control is created on first use.
-            if(AppCore.AppStore.MainWindow.ChamberLastVisistedListUserControl == null) AppCore.AppStore.MainWindow.SetChamberLastVisistedListUserControl();
+            if(MainWindow.Instance.ChamberLastVisistedListUserControl == null) MainWindow.Instance.SetChamberLastVisistedListUserControl();
 
             // The view is added to the visible list only once that control has a data context.
-            if(AppCore.AppStore.MainWindow.ChamberLastVisistedListUserControl.DataContext != null) Listbox.Add((RangeObservableCollection<ChamberView>)AppCore.AppStore.MainWindow.ChamberLastVisistedListUserControl.DataContext, chamberView);
+            if(MainWindow.Instance.ChamberLastVisistedListUserControl.DataContext != null) Listbox.Add((RangeObservableCollection<ChamberView>)MainWindow.Instance.ChamberLastVisistedListUserControl.DataContext, chamberView);
         }
 
         /// <summary>
@@ -102,21 +102,21 @@ namespace Torridex.Client {
         /// temporary cache to Cache.Chamber.ChamberList, and Add there throws if the id is already
         /// present.
         /// </summary>
-        private ThemeWindow GenerateChamberContent(ChamberView chamberView) {
-            ThemeWindow chamberContent = null;
+        private ChamberClearWindow GenerateChamberContent(ChamberView chamberView) {
+            ChamberClearWindow chamberContent = null;
             AddLastVisitedChamber(chamberView);
 
             foreach(KeyValuePair<int, ChamberView> chamber in Cache.TemporaryChamber.ChamberList) {
-                if(chamberView.Id == chamber.Value.Id) {
+                if(chamberView.ID == chamber.Value.ID) {
                     // The dictionary being enumerated is changed here, so the loop must break
                     // right after; going on would throw InvalidOperationException from the
                     // invalidated enumerator.
-                    Cache.TemporaryChamber.ChamberList.Remove(chamberView.Id);
-                    Cache.Chamber.ChamberList.Add(chamber.Value.Id, chamber.Value);
+                    Cache.TemporaryChamber.ChamberList.Remove(chamberView.ID);
+                    Cache.Chamber.ChamberList.Add(chamber.Value.ID, chamber.Value);
 
-                    AppCore.AppStore.MainWindow.ChamberListUserControl.SetItemSource(chamberView);
+                    MainWindow.Instance.ChamberListUserControl.SetItemSource(chamberView);
 
-                    chamberContent = new Chamber(chamberView, this);
+                    chamberContent = new ChamberClearWindow(chamberView, this);
                     break;
                 }
             }
@@ -127,16 +127,16 @@ namespace Torridex.Client {
             // A fresh ChamberManager is made each call, and that instance, not this one, becomes
             // the new Chamber's manager.
             ChamberManager cm = new ChamberManager();
-            ThemeWindow chamberWindow = cm.GenerateChamberContent(chamberView);
+            ChamberClearWindow chamberWindow = cm.GenerateChamberContent(chamberView);
 
             // Add throws ArgumentException if a window for this id is already registered, so a
             // chamber is generated once until its entry is removed.
-            ChamberWindowList.Add(chamberView.Id, chamberWindow);
+            ChamberWindowList.Add(chamberView.ID, chamberWindow);
 
-            // Only a window whose runtime type name is exactly "Chamber" is shown; other types
-            // stay registered but hidden.
+            // Only a window whose runtime type name is exactly "ChamberClearWindow" is shown; other
+            // types stay registered but hidden.
             switch(chamberWindow.GetType().Name) {
-                case "Chamber": chamberWindow.Show(); break;
+                case "ChamberClearWindow": chamberWindow.Show(); break;
             }
         }
 
@@ -165,32 +165,32 @@ namespace Torridex.Client {
 
             //공중 정원 채팅 메세지 캐시를 삽입합니다.
             Dictionary<DateTime, ChatMessageContent> chamberMessages;
-            if(Cache.Chamber.ChamberMessageCache.TryRemove(cd.ID, out chamberMessages)) {
+            if(Cache.Chamber.ChamberMessageCache.TryRemove(cd.Id, out chamberMessages)) {
                 foreach(var item in chamberMessages) {
                     // Cached messages are merged and queued for persistence, then saved once for
                     // the whole batch. Add throws if ChatMessages already holds the same time.
                     cd.ChatMessages.Add(item.Key, item.Value);
-                    AppCore.AppStore.DataRecord.ChamberMessages.Add(new ChamberMessage() { ChamberID = cd.ID, SentTime = item.Key, Content = item.Value.ObjectBytes, Type = item.Value.TypeToByte() });
+                    ApplicationManager.AppStore.DataRecord.ChamberMessages.Add(new ChamberMessage() { BallTarget = cd.Id, CreateTime = item.Key, Source = item.Value.Id, Content = item.Value });
                 }
                 AppResourceManager.SaveChamberMessages();
             }
 
             // Avatar ids are taken from contacts first, because the file lookup below builds the
             // path LocalAvatar\<Avatar> from them.
-            foreach(ChamberUserView cuv in cd.ChamberUsers) {
-                if(Contact.AppGlobal.Contacts.ContainsKey(cuv.UserId)) cuv.Avatar = Contact.AppGlobal.Contacts[cuv.UserId].Avatar;
+            foreach(ChamberUserView cuv in cd.UserViewerSource) {
+                if(Manager.m.BufferedData.Avatars != null && Manager.m.BufferedData.Avatars.ContainsKey(cuv.ID)) cuv.Avatar = Manager.m.BufferedData.Avatars[cuv.ID];
             }
 
             if(Directory.Exists(ApplicationManager.AppStore.LocalAvatar)) {
-                foreach(ChamberUserView cuv in cd.ChamberUsers) {
-                    if(File.Exists(ApplicationManager.AppStore.LocalAvatar + "\\" + cuv.Avatar)) cuv.AvatarProfile = AppCore.GetFiledImage(ApplicationManager.AppStore.LocalAvatar + "\\" + cuv.Avatar);
+                foreach(ChamberUserView cuv in cd.UserViewerSource) {
+                    if(File.Exists(ApplicationManager.AppStore.LocalAvatar + "\\" + cuv.Avatar)) cuv.Portrait = ApplicationManager.AppStore.LocalAvatar + "\\" + cuv.Avatar;
                 }
             }
         }
 
         internal static Torridex.Service.Data.ChamberChannel GetEnteredChamberChannel(ChamberData cd) {
             // Null when no channel is marked Entered; the first one wins if several are.
-            return cd.ChamberChannels.FirstOrDefault(c => c.Entered == true);
+            return cd.ChannelViewerSource.FirstOrDefault(c => c.Entered == true);
         }
 
         internal List<ChamberUserView> GetChamberUserList(int id) {
@@ -198,7 +198,7 @@ namespace Torridex.Client {
                 // Returns a copy, so changes to the list do not reach ChamberUsers. An unknown id
                 // gives an empty list.
                 foreach(KeyValuePair<int, ChamberData> cd in ChamberDataList) {
-                    if(cd.Key == id) return cd.Value.ChamberUsers.ToList();
+                    if(cd.Key == id) return cd.Value.UserViewerSource.ToList();
                 }
                 return new List<ChamberUserView>();
             }
@@ -211,20 +211,20 @@ namespace Torridex.Client {
             foreach(KeyValuePair<int, ChamberData> cd in ChamberDataList) {
                 // Matches on ChamberData.ID rather than the dictionary key, and the break below
                 // limits the work to the first match.
-                if(cd.Value.ID == chamberId) {
+                if(cd.Value.Id == chamberId) {
                     AppCore.SyncInvoke(new ThreadStart(
                         delegate {
                             userList.ForEach(x => {
-                                if(Contact.AppGlobal.Contacts.ContainsKey(x.UserId)) x.Avatar = Contact.AppGlobal.Contacts[x.UserId].Avatar;
+                                if(Manager.m.BufferedData.Avatars != null && Manager.m.BufferedData.Avatars.ContainsKey(x.ID)) x.Avatar = Manager.m.BufferedData.Avatars[x.ID];
                             });
                             if(Directory.Exists(ApplicationManager.AppStore.LocalAvatar)) {
                                 foreach(var item in userList) {
-                                    if(File.Exists(ApplicationManager.AppStore.LocalAvatar + "\\" + item.Avatar)) item.AvatarProfile = AppCore.GetFiledImage(ApplicationManager.AppStore.LocalAvatar + "\\" + item.Avatar);
+                                    if(File.Exists(ApplicationManager.AppStore.LocalAvatar + "\\" + item.Avatar)) item.Portrait = ApplicationManager.AppStore.LocalAvatar + "\\" + item.Avatar;
                                 }
                             }
 
-                            foreach(Torridex.Service.Data.ChamberChannel chl in cd.Value.ChamberChannels) {
-                                if(chl.Id == channelId) {
+                            foreach(Torridex.Service.Data.ChamberChannel chl in cd.Value.ChannelViewerSource) {
+                                if(chl.ID == channelId) {
                                     chl.Users = new ObservableCollection<ChamberUserView>(userList);
 
                                     // chl.Users holds the same objects as userList, so roles
@@ -232,7 +232,7 @@ namespace Torridex.Client {
                                     // missing from memberList keeps the role it came with.
                                     foreach(ChamberUserView cu1 in userList) {
                                         foreach(ChamberUserView cu2 in memberList) {
-                                            if(cu1.UserId == cu2.UserId) {
+                                            if(cu1.ID == cu2.ID) {
                                                 cu1.Role = cu2.Role;
                                                 break;
                                             }
@@ -248,17 +248,17 @@ namespace Torridex.Client {
                                 // an average of 1.5 becomes 1. It equals Owner when every member
                                 // holds that role. Average throws InvalidOperationException on an
                                 // empty memberList.
-                                if((short)memberList.Average(x => x.Role) == (short)ChamberUserRole.Owner) {
+                                if((short)memberList.Average(x => x.Role) == (short)ChamberUserRole.Creator) {
                                     // Owner and non-owner use separate preferences: the owner may
                                     // have the empty channel deleted, others may re-enter.
-                                    switch(Preferences.AppStore.OwnerEmptyChannelHandle) {
-                                        case OwnerEmptyChannelHandle.Notify: DesktopNotificationManager.Push("event", "채널 설정", "채널의 " + Cache.Retention.ChamberUser.UserName + " 님 " + "혼자 남아 있습니다.", "CommandCenter", "0", "140", "normal", "action,close", new string[] { "MySilverApp/Preferences", "Menu" }); break;
+                                    switch(AppData.PersonalSettings.OwnerEmptyChannelHandle) {
+                                        case OwnerEmptyChannelHandle.Notify: MainWindow.Instance.TaskbarIcon.ShowNotification("채널 설정", "채널의 " + Cache.Retention.ChamberUser.Name + " 님 " + "혼자 남아 있습니다."); break;
                                         case OwnerEmptyChannelHandle.DeleteChannel: ChamberDataList[chamberId].ClientInteractionChamberData.ChannelDelete(channelId); break;
                                     }
                                 }
                                 else {
-                                    switch(Preferences.AppStore.ViewerEmptyChannelHandle) {
-                                        case ViewerEmptyChannelHandle.Notify: DesktopNotificationManager.Push("event", "채널 설정", "채널의 " + Cache.Retention.ChamberUser.UserName + " 님 " + "혼자 남아 있습니다.", "CommandCenter", "0", "140", "normal", "action,close", new string[] { "MySilverApp/Preferences", "Menu" }); break;
+                                    switch(AppData.PersonalSettings.ViewerEmptyChannelHandle) {
+                                        case ViewerEmptyChannelHandle.Notify: MainWindow.Instance.TaskbarIcon.ShowNotification("채널 설정", "채널의 " + Cache.Retention.ChamberUser.Name + " 님 " + "혼자 남아 있습니다."); break;
                                         case ViewerEmptyChannelHandle.Move: cd.Value.ClientInteractionChamberData.ReEnter(channelId); break;
                                     }
                                 }
@@ -274,9 +274,9 @@ namespace Torridex.Client {
             // with that key. Both the member list and each channel's user list are updated.
             if(chamberId == null) {
                 foreach(KeyValuePair<int, ChamberData> cd in ChamberDataList) {
-                    ChangeChamberUserStatus(id, status, cd.Value.ChamberUsers);
+                    ChangeChamberUserStatus(id, status, cd.Value.UserViewerSource);
 
-                    foreach(Torridex.Service.Data.ChamberChannel ch in cd.Value.ChamberChannels) {
+                    foreach(Torridex.Service.Data.ChamberChannel ch in cd.Value.ChannelViewerSource) {
                         ChangeChamberUserStatus(id, status, ch.Users);
                     }
                 }
@@ -285,9 +285,9 @@ namespace Torridex.Client {
                 foreach(KeyValuePair<int, ChamberData> cd in ChamberDataList) {
                     if(cd.Key != (int)chamberId) continue;
 
-                    ChangeChamberUserStatus(id, status, cd.Value.ChamberUsers);
+                    ChangeChamberUserStatus(id, status, cd.Value.UserViewerSource);
 
-                    foreach(Torridex.Service.Data.ChamberChannel ch in cd.Value.ChamberChannels) {
+                    foreach(Torridex.Service.Data.ChamberChannel ch in cd.Value.ChannelViewerSource) {
                         ChangeChamberUserStatus(id, status, ch.Users);
                     }
                 }
@@ -297,9 +297,9 @@ namespace Torridex.Client {
         private static void ChangeChamberUserStatus(int id, ContactStatus status, ObservableCollection<ChamberUserView> source) {
             // Only the first entry with this user id changes; users who are not listed are
             // ignored.
-            ChamberUserView userView = source.FirstOrDefault(x => x.UserId == id);
+            ChamberUserView userView = source.FirstOrDefault(x => x.ID == id);
             if(userView == null) return;
-            userView.Online = status;
+            userView.Status = status;
         }
 
         internal void SetChamberUser(int chamberId, ChamberUserView user) {
@@ -308,11 +308,11 @@ namespace Torridex.Client {
             // its channels.
             if(chamberId == 0) {
                 foreach(KeyValuePair<int, ChamberView> cv in Cache.Chamber.ChamberList) {
-                    AddChamberUser(user, cv.Value.Id, cv.Value.Users);
+                    AddChamberUser(user, cv.Value.ID, cv.Value.Users);
                 }
                 foreach(KeyValuePair<int, ChamberData> cd in ChamberDataList) {
-                    AddChamberUser(user, cd.Key, cd.Value.ChamberUsers);
-                    foreach(Torridex.Service.Data.ChamberChannel chl in cd.Value.ChamberChannels) {
+                    AddChamberUser(user, cd.Key, cd.Value.UserViewerSource);
+                    foreach(Torridex.Service.Data.ChamberChannel chl in cd.Value.ChannelViewerSource) {
                         AddChamberUser(user, cd.Key, chl.Users);
                     }
                 }
@@ -327,7 +327,7 @@ namespace Torridex.Client {
                 foreach(KeyValuePair<int, ChamberData> cd in ChamberDataList) {
                     if(cd.Key != chamberId) continue;
 
-                    AddChamberUser(user, cd.Key, cd.Value.ChamberUsers);
+                    AddChamberUser(user, cd.Key, cd.Value.UserViewerSource);
                     break;
                 }
             }
@@ -338,11 +338,11 @@ namespace Torridex.Client {
 
             // For the own account the role is recorded in OwnerChambers. Roles other than Owner,
             // Member or Viewer record nothing.
-            if(user.UserId == Cache.AccountManager.Account.ID) {
+            if(user.ID == Manager.m.LoginAccount.Id) {
                 switch((ChamberUserRole)user.Role) {
-                    case ChamberUserRole.Owner: Cache.Chamber.OwnerChambers.Add(chamberId, true); break;
+                    case ChamberUserRole.Creator: Cache.Chamber.OwnerChambers.Add(chamberId, true); break;
                     case ChamberUserRole.Member: Cache.Chamber.OwnerChambers.Add(chamberId, false); break;
-                    case ChamberUserRole.Viewer: Cache.Chamber.OwnerChambers.Add(chamberId, false); break;
+                    case ChamberUserRole.Visitor: Cache.Chamber.OwnerChambers.Add(chamberId, false); break;
                 }
                 // ChamberDataList must hold chamberId here, including when the call comes from the
                 // view-cache loop.
@@ -379,7 +379,7 @@ namespace Torridex.Client {
                         chamberClearWindow.ChamberStructureManager.ChamberDataContexts.ChatMessageManager.Add(cis);
                     }
                     else {
-                        if(chamberClearWindow.ChamberStructureManager.ChamberDataContexts.ChatMessageManager.Last().ChatMessageContents.Last().ChatType != cmc.ChatType || chamberClearWindow.ChamberStructureManager.ChamberDataContexts.ChatMessageManager.Last().ChatMessageContents.Last().UserId != cmc.UserId) {
+                        if(chamberClearWindow.ChamberStructureManager.ChamberDataContexts.ChatMessageManager.Last().ChatMessageContents.Last().ChatType != cmc.ChatType || chamberClearWindow.ChamberStructureManager.ChamberDataContexts.ChatMessageManager.Last().ChatMessageContents.Last().Id != cmc.Id) {
                             ChatMessageContentManager cis = new ChatMessageContentManager();
                             cis.AddChatMessageContent(cmc);
                             chamberClearWindow.ChamberStructureManager.ChamberDataContexts.ChatMessageManager.Add(cis);
@@ -421,11 +421,11 @@ namespace Torridex.Client {
                 // A message is taken only for an open chamber whose member list contains the
                 // sender and whose ChatMessages has no entry at chatTime yet. The timestamp is the
                 // duplicate key.
-                if(cd.Key != chamberId || cd.Value.ChamberUsers.Count(x => x.UserId == cmc.UserId) < 1 || cd.Value.ChatMessages.ContainsKey(chatTime)) continue;
+                if(cd.Key != chamberId || cd.Value.UserViewerSource.Count(x => x.ID == cmc.Id) < 1 || cd.Value.ChatMessages.ContainsKey(chatTime)) continue;
 
                 cd.Value.ChatMessages.Add(chatTime, cmc);
 
-                AppCore.AppStore.DataRecord.ChamberMessages.Add(new ChamberMessage() { ChamberID = cd.Value.ID, SentTime = chatTime, Content = cmc.ObjectBytes, Type = cmc.TypeToByte() });
+                ApplicationManager.AppStore.DataRecord.ChamberMessages.Add(new ChamberMessage() { BallTarget = cd.Value.Id, CreateTime = chatTime, Source = cmc.Id, Content = cmc });
 
                 // Each accepted message is saved at once, before it is shown.
                 AppResourceManager.SaveChamberMessages();
@@ -440,35 +440,35 @@ namespace Torridex.Client {
 
         internal void UpdateUserProfile(Torridex.Service.Data.Contact contact, long? avatar) {
             foreach(KeyValuePair<int, ChamberView> cv in Cache.Chamber.ChamberList) {
-                SetChamberUserProfile(contact, cv.Value.Users);
+                SetChamberUserProfile(contact, avatar, cv.Value.Users);
             }
             foreach(KeyValuePair<int, ChamberData> cd in ChamberDataList) {
-                SetChamberUserProfile(contact, cd.Value.ChamberUsers);
+                SetChamberUserProfile(contact, avatar, cd.Value.UserViewerSource);
 
-                foreach(Torridex.Service.Data.ChamberChannel ch in cd.Value.ChamberChannels) {
-                    SetChamberUserProfile(contact, ch.Users);
+                foreach(Torridex.Service.Data.ChamberChannel ch in cd.Value.ChannelViewerSource) {
+                    SetChamberUserProfile(contact, avatar, ch.Users);
                 }
             }
         }
 
-        private static void SetChamberUserProfile(Torridex.Service.Data.Contact contact, ObservableCollection<ChamberUserView> source) {
-            ChamberUserView user = source.FirstOrDefault(x => x.UserId == contact.UserId);
+        private static void SetChamberUserProfile(Torridex.Service.Data.Contact contact, long? avatar, ObservableCollection<ChamberUserView> source) {
+            ChamberUserView user = source.FirstOrDefault(x => x.ID == contact.ID);
             if(user == null) return;
 
-            user.Avatar = contact.Avatar;
+            // Without a new avatar the user keeps the one shown.
+            user.Avatar = avatar ?? user.Avatar;
             user.Name = contact.Name;
-            user.Motto = contact.Motto;
-            user.Styles = contact.Styles;
-            sbyte gender = contact.Gender;
+            user.Motto = contact.Signature;
+            sbyte gender = (sbyte)contact.Sex;
             user.Gender = gender;
 
             if(Directory.Exists(ApplicationManager.AppStore.LocalAvatar)) {
-                if(File.Exists(ApplicationManager.AppStore.LocalAvatar + "\\" + user.Avatar)) user.AvatarProfile = AppCore.GetFiledImage(ApplicationManager.AppStore.LocalAvatar + "\\" + user.Avatar);
+                if(File.Exists(ApplicationManager.AppStore.LocalAvatar + "\\" + user.Avatar)) user.Portrait = ApplicationManager.AppStore.LocalAvatar + "\\" + user.Avatar;
             }
             // MyAvatarProfile is loaded from LocalMyAvatar with the same file name, independently
             // of the first folder.
             if(Directory.Exists(ApplicationManager.AppStore.LocalMyAvatar)) {
-                if(File.Exists(ApplicationManager.AppStore.LocalMyAvatar + "\\" + user.Avatar)) user.MyAvatarProfile = AppCore.GetFiledImage(ApplicationManager.AppStore.LocalMyAvatar + "\\" + user.Avatar);
+                if(File.Exists(ApplicationManager.AppStore.LocalMyAvatar + "\\" + user.Avatar)) user.MyAvatarProfile = ApplicationManager.AppStore.LocalMyAvatar + "\\" + user.Avatar;
             }
         }
 
@@ -478,12 +478,12 @@ namespace Torridex.Client {
 
                 // Demotion to Member applies to the cached view and the member list, not to
                 // channel user lists.
-                cv.Value.Users.Where(c => c.UserId == userId).ToList().ForEach(x => x.Role = (short)ChamberUserRole.Member);
+                cv.Value.Users.Where(c => c.ID == userId).ToList().ForEach(x => x.Role = (short)ChamberUserRole.Member);
             }
             foreach(KeyValuePair<int, ChamberData> cd in ChamberDataList) {
                 if(cd.Key != chamberId) continue;
 
-                cd.Value.ChamberUsers.Where(c => c.UserId == userId).ToList().ForEach(x => x.Role = (short)ChamberUserRole.Member);
+                cd.Value.UserViewerSource.Where(c => c.ID == userId).ToList().ForEach(x => x.Role = (short)ChamberUserRole.Member);
             }
         }
 
@@ -491,12 +491,12 @@ namespace Torridex.Client {
             foreach(KeyValuePair<int, ChamberView> cv in Cache.Chamber.ChamberList) {
                 if(cv.Key != chamberId) continue;
 
-                cv.Value.Users.Where(c => c.UserId == userId).ToList().ForEach(x => x.Role = role);
+                cv.Value.Users.Where(c => c.ID == userId).ToList().ForEach(x => x.Role = role);
             }
             foreach(KeyValuePair<int, ChamberData> cd in ChamberDataList) {
                 if(cd.Key != chamberId) continue;
 
-                cd.Value.ChamberUsers.Where(c => c.UserId == userId).ToList().ForEach(x => x.Role = role);
+                cd.Value.UserViewerSource.Where(c => c.ID == userId).ToList().ForEach(x => x.Role = role);
             }
         }
 
@@ -504,19 +504,19 @@ namespace Torridex.Client {
             AppCore.SyncInvoke(new ThreadStart(
                 () => {
                     switch((ChamberUserRole)role) {
-                        case ChamberUserRole.Owner: Cache.Chamber.OwnerChambers.Add(chamberId, true); break;
+                        case ChamberUserRole.Creator: Cache.Chamber.OwnerChambers.Add(chamberId, true); break;
                         case ChamberUserRole.Member: Cache.Chamber.OwnerChambers.Add(chamberId, false); break;
-                        case ChamberUserRole.Viewer: Cache.Chamber.OwnerChambers.Add(chamberId, false); break;
+                        case ChamberUserRole.Visitor: Cache.Chamber.OwnerChambers.Add(chamberId, false); break;
                     }
 
                     ChamberView cv;
                     // OwnerChambers is updated even when the chamber is not in LazyTable. The
                     // overlap update and window refresh happen only when it is, and then
-                    // ChamberWindowList must hold cv.Id.
+                    // ChamberWindowList must hold cv.ID.
                     if(Cache.LazyTable.ChamberTable.TryGetValue((int)chamberId, out cv)) {
                         Cache.LazyTable.OverlapUpdateChamber.Enqueue(new ChamberOverlapUpdate() { Id = chamberId });
 
-                        ChamberWindowList[cv.Id].ChamberStructureManager.ChamberCore.UpdateChamberRoleHandle();
+                        ChamberWindowList[cv.ID].ChamberStructureManager.ChamberCore.UpdateChamberRoleHandle();
                     }
                 }
                 ));
@@ -524,7 +524,7 @@ namespace Torridex.Client {
 
         internal void SetOnlinerMovement(int chamberId, int userId, CharactarBehavior behavior, Float3 position, Float3? direction) {
             foreach(var item in ChamberDataList) {
-                if(item.Value.ID != chamberId) continue;
+                if(item.Value.Id != chamberId) continue;
 
                 // Movement is written to the chamber's single CharactarControl before
                 // UpdateChamberMoveHandle, which receives only the user id.
@@ -544,12 +544,12 @@ namespace Torridex.Client {
             foreach(KeyValuePair<int, ChamberView> cv in Cache.Chamber.ChamberList) {
                 if(cv.Key != chamberId) continue;
 
-                cv.Value.Users.Where(c => c.UserId == userId).ToList().ForEach(x => x.Avatar = avatar);
+                cv.Value.Users.Where(c => c.ID == userId).ToList().ForEach(x => x.Avatar = avatar);
             }
             foreach(KeyValuePair<int, ChamberData> cd in ChamberDataList) {
                 if(cd.Key != chamberId) continue;
 
-                cd.Value.ChamberUsers.Where(c => c.UserId == userId).ToList().ForEach(x => {
+                cd.Value.UserViewerSource.Where(c => c.ID == userId).ToList().ForEach(x => {
                     x.Avatar = avatar;
                     // Only the open-chamber copy is flagged with Update; the cached view just gets
                     // the new avatar.
@@ -561,14 +561,14 @@ namespace Torridex.Client {
         internal void DisbandChamber(int chamberId) {
             AppCore.SyncInvoke(new ThreadStart(() => {
                 if(AppCore.ContainsKey(CoreKey.ChamberChannel)) {
-                    ChamberChannel chamberChannel = (ChamberChannel)AppCore.Get(CoreKey.ChamberChannel);
-                    ChamberChannelWindow chamberChannlWindow = chamberChannel.MainWindow.ChamberChannlWindow;
+                    ChamberChannelWindow chamberChannel = (ChamberChannelWindow)AppCore.Get(CoreKey.ChamberChannel);
+                    ChamberChannelWindow chamberChannlWindow = chamberChannel;
 
                     chamberChannlWindow.ChamberManager.RemoveChamberChannelView(chamberId, 0);
                     chamberChannlWindow.SetMoveButtonInit();
                 }
 
-                AppCore.AppStore.MainWindow.ChamberListUserControl.TreeViewAllInstanceClear();
+                MainWindow.Instance.ChamberListUserControl.TreeViewAllInstanceClear();
 
                 bool clear = true;
                 // The open channel id is read here, before RemoveChamberView drops the chamber
@@ -576,15 +576,15 @@ namespace Torridex.Client {
                 int channelId = ChamberManager.GetChamberChannelId(chamberId);
 
                 if(channelId > 0) {
-                    if(Preferences.IsAlert(Alert.ChamberChannelClose)) {
-                        DesktopNotificationManager.Push("event", "채널 폐쇄", "", "CommandCenter", "0", "140", "normal", "action,close", new string[] { "MySilverApp/ChamberChannel", "Menu" }, false, 0);
+                    if(AppData.PersonalSettings.IsAlert(Alert.ChamberChannelClose)) {
+                        MainWindow.Instance.TaskbarIcon.ShowNotification("채널 폐쇄", "");
                         // When the channel-close notice is pushed, clear stays false and
                         // LeaveChamber is not called below.
                         clear = false;
                     }
                 }
 
-                if(Preferences.IsAlert(Alert.ChamberDelete)) DesktopNotificationManager.Push("event", "채널 해체", "", "CommandCenter", "0", "140", "normal", "action,close", new string[] { "MySilverApp/Menu" }, false, 0);
+                if(AppData.PersonalSettings.IsAlert(Alert.ChamberDelete)) MainWindow.Instance.TaskbarIcon.ShowNotification("채널 해체", "");
 
                 ChamberManager.RemoveChamberView(chamberId);
 
@@ -595,8 +595,8 @@ namespace Torridex.Client {
         internal static void RemoveChamberView(int chamberId) {
             AppCore.SyncInvoke(new ThreadStart(
                 () => {
-                    foreach(Group group in AppCore.AppStore.MainWindow.ChamberListUserControl.RangeObservableCollection) {
-                        foreach(ChamberView view in ((RangeObservableCollection<ChamberView>)group.Data).Where(x => x.Id == chamberId)) {
+                    foreach(Group group in MainWindow.Instance.ChamberListUserControl.RangeObservableCollection) {
+                        foreach(ChamberView view in ((RangeObservableCollection<ChamberView>)group.Data).Where(x => x.ID == chamberId)) {
                             ((RangeObservableCollection<ChamberView>)group.Data).Remove(view);
                             // The collection is being enumerated through Where, so only the first
                             // match per group is removed before breaking.
@@ -623,7 +623,7 @@ namespace Torridex.Client {
                 // SelecteCompare is true only while ChamberChannels is replaced, so anything run
                 // by that assignment sees it set.
                 cd.Value.SelecteCompare = true;
-                cd.Value.ChamberChannels = new ObservableCollection<Torridex.Service.Data.ChamberChannel>(chamberChannelList);
+                cd.Value.ChannelViewerSource = new ObservableCollection<Torridex.Service.Data.ChamberChannel>(chamberChannelList);
                 cd.Value.SelecteCompare = false;
                 break;
             }
@@ -639,11 +639,11 @@ namespace Torridex.Client {
             foreach(KeyValuePair<int, ChamberData> cd in ChamberDataList) {
                 if(cd.Key != chamberId) continue;
 
-                cd.Value.ChamberChannels.Add(chamberChannel);
+                cd.Value.ChannelViewerSource.Add(chamberChannel);
                 break;
             }
             if(AppCore.ContainsKey(CoreKey.ChamberChannel)) {
-                ((ChamberChannel)AppCore.Get(CoreKey.ChamberChannel)).ChamberManager.AddChannelItem(chamberChannel);
+                ((ChamberChannelWindow)AppCore.Get(CoreKey.ChamberChannel)).ChamberManager.AddChannelItem(chamberChannel);
             }
         }
 
@@ -651,7 +651,7 @@ namespace Torridex.Client {
             foreach(KeyValuePair<int, ChamberData> cd in ChamberDataList) {
                 if(cd.Key != chamberId) continue;
 
-                Torridex.Service.Data.ChamberChannel chamberChannel = cd.Value.ChamberChannels.FirstOrDefault(x => x.Id == channelId);
+                Torridex.Service.Data.ChamberChannel chamberChannel = cd.Value.ChannelViewerSource.FirstOrDefault(x => x.ID == channelId);
                 // An unknown channel, or a closed channel window, ends the loop with nothing
                 // further done.
                 if(chamberChannel == null) break;
@@ -659,7 +659,7 @@ namespace Torridex.Client {
                 chamberChannel.Update = true;
 
                 if(!AppCore.ContainsKey(CoreKey.ChamberChannel)) break;
-                ((ChamberChannel)AppCore.Get(CoreKey.ChamberChannel)).ChamberManager.UpdateChannelItem(chamberId, channelId);
+                ((ChamberChannelWindow)AppCore.Get(CoreKey.ChamberChannel)).ChamberManager.UpdateChannelItem(chamberId, channelId);
                 break;
             }
         }
@@ -696,25 +696,25 @@ namespace Torridex.Client {
 
                     // The window is hidden when the own account appears exactly once among the
                     // chamber's users.
-                    if(cv.Value.Users.Count(x => x.UserId == Cache.AccountManager.Account.ID) == 1) {
+                    if(cv.Value.Users.Count(x => x.ID == Manager.m.LoginAccount.Id) == 1) {
                         AppCore.SyncInvoke(new ThreadStart(() => {
-                            ChamberWindowList[cd.Value.ID].Hide();
+                            ChamberWindowList[cd.Value.Id].Hide();
                         }), true);
                     }
 
                     // For an unknown channel, Remove receives null and removes nothing.
-                    cd.Value.ChamberChannels.Remove(cd.Value.ChamberChannels.FirstOrDefault(x => x.Id == channelId));
+                    cd.Value.ChannelViewerSource.Remove(cd.Value.ChannelViewerSource.FirstOrDefault(x => x.ID == channelId));
                     break;
                 }
 
                 if(AppCore.ContainsKey(CoreKey.ChamberChannel)) {
-                    ChamberChannel cc = ((ChamberChannel)AppCore.Get(CoreKey.ChamberChannel));
+                    ChamberChannelWindow cc = ((ChamberChannelWindow)AppCore.Get(CoreKey.ChamberChannel));
 
                     // The channel window's view is updated only when its selected view is this
                     // chamber.
-                    if(cv.Value.Id == cc.SelectedChannelView.Id) {
+                    if(cv.Value.ID == cc.SelectedChannelView.ID) {
                         AppCore.SyncInvoke(new ThreadStart(() => {
-                            cc.ChamberManager.RemoveChamberChannelView(cv.Value.Id, channelId);
+                            cc.ChamberManager.RemoveChamberChannelView(cv.Value.ID, channelId);
                         }), true);
                     }
                 }
@@ -729,21 +729,21 @@ namespace Torridex.Client {
 
         internal void ChamberChannelFull(int chamberId) {
             AppCore.SyncInvoke(new ThreadStart(() => {
-                DesktopNotificationManager.Push("event", "채널이 가득 차 있습니다.", "", "CommandCenter", "0", "140", "normal", "action,close", new string[] { "MySilverApp/NoticePopup" }, false, 0);
+                MainWindow.Instance.TaskbarIcon.ShowNotification("채널이 가득 차 있습니다.", "");
             }), true);
         }
 
         internal void InvalidChamberChannelPassword(int chamberId) {
-            DesktopNotificationManager.Push("event", "잘못된 암호입니다.", "", "CommandCenter", "0", "140", "normal", "action,close", new string[] { "MySilverApp/NoticePopup" }, false, 0);
+            MainWindow.Instance.TaskbarIcon.ShowNotification("잘못된 암호입니다.", "");
         }
 
         internal void ChamberInvite(int userId, ChamberView chamberView, int channelId, string channelName) {
             // Invitations for any other account are ignored.
-            if(userId != Cache.AccountManager.Account.ID) return;
+            if(userId != Manager.m.LoginAccount.Id) return;
 
             // The invitation is shown at once only when the main window is visible and the
             // answerphone is running; otherwise it waits.
-            if(AppCore.AppStore.MainWindow.IsVisible == true && Cache.SilverLampManager.Answerphone.IsRunning == true) {
+            if(MainWindow.Instance.IsVisible == true && Cache.SilverLampManager.Answerphone.IsRunning == true) {
                 RemoteChamberInviteWindow window = new RemoteChamberInviteWindow(chamberView, channelId, channelName);
                 window.Show();
             }
@@ -754,9 +754,9 @@ namespace Torridex.Client {
                 // on the UI thread. IsBackground keeps the thread from holding the process open if
                 // that never happens.
                 new Thread(() => {
-                    while(AppCore.AppStore.MainWindow.IsVisible == false) Thread.Sleep(100);
+                    while(MainWindow.Instance.IsVisible == false) Thread.Sleep(100);
 
-                    if(AppCore.AppStore.MainWindow.IsVisible == true) {
+                    if(MainWindow.Instance.IsVisible == true) {
                         AppCore.SyncInvoke(new ThreadStart(() => {
                             window.Show();
                         }), false);
@@ -769,7 +769,7 @@ namespace Torridex.Client {
             // 0 means the chamber is not open; DisbandChamber treats only values above 0 as an
             // open channel.
             if(!ChamberManager.ChamberDataList.ContainsKey(chamberId)) return 0;
-            return ChamberManager.ChamberDataList[chamberId].ChamberChannelID;
+            return ChamberManager.ChamberDataList[chamberId].ChannelId;
         }
 
         internal static void ReenterChamberFinishHandle(ChamberData cd) {
@@ -779,18 +779,18 @@ namespace Torridex.Client {
         }
 
         internal static void RefreshChannelOnlineNumber() {
-            AppCore.AppStore.MainWindow.ChamberListUserControl.RefreshChannelOnlineNumber();
+            MainWindow.Instance.ChamberListUserControl.RefreshChannelOnlineNumber();
 
             if(AppCore.ContainsKey(CoreKey.ChamberChannel)) {
-                ((ChamberChannel)AppCore.Get(CoreKey.ChamberChannel)).MainWindow.ChamberChannlWindow.ChamberChannelUserControl.RefreshOnlineNumber();
+                ((ChamberChannelWindow)AppCore.Get(CoreKey.ChamberChannel)).ChamberChannelUserControl.RefreshOnlineNumber();
             }
         }
 
         internal static void RefreshChannelOnlineNumber(int chamberId) {
-            AppCore.AppStore.MainWindow.ChamberListUserControl.RefreshChannelOnlineNumber();
+            MainWindow.Instance.ChamberListUserControl.RefreshChannelOnlineNumber();
 
             if(AppCore.ContainsKey(CoreKey.ChamberChannel)) {
-                ((ChamberChannel)AppCore.Get(CoreKey.ChamberChannel)).MainWindow.ChamberChannlWindow.ChamberChannelUserControl.RefreshOnlineNumber(chamberId);
+                ((ChamberChannelWindow)AppCore.Get(CoreKey.ChamberChannel)).ChamberChannelUserControl.RefreshOnlineNumber(chamberId);
             }
         }
 
@@ -834,10 +834,10 @@ namespace Torridex.Client {
         }
 
         internal static void RefreshChamber(int chamberId) {
-            if(AppCore.AppStore.MainWindow.ChamberListUserControl.TreeView == null) return;
+            if(MainWindow.Instance.ChamberListUserControl.TreeView == null) return;
 
             AppCore.SyncInvoke(new ThreadStart(() => {
-                AppCore.AppStore.MainWindow.ChamberListUserControl.Refresh(chamberId);
+                MainWindow.Instance.ChamberListUserControl.Refresh(chamberId);
             }), false);
         }
 

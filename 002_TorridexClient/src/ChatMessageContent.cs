@@ -7,7 +7,7 @@ namespace Torridex.Client
     /// Chat message content.
     /// 聊天消息内容。
     /// </summary>
-    public class ChatMessageContent
+    public partial class ChatMessageContent
     {
         /// <summary>
         /// Message ID.

@@ -11,7 +11,7 @@ namespace Torridex.Client
 	/// <summary>
 	/// 个人设置：每个帐户一份，登录后由 Load 读入 AppData.PersonalSettings，改动由 Save 写回。
 	/// </summary>
-	public class PersonalSettings : INotifyPropertyChanged
+	public partial class PersonalSettings : INotifyPropertyChanged
 	{
 		private bool _exhibitConvertUrl;
 		private bool _exhibitConvertVideo;

@@ -736,7 +736,7 @@ namespace Torridex.Service.Data
     [EdmEntityType(NamespaceName="Torridex.Database", Name="ChamberUserView")]
     [Serializable()]
     [DataContract(IsReference=true)]
-    public class ChamberUserView : EntityObject
+    public partial class ChamberUserView : EntityObject
     {
         /// <summary>
         /// Name is a non-nullable key string, so passing null throws at construction.

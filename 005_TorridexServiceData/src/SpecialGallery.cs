@@ -10,7 +10,7 @@ namespace Torridex.Service.Data {
     [Serializable()]
     [DataContract(IsReference=true)]
     [EdmEntityTypeAttribute(NamespaceName="Torridex.Database", Name="SpecialGallery")]
-    public class SpecialGallery : EntityObject {
+    public partial class SpecialGallery : EntityObject {
         /// <summary>
         /// Create a new SpecialGallery object.
         /// </summary>

@@ -1,0 +1,175 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using Torridex.Service.Data;
+
+namespace Torridex.Client
+{
+    /// <summary>
+    /// 聊天室窗口（ChamberManager.Generate 打开，按聊天室号登记在 ChamberWindowList）。
+    /// </summary>
+    public class ChamberClearWindow : ThemeWindow
+    {
+        public ChamberClearWindow(ChamberView chamberView, ChamberManager chamberManager)
+        {
+            ChamberView = chamberView;
+            ChamberManager = chamberManager;
+            Title = chamberView.Name;
+            ChamberStructureManager = new ChamberStructureManager(this);
+        }
+
+        public ChamberView ChamberView { get; private set; }
+
+        public ChamberManager ChamberManager { get; private set; }
+
+        public ChamberStructureManager ChamberStructureManager { get; private set; }
+    }
+
+    /// <summary>
+    /// 聊天室窗口的各部分：核心（数据上下文与事件）、消息区、消息的数据。
+    /// </summary>
+    public class ChamberStructureManager
+    {
+        public ChamberStructureManager(ChamberClearWindow window)
+        {
+            ChamberCore = new ChamberCore(window);
+            ChamberDataContexts = new ChamberDataContexts();
+            ChamberSDED = new ChamberSDED(ChamberCore, ChamberDataContexts);
+        }
+
+        public ChamberCore ChamberCore { get; private set; }
+
+        public ChamberSDED ChamberSDED { get; private set; }
+
+        public ChamberDataContexts ChamberDataContexts { get; private set; }
+
+        /// <summary>
+        /// 聊天室成员的身份改变：按 cv 中的成员更新窗口中的成员。
+        /// </summary>
+        public void SetChamberUsers(ChamberView cv)
+        {
+            var cd = ChamberCore.DataContext;
+            if (cd == null || cd.UserViewerSource == null)
+                return;
+            foreach (ChamberUserView user in cv.Users)
+            {
+                foreach (ChamberUserView shown in cd.UserViewerSource.Where(u => u.ID == user.ID))
+                    shown.Role = user.Role;
+            }
+        }
+    }
+
+    /// <summary>
+    /// 聊天室窗口的数据上下文及其事件。
+    /// </summary>
+    public class ChamberCore
+    {
+        private readonly ChamberClearWindow _window;
+
+        public ChamberCore(ChamberClearWindow window)
+        {
+            _window = window;
+        }
+
+        public ChamberData DataContext { get; private set; }
+
+        /// <summary>
+        /// 上次所在的频道。
+        /// </summary>
+        public int LastChannelID { get; set; }
+
+        public event Action<int> ChamberMoved;
+        public event Action ChamberRoleUpdated;
+        public event Action ChannelChanged;
+
+        public void SetDataContext(ChamberData cd)
+        {
+            DataContext = cd;
+            cd.PublicEventHandler.Publishercw = _window;
+            cd.PrivateEventHandler.Subscribercw = _window;
+            _window.DataContext = cd;
+        }
+
+        /// <summary>
+        /// 用户移动了（其位置在 ChamberData.CharactarControl）。
+        /// </summary>
+        public void UpdateChamberMoveHandle(int userId)
+        {
+            var handler = ChamberMoved;
+            if (handler != null)
+                handler(userId);
+        }
+
+        public void UpdateChamberRoleHandle()
+        {
+            var handler = ChamberRoleUpdated;
+            if (handler != null)
+                handler();
+        }
+
+        public void ChannelChangeEventHander()
+        {
+            var handler = ChannelChanged;
+            if (handler != null)
+                handler();
+        }
+    }
+
+    /// <summary>
+    /// 聊天室窗口的消息区：显示数据上下文中的消息。
+    /// </summary>
+    public class ChamberSDED
+    {
+        private readonly ChamberCore _core;
+        private readonly ChamberDataContexts _contexts;
+
+        public ChamberSDED(ChamberCore core, ChamberDataContexts contexts)
+        {
+            _core = core;
+            _contexts = contexts;
+        }
+
+        public void DisposeIsolatedChatMessage()
+        {
+            _contexts.ChatMessageManager.Clear();
+        }
+
+        /// <summary>
+        /// 按时间放入数据上下文中的消息；连续的同种、同一发送者的消息放在一组。
+        /// </summary>
+        public void SetIsolatedChatMessage()
+        {
+            if (_core.DataContext == null)
+                return;
+            foreach (ChatMessageContent cmc in _core.DataContext.ChatMessages.OrderBy(m => m.Key).Select(m => m.Value))
+            {
+                var last = _contexts.ChatMessageManager.LastOrDefault();
+                if (last == null || last.ChatMessageContents.Last().ChatType != cmc.ChatType || last.ChatMessageContents.Last().Id != cmc.Id)
+                {
+                    last = new ChatMessageContentManager();
+                    _contexts.ChatMessageManager.Add(last);
+                }
+                last.AddChatMessageContent(cmc);
+            }
+        }
+    }
+
+    public class ChamberDataContexts
+    {
+        public ObservableCollection<ChatMessageContentManager> ChatMessageManager = new ObservableCollection<ChatMessageContentManager>();
+    }
+
+    /// <summary>
+    /// 一组连续的消息（同种、同一发送者）。
+    /// </summary>
+    public class ChatMessageContentManager
+    {
+        public ObservableCollection<ChatMessageContent> ChatMessageContents = new ObservableCollection<ChatMessageContent>();
+
+        public void AddChatMessageContent(ChatMessageContent cmc)
+        {
+            ChatMessageContents.Add(cmc);
+        }
+    }
+}
