@@ -3,8 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using Torridex.Service.Data;
-using Torridex.Network;
-using Torridex.Network.Events;
 
 namespace Torridex.Client
 {
@@ -30,8 +28,8 @@ namespace Torridex.Client
 
             // 事件侦听
             this.Loaded += new RoutedEventHandler(ChamberChannelProfile_Loaded);
-            this.tScene.ItemsSource = ApplicationDefinition.Current.ChamberChannelSceneDefinition;
-            this.tColor.ItemsSource = ApplicationDefinition.Current.ChamberChannelColorDefinition;
+            this.tScene.ItemsSource = AppData.ChamberSceneName.Items;
+            this.tColor.ItemsSource = AppData.ChamberChannelColor.Items;
 
             this.ButtonClose.Click += new RoutedEventHandler(ButtonClose_Click);
             this.ButtonOk.Click += new RoutedEventHandler(ButtonOk_Click);
@@ -62,32 +60,25 @@ namespace Torridex.Client
         {
             ChamberChannel _cc = this.DataContext as ChamberChannel;
 
-            // An empty Id marks a channel not yet created; creating assigns a fresh Id, so a
-            // second OK on the same object takes the update path.
-            if (_cc.Id == Guid.Empty)
+            // An Id of 0 marks a channel not yet created; the server gives the new channel its Id.
+            if (_cc.ID == 0)
             {
                 #region 发送创建密室频道网络请求
-                _cc.Id = Guid.NewGuid();
-                _cc.PlayerId = SelfPlayer._player.Id;
                 _cc.Name = this.tName.Text;
                 _cc.Comment = this.tComment.Text;
                 // The selected index is shifted by one and wrapped by the definition count before
                 // ConvertSceneValue subtracts one again and reduces it mod 6.
-                _cc.Scene = ConvertSceneValue((tScene.SelectedIndex + 1) % ApplicationDefinition.Current.ChamberChannelSceneDefinition.Length);
+                _cc.Scene = ConvertSceneValue((tScene.SelectedIndex + 1) % AppData.ChamberSceneName.Items.Length);
                 _cc.Color = this.tColor.SelectedIndex;
                 // The casts on IsChecked throw if a radio button is ever left in the indeterminate
                 // (null) state.
-                _cc.IsHided = (bool)this.cAccessPublic.IsChecked;
-                _cc.IsPrivate = ((bool)this.cAccessPassword.IsChecked ? true : false); // Public|Member 都是非私有频道
+                _cc.Access = (int)((bool)this.cAccessPublic.IsChecked ? ChamberAccess.Public : ((bool)this.cAccessPassword.IsChecked ? ChamberAccess.Password : ChamberAccess.Member)); // Public|Member 都是非私有频道
                 _cc.Password = (bool)this.cAccessPassword.IsChecked ? this.cPassword.Password : "";
                 // int.Parse throws FormatException on empty or non-numeric text and
                 // OverflowException past Int32 range, which leaves the dialog open.
-                _cc.PlayerLimit = int.Parse(this.cUserLimit.Text);
+                _cc.UserLimit = int.Parse(this.cUserLimit.Text);
 
-                // 暂这样判断是否在场景
-                _cc.Flags = (int)SceneIndex.None == _cc.Scene ? 0 : 1;
-
-                _cc.Create(); // 创建新密室频道
+                Net.Current.CreateChamberChannel(_cc.ChamberID, _cc.Name); // 创建新密室频道
                 #endregion
             }
             else
@@ -98,12 +89,11 @@ namespace Torridex.Client
                 // Scene is left out of the update path because the scene picker is disabled when
                 // an existing channel is loaded.
                 _cc.Color = this.tColor.SelectedIndex;
-                _cc.IsHided = (bool)this.cAccessPublic.IsChecked;
-                _cc.IsPrivate = ((bool)this.cAccessPassword.IsChecked ? true : false);
+                _cc.Access = (int)((bool)this.cAccessPublic.IsChecked ? ChamberAccess.Public : ((bool)this.cAccessPassword.IsChecked ? ChamberAccess.Password : ChamberAccess.Member));
                 _cc.Password = (bool)this.cAccessPassword.IsChecked ? this.cPassword.Password : "";
-                _cc.PlayerLimit = int.Parse(this.cUserLimit.Text);
+                _cc.UserLimit = int.Parse(this.cUserLimit.Text);
 
-                _cc.Update();
+                Net.Current.UpdateChamberChannelProfile(_cc.ID, _cc.Name, _cc.Comment, _cc.Scene ?? 0, _cc.Color ?? 0, _cc.Access ?? 0, _cc.UserLimit ?? 0, _cc.Password);
                 #endregion
             }
 
@@ -118,29 +108,27 @@ namespace Torridex.Client
             // 1-16 6 ~ r6 = 0 ~ 5
             // 17 6 ~ r6 = 5
             // 0 6 ~ r6 = 0
-            return Torridex.Utility.Arithmetic.mod(sceneIndex - 1, 6);
+            return Util.mod(sceneIndex - 1, 6);
         }
 
         void ChamberChannelProfile_Loaded(object sender, RoutedEventArgs e)
         {
             ChamberChannel _cc = this.DataContext as ChamberChannel;
 
-            // The form is filled only for an existing channel; a null DataContext or an empty Id
+            // The form is filled only for an existing channel; a null DataContext or an Id of 0
             // leaves the defaults for a new channel.
-            if (_cc != null && _cc.Id != Guid.Empty)
+            if (_cc != null && _cc.ID != 0)
             {
                 // 修改频道
                 this.tName.Text = _cc.Name;
                 this.tComment.Text = _cc.Comment;
-                this.tColor.SelectedIndex = _cc.Color;
+                this.tColor.SelectedIndex = _cc.Color ?? -1;
                 RadioButton rb;
-                // Hidden wins over private: a channel with both flags set shows as Public and its
-                // password is not loaded.
-                if (_cc.IsHided)
+                if (_cc.Access == (int)ChamberAccess.Public)
                 {
                     rb = this.cAccessPublic;
                 }
-                else if (_cc.IsPrivate)
+                else if (_cc.Access == (int)ChamberAccess.Password)
                 {
                     rb = this.cAccessPassword;
                     this.cPassword.Password = _cc.Password;
@@ -150,10 +138,10 @@ namespace Torridex.Client
                     rb = this.cAccessMember;
                 }
                 rb.IsChecked = true;
-                this.cUserLimit.Text = _cc.PlayerLimit.ToString();
+                this.cUserLimit.Text = _cc.UserLimit.ToString();
 
                 // 场景
-                this.tScene.SelectedIndex = Torridex.Utility.Arithmetic.mod((int)_cc.Scene - 1, 17);
+                this.tScene.SelectedIndex = Util.mod((int)_cc.Scene - 1, 17);
                 this.tScene.IsEnabled = false;
             }
 
@@ -167,15 +155,17 @@ namespace Torridex.Client
 
         private static void Close()
         {
-            ApplicationText.Current.CloseWindowContent(ChamberChannelProfile.Instance);
+            ThemeWindow.GetCurrentAccessWindow(ChamberChannelProfile.Instance).CloseWindow(ChamberChannelProfile.Instance);
         }
 
         public static void Show(ChamberChannel cc)
         {
-            // DataContext is set after the window is shown, so the Loaded handler sees the new
-            // channel only if Loaded fires after this assignment.
-            ApplicationText.Current.ShownWindowContent(ChamberChannelProfile.Instance);
+            // DataContext is set before the window is shown, so the Loaded handler sees the new
+            // channel.
+            ThemeWindow host = new ThemeWindow();
+            host.ShowWindow(ChamberChannelProfile.Instance ?? new ChamberChannelProfile());
             Instance.DataContext = cc;
+            host.Show();
         }
 
         #region IWindowContent
