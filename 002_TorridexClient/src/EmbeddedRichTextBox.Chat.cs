@@ -116,21 +116,4 @@ namespace Torridex.Client
     public class EmbeddedImage : EmbeddedImageExcludeBoard
     {
     }
-
-    public static class UiHelper
-    {
-        /// <summary>
-        /// 外观为链接的按钮。
-        /// </summary>
-        public class HyperlinkButton : Button
-        {
-            public HyperlinkButton()
-            {
-                Cursor = Cursors.Hand;
-                Foreground = SystemColors.HotTrackBrush;
-                Background = System.Windows.Media.Brushes.Transparent;
-                BorderThickness = new Thickness(0);
-            }
-        }
-    }
 }

@@ -447,7 +447,7 @@ namespace Torridex.Client
                     inlineUIConitainer.Child = image;
                     paragraph.Inlines.InsertAfter(paragraph.Inlines.FirstInline, inlineUIConitainer);
 
-                    Button button = new UiHelper.HyperlinkButton();
+                    Button button = new UIHelper.HyperlinkButton();
                     if (pictureResourceBar.Uri != string.Empty)
                     {
                         button.Tag = pictureResourceBar;

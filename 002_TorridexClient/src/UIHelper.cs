@@ -1,5 +1,6 @@
 using System;
 using System.Windows;
+using System.Windows.Controls;
 using System.Windows.Input;
 
 namespace Torridex.Client
@@ -19,6 +20,20 @@ namespace Torridex.Client
             finally
             {
                 MainWindow.Instance.Dispatcher.Invoke(new Action(() => MainWindow.Instance.Cursor = null));
+            }
+        }
+
+        /// <summary>
+        /// 外观为链接的按钮。
+        /// </summary>
+        public class HyperlinkButton : Button
+        {
+            public HyperlinkButton()
+            {
+                Cursor = Cursors.Hand;
+                Foreground = SystemColors.HotTrackBrush;
+                Background = System.Windows.Media.Brushes.Transparent;
+                BorderThickness = new Thickness(0);
             }
         }
     }
