@@ -27,6 +27,10 @@ namespace Torridex.Client
             var window = new MainWindow();
             MainWindow = window;
             window.Show();
+
+            // 调试模式（程序设置，MainWindow 启动时读入）打开调试日志窗口
+            if (Settings.Instance.DebugMode > 0)
+                DebugViewer.Show();
         }
 
         private void LoadStringResources()

@@ -1,15 +1,19 @@
 using System;
+using System.Collections.Generic;
 using System.Windows;
 using Torridex.Service;
 
 namespace Torridex.Client
 {
     /// <summary>
-    /// 把服务器的回复（Net.SuccessOperation、Net.SystemMessageRaised）交给界面：登录、注册、连接失败、系统消息。
+    /// 把服务器的回复（Net.SuccessOperation、Net.SystemMessageRaised）交给界面：登录、注册、连接失败、系统消息；
+    /// 聊天室的消息、新频道和图厅交给 ChamberManager 的接收方法。
     /// </summary>
     public class IncomingDispatch
     {
         public static readonly IncomingDispatch Current = new IncomingDispatch();
+
+        private readonly ChamberManager _chamberManager = new ChamberManager();
 
         public void Initialize()
         {
@@ -56,6 +60,30 @@ namespace Torridex.Client
                     case SuccessOperationType.Signup:
                         AppData.PersonalData = new Torridex.Service.Data.AccountView() { ID = (int)args[0] };
                         RegisterPage.Instance.Completed(true);
+                        break;
+                    case SuccessOperationType.GetChamberMessage:
+                        // 打开着的聊天室直接显示，其余的先缓存，打开时补上
+                        foreach (var chat in (List<Torridex.Service.Data.ChamberChat>)args[0])
+                        {
+                            var cmc = new ChatMessageContent() { Id = chat.UserId, Name = chat.Nickname, Content = chat.Message };
+                            if (ChamberManager.ChamberDataList.ContainsKey(chat.ChamberId))
+                                _chamberManager.SetChamberMessage(chat.ChamberId, chat.SendTime, cmc);
+                            else
+                                _chamberManager.SetChamberMessageCache(chat.ChamberId, chat.SendTime, cmc);
+                        }
+                        break;
+                    case SuccessOperationType.CreateChamberChannel:
+                        // 新频道属于当前聊天室，名字是创建时记下的
+                        _chamberManager.CreateChamberChannel(GlobalDataSingleton.GetInstance().CurrentChamber.Id, new Torridex.Service.Data.ChamberChannel()
+                        {
+                            ID = ((Torridex.Service.Data.ChamberChannelMessage)args[0]).ChannelId,
+                            Name = GlobalDataSingleton.GetInstance().CreateChamberWaiter,
+                            ChamberID = GlobalDataSingleton.GetInstance().CurrentChamber.Id
+                        });
+                        break;
+                    case SuccessOperationType.GetGalleryElements:
+                        // 图厅元素是当前聊天室当前频道的
+                        ChamberManager.SetGalleryPictures(GlobalDataSingleton.GetInstance().CurrentChamber.Id, GlobalDataSingleton.GetInstance().CurrentChamber.ChannelId, (List<Torridex.Service.Data.SpecialGallery>)args[0]);
                         break;
                 }
             }));

@@ -7,7 +7,7 @@ namespace Torridex.Client
     /// Login username and password.
     /// 登陆用户名和密码。
     /// </summary>
-    public class LoginAccount
+    public class LoginAccount : System.ComponentModel.INotifyPropertyChanged
     {
         /// <summary>
         /// The username for login.
@@ -95,6 +95,22 @@ namespace Torridex.Client
         public bool IsOutSide { get; set; }
 
         public DateTime LastTime { get; set; }
+
+        private string _mood;
+
+        /// <summary>
+        /// 心情（个人面板的状态旁显示）：服务器返回的自己资料中的签名。
+        /// </summary>
+        public string Mood {
+            get { return _mood; }
+            set {
+                _mood = value;
+                if (PropertyChanged != null)
+                    PropertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs("Mood"));
+            }
+        }
+
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
 
         private RsaKeyPair _rsaKeyPair;
 

@@ -108,6 +108,7 @@ namespace Torridex.Client {
 			}
 			LoginAccount.Instance.LoginName = EditAccount.Text;
 			LoginAccount.Instance.Status = EditStatus.Status;
+			LoginAccount.Instance.LastTime = DateTime.Now;
 			// Statuses other than these four leave the icon unchanged.
 			switch(LoginAccount.Instance.Status) {
 				case ContactStatus.Online: {
@@ -133,6 +134,7 @@ namespace Torridex.Client {
 
 			// 不记住密码时历史帐户不保存密码
 			var remember = FormRememberPassword.IsChecked == true;
+			LoginAccount.Instance.IsRememberPassword = remember;
 			if (HistoryAccount != null) {//登录账户存在
 				HistoryAccount.Password = remember ? LoginAccount.Instance.Password : null;
 				HistoryAccount.IsRememberPassword = remember;

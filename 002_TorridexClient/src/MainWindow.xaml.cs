@@ -698,6 +698,8 @@ namespace Torridex.Client
         public void ShowSignin()
         {
             AppData.PersonalSettings = PersonalSettings.Load(PersonalSettings.GetPath(LoginAccount.Instance.LoginName));
+            ThemeSelector.ApplyTheme(AppData.PersonalSettings);
+            SetDefaultTaskbarIconSource();
             ShowStatus(null);
             LoginCompletedHandler();
             SystemEvents_TimeChanged(null, null);
@@ -714,6 +716,7 @@ namespace Torridex.Client
                 AppData.PersonalSettings = null;
             }
             NotifyIconPopup.Instance.CurrentMember = null;
+            NotifyIconPopup.Instance.Refresh();
             SetDefaultTaskbarIconSource();
             AdjustTaskbarIconMenu();
             SystemEvents_TimeChanged(null, null);

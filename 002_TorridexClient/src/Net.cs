@@ -1713,6 +1713,8 @@ namespace Torridex.Client
                     Manager.m.BufferedData.Avatars = new Dictionary<int, long>();
                 Manager.m.BufferedData.SetContactChamberDictionary(contact.ID, chamberViewList.ToList());
                 Manager.m.BufferedData.SetContact(contact);
+                if (contact.ID == Manager.m.LoginAccount.Id)
+                    Manager.m.LoginAccount.Mood = contact.Signature;
             }
             catch
             {

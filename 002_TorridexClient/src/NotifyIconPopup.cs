@@ -42,17 +42,29 @@ namespace Torridex.Client
         /// </summary>
         public Action<ContentList> ShowBalloon;
 
+        /// <summary>
+        /// 登录的帐户换成当前帐户；它的个人面板（PersonalPanel，构造时读帐户）放在弹出面板的最上面。
+        /// </summary>
         public void ResetMember()
         {
             CurrentMember = LoginAccount.Instance;
+            if (PersonalPanel.Instance != null)
+            {
+                Children.Remove(PersonalPanel.Instance);
+            }
+            Children.Insert(0, new PersonalPanel());
         }
 
         /// <summary>
-        /// 按登录的帐户刷新面板（状态）。
+        /// 按登录的帐户刷新面板（状态、个人面板）。
         /// </summary>
         public void Refresh()
         {
             MainWindow.Instance.SetNotifyIconPopupContentStatusPanel();
+            if (PersonalPanel.Instance != null)
+            {
+                PersonalPanel.Instance.Visibility = CurrentMember != null ? Visibility.Visible : Visibility.Collapsed;
+            }
         }
 
         public void HideAtClose()
