@@ -19,7 +19,16 @@ namespace Torridex.Client
         /// <summary>
         /// 打开的频道窗口（按聊天室号）。
         /// </summary>
-        public static Dictionary<int, ChamberChannelWindow> ChamberChannelList = new Dictionary<int, ChamberChannelWindow>();
+        public static Dictionary<int, ChamberChannelWindow> ChamberChannelList
+        {
+            get { return OpenChannelWindows.List; }
+        }
+
+        // 窗口类型（WPF）只在用到时才加载
+        static class OpenChannelWindows
+        {
+            internal static readonly Dictionary<int, ChamberChannelWindow> List = new Dictionary<int, ChamberChannelWindow>();
+        }
 
         public Dictionary<int, List<RecommendedChamberView>> DataDictionary = new Dictionary<int, List<RecommendedChamberView>>();
 
