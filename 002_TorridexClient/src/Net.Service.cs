@@ -316,6 +316,10 @@ namespace Torridex.Client {
                         SetPersonalProfileHandle(reader);
                         break;
 
+                    case ModuleType.GET_CONTACT_PROFILE:
+                        GetContactProfileHandle(reader);
+                        break;
+
                     case ModuleType.CONTACT_GET:
                         DeleteContactHandle(reader);
                         break;

@@ -19,6 +19,7 @@ namespace Torridex.Service.Data {
         SET_CONTACT_STATUS = 0x0205,
         CONTACT_GET = 0x0206,
         SET_PERSONAL_PROFILE = 0x0207,
+        GET_CONTACT_PROFILE = 0x0208,
         PORTRAIT_REQUEST = 0x0209,
         CONTACT_CHAT = 0x020A,
         GET_OFFLINE_MESSAGE = 0x020E,

@@ -168,4 +168,20 @@ public class NetTests : IDisposable
         Assert.False(net.IsConnected);
         Assert.Equal(2, disconnections);
     }
+
+    [Fact]
+    public void ContactProfileReplyIsKeptAndTheOwnSetsTheMood()
+    {
+        Run(new Net(), int.MaxValue,
+            Frame(0, (ushort)ModuleType.GET_CONTACT_PROFILE, w =>
+            {
+                w.WriteMessage(new Contact { ID = 7 });
+                w.WriteCollection(new[] { new ChamberView { ID = 3 }, new ChamberView { ID = 4, Configuration = 1 } }, c => w.WriteMessage(c));
+            }),
+            Frame(0, (ushort)ModuleType.GET_CONTACT_PROFILE, w => { w.WriteMessage(new Contact { ID = 1001, Signature = "away" }); w.Write(0); }));
+
+        Assert.Equal(7, Manager.m.BufferedData.Contacts[7].ID);
+        Assert.Equal(new[] { 3 }, Manager.m.BufferedData.ContactChambers[7].Select(c => c.ID));
+        Assert.Equal("away", LoginAccount.Instance.Mood);
+    }
 }
