@@ -69,7 +69,28 @@ namespace Torridex.Client
                             if (ChamberManager.ChamberDataList.ContainsKey(chat.ChamberId))
                                 _chamberManager.SetChamberMessage(chat.ChamberId, chat.SendTime, cmc);
                             else
+                            {
                                 _chamberManager.SetChamberMessageCache(chat.ChamberId, chat.SendTime, cmc);
+                                ShowMessage(MessageHolderType.Chamber, chat.ChamberId, chat.Nickname, chat.UserId, chat.Message);
+                            }
+                        }
+                        break;
+                    case SuccessOperationType.GetContactMessage:
+                    case SuccessOperationType.GetStrangerMessage:
+                        // 与对方的会话窗口开着时消息显示在窗口里；否则别人发来的消息提示为新消息。自己发出的（服务器的回执）只进开着的窗口
+                        foreach (var chat in (List<Torridex.Service.Data.ContactChat>)args[0])
+                        {
+                            ContactContent cc;
+                            int contactId = chat.SenderId == LoginAccount.Instance.Id ? chat.ReceiverId : chat.SenderId;
+                            Window window = ContactWindowManager.GetContactWindow(contactId, out cc);
+                            if (window != null && window.IsVisible)
+                            {
+                                var cmc = new ChatMessageContent() { Id = chat.SenderId, Name = chat.Sender_NickName, Content = chat.Content };
+                                cc.AppendToHistory(cmc);
+                                cc.Append(cmc);
+                            }
+                            else if (contactId == chat.SenderId)
+                                ShowMessage(MessageHolderType.Contact, contactId, chat.Sender_NickName, chat.SenderId, chat.Content);
                         }
                         break;
                     case SuccessOperationType.CreateChamberChannel:
@@ -87,6 +108,20 @@ namespace Torridex.Client
                         break;
                 }
             }));
+        }
+
+        /// <summary>
+        /// 新消息的提示（托盘气球、消息列表、图标闪烁）。ShowMessage 读的是消息段的 JSON 列表：文字整段作为一个 "&lt;html/&gt;" 段，原样显示。
+        /// </summary>
+        private static void ShowMessage(MessageHolderType type, int id, string name, int memberId, string text)
+        {
+            MainWindow.ShowMessage(new ChatMessageHolder()
+            {
+                Type = type,
+                Id = id,
+                Name = name,
+                Tag = new ChatMessage() { PlainContent = System.Text.Json.JsonSerializer.Serialize(new List<string> { "<html/>" + text }), MemberID = memberId }
+            });
         }
 
         private void OnSystemMessage(uint code, string text)

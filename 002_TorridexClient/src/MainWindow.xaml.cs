@@ -403,7 +403,11 @@ namespace Torridex.Client
 
             _taskbarIcon.TrayLeftMouseUp += new RoutedEventHandler((sender, e) =>
             {
-                if (this.Visibility == Visibility.Visible)
+                if (_messageNotifyTimer.IsEnabled)
+                {
+                    OpenLatestMessages();
+                }
+                else if (this.Visibility == Visibility.Visible)
                 {
                     this.Visibility = Visibility.Hidden;
                 }
@@ -717,6 +721,7 @@ namespace Torridex.Client
             }
             NotifyIconPopup.Instance.CurrentMember = null;
             NotifyIconPopup.Instance.Refresh();
+            StopMessageNotify();
             SetDefaultTaskbarIconSource();
             AdjustTaskbarIconMenu();
             SystemEvents_TimeChanged(null, null);
@@ -775,12 +780,32 @@ namespace Torridex.Client
             }
         }
 
+        /// <summary>
+        /// 有未看的新消息时托盘图标闪烁：空白与当前图标交替，直到用户查看消息（单击托盘图标、打开消息窗口）。
+        /// </summary>
         void FlashIcon(object sender, EventArgs e)
         {
-            _messageNotifyTimer.Stop();
+            FlashTaskbarIcon(_taskbarIcon.IconSource != null);
+        }
+
+        /// <summary>
+        /// 单击闪烁的托盘图标：停止闪烁，显示最新消息。
+        /// </summary>
+        void OpenLatestMessages()
+        {
+            StopMessageNotify();
             Thread thread = new Thread(this.ShowLatestMessages);
             thread.IsBackground = true;
             thread.Start();
+        }
+
+        /// <summary>
+        /// 停止新消息的闪烁，托盘图标恢复为当前状态的图标。
+        /// </summary>
+        internal void StopMessageNotify()
+        {
+            _messageNotifyTimer.Stop();
+            FlashTaskbarIcon(false);
         }
 
         void ShowLatestMessages()

@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
+using System.Windows.Markup;
 using System.Windows.Media;
 
 namespace Torridex.Client
@@ -74,10 +75,11 @@ namespace Torridex.Client
 
         private void ShowMessageBalloon(ContentList content)
         {
+            // 同一条消息的元素还要放进消息列表（NotificationPanel），气球里放的是它们的副本
             StackPanel panel = new StackPanel();
             foreach (UIElement element in content)
             {
-                panel.Children.Add(element);
+                panel.Children.Add((UIElement)XamlReader.Parse(XamlWriter.Save(element)));
             }
             Border balloon = new Border() { Background = Brushes.White, BorderBrush = Brushes.Gray, BorderThickness = new Thickness(1), Padding = new Thickness(6), Child = panel };
             MainWindow.Instance.TaskbarIcon.ShowCustomBalloon(balloon, PopupAnimation.Fade, 5000);

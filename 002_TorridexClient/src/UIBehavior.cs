@@ -16,6 +16,7 @@ namespace Torridex.Client
             }
             MessageWindow.Instance.Show();
             MessageWindow.Instance.Activate();
+            MainWindow.Instance.StopMessageNotify();
         }
 
         /// <summary>
