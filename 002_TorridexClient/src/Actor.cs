@@ -97,19 +97,19 @@ namespace Torridex.Client
         /// </summary>
         /// <returns></returns>
         internal bool IsRun() {
-            return this._movementBehavior == CharactarBehavior.SlowRunAnimationID;
+            return this._movementBehavior == CharactarBehavior.run;
         }
 
         internal void SwitchMovementBehavior() {
             // Toggles between idle and slow run; any other value goes to idle. The enum value is
             // used as the clip index, so it must be a valid index into Clips.
-            if (this._movementBehavior == CharactarBehavior.IdleAnimationID) {
-                this._movementBehavior = CharactarBehavior.SlowRunAnimationID;
-                this._onliner.AnimationController.StartClip(this._onliner.DAESharackSkinnedModel.Animations.Clips[(int)this._movementBehavior]);
+            if (this._movementBehavior == CharactarBehavior.stand) {
+                this._movementBehavior = CharactarBehavior.run;
+                this._onliner.CurrentAnimationController.StartClip(this._onliner.DAESharackSkinnedModel.Animations.Clips[(int)this._movementBehavior]);
             }
             else {
-                this._movementBehavior = CharactarBehavior.IdleAnimationID;
-                this._onliner.AnimationController.StartClip(this._onliner.DAESharackSkinnedModel.Animations.Clips[(int)this._movementBehavior]);
+                this._movementBehavior = CharactarBehavior.stand;
+                this._onliner.CurrentAnimationController.StartClip(this._onliner.DAESharackSkinnedModel.Animations.Clips[(int)this._movementBehavior]);
             }
         }
 
@@ -129,12 +129,12 @@ namespace Torridex.Client
 
             var mouse = Mouse.GetState();
             if (mouse.LeftButton == ButtonState.Pressed) {
-                if (this._onliner.AnimationController.AnimationMode == AnimationMode.Paused) {
-                    this._onliner.AnimationController.AnimationMode = AnimationMode.Running;
+                if (this._onliner.CurrentAnimationController.AnimationMode == AnimationMode.Paused) {
+                    this._onliner.CurrentAnimationController.AnimationMode = AnimationMode.Running;
                 }
 
                 var elapsed = (float)gameTime.ElapsedGameTime.TotalSeconds;
-                var movement = (float)this._onliner.Movement;
+                var movement = this._onliner.GetMovementSpeed();
 
                 var moveDirection = Input.GetMouseRayHitPosition(mouse.X, mouse.Y, camera) - this._onliner.Matrix.Translation;
 
@@ -146,18 +146,18 @@ namespace Torridex.Client
 
                 this._moving = true;
                 this._moveDirection = moveDirection;
-                this._movementBehavior = CharactarBehavior.SlowRunAnimationID;
+                this._movementBehavior = CharactarBehavior.run;
 
                 // The camera follows the actor on every frame the button is held.
                 camera.Target = this._onliner.Matrix.Translation;
-                camera.TargetBias = CameraTargetBias;
+                camera.HeightBias = CameraTargetBias;
             }
             else if (this._moving) {
                 // On release the actor returns to idle only when stopping is permitted; otherwise
                 // the run state stays.
                 this._moving = false;
                 if (AuthenticOperationType.RestraintContains(AuthenticOperationAreaType.Basis, AuthenticOperationType.Net.Actor.Stop)) {
-                    this._movementBehavior = CharactarBehavior.IdleAnimationID;
+                    this._movementBehavior = CharactarBehavior.stand;
                 }
             }
         }
@@ -167,9 +167,9 @@ namespace Torridex.Client
         /// </summary>
         /// <param name="camera"></param>
         public void AdjustCamera(Camera camera) {
-            // The offset (DirectionXOY.X, 50, 100) is turned by the camera rotation and added to a
+            // The offset (Direction.X, 50, 100) is turned by the camera rotation and added to a
             // point 10 units above the actor.
-            var poffset = Vector3.Transform(new Vector3(camera.DirectionXOY.X, 50, 100), Matrix.CreateFromQuaternion(camera.Rotation));
+            var poffset = Vector3.Transform(new Vector3(camera.Direction.X, 50, 100), Matrix.CreateFromYawPitchRoll(camera.Rotation.Y, camera.Rotation.X, camera.Rotation.Z));
             var pos = new Vector3(this._onliner.Matrix.Translation.X, this._onliner.Matrix.Translation.Y + 10, this._onliner.Matrix.Translation.Z) + poffset;
 
             // Each call closes 5% of the gap, e.g. 100 then 95 then 90.25, so the camera trails.
@@ -215,7 +215,7 @@ namespace Torridex.Client
         public void Update(GameTime gameTime, Camera camera) {
             var elapsedTime = (float)gameTime.ElapsedGameTime.TotalSeconds;
 
-            this._onliner.AnimationController.Advance(elapsedTime, Matrix.Identity);
+            this._onliner.CurrentAnimationController.Advance(elapsedTime, Matrix.Identity);
             this.Onliner.DAESharackSkinnedModel.SetDiffuseLight();
             this.Onliner.DAESharackSkinnedModel.SetSkinTransforms();
             
@@ -229,7 +229,7 @@ namespace Torridex.Client
                        * Matrix.CreateRotationY(rotation)
                        * Matrix.CreateTranslation(this.Onliner.Matrix.Translation + this._moveDirection / 5);
                 
-            var derectionMove = (float)this.Onliner.Movement * elapsedTime;
+            var derectionMove = this.Onliner.GetMovementSpeed() * elapsedTime;
             var changedValue = this._moveDirection * derectionMove;
             
             // handle

@@ -21,17 +21,17 @@ namespace Torridex.Client
         #region Movement
 
         /// <summary>
-        /// Only Walk and Run have a speed. Any other behaviour throws, so callers must filter with
+        /// Only walk and run have a speed. Any other behaviour throws, so callers must filter with
         /// IsMovementBehavior first.
         /// </summary>
         public static float GetMovementSpeed(this CharactarBehavior behavior)
         {
             switch (behavior)
             {
-                case CharactarBehavior.Walk:
+                case CharactarBehavior.walk:
                     return 0.055f;
 
-                case CharactarBehavior.Run:
+                case CharactarBehavior.run:
                     return 0.12f;
 
                 default:
@@ -47,8 +47,8 @@ namespace Torridex.Client
         {
             switch (behavior)
             {
-                case CharactarBehavior.Walk:
-                case CharactarBehavior.Run:
+                case CharactarBehavior.walk:
+                case CharactarBehavior.run:
                     return true;
 
                 default:
@@ -175,7 +175,7 @@ namespace Torridex.Client
 
         public static Ray GetMouseRay(this Camera camera, bool isClickMousePosition)
         {
-            var mousePosition = isClickMousePosition ? Mouse.Instance.ClickPosition : Mouse.Instance.Position;
+            var mousePosition = isClickMousePosition ? camera.ClickMousePosition : camera.MousePosition;
             return camera.GetClickRay(mousePosition.X, mousePosition.Y);
         }
 
@@ -196,7 +196,7 @@ namespace Torridex.Client
             // when no child is hit.
             if (camera.InEditor)
             {
-                foreach (var entity in (camera.SceneManager.Root.Children as IEnumerable<Entity>).Reverse())
+                foreach (var entity in (camera.Owner.Root.Children as IEnumerable<Entity>).Reverse())
                 {
                     if (entity != EntityEditor.Instance.DragEntity)
                     {
@@ -216,7 +216,7 @@ namespace Torridex.Client
             {
                 // Outside the editor, non-Entity children are skipped and the last child is tested
                 // first.
-                foreach (var entity in (from entity in camera.SceneManager.Root.Children where entity is Entity select entity as Entity).Reverse())
+                foreach (var entity in (from entity in camera.Owner.Root.Children where entity is Entity select entity as Entity).Reverse())
                 {
                     calcuteIntersectPosition(entity);
                 }
@@ -299,7 +299,7 @@ namespace Torridex.Client
         private static void GetGroundHeight(this Charactar charactar, Tuple<Entity, Triangle, Ray> ground, out Nullable<float> height)
         {
             height = null;
-            Vector3? groundPosition = (ground.Item1.Transform(ground.Item1.GetTransform()) * ground.Item2).Intersects(ground.Item3);
+            Vector3? groundPosition = (ground.Item1.GetTransform() * ground.Item2).Intersects(ground.Item3);
             if (groundPosition.HasValue)
             {
                 float groundHeight = groundPosition.Value.Y;
@@ -333,7 +333,7 @@ namespace Torridex.Client
         public static void PlayBehavior(this Charactar charactar, CharactarBehavior cb)
         {
             // Start the same one animation will replay on completion
-            if (cb == CharactarBehavior.Stand && charactar.GetAnimationByName(cb.ToString()).CurrentTime > 0.1f) return;
+            if (cb == CharactarBehavior.stand && charactar.GetAnimationByName(cb.ToString()).CurrentTime > 0.1f) return;
             charactar.PlayAnimation(cb.ToString());// Reset the animation to first frame
             charactar.CurrentAnimationController.ReplayOnCompletion = cb.ToString();
             charactar.CurrentMovement = null;

@@ -69,7 +69,7 @@ namespace Torridex.Client
             base.Update(gameTime, camera);
             if (ChatBubble != null)
             {
-                ChatBubble.Animate((float)gameTime.ElapsedGameTime.TotalSeconds);
+                ChatBubble.Update(gameTime, (int)MapPoint.X, (int)MapPoint.Y, 0f);
             }
         }
 
@@ -95,41 +95,9 @@ namespace Torridex.Client
             if (ChatBubble != null)
             {
                 sb.Begin();
-                sb.Draw(ChatBubble.ArtBackground, new Microsoft.Xna.Framework.Rectangle(MapPoint.X + ChatBubble.Point.X, MapPoint.Y + ChatBubble.Point.Y, ChatBubble.ArtBackground.Width, ChatBubble.ArtBackground.Height), Microsoft.Xna.Framework.Color.White * ChatBubble.BgOpacity);
-
-                // 202 is the width the text is centred in; a narrower text width gives a larger
-                // left offset.
-                int offset = (202 - ChatBubble.TextWidth) / 2;
-                if (ChatBubble.Player == null || ChatBubble.Player != PlayState.BlockPlayer)
-                {
-                    for (int i = 0; i < ChatBubble.CurrentLinesToShow; i++)
-                    {
-                        // With no measured text width, each line's width is estimated at 22 pixels
-                        // per character after the first.
-                        if (ChatBubble.TextWidth == 0)
-                            offset = (202 - (ChatBubble.TextLines[i].Length - 1) * 22) / 2;
-                        else
-                            offset = (202 - ChatBubble.TextWidth) / 2;
-                        if (ChatBubble.AutoTextShow)
-                            PlayState.TextRendererByShadow.DrawString2(sb, ChatBubble.TextLines[i], new Vector2((float)(MapPoint.X + ChatBubble.Point.X + 22 + offset), (float)(MapPoint.Y + ChatBubble.Point.Y + 37 + i * 25 - PlayState.TextRendererByShadow.LineHeight / 2)), Settings.Instance.BubbleEncoding);
-
-                    }
-                    // Image Y is measured upward from the bubble point, so the image's bottom edge
-                    // sits Y pixels above it.
-                    if (ChatBubble.Images != null && ChatBubble.Images.Count > 0)
-                        foreach (KeyValuePair<Texture2D, Microsoft.Xna.Framework.Rectangle> k in ChatBubble.Images)
-                        {
-                            sb.Draw(k.Key, new Microsoft.Xna.Framework.Rectangle(MapPoint.X + ChatBubble.Point.X + k.Value.X, MapPoint.Y + ChatBubble.Point.Y - k.Value.Y - k.Value.Height, k.Value.Width, k.Value.Height), Microsoft.Xna.Framework.Color.White);
-
-                        }
-                }
-                else
-                {
-                    // For the block player the whole text is drawn as one line, using the offset
-                    // computed before the loop.
-                    PlayState.TextRendererByShadow.DrawString2(sb, ChatBubble.Text, new Vector2((float)(MapPoint.X + ChatBubble.Point.X + 22 + offset), (float)(MapPoint.Y + ChatBubble.Point.Y + 37 + PlayState.TextRendererByShadow.LineHeight / 2)), Settings.Instance.BubbleEncoding);
-
-                }
+                // The bubble draws its background, lines and pictures itself, at the map point
+                // Update gave it.
+                ChatBubble.Render(sb);
 
                 sb.End();
             }

@@ -100,6 +100,30 @@ namespace Torridex.Renderer
         public float HeightBias { get { return _heightBias; } set { _heightBias = value; } }
         public float ZoomFactor { get { return _zoomFactor; } set { _zoomFactor = value; } }
 
+        /// <summary>
+        /// True while the camera serves the scene editor.
+        /// </summary>
+        public bool InEditor { get; set; }
+
+        /// <summary>
+        /// Rebuilds only View from Position and Target, leaving the orbit as it is.
+        /// </summary>
+        public void UpdateOnlyViewMatrix()
+        {
+            View = Matrix.CreateLookAt(Position, Target, Vector3.Up);
+        }
+
+        /// <summary>
+        /// The ray from the eye through the viewport point (x, y).
+        /// </summary>
+        public Ray GetClickRay(float x, float y)
+        {
+            var viewport = new Viewport(0, 0, _owner.Width, _owner.Height);
+            var near = viewport.Unproject(new Vector3(x, y, 0), Projection, View, Matrix.Identity);
+            var far = viewport.Unproject(new Vector3(x, y, 1), Projection, View, Matrix.Identity);
+            return new Ray(near, Vector3.Normalize(far - near));
+        }
+
         public void Initialize()
         {
 

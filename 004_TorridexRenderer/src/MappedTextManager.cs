@@ -27,6 +27,33 @@ namespace Torridex.Renderer
         public Color Color { get { return _color; } set { _color = value; } }
         public Color? BackgroundColor { get { return _backgroundColor; } set { _backgroundColor = value; } }
 
+        public MappedText CreateMappedText(string text, int width, int height)
+        {
+            return new MappedText(this, text, width, height, _font);
+        }
+
+        /// <summary>
+        /// With options.Font set, the glyphs come from a manager for that font (same colours),
+        /// kept for later texts.
+        /// </summary>
+        public MappedText CreateMappedText(string text, int width, int height, MappedTextOptions options)
+        {
+            if (options == null || string.IsNullOrEmpty(options.Font))
+                return CreateMappedText(text, width, height);
+            MappedTextManager manager;
+            if (!_fontManagers.TryGetValue(options.Font, out manager))
+            {
+                int open = options.Font.LastIndexOf('(');
+                var font = open < 0 ? new System.Drawing.Font(options.Font, _font.Size) :
+                    new System.Drawing.Font(options.Font.Substring(0, open), float.Parse(options.Font.Substring(open + 1).TrimEnd(')'), System.Globalization.CultureInfo.InvariantCulture));
+                manager = new MappedTextManager(_graphicsDevice, font) { Color = _color, BackgroundColor = _backgroundColor };
+                _fontManagers.Add(options.Font, manager);
+            }
+            return new MappedText(manager, text, width, height, manager.Font);
+        }
+
+        private Dictionary<string, MappedTextManager> _fontManagers = new Dictionary<string, MappedTextManager>();
+
         public CharTexture2D GetCharTexture(char character)
         {
             CharTexture2D texture;

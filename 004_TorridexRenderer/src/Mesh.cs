@@ -1,3 +1,5 @@
+using Microsoft.Xna.Framework;
+using System.Linq;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework.Graphics;
 
@@ -34,5 +36,27 @@ namespace Torridex.Renderer
         public ModelMeshDescription Description { get => description; set => description = value; }
         public Dictionary<int, Texture2D> Textures { get => textures; set => textures = value; }
         public bool Hightlight { get => hightlight; set => hightlight = value; }
+
+        /// <summary>
+        /// The parts tested for collisions: one submesh over the parent's triangles
+        /// (ReducedModelData, object space).
+        /// </summary>
+        public IEnumerable<Submesh> Submeshes
+        {
+            get { return parent == null ? new Submesh[0] : new[] { new Submesh(parent) }; }
+        }
+
+        /// <summary>
+        /// In object space: the model mesh's sphere, or one around the parent's triangles.
+        /// </summary>
+        public BoundingSphere BoundingSphere
+        {
+            get
+            {
+                if (content != null) return content.BoundingSphere;
+                var points = parent == null ? new List<Vector3>() : parent.ReducedModelData.TriangleList.SelectMany(t => new[] { t.Vertex0, t.Vertex1, t.Vertex2 }).ToList();
+                return points.Count == 0 ? new BoundingSphere() : BoundingSphere.CreateFromPoints(points);
+            }
+        }
     }
 }

@@ -34,6 +34,8 @@ namespace Torridex.Renderer
         public float FarPlaneDistance { get { return _farPlaneDistance; } set { _farPlaneDistance = value; } }
         public Camera Camera { get { return _camera; } }
         public Dictionary<ulong, EntityManager> Emcd { get { return _emcd; } }
+        public SceneRoot Root { get { return _root ?? (_root = new SceneRoot(this)); } }
+        private SceneRoot _root;
 
         /// <summary>
         /// Called once per frame: moves the camera from this frame's mouse deltas.

@@ -72,6 +72,38 @@ namespace Torridex.Renderer
         /// <param name="vertex1">First corner</param>
         /// <param name="vertex2">Second corner</param>
         /// <param name="vertex3">Third corner</param>
+        /// <summary>
+        /// The triangle with its corners moved by transform.
+        /// </summary>
+        public static Triangle operator *(Matrix transform, Triangle triangle)
+        {
+            return triangle.Transform(transform);
+        }
+
+        public Triangle Transform(Matrix transform)
+        {
+            return new Triangle(Vector3.Transform(Vertex0, transform), Vector3.Transform(Vertex1, transform), Vector3.Transform(Vertex2, transform));
+        }
+
+        /// <summary>
+        /// Whether the triangle's bounds meet the box.
+        /// </summary>
+        public bool FastIntersect(BoundingBox box)
+        {
+            return BoundingBox.CreateFromPoints(new[] { Vertex0, Vertex1, Vertex2 }).Intersects(box);
+        }
+
+        /// <summary>
+        /// Where the ray meets the triangle; null when it does not.
+        /// </summary>
+        public Vector3? Intersects(Ray ray)
+        {
+            float? distance;
+            Vector3? position;
+            ray.Intersects(this, out distance, out position);
+            return position;
+        }
+
         public Triangle(Vector3 vertex1, Vector3 vertex2, Vector3 vertex3)
         {
             Vertex0 = vertex1;
