@@ -9,7 +9,7 @@ namespace Torridex.Client {
         /// <summary>
         /// 服务容器
         /// </summary>
-        private Dictionary<Type, object> _services;
+        private Dictionary<Type, object> _services = new Dictionary<Type, object>();
 
         /// <summary>
         /// 添加服务对象
@@ -17,6 +17,7 @@ namespace Torridex.Client {
         /// <typeparam name="T"></typeparam>
         /// <param name="service"></param>
         public void AddService<T>(T service) {
+            _services[typeof(T)] = service;
         }
 
         /// <summary>
@@ -24,6 +25,7 @@ namespace Torridex.Client {
         /// </summary>
         /// <param name="serviceType"></param>
         public void RemoveService(Type serviceType) {
+            _services.Remove(serviceType);
         }
 
         /// <summary>
@@ -32,9 +34,10 @@ namespace Torridex.Client {
         /// <param name="serviceType"></param>
         /// <returns></returns>
         public object GetService(Type serviceType) {
-            // IServiceProvider callers treat a null result as "no such service", so every lookup
-            // here reads as not registered.
-            return null;
+            // IServiceProvider callers treat a null result as "no such service".
+            object service;
+            _services.TryGetValue(serviceType, out service);
+            return service;
         }
     }
 }
