@@ -29,21 +29,6 @@ namespace Torridex.Client
     }
 
     /// <summary>
-    /// 绘制渲染工作区状态
-    /// </summary>
-    public enum ChamberRendererState
-    {
-        /// <summary>
-        /// 在悬浮状态有效
-        /// </summary>
-        HoverState,
-        /// <summary>
-        /// 在连接状态有效
-        /// </summary>
-        ConnectionState
-    }
-
-    /// <summary>
     /// 文件传输状态
     /// </summary>
     public enum FileTransferState

@@ -60,23 +60,6 @@ namespace Torridex.Client
 
 
     /// <summary>
-    /// 渲染级别
-    /// </summary>
-    public enum RenderLevel
-    {
-        /// <summary>
-        /// 最简
-        /// </summary>
-        Simplest = 0,
-
-        /// <summary>
-        /// 纹理与光照
-        /// </summary>
-        TextureLighting = 1,
-    }
-
-
-    /// <summary>
     /// 场景任务状态
     /// </summary>
     [Flags]

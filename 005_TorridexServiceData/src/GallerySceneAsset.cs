@@ -1,6 +1,6 @@
 namespace Torridex.Service.Data {
     /// <summary>
-    /// Extends SceneAsset with gallery data; Sg starts null, and EmbeddedMedia starts at None (0).
+    /// Extends SceneAsset with gallery data; Sg and EmbeddedMedia start null.
     /// </summary>
     public class GallerySceneAsset : SceneAsset {
 
@@ -15,6 +15,26 @@ namespace Torridex.Service.Data {
             get { return _sg; }
             set { _sg = value; }
         }
+
+        /// <summary>
+        /// 场景中相框的编号
+        /// </summary>
+        public int ID { get; set; }
+
+        /// <summary>
+        /// 点击时的动作
+        /// </summary>
+        public OnClickCall OnClickFunc { get; set; }
+
+        /// <summary>
+        /// 点击时打开的网页或图片
+        /// </summary>
+        public string WebBrowserUrl { get; set; }
+
+        /// <summary>
+        /// 相框在场景中的物体名（截图以它命名）
+        /// </summary>
+        public string Object { get; set; }
 
         /// <summary>
         /// 嵌入媒体

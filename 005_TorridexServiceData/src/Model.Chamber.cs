@@ -71,6 +71,16 @@ namespace Torridex.Service.Data
         /// 图厅元素的下载结果。
         /// </summary>
         public LoadError Load { get; set; }
+
+        /// <summary>
+        /// 点击时的动作。
+        /// </summary>
+        public OnClickCall OnClickFunc { get; set; }
+
+        /// <summary>
+        /// 与图片一起显示的媒体。
+        /// </summary>
+        public EmbeddedMedia EmbeddedMedia { get; set; }
     }
 
     /// <summary>
