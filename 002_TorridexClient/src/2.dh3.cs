@@ -11,6 +11,7 @@ namespace Torridex.Client {
         /// comment viewer.
         /// </summary>
         public PictureFrameContent() {
+            InitializeComponent();
         }
     }
 }

@@ -12,7 +12,7 @@ namespace Torridex.Client {
     using Microsoft.Xna.Framework;
 
     using SUD = Torridex.Renderer.SceneUpdateDescription;
-    using L = Torridex.Client.Log;
+    using L = Torridex.Service.LogFile;
 
     /// <summary>
     /// Holds the graphics objects, scene data, onliners, selection and last actor movement for one
@@ -49,30 +49,37 @@ namespace Torridex.Client {
         private bool _lastMouseOver;
 
         public ContentManager ContentManager {
-            get => null;
-            set { }
+            get => _cm;
+            set { _cm = value; }
         }
 
-        public MappedTextManager MappedTextManager => null;
-        public SpriteBatch Canvas => null;
-        public ChamberContent UI => null;
-        public GraphicsDeviceService Gds => null;
-        public List<Onliner> OnlinerList => null;
+        public MappedTextManager MappedTextManager => _mappedTextManager;
+        public SpriteBatch Canvas => _canvas;
+        public ChamberContent UI => _ui;
+        public GraphicsDeviceService Gds => _gdc.GraphicsService;
+        public List<Onliner> OnlinerList => _onlinerList;
         public bool CanPick {
-            get => true;
-            set { }
+            get => _canPick;
+            set { _canPick = value; }
         }
 
-        public Onliner SelectedOnliner => null;
-        public Actor Actor => null;
+        public Onliner SelectedOnliner => _selectedOnliner;
+        public Actor Actor => _actor;
 
         internal ChamberRendererState RendererState {
             get => _rendererState;
-            set { }
+            set { _rendererState = value; }
         }
 
+        /// <summary>
+        /// 正在渲染的场景。
+        /// </summary>
+        public ChamberScene Engine { get; set; }
+
+        public GraphicsDevice GraphicsDevice => _gd;
+
         public Camera CurrentCamera {
-            get => null;
+            get => Engine == null ? null : Engine.Camera;
         }
 
         /// <summary>

@@ -9,7 +9,7 @@ namespace Torridex.Client
     /// A frame in the 3D scene with its own vertex buffer, a bounding box that follows its
     /// transform, a sphere for hit testing, and optional embedded media.
     /// </summary>
-    public class PictureFrame : IDisposable
+    public partial class PictureFrame : IDisposable
     {
         public BoundingSphere EventSphere
         {
@@ -47,6 +47,7 @@ namespace Torridex.Client
         bool _highlight;
 
         Texture2D _mediaTexture;
+        BasicData _mediaData;
 
         Vector3 _position;
         Vector3 _rotation;
@@ -142,6 +143,8 @@ namespace Torridex.Client
             _vertexBuffer = new VertexBuffer(graphicsDevice, _data.VertexDeclaration,
                 _data.VertexBufferData.Length, BufferUsage.WriteOnly);
             _vertexBuffer.SetData(_data.VertexBufferData);
+            _data.IndexBuffer = new IndexBuffer(graphicsDevice, IndexElementSize.SixteenBits, _data.Indices.Length, BufferUsage.WriteOnly);
+            _data.IndexBuffer.SetData(_data.Indices);
 
             // The untransformed box is kept, and ApplyTransform rebuilds _aabb from the shape data
             // each time so transforms do not pile up.
@@ -204,7 +207,7 @@ namespace Torridex.Client
         {
             if (EmbeddedMedia == null) return;
 
-            if (EmbeddedMedia.Type == Torridex.Service.Data.MediaType.Texture)
+            if (EmbeddedMedia.Type == Torridex.Service.Data.SceneAssetType.Texture)
             {
                 _mediaTexture = cm.Load<Texture2D>("Data/" + EmbeddedMedia.Filename);
 
@@ -217,12 +220,12 @@ namespace Torridex.Client
                     data.VertexBufferData.Length, BufferUsage.WriteOnly);
                 data.VertexBuffer.SetData(data.VertexBufferData);
 
-                _embeddedMedia.BasicData = new BasicData(EmbeddedMedia.Width / 2, EmbeddedMedia.Height / 2);
-                _embeddedMedia.BasicData.VertexBuffer = new VertexBuffer(_gd, data.VertexDeclaration,
+                _mediaData = new BasicData(EmbeddedMedia.Width / 2, EmbeddedMedia.Height / 2);
+                _mediaData.VertexBuffer = new VertexBuffer(_gd, data.VertexDeclaration,
                     data.VertexBufferData.Length, BufferUsage.WriteOnly);
-                _embeddedMedia.BasicData.VertexBuffer.SetData(data.VertexBufferData);
+                _mediaData.VertexBuffer.SetData(data.VertexBufferData);
 
-                _embeddedMedia.BasicData.Normal = new Vector3(0, 0, 1);
+                _mediaData.Normal = new Vector3(0, 0, 1);
             }
         }
 
@@ -237,7 +240,7 @@ namespace Torridex.Client
                 _effect.FogEnabled = false;
                 _effect.DiffuseColor = new Vector3(0.6f, 0.6f, 0.6f);
 
-                PictureFrameData.Render(_effect, _embeddedMedia.BasicData, Matrix.Identity, renderer, _gd, _mediaTexture);
+                PictureFrameData.Render(_effect, _mediaData, Matrix.Identity, renderer, _gd, _mediaTexture);
 
                 for (int i = 0; i < renderer.Engine.ScopePlanes.Length; i++)
                 {
@@ -249,7 +252,7 @@ namespace Torridex.Client
                     // past the end of ScopePlanes.
                     var index = i > 5 ? i + 1 : i;
                     Matrix mPlane = renderer.Engine.ScopePlanes[index];
-                    PictureFrameData.Render(_effect, _embeddedMedia.BasicData, mPlane, renderer, _gd);
+                    PictureFrameData.Render(_effect, _mediaData, mPlane, renderer, _gd);
                 }
             }
             else
@@ -259,7 +262,7 @@ namespace Torridex.Client
                 _effect.VertexColorEnabled = false;
                 _effect.DiffuseColor = new Vector3(1, 1, 1);
 
-                PictureFrameData.Render(_effect, _embeddedMedia.BasicData, Matrix.Identity, renderer, _gd, _mediaTexture);
+                PictureFrameData.Render(_effect, _mediaData, Matrix.Identity, renderer, _gd, _mediaTexture);
             }
             
         }

@@ -5,7 +5,7 @@ using Torridex.Renderer.SpecialEntity.State;
 
 namespace Torridex.Client
 {
-    public partial class PictureFrameAllSettings : IWindowContent
+    public partial class PictureFrameAllSettings : System.Windows.Controls.UserControl, IWindowContent
     {
         /// <summary>
         /// _sem is set by Show before the content is displayed. Loaded reads it, so Show must be
@@ -45,7 +45,7 @@ namespace Torridex.Client
         {
             // The direct cast throws if the current entity is some other type. A null entity
             // passes the cast and is handled below.
-            PictureFrame pf = (PictureFrame)_sem.CurEntity;
+            PictureFrame pf = (PictureFrame)_sem.SelectedPictureFrame;
 
             if (pf == null)
             {
@@ -80,34 +80,32 @@ namespace Torridex.Client
 
         private void ButtonOk_Click(object sender, RoutedEventArgs e)
         {
-            // Close is subscribed to the next Opening event rather than called directly. Both OK
-            // and Cancel close the dialog this way. Each click adds one subscription, and each
-            // Close call removes one.
-            WindowContentManager.Instance.Opening += Close;
+            // Both OK and Cancel close the dialog.
+            Close();
 
             if (RadioButtonLock.IsChecked == true)
             {
-                MainProxy.GameInterface.PictureFrameChangeStateAll(
-                    PROTOCOL.PICTUREFRAME_ALL_CHANGESTATE, 
-                    PictureFrameState.LOCKED);
+                Net.Current.SetSpecialGalleryGlobal(GlobalDataSingleton.GetInstance().CurrentChamber.Id,
+                    GlobalDataSingleton.GetInstance().CurrentChamber.ChannelId,
+                    (int)PictureFrameState.LOCKED);
             }
             else if (RadioButtonUnlock.IsChecked == true)
             {
-                MainProxy.GameInterface.PictureFrameChangeStateAll(
-                    PROTOCOL.PICTUREFRAME_ALL_CHANGESTATE, 
-                    PictureFrameState.UNLOCKED);
+                Net.Current.SetSpecialGalleryGlobal(GlobalDataSingleton.GetInstance().CurrentChamber.Id,
+                    GlobalDataSingleton.GetInstance().CurrentChamber.ChannelId,
+                    (int)PictureFrameState.UNLOCKED);
             }
             else
             {
-                MainProxy.GameInterface.PictureFrameChangeStateAll(
-                    PROTOCOL.PICTUREFRAME_ALL_CHANGESTATE, 
-                    PictureFrameState.CLEAR);
+                Net.Current.SetSpecialGalleryGlobal(GlobalDataSingleton.GetInstance().CurrentChamber.Id,
+                    GlobalDataSingleton.GetInstance().CurrentChamber.ChannelId,
+                    (int)PictureFrameState.CLEAR);
             }
         }
 
         private void ButtonCancel_Click(object sender, RoutedEventArgs e)
         {
-            WindowContentManager.Instance.Opening += Close;
+            Close();
         }
         #endregion Event Handlers
 
@@ -118,10 +116,7 @@ namespace Torridex.Client
 
         private static void Close()
         {
-            // Close is static, so the `-=` below matches the delegate added in the click handlers
-            // and the handler unsubscribes itself after one run.
-            WindowContentManager.Instance.ModalContent = null;
-            WindowContentManager.Instance.Opening -= Close;
+            ThemeWindow.GetCurrentAccessWindow(Instance).CloseWindow(Instance);
         }
         #endregion Private Methods
 
@@ -131,10 +126,12 @@ namespace Torridex.Client
         #region Public Methods
         public static void Show(SpecialEntityManager sem)
         {
-            // Instance must already be assigned before Show is called. _sem is set before
-            // ModalContent so that Loaded sees it.
+            // Instance must already be assigned before Show is called. _sem is set before the
+            // window shows it so that Loaded sees it.
             Instance._sem = sem;
-            WindowContentManager.Instance.ModalContent = Instance;
+            ThemeWindow host = new ThemeWindow();
+            host.ShowWindow(Instance);
+            host.ShowDialog();
         }
 
         public void LoadContent()

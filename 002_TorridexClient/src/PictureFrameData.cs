@@ -9,7 +9,7 @@ namespace Torridex.Client
 	/// <summary>
 	/// 资源相框定义
 	/// </summary>
-	public struct PictureFrameData
+	public partial struct PictureFrameData
 	{
 		public VertexPositionNormalTexture[] Vertices;
 

@@ -80,9 +80,9 @@ namespace Torridex.Client
 				{
 					if (_lastEventPictureFrame != null)
 					{
-						_lastEventPictureFrame.Color = Color.White;
-						_lastEventPictureFrame.Visible = true;
-						_pictureFrameList[_lastEventPictureFrame.ID] = _lastEventPictureFrame;
+						_lastEventPictureFrame.Highlight(false);
+						_lastEventPictureFrame.Visabled = true;
+						_pictureFrameList[_lastEventPictureFrame.Index] = _lastEventPictureFrame;
 						_lastEventPictureFrame = null;
 					}
 				};
@@ -108,7 +108,7 @@ namespace Torridex.Client
 		}
 		internal void Render()
 		{
-			_basicEffect = new BasicEffect(Renderer.Current.GraphicsDevice);
+			_basicEffect = new BasicEffect(Cs.Renderer.GraphicsDevice);
 			foreach (var item in this._pictureFrameList)
 			{
 				item.Value.Render(_basicEffect);
@@ -195,12 +195,12 @@ namespace Torridex.Client
 			// update
 			foreach (var item in _pictureFrameList)
 			{
-				item.Value.Color = Color.White;
+				item.Value.Highlight(false);
 			}
 
 			if (_selectedPictureFrame != null)
 			{
-				_selectedPictureFrame.Color = Color.Green;
+				_selectedPictureFrame.Highlight(true);
 				_pictureFrameList[(int)pfId] = _selectedPictureFrame;
 			}
 
@@ -234,9 +234,9 @@ namespace Torridex.Client
 
 				if (_lastSelectedPictureFrame != null)
 				{
-					if (File.Exists(Path.Combine(Globals.ZonePath, _lastSelectedPictureFrame.Gsa.Object + ".jpg")))
+					if (File.Exists(Path.Combine(AppPath.Chamber, _lastSelectedPictureFrame.Gsa.Object + ".jpg")))
 					{
-						DirectoryInfo di = new DirectoryInfo(Globals.ZonePath);
+						DirectoryInfo di = new DirectoryInfo(AppPath.Chamber);
 						foreach (var item in di.EnumerateFiles(_lastSelectedPictureFrame.Gsa.Object + ".jpg"))
 						{
 							item.Delete();
@@ -276,15 +276,15 @@ namespace Torridex.Client
 					var pm = sg.EmbeddedMedia as PictureMedia;
 					if (pm.DirectLink != null)
 					{
-						Renderer.Current.Game.TopLevelWindow.Dispatcher.BeginInvoke(new Action(() =>
+						MainWindow.Instance.Dispatcher.BeginInvoke(new Action(() =>
 						{
 							try
 							{
-								DisplayWebBrowserWindow.Open(_selectedPictureFrame.Gsa.Object, pm.DirectLink);
+								WebContent.Show(_selectedPictureFrame.Gsa.Object, _selectedPictureFrame.Gsa.Object, pm.DirectLink, 800, 600);
 							}
 							catch (Exception ex)
 							{
-								Log.Error(ex.ToString());
+								Torridex.Service.LogFile.WriteLine(ex.ToString());
 							}
 						}
 						));
@@ -306,11 +306,7 @@ namespace Torridex.Client
 					{
 						mfp = new MFPicture();
 						mfp.Open(fs);
-						EncyptorObject enco;
-						using (var kag = new KeyAgreementClient())
-						{
-							enco = kag.GetEncyptor(mfp.PublicKey);
-						}
+						NetCryptography enco = Net.Current.GetCryptography(mfp.PublicKey);
 						mfp.Decryption(enco);
 					}
 
@@ -319,7 +315,7 @@ namespace Torridex.Client
 						string tempFilename = Path.Combine(Path.GetTempPath(), "sg.png");
 						mfp.SaveFile(tempFilename);
 
-						string filename = Path.Combine(Globals.ZonePath, sg.EmbeddedMedia.Url);
+						string filename = Path.Combine(AppPath.Chamber, sg.EmbeddedMedia.Url);
 
 						// copy tempFilename to the embedded media file of the gallery
 						if (IsInsideZonePath(filename))
@@ -354,11 +350,7 @@ namespace Torridex.Client
 					{
 						mfp = new MFPicture();
 						mfp.Open(fs);
-						EncyptorObject enco;
-						using (var kag = new KeyAgreementClient())
-						{
-							enco = kag.GetEncyptor(mfp.PublicKey);
-						}
+						NetCryptography enco = Net.Current.GetCryptography(mfp.PublicKey);
 						mfp.Decryption(enco);
 					}
 
@@ -367,7 +359,7 @@ namespace Torridex.Client
 						string tempFilename = Path.Combine(Path.GetTempPath(), "sg.png");
 						mfp.SaveFile(tempFilename);
 
-						string filename = Path.Combine(Globals.ZonePath, sg.EmbeddedMedia.Url);
+						string filename = Path.Combine(AppPath.Chamber, sg.EmbeddedMedia.Url);
 
 						// copy tempFilename to the embedded media file of the gallery
 						if (IsInsideZonePath(filename))
@@ -382,7 +374,7 @@ namespace Torridex.Client
 
 		private static bool IsInsideZonePath(string path)
 		{
-			string basePath = Path.GetFullPath(string.IsNullOrEmpty(Globals.ZonePath) ? "." : Globals.ZonePath);
+			string basePath = Path.GetFullPath(string.IsNullOrEmpty(AppPath.Chamber) ? "." : AppPath.Chamber);
 			if (!basePath.EndsWith(Path.DirectorySeparatorChar.ToString()))
 			{
 				basePath += Path.DirectorySeparatorChar;
@@ -397,9 +389,9 @@ namespace Torridex.Client
 			PictureFrame pickedPictureFrame = null;
 			if (_lastSelectedPictureFrame != null)
 			{
-				if (File.Exists(Path.Combine(Globals.ZonePath, _lastSelectedPictureFrame.Gsa.Object + ".jpg")) == false)
+				if (File.Exists(Path.Combine(AppPath.Chamber, _lastSelectedPictureFrame.Gsa.Object + ".jpg")) == false)
 				{
-					_lastSelectedPictureFrame.SaveAsJpeg(Path.Combine(Globals.ZonePath, _lastSelectedPictureFrame.Gsa.Object + ".jpg"), 400, 300);
+					_lastSelectedPictureFrame.SaveAsJpeg(Path.Combine(AppPath.Chamber, _lastSelectedPictureFrame.Gsa.Object + ".jpg"), 400, 300);
 				}
 
 				#region Get user choosen SpecialGallery
@@ -430,7 +422,7 @@ namespace Torridex.Client
 				}
 
 				pickedPictureFrame = _lastSelectedPictureFrame;
-				_pictureFrameList.AddOrUpdate(_lastSelectedPictureFrame.ID, _lastSelectedPictureFrame, (key, item) => { return _lastSelectedPictureFrame; });
+				_pictureFrameList.AddOrUpdate(_lastSelectedPictureFrame.Index, _lastSelectedPictureFrame, (key, item) => { return _lastSelectedPictureFrame; });
 			}
 
 			return pickedPictureFrame;
@@ -505,10 +497,10 @@ namespace Torridex.Client
 			if (pickedPictureFrame != null)
 			{
 				_lastEventPictureFrame = pickedPictureFrame;
-				_lastEventPictureFrame.Color = Color.White;
-				_lastEventPictureFrame.Visible = false;
-				_pictureFrameList[_lastEventPictureFrame.ID] = _lastEventPictureFrame;
-				_popupSpecialOverlap.PlacementTarget = Renderer.Current.Owner;
+				_lastEventPictureFrame.Highlight(false);
+				_lastEventPictureFrame.Visabled = false;
+				_pictureFrameList[_lastEventPictureFrame.Index] = _lastEventPictureFrame;
+				_popupSpecialOverlap.PlacementTarget = MainWindow.Instance;
 				_popupSpecialOverlap.Placement = PlacementMode.Right;
 
 				_popupSpecialOverlap.IsOpen = true;
@@ -560,7 +552,7 @@ namespace Torridex.Client
 					#endregion
 				}
 
-				_lastSelectedPictureFrame.Color = Color.White;
+				_lastSelectedPictureFrame.Highlight(false);
 
 				_overlapTimer = null;
 			}
