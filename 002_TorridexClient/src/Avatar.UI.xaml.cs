@@ -121,8 +121,8 @@ namespace Torridex.Client
         {
             _host = Parent as ThemeWindow;
             _host.Title = StringResources.Instance.PersonalProfile;
-            _host.DeactivatedHandler += new EventHandler(DeactivatedHandle);
-            _host.ActivatedHandler += new EventHandler(ActivatedHandle);
+            _host.Deactivated += new EventHandler(DeactivatedHandle);
+            _host.Activated += new EventHandler(ActivatedHandle);
 
             // Null until the control is attached to a visual tree, in which case no background
             // texture is built here.
@@ -262,7 +262,7 @@ namespace Torridex.Client
         {
             // The background is drawn with alpha blending, then the state is set back to Opaque so
             // the 3D model draws with no blending.
-            _gd.Clear(ClearOptions.Target, Color.TransparentBlack, 0, 0);
+            _gd.Clear(ClearOptions.Target, Color.Transparent, 0, 0);
             _gd.BlendState = BlendState.NonPremultiplied;
 
             _canvas.Begin();
@@ -273,7 +273,7 @@ namespace Torridex.Client
 
             _gd.BlendState = BlendState.Opaque;
             // The preview always shows the standing pose, whatever action was set before.
-            _charactar.Action = NetworkProtocol.Stand;
+            _charactar.Action = CharactarBehavior.stand;
             _charactar.Draw(_view, _projection);
         }
         #endregion
@@ -330,7 +330,7 @@ namespace Torridex.Client
             };
             c.ShowWindow(c.Content as IWindowContent);
 
-            ((ChamberPersonalProfile) c.Content).ChangeSex(((Avatar) avatar).IsMale);
+            ((ChamberPersonalProfile) c.Content).ChangeSex(((Torridex.Client.Avatar) avatar).IsMale);
             c.ShowDialog();
 
             if (callback != null)
@@ -357,7 +357,7 @@ namespace Torridex.Client
                 _charactar = new Charactar(_gd, 150, 130, 1.5f, true, false,
                      Avatar);
 
-                _skeletalAnimationManager = new Torridex.SkeletalAnimation.SkeletalAnimationManager(_gd);
+                _skeletalAnimationManager = new Torridex.SkeletalAnimation.SkeletalAnimationManager(_gd, _cm);
                 // Perspective width and height are both 500 units, with the near plane at 10 and
                 // the far plane at 100000.
                 _projection = Matrix.CreatePerspective(500, 500, 10f, 100000f);
