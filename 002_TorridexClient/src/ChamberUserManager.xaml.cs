@@ -9,7 +9,6 @@ namespace Torridex.Client
 	using System.Windows.Documents;
 	using System.Windows.Media;
 	using System.Windows.Media.Animation;
-	using Torridex.Chamber;
 	using Torridex.Security;
 	using Torridex.Service.Data;
 	using Torridex.WebServiceClient;
@@ -46,23 +45,23 @@ namespace Torridex.Client
 
 		private void ChamberUserManager_Loaded(object sender, RoutedEventArgs e)
 		{
-			this.Navigation.DataContext = new { Invitation = R.Instance.String("chamberUserManagerTabInvitation"), Blacklist = R.Instance.String("chamberUserManagerTabBlacklist") };
+			this.Navigation.DataContext = new { Invitation = Torridex.Service.StringResources.Instance.Find("chamberUserManagerTabInvitation"), Blacklist = Torridex.Service.StringResources.Instance.Find("chamberUserManagerTabBlacklist") };
 		}
 
 		private void ButtonOk_Click(object sender, RoutedEventArgs e)
 		{
-			using (var chamber = new ChamberClient())
 			{
 				var selectedUsersBlacklist = ListBoxSelectableChamberBlacklist.Items.Cast<SelectableChamberBlacklist>().Where(a => a.IsSelected).ToList();
 				var selectedUsersPetition = ListBoxSelectableChamberPetition.Items.Cast<SelectableChamberPetition>().Where(a => a.IsSelected).ToList();
 
+				// The users ticked in the blacklist are freed; the petitions ticked are allowed.
 				if (selectedUsersBlacklist.Count > 0)
 				{
-					chamber.ChamberBlacklist(new ChamberScene().ActiveChamberInformation.KeyId, true, selectedUsersBlacklist);
+					Net.Current.RemoveChamberBlacklist(ChamberId, selectedUsersBlacklist.Select(a => a.Id).ToList());
 				}
 				if (selectedUsersPetition.Count > 0)
 				{
-					chamber.ChamberBlacklist(new ChamberScene().ActiveChamberInformation.KeyId, false, selectedUsersPetition);
+					Net.Current.AllowChamberPetition(ChamberId, selectedUsersPetition.Select(a => a.Id).ToList());
 				}
 			}
 			Close();
@@ -75,20 +74,7 @@ namespace Torridex.Client
 
 		private static void Close()
 		{
-			var font = Fonts.SegoeUIBold;
-			var text = "Exit Room...";
-			var size = font.MeasureString(text);
-			var position = new Vector2(Renderer.Current.Size.X / 2 - size.X / 2, Renderer.Current.Size.Y / 2 - size.Y);
-			Renderer.Current.DrawableStringList.Clear();
-			Renderer.Current.DrawableStringList.Add(new DrawableString(font, Color.White, text, position, 1));
-			var ctrl = new ActionDelayed
-			{
-				Delay = 200,
-				Action = () =>
-				{
-					Renderer.Current.Game.Exit();
-				}
-			};
+			ThemeWindow.GetCurrentAccessWindow(Instance).CloseWindow(Instance);
 		}
 		#endregion
 
@@ -96,7 +82,7 @@ namespace Torridex.Client
 
 		internal static void SetBlacklist(int chamberId, List<SelectableChamberBlacklist> result)
 		{
-			Renderer.Current.Game.TopLevelWindow.Dispatcher.BeginInvoke(new Action(() =>
+			MainWindow.Instance.Dispatcher.BeginInvoke(new Action(() =>
 			{
 				Instance.ChamberId = chamberId;
 				Instance.ListBoxSelectableChamberBlacklist.ItemsSource = result;
@@ -105,7 +91,7 @@ namespace Torridex.Client
 
 		internal static void SetPetition(int chamberId, List<SelectableChamberPetition> result)
 		{
-			Renderer.Current.Game.TopLevelWindow.Dispatcher.BeginInvoke(new Action(() =>
+			MainWindow.Instance.Dispatcher.BeginInvoke(new Action(() =>
 			{
 				Instance.ChamberId = chamberId;
 				Instance.ListBoxSelectableChamberPetition.ItemsSource = result;
@@ -117,26 +103,16 @@ namespace Torridex.Client
 
 		public static void Show(int chamberId)
 		{
-			var window = (IMainWindow)Renderer.Current.Owner;
-			window.DisplayContent(Instance, true);
+			Instance = Instance ?? new ChamberUserManager();
+			Instance.ChamberId = chamberId;
+			var window = new ThemeWindow { Owner = MainWindow.Instance };
+			window.ShowWindow(Instance);
+			window.Show();
 
-			using (var chamber = new ChamberClient())
-			{
-				chamber.SelectBlackList(chamberId).ContinueWith((t) =>
-					{
-						if (t.IsFaulted == true)
-						{
-							Log.Error(t.Exception.ToString());
-						}
-					});
-				chamber.SelectPetition(chamberId).ContinueWith((t) =>
-					{
-						if (t.IsFaulted == true)
-						{
-							Log.Error(t.Exception.ToString());
-						}
-					});
-			}
+			// The replies (GetChamberBlacklist, GetChamberPetition) fill the two lists through
+			// SetBlacklist and SetPetition.
+			Net.Current.GetChamberBlacklist(chamberId);
+			Net.Current.GetChamberPetition(chamberId);
 		}
 		#endregion
 
