@@ -8,5 +8,9 @@ namespace Torridex.Service
         public string Petition { get { return Find("Petition"); } }
 
         public string PersonalProfile { get { return Find("PersonalProfile"); } }
+
+        public string ChannelAccessType_Normal { get { return Find("ChannelAccessType_Normal"); } }
+
+        public string ChannelAccessType_Private { get { return Find("ChannelAccessType_Private"); } }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Data;
+using Torridex.Service;
 
 namespace Torridex.Client.Converter {
     /// <summary>
@@ -14,9 +15,9 @@ namespace Torridex.Client.Converter {
         /// </summary>
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture) {
             if((int)value == 0)
-                return Strings.ChannelAccessType_Normal;
+                return StringResources.Instance.ChannelAccessType_Normal;
             else if((int)value == 1)
-                return Strings.ChannelAccessType_Private;
+                return StringResources.Instance.ChannelAccessType_Private;
 
             return null;
         }
