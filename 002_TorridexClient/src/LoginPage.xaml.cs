@@ -15,6 +15,11 @@ namespace Torridex.Client {
 		/// </summary>
 		public static LoginPage Instance;
 
+		/// <summary>
+		/// 自动登录只在程序启动后的第一个登录页做一次（被踢下线回到登录页时不再自动登录）
+		/// </summary>
+		private static bool _autoSignedIn;
+
 		public LoginPage() {
 			InitializeComponent();
 			Instance = this;
@@ -32,6 +37,11 @@ namespace Torridex.Client {
 			if (!String.IsNullOrEmpty(Settings.Instance.LastAccount)) {
 				EditAccount.Text = Settings.Instance.LastAccount;
 				AccountTextChanged(EditAccount, null);
+			}
+			// 自动登录：上次的帐户记住了密码
+			if (Settings.Instance.AutoSignin && !_autoSignedIn && !String.IsNullOrEmpty(EditPassword.Password)) {
+				_autoSignedIn = true;
+				Dispatcher.BeginInvoke((Action)Submit, System.Windows.Threading.DispatcherPriority.Loaded);
 			}
 		}
 		
@@ -98,6 +108,7 @@ namespace Torridex.Client {
 			}
 			LoginAccount.Instance.LoginName = EditAccount.Text;
 			LoginAccount.Instance.Status = EditStatus.Status;
+			LoginAccount.Instance.LastTime = DateTime.Now;
 			// Statuses other than these four leave the icon unchanged.
 			switch(LoginAccount.Instance.Status) {
 				case ContactStatus.Online: {
@@ -123,6 +134,7 @@ namespace Torridex.Client {
 
 			// 不记住密码时历史帐户不保存密码
 			var remember = FormRememberPassword.IsChecked == true;
+			LoginAccount.Instance.IsRememberPassword = remember;
 			if (HistoryAccount != null) {//登录账户存在
 				HistoryAccount.Password = remember ? LoginAccount.Instance.Password : null;
 				HistoryAccount.IsRememberPassword = remember;

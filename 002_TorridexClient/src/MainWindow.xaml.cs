@@ -205,7 +205,7 @@ namespace Torridex.Client
         internal static void ShowMessage(ChatMessageHolder target)
         {
             System.Diagnostics.Trace.WriteLine("收到了消息：");
-            if (Instance.TaskbarIcon.CustomBalloon != null)
+            if (NotifyIconPopup.Instance.ShowBalloon != null)
             {
                 System.Diagnostics.Trace.WriteLine("消息内容：" + ((ChatMessage)target.Tag).PlainContent);
                 System.Diagnostics.Trace.WriteLine("消息类型：" + ((ChatMessage)target.Tag).Type);
@@ -537,6 +537,10 @@ namespace Torridex.Client
         {
             this.Hide();
             SaveConfiguration();
+            if (AppData.PersonalSettings != null)
+            {
+                AppData.PersonalSettings.Save(PersonalSettings.GetPath(LoginAccount.Instance.LoginName));
+            }
             _taskbarIcon.Dispose();
 
             base.OnClosing(e);
@@ -694,6 +698,8 @@ namespace Torridex.Client
         public void ShowSignin()
         {
             AppData.PersonalSettings = PersonalSettings.Load(PersonalSettings.GetPath(LoginAccount.Instance.LoginName));
+            ThemeSelector.ApplyTheme(AppData.PersonalSettings);
+            SetDefaultTaskbarIconSource();
             ShowStatus(null);
             LoginCompletedHandler();
             SystemEvents_TimeChanged(null, null);
@@ -707,8 +713,10 @@ namespace Torridex.Client
             if (AppData.PersonalSettings != null)
             {
                 AppData.PersonalSettings.Save(PersonalSettings.GetPath(LoginAccount.Instance.LoginName));
+                AppData.PersonalSettings = null;
             }
             NotifyIconPopup.Instance.CurrentMember = null;
+            NotifyIconPopup.Instance.Refresh();
             SetDefaultTaskbarIconSource();
             AdjustTaskbarIconMenu();
             SystemEvents_TimeChanged(null, null);
@@ -716,10 +724,18 @@ namespace Torridex.Client
         }
 
         /// <summary>
-        /// 注册成功（新帐号已记为上次登录的帐号）：自动登录，回到登录页面
+        /// 注册成功（新帐号已记为上次登录的帐号）：新帐号记住密码加入帐户历史，回到登录页面自动登录
         /// </summary>
         internal void setAutoLogin(AccountView personalData)
         {
+            Settings.Instance.Accounts.Add(new LoginAccount()
+            {
+                LoginName = personalData.ID.ToString(),
+                Password = SecurityPassword.Convert(personalData.Password),
+                IsRememberPassword = true,
+                Status = ContactStatus.Online,
+                LastTime = DateTime.Now
+            });
             Settings.Instance.AutoSignin = true;
             SaveConfiguration();
             Dispatcher.Invoke(new Action(() => _startFrame.Navigate(StartFramePage.Login)));
