@@ -28,21 +28,6 @@ namespace Torridex.Client
         High
     }
 
-    /// <summary>
-    /// 绘制渲染工作区状态
-    /// </summary>
-    public enum ChamberRendererState
-    {
-        /// <summary>
-        /// 在悬浮状态有效
-        /// </summary>
-        HoverState,
-        /// <summary>
-        /// 在连接状态有效
-        /// </summary>
-        ConnectionState
-    }
-
 
     
 
