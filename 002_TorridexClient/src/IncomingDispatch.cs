@@ -115,6 +115,14 @@ namespace Torridex.Client
         /// </summary>
         private static void ShowMessage(MessageHolderType type, int id, string name, int memberId, string text)
         {
+            // 闪烁的托盘图标：联系人的消息用其头像，聊舱的消息用聊舱图标
+            MainWindow.Instance.Dispatcher.Invoke(new Action(() =>
+            {
+                if (type == MessageHolderType.Contact)
+                    MainWindow.Instance.SetContactTaskbarIcon(memberId);
+                else
+                    MainWindow.Instance.SetChamberTaskbarIcon();
+            }));
             MainWindow.ShowMessage(new ChatMessageHolder()
             {
                 Type = type,

@@ -800,12 +800,13 @@ namespace Torridex.Client
         }
 
         /// <summary>
-        /// 停止新消息的闪烁，托盘图标恢复为当前状态的图标。
+        /// 停止新消息的闪烁，托盘图标恢复为在线（或离线）图标。
         /// </summary>
         internal void StopMessageNotify()
         {
             _messageNotifyTimer.Stop();
-            FlashTaskbarIcon(false);
+            this.Dispatcher.Invoke(new Action(this.SetDefaultTaskbarIconSource));
+            SetMessageNotifyInBusy();
         }
 
         void ShowLatestMessages()
