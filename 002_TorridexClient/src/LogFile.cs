@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Runtime.CompilerServices;
 
 namespace Torridex.Service
 {
@@ -18,6 +19,15 @@ namespace Torridex.Service
             {
                 File.AppendAllText(Path, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss ") + text + Environment.NewLine);
             }
+            // 调试模式下也显示在调试日志窗口
+            if (Torridex.Client.Settings.Instance.DebugMode > 0)
+                AppendDebugLog(text);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        static void AppendDebugLog(string text)
+        {
+            Torridex.Client.DebugViewer.AppendDebugLog(text);
         }
     }
 }

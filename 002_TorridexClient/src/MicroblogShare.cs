@@ -61,6 +61,12 @@ namespace Torridex.Client {
         /// <param name="sender"></param>
         /// <param name="e"></param>
         private void ButtonOk_Click(object sender, RoutedEventArgs e) {
+            // 上传截图文件（未另存时先存入微博图片缓存目录）
+            if (this._snapshotFilename == null) {
+                Directory.CreateDirectory(Constants.CACHE_TEMP_MICROBLOG_MY_MEDIA_IMAGE);
+                this.SaveImage(Constants.CACHE_TEMP_MICROBLOG_MY_MEDIA_IMAGE + Util.RandomStringGenerator(20) + ".png");
+            }
+            Net.Current.UploadMicroblogImage(this._snapshotFilename);
             Close();
         }
 
