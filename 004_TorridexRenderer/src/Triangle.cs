@@ -72,6 +72,13 @@ namespace Torridex.Renderer
         /// <param name="vertex1">First corner</param>
         /// <param name="vertex2">Second corner</param>
         /// <param name="vertex3">Third corner</param>
+        public Triangle(Vector3 vertex1, Vector3 vertex2, Vector3 vertex3)
+        {
+            Vertex0 = vertex1;
+            Vertex1 = vertex2;
+            Vertex2 = vertex3;
+        }
+
         /// <summary>
         /// The triangle with its corners moved by transform.
         /// </summary>
@@ -102,13 +109,6 @@ namespace Torridex.Renderer
             Vector3? position;
             ray.Intersects(this, out distance, out position);
             return position;
-        }
-
-        public Triangle(Vector3 vertex1, Vector3 vertex2, Vector3 vertex3)
-        {
-            Vertex0 = vertex1;
-            Vertex1 = vertex2;
-            Vertex2 = vertex3;
         }
 
         /// <summary>
