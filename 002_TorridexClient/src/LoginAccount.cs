@@ -124,14 +124,16 @@ namespace Torridex.Client
         }
 
         /// <summary>
-        /// 登录：连接服务器（Net.Current，没有则创建）并发送登录请求；结果由 Net.SuccessOperation
-        /// 交给界面（Signin、SigninFailed、ConnectFail）。
+        /// 登录：连接服务器（Net.Current，没有则创建；已连着的连接，例如注册或登录失败后，接着用）并发送登录请求；
+        /// 结果由 Net.SuccessOperation 交给界面（Signin、SigninFailed、ConnectFail）。
         /// </summary>
         public void Login() {
             Id = int.Parse(LoginName);
             var net = Net.Current ?? new Net();
-            net.Connect();
-            net.Signin();
+            if (!net.IsConnected)
+                net.Connect();
+            if (net.IsConnected)
+                net.Signin();
         }
 
         /// <summary>

@@ -99,6 +99,17 @@ public class NetTests : IDisposable
     }
 
     [Fact]
+    public void SigninOnAnOpenConnectionIsSentOnIt()
+    {
+        // After register or a refused sign-in the connection stays open: Login sends on it, opens no second one.
+        var stream = new ServerStream(new byte[0]);
+        new Net().Start(stream);
+        LoginAccount.Instance.Login();
+        Assert.DoesNotContain(operations, o => o.Item1 == SuccessOperationType.ConnectFail);
+        Assert.NotEqual(0, stream.Sent.Length);
+    }
+
+    [Fact]
     public void SigninReplyIsHandedOnAsResultOrFailure()
     {
         var password = RealExperienceSecurityService.EncryptionDesCbc(RealExperienceSecurityService.CacheKeyDes, 0, System.Text.Encoding.UTF8.GetBytes("pw"));
