@@ -101,13 +101,19 @@ namespace Torridex.Client
         {
             get
             {
-                ApplyTemplate();
+                TemplatePart("PART_LayoutRoot");
                 return VisualTreeHelper.GetChildrenCount(this) > 0 ? VisualTreeHelper.GetChild(this, 0) as Border : null;
             }
         }
 
         private object TemplatePart(string name)
         {
+            // 代码建的窗口在放入内容或显示之前还没有取主题样式（模板），这里先完成初始化
+            if (!IsInitialized)
+            {
+                BeginInit();
+                EndInit();
+            }
             ApplyTemplate();
             return GetTemplateChild(name);
         }
