@@ -42,7 +42,7 @@ namespace Torridex.Client
                     // Items are built on Loaded, so re-adding the control to the tree appends a
                     // second set of images and rectangles.
                     Image image = new Image();
-                    image.Source = new BitmapImage(new Uri("Resources/Themes/" + itemString + ".png", UriKind.Relative));
+                    image.Source = new BitmapImage(new Uri("pack://application:,,,/Torridex.Client;component/Resources/Themes/" + itemString + ".png"));
                     image.Width = 78;
                     image.Height = 48;
                     image.Stretch = Stretch.UniformToFill;
