@@ -333,7 +333,7 @@ namespace Torridex.Client
         public void SetChamberTaskbarIcon()
         {
             _taskbarIconSource = _chamberTaskbarIconSource;
-            _taskbarIcon.IconSource = _chamberTaskbarIconSource.ToImageSource();
+            _taskbarIcon.Icon = (System.Drawing.Icon)_chamberTaskbarIconSource.Clone();
         }
 
         /// <summary>
@@ -346,7 +346,7 @@ namespace Torridex.Client
             if (contactTaskbarIconSource != null)
             {
                 _taskbarIconSource = contactTaskbarIconSource;
-                _taskbarIcon.IconSource = contactTaskbarIconSource.ToImageSource();
+                _taskbarIcon.Icon = (System.Drawing.Icon)contactTaskbarIconSource.Clone();
             }
             else
             {
@@ -376,11 +376,11 @@ namespace Torridex.Client
             {
                 if (isEmptyIcon)
                 {
-                    _taskbarIcon.IconSource = null;
+                    _taskbarIcon.Icon = null;
                 }
                 else
                 {
-                    _taskbarIcon.IconSource = TaskbarIconSource.ToImageSource();
+                    _taskbarIcon.Icon = (System.Drawing.Icon)TaskbarIconSource.Clone();
                 }
             }));
         }
@@ -394,7 +394,7 @@ namespace Torridex.Client
 
             _taskbarIconMenu = new ContextMenu();
             _taskbarIcon = new TaskbarIcon();
-            _taskbarIcon.IconSource = _taskbarIconSource.ToImageSource();
+            _taskbarIcon.Icon = (System.Drawing.Icon)_taskbarIconSource.Clone();
             _taskbarIcon.ContextMenu = _taskbarIconMenu;
             _taskbarIcon.TrayPopup = NotifyIconPopup.Instance;
             _taskbarIcon.ForceCreate();
@@ -597,7 +597,7 @@ namespace Torridex.Client
         internal void SetDefaultTaskbarIconSource()
         {
             _taskbarIconSource = _defaultTaskbarIconSource;
-            _taskbarIcon.IconSource = _defaultTaskbarIconSource.ToImageSource();
+            _taskbarIcon.Icon = (System.Drawing.Icon)_defaultTaskbarIconSource.Clone();
         }
 
         /// <summary>
@@ -606,7 +606,7 @@ namespace Torridex.Client
         internal void SetOfflineTaskbarIconSource()
         {
             _taskbarIconSource = _offlineTaskbarIconSource;
-            _taskbarIcon.IconSource = _offlineTaskbarIconSource.ToImageSource();
+            _taskbarIcon.Icon = (System.Drawing.Icon)_offlineTaskbarIconSource.Clone();
         }
 
         /// <summary>
@@ -785,7 +785,7 @@ namespace Torridex.Client
         /// </summary>
         void FlashIcon(object sender, EventArgs e)
         {
-            FlashTaskbarIcon(_taskbarIcon.IconSource != null);
+            FlashTaskbarIcon(_taskbarIcon.Icon != null);
         }
 
         /// <summary>

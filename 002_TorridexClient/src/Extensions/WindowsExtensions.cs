@@ -1,21 +1,15 @@
 using System.IO;
 using System.Windows;
-using System.Windows.Interop;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 
 namespace Torridex.Client.Extensions
 {
     /// <summary>
-    /// 托盘图标（System.Drawing.Icon）与 WPF 图像之间的转换，以及窗口置前。
+    /// WPF 图像转为托盘图标（System.Drawing.Icon），以及窗口置前。
     /// </summary>
     public static class WindowsExtensions
     {
-        public static ImageSource ToImageSource(this System.Drawing.Icon icon)
-        {
-            return Imaging.CreateBitmapSourceFromHIcon(icon.Handle, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
-        }
-
         public static System.Drawing.Icon GetDrawingIcon(this BitmapSource image)
         {
             using (MemoryStream ms = new MemoryStream())
