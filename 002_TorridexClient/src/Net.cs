@@ -2503,11 +2503,15 @@ namespace Torridex.Client
                     this._writer.Write(data);
                     this._writer.Flush();
                 }
-                this.m.Reset();
             }
             catch
             {
                 EnterCostTimeLoggerWithSpikeDebug();
+            }
+            finally
+            {
+                // 发不出去的请求的字段也清掉，不混进下一个请求
+                this.m.Reset();
             }
         }
 

@@ -110,6 +110,21 @@ public class NetTests : IDisposable
     }
 
     [Fact]
+    public void RequestThatCouldNotBeSentLeavesNothingForTheNext()
+    {
+        // e.g. the personal panel asks for the own profile after the connection was lost, then the user signs in again
+        var net = new Net();
+        net.GetContactProfile(5);
+        var stream = new ServerStream(new byte[0]);
+        net.Start(stream);
+        net.Signin();
+        var sent = new BinaryReader(new MemoryStream(stream.Sent.ToArray()));
+        var body = new BinaryReader(new MemoryStream(RealExperienceSecurityService.DecryptionDesCbc(0, 0, sent.ReadBytes(IPAddress.NetworkToHostOrder(sent.ReadInt32())))));
+        Assert.Equal((ushort)MessageCode.Signin, body.ReadUInt16());
+        Assert.Equal("1001", body.ReadUTF8());
+    }
+
+    [Fact]
     public void SigninReplyIsHandedOnAsResultOrFailure()
     {
         var password = RealExperienceSecurityService.EncryptionDesCbc(RealExperienceSecurityService.CacheKeyDes, 0, System.Text.Encoding.UTF8.GetBytes("pw"));
