@@ -397,7 +397,7 @@ namespace Torridex.Client
             _taskbarIcon.Icon = (System.Drawing.Icon)_taskbarIconSource.Clone();
             _taskbarIcon.ContextMenu = _taskbarIconMenu;
             _taskbarIcon.TrayPopup = NotifyIconPopup.Instance;
-            _taskbarIcon.ForceCreate();
+            _taskbarIcon.ForceCreate(false);
             SystemEvents_TimeChanged(null, null);
 
 
