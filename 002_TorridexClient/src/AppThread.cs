@@ -42,7 +42,7 @@ namespace Torridex.Client {
 				UIThread.Join();
 
 				// Only the most recent poll or send thread is stored, so earlier ones started by
-				// BeginPoll or BeginSend are not aborted here.
+				// BeginPoll or BeginSend are not interrupted here.
 				if (IOThread != null) {
 					IOThread.Interrupt();
 				}
@@ -109,7 +109,7 @@ namespace Torridex.Client {
 
 		public static void BeginPoll(Action action) {
 			if (Running) {
-				// Each call replaces PollThread, and Exit only aborts the latest one.
+				// Each call replaces PollThread, and Exit only interrupts the latest one.
 				PollThread = new Thread(delegate() {
 					action();
 				});
