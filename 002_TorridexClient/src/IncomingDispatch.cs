@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Windows;
+using System.Windows.Controls;
 using Torridex.Service;
+using Torridex.Service.Data;
 
 namespace Torridex.Client
 {
@@ -47,6 +49,11 @@ namespace Torridex.Client
                         if (StartFrame.Instance.CurrentPage == StartFramePage.Register)
                         {
                             RegisterPage.Instance.Completed(false);
+                            // 注册被拒：显示拒绝号的文字，没有文字时显示拒绝号
+                            if (args.Length > 0)
+                                RegisterPage.Instance.Dispatcher.BeginInvoke(new Action(() => MainWindow.Instance.ShowStatus(
+                                    StringResources.Instance.Find("SystemMessage_" + ((uint)Torridex.Service.Data.ActionResultEnum.ACTION_RESULT_OK__MAP + ((string)args[0]).ToUInt32()))
+                                    ?? StringResources.Instance.Info_Login_Failure + " " + args[0])));
                         }
                         else
                         {
@@ -102,6 +109,13 @@ namespace Torridex.Client
                             ChamberID = GlobalDataSingleton.GetInstance().CurrentChamber.Id
                         });
                         break;
+                    case SuccessOperationType.GetSystemTime:
+                        // 服务器时间与本机时间之差
+                        AppData.SystemTimeSpan = (DateTime)args[0] - DateTime.Now;
+                        break;
+                    case SuccessOperationType.RecordingGold:
+                        Confirmer.Show("金币：" + args[0], ConfirmerMode.SingleButton);
+                        break;
                     case SuccessOperationType.GetGalleryElements:
                         // 图厅元素是当前聊天室当前频道的
                         ChamberManager.SetGalleryPictures(GlobalDataSingleton.GetInstance().CurrentChamber.Id, GlobalDataSingleton.GetInstance().CurrentChamber.ChannelId, (List<Torridex.Service.Data.SpecialGallery>)args[0]);
@@ -115,6 +129,8 @@ namespace Torridex.Client
         /// </summary>
         private static void ShowMessage(MessageHolderType type, int id, string name, int memberId, string text)
         {
+            // 提示音（个人设置可分别关闭联系人、聊舱消息的提示音）
+            Graphics.AudioManager.Singleton.uiSoundSound((type == MessageHolderType.Contact ? Sounds.Message : Sounds.ChamberMessage).ToString());
             // 闪烁的托盘图标：联系人的消息用其头像，聊舱的消息用聊舱图标
             MainWindow.Instance.Dispatcher.Invoke(new Action(() =>
             {
@@ -145,6 +161,13 @@ namespace Torridex.Client
         private void OnTipMessage(Torridex.Service.Data.TipMessageView tip)
         {
             OnSystemMessage(tip.Summary, null);
+            // 通知栏提示记为未看的系统通知：托盘图标闪烁，单击时在通知窗口中显示（MainWindow.ShowLatestMessages）
+            Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+            {
+                ChatFrame.Current.NoticeMessages.Add(new ContentList { new TextBlock() { Text = StringResources.Instance.Find("SystemMessage_" + tip.Summary) ?? tip.Title } });
+                ChatFrame.Current.ChatPanel.ButtonNotice.Visibility = Visibility.Visible;
+                MainWindow.Instance.MessageNotifyTimer.Start();
+            }));
         }
     }
 }

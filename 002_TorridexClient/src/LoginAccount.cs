@@ -80,7 +80,19 @@ namespace Torridex.Client
         /// </summary>
         public int Id { get; set; }
 
-        public string NickName { get; set; }
+        private string _nickName;
+
+        /// <summary>
+        /// 昵称：服务器返回的自己资料中的名字（托盘提示、个人面板显示）。
+        /// </summary>
+        public string NickName {
+            get { return _nickName; }
+            set {
+                _nickName = value;
+                if (PropertyChanged != null)
+                    PropertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs("NickName"));
+            }
+        }
 
         public byte[] Portrait { get; set; }
 
@@ -143,7 +155,7 @@ namespace Torridex.Client
             var net = Net.Current;
             if (net == null || !net.IsConnected)
                 return false;
-            net.ChangePassword(Password);
+            net.ChangePassword(SecurityPassword.Convert(Password));
             return true;
         }
     }

@@ -106,6 +106,7 @@ namespace Torridex.Client
             InitializeContent();
             InitializeNet();
             InitializeTaskbarIcon();
+            SetTitleLogo();
             InitializeEvents();
             InitializeTimer();
             AdjustTaskbarIconMenu();
@@ -124,6 +125,12 @@ namespace Torridex.Client
         void InitializeEvents()
         {
             SystemEvents.TimeChanged += SystemEvents_TimeChanged;
+            // 自己的资料回来后（Net 设 LoginAccount.NickName）刷新个人面板和托盘提示
+            LoginAccount.Instance.PropertyChanged += (sender, e) =>
+            {
+                if (e.PropertyName == "NickName" && NotifyIconPopup.Instance.CurrentMember != null)
+                    this.Dispatcher.BeginInvoke(new Action(() => { SetPersonalPanel(); SystemEvents_TimeChanged(null, null); }));
+            };
         }
 
         private void __ButtonMinimize_Click(object sender, RoutedEventArgs e)
@@ -434,58 +441,13 @@ namespace Torridex.Client
         /// </summary>
         private void LoadConfiguration()
         {
-            string path = Path.Combine(GApp.ApplicationConfigPath,
-                string.Format("{0}.config", GApp.ApplicationName));
-
-            FileStream fs = null;
-            try
-            {
-                try
-                {
-                    fs = new FileStream(path, FileMode.OpenOrCreate);
-                    XmlSerializer format = new XmlSerializer(typeof(Settings));
-                    lock (format)
-                    {
-                        Settings s = format.Deserialize(fs) as Settings;
-                        Settings.Instance.ApplicationPath = s.ApplicationPath;
-                        Settings.Instance.AutoSignin = s.AutoSignin;
-                        Settings.Instance.LastAccount = s.LastAccount;
-                        Settings.Instance.DebugMode = s.DebugMode;
-                        Settings.Instance.Accounts = s.Accounts;
-                        _settings = Settings.Instance;
-                    }
-                }
-                catch { }
-            }
-            finally
-            {
-                if (fs != null)
-                {
-                    fs.Close();
-                }
-            }
+            Settings.Load();
+            _settings = Settings.Instance;
         }
 
         internal void SaveConfiguration()
         {
-            string path = Path.Combine(GApp.ApplicationConfigPath, string.Format("{0}.config", GApp.ApplicationName));
-            FileStream fs = null;
-            try
-            {
-                fs = new FileStream(path, FileMode.Create);
-                XmlSerializer xml = new XmlSerializer(typeof(Settings));
-                lock (xml)
-                {
-                    xml.Serialize(fs, _settings);
-                }
-            }
-            finally
-            {
-                if (fs != null)
-                {
-                    fs.Close();
-                }
-            }
+            _settings.Save();
         }
 
         /// <summary>
@@ -535,6 +497,12 @@ namespace Torridex.Client
                     Application.Current.Shutdown();
                 }
             }
+
+            // 程序的目录；帐户的目录（User、Portrait）在登录时设置（ShowSignin）
+            AppPath.Process = GApp.ApplicationPath;
+            AppPath.Configuration = GApp.ApplicationConfigPath;
+            AppPath.Users = Path.Combine(AppPath.Configuration, "Users");
+            AppPath.Chamber = Path.Combine(GApp.ApplicationPath, "Chamber");
         }
 
         protected override void OnClosing(CancelEventArgs e)
@@ -579,6 +547,16 @@ namespace Torridex.Client
 
             this.Dispatcher.Invoke(new Action(delegate
             {
+                // 与注销（Cancel）一样收拾登录的状态
+                if (AppData.PersonalSettings != null)
+                {
+                    AppData.PersonalSettings.Save(PersonalSettings.GetPath(LoginAccount.Instance.LoginName));
+                    AppData.PersonalSettings = null;
+                }
+                NotifyIconPopup.Instance.CurrentMember = null;
+                NotifyIconPopup.Instance.Refresh();
+                StopMessageNotify();
+                SystemEvents_TimeChanged(null, null);
                 this.SetOfflineTaskbarIconSource();
                 this.AdjustTaskbarIconMenu();
                 _startFrame.Navigate(StartFramePage.Offline);
@@ -677,6 +655,8 @@ namespace Torridex.Client
             AdjustTaskbarIconMenu();
 
             SetPersonalPanel();
+            Net.Current.GetContactProfile(LoginAccount.Instance.Id);
+            Net.Current.GetSystemTime();
 
             this.CloseLogoBoard();
 
@@ -702,6 +682,8 @@ namespace Torridex.Client
         public void ShowSignin()
         {
             AppData.PersonalSettings = PersonalSettings.Load(PersonalSettings.GetPath(LoginAccount.Instance.LoginName));
+            AppPath.User = Path.Combine(AppPath.Users, LoginAccount.Instance.LoginName);
+            AppPath.Portrait = Directory.CreateDirectory(Path.Combine(AppPath.User, "Portrait")).FullName;
             ThemeSelector.ApplyTheme(AppData.PersonalSettings);
             SetDefaultTaskbarIconSource();
             ShowStatus(null);
@@ -844,6 +826,7 @@ namespace Torridex.Client
                     else
                     {
                         MainFrame.Current.AppEntry();
+                        UIBehavior.OpenMessageWindow();
                         ChatFrame.Current.NoticeMessages.Clear();
                         ChatFrame.Current.ChatPanel.ButtonNotice.Visibility = Visibility.Hidden;
                         ChatFrame.Current.ChatPanel.LastReadUpperBound = ChatFrame.Current.ChatPanel.ReadUpperBound;

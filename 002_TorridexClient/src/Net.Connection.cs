@@ -70,6 +70,9 @@ namespace Torridex.Client
             _netIsClosed = false;
             Disconnected = false;
             socketState = SocketState.Connected;
+            // 新的连接从密钥 0 开始，上次会话的密钥交换作废
+            Manager.m.configuration.SharedKey = 0;
+            CryptographyDictionary.Clear();
         }
 
         Socket OpenSocket()

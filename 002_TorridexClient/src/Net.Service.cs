@@ -312,6 +312,14 @@ namespace Torridex.Client {
                         GetChamberUserProfileHandle(reader);
                         break;
 
+                    case ModuleType.GET_CHAMBER_USER_PORTRAIT:
+                        GetChamberUserPortraitHandle(reader);
+                        break;
+
+                    case ModuleType.GET_CHAMBER_PROFILE:
+                        GetChamberProfileHandle(reader);
+                        break;
+
                     case ModuleType.SET_PERSONAL_PROFILE:
                         SetPersonalProfileHandle(reader);
                         break;

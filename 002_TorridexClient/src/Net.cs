@@ -58,7 +58,7 @@ namespace Torridex.Client
                     /* 响应者使用发起者端提供的密钥对加密响应者端的共享密钥 */
                     var privateKey = AsymmetricEncryptionUtility.Rsa.DecodePrivateKeyCrtKey(m.LoginAccount.RsaKeyPair);
                     var publicKey = AsymmetricEncryptionUtility.Rsa.DecodePublicKey(m.LoginAccount.RsaKeyPair);
-                    CryptographyDictionary.Add(message.UserId, new NetCryptography(m.LoginAccount.RsaKeyPair) { PublicKey = publicKey, PrivateKey = privateKey });
+                    CryptographyDictionary[message.UserId] = new NetCryptography(m.LoginAccount.RsaKeyPair) { PublicKey = publicKey, PrivateKey = privateKey };
 
                     var eskMessage = reader.ReadMessage<BinaryDataMessage>();
                     var sharedKey = RealExperienceSecurityService.DecryptionRsaPkcs8(m.LoginAccount.RsaKeyPair, eskMessage.Data).ToAsInt32();
@@ -568,6 +568,13 @@ namespace Torridex.Client
             try
             {
                 finishflag = true;
+                // 记住的密码换成新密码（保存形式），下次自动登录用
+                var account = Settings.Instance.Accounts.Find(a => a.LoginName == m.LoginAccount.LoginName && a.IsRememberPassword);
+                if (account != null)
+                {
+                    account.Password = m.LoginAccount.Password;
+                    Settings.Instance.Save();
+                }
                 RaiseSystemMessage(Constants.OPERATION_COMPLETE);
                 return;
             }
@@ -1428,7 +1435,8 @@ namespace Torridex.Client
                 }
 
                 Manager.m.BufferedData.SetRecommendedChambers(recommendedChamberViewList);
-                Response(Result.VALIDATE_OK);
+                if (reader != null)
+                    Response(Result.VALIDATE_OK);
                 RaiseSuccessOperation(SuccessOperationType.GetRecommendedChamberList, recommendedChamberViewList);
                 return;
             }
@@ -1714,7 +1722,10 @@ namespace Torridex.Client
                 Manager.m.BufferedData.SetContactChamberDictionary(contact.ID, chamberViewList.ToList());
                 Manager.m.BufferedData.SetContact(contact);
                 if (contact.ID == Manager.m.LoginAccount.Id)
+                {
                     Manager.m.LoginAccount.Mood = contact.Signature;
+                    Manager.m.LoginAccount.NickName = contact.Name;
+                }
             }
             catch
             {
@@ -2178,7 +2189,7 @@ namespace Torridex.Client
                     RaiseSystemMessage((uint)ActionResultEnum.ACTION_RESULT_OK__MAP + asr.ToUInt32());
                     bool ret = Manager.local_connection_setting.SetProxy(ref asr);  //如果非内网可用的句柄则返回错误
                     if (!ret)
-                        RaiseSuccessOperation(SuccessOperationType.ConnectFail);
+                        RaiseSuccessOperation(SuccessOperationType.ConnectFail, asr);
                 }
                 return;
             }
@@ -2192,6 +2203,8 @@ namespace Torridex.Client
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void Signup(RegigsterData data)
         {
+            // 密码以登录时的形式带上（Password 不随消息发送）
+            data.SecurityPassword = RealExperienceSecurityService.EncryptionDesCbc(RealExperienceSecurityService.CacheKeyDes, 0, data.Password);
             m.Writer.WriteMessage(data);
             SetMessage(MessageCode.Signup);
         }
@@ -2351,7 +2364,7 @@ namespace Torridex.Client
                         Variation = message.AlertCode1,
                         Title = meaning.ToString(),
                         Summary = (uint)(0x1000 + message.AlertCode1),
-                        Icon = GlobalDataSingleton.GetInstance().CurrentContact.Portrait,
+                        Icon = GlobalDataSingleton.GetInstance().CurrentContact?.Portrait,
                         ContentType = Torridex.Service.Data.MessageType.CONTACT,
                         ContentDisplayName = Manager.m.LoginAccount.Id.ToString(),
                         MessageTime = DateTime.Now,

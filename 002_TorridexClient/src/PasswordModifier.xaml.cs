@@ -73,7 +73,7 @@ namespace Torridex.Client {
 				tbError.Text = "确认错误，请重新确认密码";
 				return;
 			}
-			LoginAccount.Instance.Password = pbNewPassword.Password;
+			LoginAccount.Instance.Password = SecurityPassword.Convert(pbNewPassword.Password);
 			if (!LoginAccount.Instance.ModifyPassword()) {
 				tbError.Text = "服务器繁忙，请稍后再试";
 			} else

@@ -39,6 +39,13 @@ namespace Torridex.Client {
 			Net.Current.RecordingGold();
 		}
 		private void ButtonMailbox_Click(object sender, RoutedEventArgs e) {
+			UIBehavior.OpenMessageWindow();
+		}
+		private void ButtonSettings_Click(object sender, RoutedEventArgs e) {
+			SettingsPanel.Show();
+		}
+		private void ButtonPassword_Click(object sender, RoutedEventArgs e) {
+			PasswordModifier.Show();
 		}
 		private void ButtonTheme_Click(object sender, RoutedEventArgs e) {
 			ThemeSelector.Show();
@@ -75,6 +82,10 @@ namespace Torridex.Client {
 					break;
 				}
 			}
+			// 与托盘弹出面板的状态选择一样：记入帐户，告诉服务器并保存
+			LoginAccount.Instance.Status = EditStatus.Status;
+			UIBehavior.UpdateAccountStatus();
+			UIBehavior.SaveCurrentAccount();
 		}
 	}
 }

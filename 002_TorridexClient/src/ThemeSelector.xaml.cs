@@ -176,7 +176,11 @@ namespace Torridex.Client
                 if (settings.ThemeBackground.StartsWith("#"))
                     MainWindow.Instance.Background = new SolidColorBrush((Color)ColorConverter.ConvertFromString(settings.ThemeBackground));
                 else
+                {
                     MainWindow.Instance.Background = new ImageBrush(new BitmapImage(new Uri("pack://application:,,,/Torridex.Client;component/Resources/Themes/" + settings.ThemeBackground + ".png"))) { Stretch = Stretch.UniformToFill };
+                    // 主题目录中的主窗口背景（Assets/Theme/<名>/MainWindow.xaml）或视频（.mp4）
+                    MainWindow.Instance.SetThemeBackground(settings.ThemeBackground);
+                }
             }
             if (settings.ThemeForeground != default(Color))
                 MainWindow.Instance.SetThemeForeground(settings.ThemeForeground);

@@ -17,6 +17,11 @@ namespace Torridex.Client.Graphics
             {
                 return;
             }
+            if (AppData.PersonalSettings != null && (name == Sounds.Message.ToString() && AppData.PersonalSettings.CloseContactMessageSound
+                || name == Sounds.ChamberMessage.ToString() && AppData.PersonalSettings.CloseChamberMessageSound))
+            {
+                return;
+            }
             string path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Sounds", name + ".wav");
             if (File.Exists(path))
             {
