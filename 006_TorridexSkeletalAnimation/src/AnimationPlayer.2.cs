@@ -109,6 +109,8 @@ namespace Torridex.SkeletalAnimation
             Animation string_animation = _skeleton.GetAnimation(ActionName);
 
             if (null == string_animation) return 0.0f;
+            // Only the duration is read: the use taken by GetAnimation is given back at once.
+            _skeleton.RecycleAnimation(string_animation);
 
             return string_animation.DurationTime;
         }
@@ -142,6 +144,7 @@ namespace Torridex.SkeletalAnimation
                         if (ActionState.Run == action_control.ActionState
                             || ActionState.FadeIn == action_control.ActionState)
                         {
+                            _skeleton.RecycleAnimation(string_animation);
                             return true;
                         }
 
@@ -463,6 +466,7 @@ namespace Torridex.SkeletalAnimation
                     {
                         next_action.PreTime = action_control.PreTime;
                         _actions.Items[i] = action_control.NextAction;
+                        _skeleton.RecycleAnimation(action_control.Animation);
                     }
                 }
                 else
@@ -719,8 +723,12 @@ namespace Torridex.SkeletalAnimation
                     default:
                         if (time_count > control.DurationTime)
                         {
+                            // Fade out from the last key toward the pose beneath, starting this frame.
                             control.TimeCouter = 0f;
                             control.ActionState = ActionState.FadeOut;
+                            control.PreKeyIndex = string_animation.KeyframeCount - 1;
+                            control.FadeOutTime = GetBlendTime(control);
+                            UpdateFadeOut(control, time_count - control.DurationTime);
                             return;
                         }
                         break;

@@ -102,7 +102,7 @@ namespace Torridex.Tests
         [InlineData(ActionRunMode.Circle, 1f, 2.8f, 1.2f, 1.5f)]        // wraps
         [InlineData(ActionRunMode.DelayCircle, 1f, 2.8f, 3f, 1.1f)]     // holds the end, then loops
         [InlineData(ActionRunMode.OnceNoReset, 2f, 3f, 3f, 3f)]         // twice as fast: ends at 500 ms and holds
-        [InlineData(ActionRunMode.OnceReset, 1f, 2.8f, 1f, 1f)]         // back to rest
+        [InlineData(ActionRunMode.OnceReset, 1f, 2.8f, 2.75f, 1f)]      // fades back to rest over 800 ms from its end
         public void RunModes(ActionRunMode mode, float speed, float y900, float y1100, float y2250)
         {
             Load();
@@ -117,13 +117,14 @@ namespace Torridex.Tests
         {
             WriteAni("wave", "hero", Vector3.Up, new Vector3(0, 5, 0));
             Load();
+            Assert.Equal(1000f, _sa.GetActionDurationTime("wave")); // a duration query takes no lasting use
             _sa.Play("wave", ActionRunMode.OnceReset, 0, 1);
             Near(new Vector3(0, 2, 0), Arm(500));
-            Arm(1100); Arm(1200);                            // ends, fades out, released
+            Arm(1100); Arm(2800);                            // ends, fades out (1600 ms), released
             Assert.Equal(0, _sam.Animator.GetPlayers()[0].GetActions().Count);
             WriteAni("wave", "hero", Vector3.Up, new Vector3(0, 9, 0));
             _sa.Play("wave", ActionRunMode.OnceReset, 0, 1);
-            Near(new Vector3(0, 4, 0), Arm(1700));
+            Near(new Vector3(0, 4, 0), Arm(3300));
         }
 
         [Fact]
