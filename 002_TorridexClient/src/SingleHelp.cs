@@ -1,17 +1,14 @@
 using System;
 using System.IO;
-using System.Windows.Controls;
 
 namespace Torridex.Client
 {
     /// <summary>
-    /// 唯一的帮助窗口：程序目录下的 Help/index.html。
+    /// 唯一的帮助页：程序目录下的 Help/index.html，作为网页内容（WebContent 的 Help）显示在主窗口中。
     /// </summary>
     public class SingleHelp
     {
         private static SingleHelp _current;
-
-        private ThemeWindowBase _window;
 
         public static SingleHelp Current
         {
@@ -20,22 +17,15 @@ namespace Torridex.Client
 
         public void Show()
         {
-            if (_window == null)
-            {
-                WebBrowser browser = new WebBrowser();
-                _window = new ThemeWindowBase(ThemeWindowMode.DisallowsTransparency) { Title = "帮助", Width = 640, Height = 480, Content = browser };
-                _window.Closed += (sender, e) => _window = null;
-                browser.Navigate(new Uri(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Help", "index.html")));
-            }
-            _window.Show();
-            _window.Activate();
+            WebContent.Show(WebInstanceName.Help, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Help", "index.html"), 640, 480);
         }
 
         public void Close()
         {
-            if (_window != null)
+            WebContent help;
+            if (WebContent.InstanceList.TryGetValue("Help", out help))
             {
-                _window.Close();
+                help.UnloadContent();
             }
         }
     }

@@ -64,6 +64,11 @@ namespace Torridex.Client
 		#endregion
 
 		#region Methods
+		private void ButtonClose_Click(object sender, RoutedEventArgs e)
+		{
+			UnloadContent();
+		}
+
 		internal void Navigate(string url)
 		{
 			HtmlFrame.FlowDirection = System.Windows.FlowDirection.LeftToRight;
