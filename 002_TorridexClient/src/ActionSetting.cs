@@ -17,10 +17,21 @@ namespace Torridex.Client
         };
         private CharactarBehavior _value = CharactarBehavior.Normal;
 
+        [System.Xml.Serialization.XmlIgnore]
         public List<CharactarBehavior> TheList
         {
             get { return _theList; }
             set { _theList = value; }
+        }
+
+        /// <summary>
+        /// TheList in the settings file: an array is set as a whole when read, where a list would be appended to the defaults.
+        /// </summary>
+        [System.Xml.Serialization.XmlArray("TheList")]
+        public CharactarBehavior[] TheListItems
+        {
+            get { return _theList.ToArray(); }
+            set { _theList = new List<CharactarBehavior>(value); }
         }
 
         public CharactarBehavior Value

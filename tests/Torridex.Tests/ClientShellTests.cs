@@ -2,33 +2,34 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Xml.Serialization;
 using Torridex.Client;
 using Torridex.Service.Data;
 using Xunit;
 
-// The client shell's data: the settings file with the account history (as MainWindow.Load/SaveConfiguration
-// serialize it), remembered passwords (SecurityPassword), the account rule, the location data file.
+// The client shell's data: the settings file with the account history and the server address (Settings.Load/Save,
+// as MainWindow.Load/SaveConfiguration call them), remembered passwords (SecurityPassword), the account rule, the location data file.
+[Collection("Manager.local_connection_setting")]
 public class ClientShellTests
 {
     [Fact]
-    public void SettingsFileKeepsTheAccountHistoryWithItsRememberedPassword()
+    public void SettingsFileKeepsTheAccountHistoryTheActionsAndTheServer()
     {
-        var settings = new Settings { LastAccount = "10001", AutoSignin = false, DebugMode = 2 };
+        GApp.ApplicationPath = Path.Combine(Path.GetTempPath(), "torridex-" + Guid.NewGuid().ToString("N"));
+        GApp.ApplicationLocalDataFolderName = "LocalData";
+        var settings = Settings.Instance = new Settings { LastAccount = "10001", AutoSignin = false, DebugMode = 2 };
         settings.Accounts.Add(new LoginAccount { LoginName = "10001", Password = SecurityPassword.Convert("pa55 密码!"), IsRememberPassword = true, Status = ContactStatus.Busy });
         settings.Accounts.Add(new LoginAccount { LoginName = "10002", Password = null, IsRememberPassword = false });
-        string path = Path.Combine(Path.GetTempPath(), "torridex-" + Guid.NewGuid().ToString("N") + ".config");
+        settings.ShowActions.Value = CharactarBehavior.Victory;
+        settings.ServiceSettings = new ServiceSettings { Address = "192.0.2.7", Port = 4000 };
         try
         {
-            using (var fs = new FileStream(path, FileMode.Create))
-                new XmlSerializer(typeof(Settings)).Serialize(fs, settings);
-            string text = File.ReadAllText(path);
+            settings.Save();
+            string text = File.ReadAllText(Settings.FileName);
             Assert.DoesNotContain("pa55", text);
             Assert.DoesNotContain("PrivateKey", text);
 
-            Settings read;
-            using (var fs = new FileStream(path, FileMode.Open))
-                read = (Settings)new XmlSerializer(typeof(Settings)).Deserialize(fs);
+            var read = Settings.Instance = new Settings();
+            Settings.Load();
             Assert.Equal("10001", read.LastAccount);
             Assert.False(read.AutoSignin);
             Assert.Equal(2, read.DebugMode);
@@ -37,10 +38,14 @@ public class ClientShellTests
             Assert.True(read.Accounts[0].IsRememberPassword);
             Assert.Equal(ContactStatus.Busy, read.Accounts[0].Status);
             Assert.Equal("", SecurityPassword.Convert(read.Accounts[1].Password));
+            Assert.Equal(CharactarBehavior.Victory, read.ShowActions.Value);
+            Assert.Equal(new ActionSetting().TheList, read.ShowActions.TheList);
+            Assert.Equal("192.0.2.7:4000", AppData.ServiceSettings.Address + ":" + AppData.ServiceSettings.Port);
         }
         finally
         {
-            File.Delete(path);
+            AppData.ServiceSettings = new ServiceSettings();
+            Directory.Delete(GApp.ApplicationPath, true);
         }
     }
 

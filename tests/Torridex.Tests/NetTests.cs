@@ -70,6 +70,12 @@ public class NetTests : IDisposable
         var stream = new ServerStream(frames.SelectMany(f => f).ToArray()) { Chunk = chunk };
         net.Start(stream);
         net.PollHandle();
+        return Run(stream);
+    }
+
+    // What Net sent on the stream, request by request, as the server reads it.
+    static List<BinaryReader> Run(ServerStream stream)
+    {
         var sent = new BinaryReader(new MemoryStream(stream.Sent.ToArray()));
         var requests = new List<BinaryReader>();
         while (sent.BaseStream.Position < sent.BaseStream.Length)
@@ -169,16 +175,15 @@ public class NetTests : IDisposable
         var shared = RealExperienceSecurityService.DecryptionRsaPkcs8(peer, reply.ReadMessage<BinaryDataMessage>().Data).ToAsInt32();
         Assert.Equal(shared, Manager.m.configuration.SharedKey);
 
-        // 2: a peer's shared key comes encrypted by our public key; frames after it use that key.
-        var next = shared + 1;
-        Run(new Net(), int.MaxValue,
-            Frame(shared, (ushort)ModuleType.KEY_AGREEMENT, w =>
-            {
-                w.WriteMessage(new KeyAgreementMessage { UserId = 10, State = KeyAgreementStateEnum.EncryptedSharedKey });
-                w.WriteMessage(new BinaryDataMessage { Data = LoginAccount.Instance.RsaKeyPair.Encrypt(next.ToBytes()) });
-            }),
-            Notice(next, 0x10));
-        Assert.Equal(next, Manager.m.configuration.SharedKey);
+        // 2: a new connection (a second sign-in) starts at key 0; a peer's shared key comes encrypted by our public key,
+        // then again from the same peer (the repeated agreement replaces the first); frames after it use the last key.
+        Func<int, int, byte[]> sharedKey = (key, next) => Frame(key, (ushort)ModuleType.KEY_AGREEMENT, w =>
+        {
+            w.WriteMessage(new KeyAgreementMessage { UserId = 10, State = KeyAgreementStateEnum.EncryptedSharedKey });
+            w.WriteMessage(new BinaryDataMessage { Data = LoginAccount.Instance.RsaKeyPair.Encrypt(next.ToBytes()) });
+        });
+        Run(new Net(), int.MaxValue, sharedKey(0, shared + 1), sharedKey(shared + 1, shared + 2), Notice(shared + 2, 0x10));
+        Assert.Equal(shared + 2, Manager.m.configuration.SharedKey);
         Assert.Equal(new uint[] { 0x1010 }, notices);
     }
 
@@ -204,10 +209,49 @@ public class NetTests : IDisposable
                 w.WriteMessage(new Contact { ID = 7 });
                 w.WriteCollection(new[] { new ChamberView { ID = 3 }, new ChamberView { ID = 4, Configuration = 1 } }, c => w.WriteMessage(c));
             }),
-            Frame(0, (ushort)ModuleType.GET_CONTACT_PROFILE, w => { w.WriteMessage(new Contact { ID = 1001, Signature = "away" }); w.Write(0); }));
+            Frame(0, (ushort)ModuleType.GET_CONTACT_PROFILE, w => { w.WriteMessage(new Contact { ID = 1001, Name = "me", Signature = "away" }); w.Write(0); }));
 
         Assert.Equal(7, Manager.m.BufferedData.Contacts[7].ID);
         Assert.Equal(new[] { 3 }, Manager.m.BufferedData.ContactChambers[7].Select(c => c.ID));
         Assert.Equal("away", LoginAccount.Instance.Mood);
+        Assert.Equal("me", LoginAccount.Instance.NickName);
+    }
+
+    [Fact]
+    public void SignupCarriesThePasswordAndARefusalItsNumber()
+    {
+        var net = new Net();
+        var stream = new ServerStream(Frame(0, (ushort)ModuleType.USER_REGISTER, w => w.WriteUTF8("3")));
+        net.Start(stream);
+        net.Signup(new RegigsterData { Email = "a@b.c", Name = "n", Password = "pw" });
+        net.PollHandle();
+
+        var body = Run(stream)[0];
+        Assert.Equal((ushort)MessageCode.Signup, body.ReadUInt16());
+        Assert.Equal("pw", RealExperienceSecurityService.DecryptionDesCbc(RealExperienceSecurityService.CacheKeyDes, 0, body.ReadMessage<RegigsterData>().SecurityPassword));
+        Assert.Equal(new uint[] { 0x2003 }, notices);
+        Assert.Equal("3", operations.Single(o => o.Item1 == SuccessOperationType.ConnectFail).Item2[0]);
+    }
+
+    [Fact]
+    public void PasswordChangeSendsTheNewPasswordAndItsReplyUpdatesTheRememberedOne()
+    {
+        // PasswordModifier keeps the new password in the stored form; the reply updates the account history and saves it.
+        GApp.ApplicationPath = folder;
+        GApp.ApplicationLocalDataFolderName = "LocalData";
+        Settings.Instance.Accounts = new List<LoginAccount> { new LoginAccount { LoginName = "1001", Password = SecurityPassword.Convert("old"), IsRememberPassword = true } };
+        LoginAccount.Instance.Password = SecurityPassword.Convert("new1");
+        var net = new Net();
+        var stream = new ServerStream(Frame(0, (ushort)ModuleType.CHANGE_PASSWORD, w => { }));
+        net.Start(stream);
+        Assert.True(LoginAccount.Instance.ModifyPassword());
+        net.PollHandle();
+
+        var body = Run(stream)[0];
+        Assert.Equal((ushort)MessageCode.ChangePassword, body.ReadUInt16());
+        Assert.Equal("new1", RealExperienceSecurityService.DecryptionDesCbc(RealExperienceSecurityService.CacheKeyDes, 0, body.ReadUTF8()));
+        Settings.Instance.Accounts = null;
+        Settings.Load();
+        Assert.Equal("new1", SecurityPassword.Convert(Settings.Instance.Accounts.Single().Password));
     }
 }
