@@ -1,14 +1,13 @@
 using System;
 using System.Collections.Generic;
-using System.Data.SqlServerCe;
 using System.IO;
 using System.Linq;
 using Torridex.Client;
 using Torridex.Service.Data;
 using Xunit;
 
-// The client's local database (DataAccessEmbeddedDB, SqlCe* over the stand-in): the statements as Net.cs writes them,
-// and the local jobs through Net from a filled table to their result.
+// The client's local database (DataAccessEmbeddedDB, SqlCe* over the stand-in), filled and read by Net's own handlers
+// from the frames the server sends; CHAMBER_CHANNEL and SPECIAL_GALLERY rows are laid in as the channel and gallery jobs leave them.
 [Collection("Manager.local_connection_setting")]
 public class LocalDatabaseTests : IDisposable
 {
@@ -29,59 +28,45 @@ public class LocalDatabaseTests : IDisposable
         folder = Path.Combine(Path.GetTempPath(), "torridex-" + Guid.NewGuid().ToString("N"));
         Manager.local_connection_setting = new LocalConnectionSetting(Path.Combine(folder, "LocalData", "Torridex.db"));
         Manager.m.configuration.SharedKey = 0;
+        LoginAccount.Instance.Id = 1001;
         ChamberChannelManager.GetInstance().DataDictionary.Clear();
         ChamberChannelManager.GetInstance().ChamberChannels.Clear();
         Net.SuccessOperation += OnOperation;
     }
 
-    [Fact]
-    public void ChatMessagesAreNumberedPerSpeakerAndTime()
-    {
-        int accountId = 7, userId = 3, chamberId = 5;
-        var chatTime = new DateTime(2024, 5, 1, 10, 0, 0);
-        using (var dao = new DataAccessEmbeddedDB())
-        {
-            foreach (var time in new[] { chatTime, chatTime, chatTime.AddSeconds(1) })
-            {
-                // Net.cs GetOfflineMessageHandle / SendContactMessageHandle (CHAT<account id> is made on first need)
-                var number = (int)dao.GetMax(
-                    "speaker", userId, string.Format("CHAT{0}", accountId), new SqlParameterEx("@createTime", time));
-                dao.Insert(string.Format("INSERT INTO CHAT{0} (speaker,createTime,content,nickname,number) VALUES (@speaker,@createTime,@content,@nickname,@number)", accountId),
-                    new SqlParameterEx("@speaker", userId),
-                    new SqlParameterEx("@createTime", time),
-                    new SqlParameterEx("@content", "hi"),
-                    new SqlParameterEx("@nickname", "n"),
-                    new SqlParameterEx("@number", number + 1)
-                    );
-                number = (int)dao.GetMax(
-                    "chamberId", chamberId, "CHAMBERCHAT", new SqlParameterEx("@createTime", time));
-                dao.Insert("INSERT INTO CHAMBERCHAT (chamberid,talker,createTime,content,nickname,number) Values (@chamberid,@talker,@createTime,@content,@nickname,@number)",
-                    new SqlParameterEx("@chamberid", chamberId),
-                    new SqlParameterEx("@talker", "u"),
-                    new SqlParameterEx("@createTime", time),
-                    new SqlParameterEx("@content", "x"),
-                    new SqlParameterEx("@nickname", "n"),
-                    new SqlParameterEx("@number", number + 1)
-                    );
-            }
-            Assert.Equal(2, dao.GetMax("speaker", userId, "CHAT7", new SqlParameterEx("@createTime", chatTime)));
-            Assert.Equal(1, dao.GetMax("speaker", userId, "CHAT7", new SqlParameterEx("@createTime", chatTime.AddSeconds(1))));
-            Assert.Equal(2, dao.GetMax("chamberId", chamberId, "CHAMBERCHAT", new SqlParameterEx("@createTime", chatTime)));
-            Assert.Equal(0, dao.GetMax("speaker", 4, "CHAT7", new SqlParameterEx("@createTime", chatTime)));
-            Assert.Equal(chatTime, (DateTime)dao.GetData("select createTime from CHAT7 where number = 2"));
-        }
+    static string Enc(string text) => Torridex.Security.RealExperienceSecurityService.EncryptionDesCbc(0, 0, text);
 
-        // Net.cs SendChamberMessageHandle
-        using (var cnn = Manager.local_connection_setting.getSqlCeConnection())
-        {
-            cnn.Open();
-            SqlCeCommand cmd = new SqlCeCommand("INSERT INTO CHAMBER_CHAT (SendTime,ChamberId,UserId,Message,Nickname,pictures) VALUES (@0,@1,@2,@3,@4,@5)", cnn);
-            foreach (var p in new object[] { chatTime, chamberId, userId, "hello", "nick", "p1;p2" })
-                cmd.Parameters.Add(new SqlCeParameter("@" + cmd.Parameters.Count, p));
-            cmd.ExecuteNonQuery();
-        }
+    [Fact]
+    public void ChatsAreKeptNumberedPerSpeakerAndTime()
+    {
+        // offline messages (a contact's, a chamber's, a stranger's), then a contact chat at the same time
+        // (the CHAMBER_CHAT reply carries the client's own ChamberMessage, which DataContract reads only where WPF loads)
+        GlobalDataSingleton.GetInstance().ContactList = new List<Contact> { new Contact { ID = 3 } };
+        var t = new DateTime(2024, 5, 1, 10, 0, 0);
+        var offline = new[] { (t, 3), (t, 3), (t.AddSeconds(1), 3), (t, (int)ChamberMessageFlag.IsChamber | 5), (t, 4) };
+        NetTests.Run(new Net(), int.MaxValue,
+            NetTests.Frame(0, (ushort)ModuleType.GET_OFFLINE_MESSAGE, w =>
+            {
+                w.Write(offline.Length);
+                foreach (var (time, userId) in offline)
+                {
+                    var content = new ChatMessageContent { Id = 3, Name = Enc("n"), Content = "hi" }.GetBytes();
+                    w.WriteDateTime(time); w.Write(userId); w.WriteBool(false); w.Write(content.Length); w.Write(content);
+                }
+            }),
+            NetTests.Frame(0, (ushort)ModuleType.CONTACT_CHAT, w =>
+            {
+                w.WriteMessage(new ContactStatusMessage { State = ContactStatusEnum.Published });
+                w.WriteDateTime(t); w.Write(3); w.WriteUTF8(Enc("me")); w.WriteUTF8(Enc("yo")); w.Write(0);
+            }));
+
         using (var dao = new DataAccessEmbeddedDB())
-            Assert.Equal("hello", dao.GetData("select Message from CHAMBER_CHAT where ChamberId = 5 and SendTime = @t", new SqlParameterEx("@t", chatTime)));
+        {
+            Assert.Equal("1,2,3,1", dao.GetData("select group_concat(number) from (select number from CHAT1001 where speaker = 3 order by createTime, number)"));
+            Assert.Equal("hi,hi,yo,hi", dao.GetData("select group_concat(content) from (select content from CHAT1001 order by createTime, number)"));
+            Assert.Equal("1", dao.GetData("select group_concat(number) from CHAMBERCHAT where chamberId = 5"));
+            Assert.Equal("n", dao.GetData("select group_concat(nickname) from STRANGERCHAT where speaker = 4"));
+        }
     }
 
     // CHAMBER_CHANNEL rows: chamber (Id), channel, chamber name, channel name, icon, Count, password
@@ -116,10 +101,12 @@ public class LocalDatabaseTests : IDisposable
     {
         FillChannels((1, 10, "A", "a", "a.png", 3, ""), (2, 20, "B", "b", "b.png", 9, ""), (3, 30, "C", "c", "c.png", 5, ""));
         var net = new Net();
-        net.Start(new MemoryStream());
+        var stream = new MemoryStream();
+        net.Start(stream);
 
         net.GetRecommendedChamberList();
 
+        Assert.Equal(0, stream.Length);                     // read locally: nothing to acknowledge
         var list = (List<RecommendedChamberView>)Result(SuccessOperationType.GetRecommendedChamberList)[0];
         Assert.Equal(new[] { "2/20/b.png", "3/30/c.png", "1/10/a.png" }, list.Select(r => r.Id + "/" + r.ChannelId + "/" + r.Icon));
         Assert.Same(list, Manager.m.BufferedData.RecommendedChambers);
@@ -151,43 +138,29 @@ public class LocalDatabaseTests : IDisposable
     [Fact]
     public void ContactsRequestsAndChambersAreReplacedAndDeleted()
     {
+        Func<string, byte[]> contactList = nickName => NetTests.Frame(0, (ushort)ModuleType.CONTACT_LIST, w =>
+        {
+            w.Write(1);
+            w.Write(3); w.WriteUTF8(nickName); w.WriteUTF8("d"); w.Write(0); w.WriteUTF8("g"); w.WriteUTF8("");
+            w.Write((int)ContactStatusEnum.Published); w.WriteBool(true); w.Write(5L);
+        });
+        Func<string, byte[]> request = name => NetTests.Frame(0, (ushort)ModuleType.ADD_CONTACT, w => { w.WriteUTF8(MessageEnum.ALL); w.Write(9); w.WriteUTF8(name); });
+        NetTests.Run(new Net(), int.MaxValue, contactList("old"), contactList("new"), request("first"), request("second"),
+            NetTests.Frame(0, (ushort)ModuleType.CREATE_CHAMBER, w => w.WriteMessage(new ChamberView { ID = 4, Name = "room" })));
+
         using (var dao = new DataAccessEmbeddedDB())
         {
-            foreach (var nickName in new[] { "old", "new" })
-                // Net.cs GetContactListHandle
-                dao.InsertOrUpdate("CONTACT", 3, new SqlParameterEx("@Id", 3),
-                new SqlParameterEx("@NickName", nickName),
-                new SqlParameterEx("@DisplayName", "d"),
-                new SqlParameterEx("@Gender", ContactStatus.Hide),
-                new SqlParameterEx("@ContactGroup", "g"),
-                new SqlParameterEx("@Comment", null),
-                new SqlParameterEx("@ContactState", ContactStatus.Busy),
-                new SqlParameterEx("@Stranger", true),
-                new SqlParameterEx("@ContactDialogContent", 5L)
-                );
-            Assert.Equal("new", dao.GetData("select NickName from CONTACT where Id = 3"));
-            Assert.Equal((int)ContactStatus.Busy, dao.GetData("select ContactState from CONTACT"));
+            Assert.Equal("new", dao.GetData("select group_concat(NickName) from CONTACT where Id = 3"));
+            Assert.Equal((int)ContactStatusEnum.Published, dao.GetData("select ContactState from CONTACT"));
             Assert.Equal(true, dao.GetData("select Stranger from CONTACT"));
-            dao.Delete("CONTACT", 3);   // Net.cs DeleteContactHandle
-            Assert.Null(dao.GetData("select Id from CONTACT"));
-
-            foreach (var applyingName in new[] { "first", "second" })
-                // Net.cs AddContactHandle
-                dao.Insert("INSERT OR REPLACE INTO ADD_CONTACT_REQUEST (RequesterId, RequesterName, ActionName, Status, ApplyTime, HandleTime) VALUES (@RequesterId, @RequesterName, @ActionName, @Status, @ApplyTime, @HandleTime)"
-                    , new SqlParameterEx("@RequesterId", 9)
-                    , new SqlParameterEx("@RequesterName", applyingName)
-                    , new SqlParameterEx("@ActionName", ContactStatus.Hide)
-                    , new SqlParameterEx("@Status", 0)
-                    , new SqlParameterEx("@ApplyTime", DateTime.Now)
-                    , new SqlParameterEx("@HandleTime", DateTime.Now)
-                    );
             Assert.Equal("second", dao.GetData("select group_concat(RequesterName) from ADD_CONTACT_REQUEST"));
         }
         using (var dao = new DataAccessServerDB())
-        {
-            // Net.cs CreateChamberHandle
-            dao.InsertOrUpdate("CHAMBER", 4, new SqlParameterEx("@json", "{\"Id\":4}"));
-            Assert.Equal("{\"Id\":4}", dao.GetData("select json from CHAMBER where id = 4"));
-        }
+            Assert.Contains("\"room\"", (string)dao.GetData("select json from CHAMBER where id = 4"));
+
+        NetTests.Run(new Net(), int.MaxValue, NetTests.Frame(0, (ushort)ModuleType.CONTACT_GET, w => w.Write(3)));
+        using (var dao = new DataAccessEmbeddedDB())
+            Assert.Null(dao.GetData("select Id from CONTACT"));
+        Assert.Empty(GlobalDataSingleton.GetInstance().ContactList);
     }
 }
