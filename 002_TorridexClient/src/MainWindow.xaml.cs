@@ -502,7 +502,7 @@ namespace Torridex.Client
             AppPath.Process = GApp.ApplicationPath;
             AppPath.Configuration = GApp.ApplicationConfigPath;
             AppPath.Users = Path.Combine(AppPath.Configuration, "Users");
-            AppPath.Chamber = Path.Combine(GApp.ApplicationPath, "Chamber");
+            AppPath.Chamber = Directory.CreateDirectory(Path.Combine(GApp.ApplicationPath, "Chamber")).FullName;
         }
 
         protected override void OnClosing(CancelEventArgs e)
