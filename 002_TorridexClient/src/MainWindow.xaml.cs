@@ -1,4 +1,4 @@
-using System;
+﻿using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
@@ -547,16 +547,8 @@ namespace Torridex.Client
 
             this.Dispatcher.Invoke(new Action(delegate
             {
-                // 与注销（Cancel）一样收拾登录的状态
-                if (AppData.PersonalSettings != null)
-                {
-                    AppData.PersonalSettings.Save(PersonalSettings.GetPath(LoginAccount.Instance.LoginName));
-                    AppData.PersonalSettings = null;
-                }
-                NotifyIconPopup.Instance.CurrentMember = null;
-                NotifyIconPopup.Instance.Refresh();
-                StopMessageNotify();
-                SystemEvents_TimeChanged(null, null);
+                // 与注销一样收拾登录的状态，再转到离线页
+                Cancel();
                 this.SetOfflineTaskbarIconSource();
                 this.AdjustTaskbarIconMenu();
                 _startFrame.Navigate(StartFramePage.Offline);
