@@ -20,9 +20,14 @@ namespace Torridex.Client
                 DepthStencilFormat = DepthFormat.Depth24,
                 DeviceWindowHandle = control.Handle,
                 PresentationInterval = PresentInterval.Immediate,
+                // 设置面板的抗锯齿（个人设置）
+                MultiSampleCount = Core.GameBase.Instance.MultiSampling ? 2 : 0,
                 IsFullScreen = false
             };
             GraphicsDevice = new GraphicsDevice(GraphicsAdapter.DefaultAdapter, GraphicsProfile.HiDef, parameters);
+            // 设置面板的各向异性过滤
+            GraphicsDevice.SamplerStates[0] = Core.GameBase.Settings.AllowAnisotropicFiltering ? SamplerState.AnisotropicWrap : SamplerState.LinearWrap;
+            Core.GameBase.Instance.GraphicsDevice = GraphicsDevice;
 
             var services = new GameServiceContainer();
             services.AddService(typeof(IGraphicsDeviceService), this);
