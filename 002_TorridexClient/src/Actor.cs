@@ -44,6 +44,11 @@ namespace Torridex.Client
         /// </summary>
         private CharactarBehavior _movementBehavior;
 
+        /// <summary>
+        /// 控件窗口中的鼠标（由场景渲染器从控件的鼠标事件设置）。
+        /// </summary>
+        public MouseState MouseState { get; set; }
+
         public QuadPrimitive MoveTargetQuad {
             get {
                 return this._moveTargetQuad;
@@ -125,9 +130,7 @@ namespace Torridex.Client
                 return;
             }
 
-            Console.WriteLine("MouseMovementHandle");
-
-            var mouse = Mouse.GetState();
+            var mouse = this.MouseState;
             if (mouse.LeftButton == ButtonState.Pressed) {
                 if (this._onliner.CurrentAnimationController.AnimationMode == AnimationMode.Paused) {
                     this._onliner.CurrentAnimationController.AnimationMode = AnimationMode.Running;
@@ -147,6 +150,8 @@ namespace Torridex.Client
                 this._moving = true;
                 this._moveDirection = moveDirection;
                 this._movementBehavior = CharactarBehavior.run;
+                this._onliner.CurrentMovement = new CharactarMovement(this._onliner, this._onliner.Position, this._movementBehavior.GetMovementSpeed());
+                this._onliner.Action = this._movementBehavior;
 
                 // The camera follows the actor on every frame the button is held.
                 camera.Target = this._onliner.Matrix.Translation;
@@ -158,6 +163,8 @@ namespace Torridex.Client
                 this._moving = false;
                 if (AuthenticOperationType.RestraintContains(AuthenticOperationAreaType.Basis, AuthenticOperationType.Net.Actor.Stop)) {
                     this._movementBehavior = CharactarBehavior.stand;
+                    this._onliner.Action = this._movementBehavior;
+                    this.Stop();
                 }
             }
         }
@@ -200,6 +207,14 @@ namespace Torridex.Client
             if (lastPosition.Y <= 0) {
                 changedValue.Y += 0 - lastPosition.Y;
                 lastPosition.Y = 0;
+            }
+
+            // 场景中的地面和墙面（碰撞三角形）
+            if (camera.Owner != null && this._onliner.CurrentMovement != null) {
+                var last = this._onliner.Position;
+                this._onliner.Position = lastPosition;
+                var hit = this._onliner.CollisionDetect(camera.Owner, ref last);
+                lastPosition = hit ?? lastPosition;
             }
         }
 

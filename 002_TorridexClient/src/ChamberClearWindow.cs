@@ -9,7 +9,7 @@ namespace Torridex.Client
     /// <summary>
     /// 聊天室窗口（ChamberManager.Generate 打开，按聊天室号登记在 ChamberWindowList）。
     /// </summary>
-    public class ChamberClearWindow : ThemeWindow
+    public partial class ChamberClearWindow : ThemeWindow
     {
         public ChamberClearWindow(ChamberView chamberView, ChamberManager chamberManager)
         {
@@ -17,6 +17,7 @@ namespace Torridex.Client
             ChamberManager = chamberManager;
             Title = chamberView.Name;
             ChamberStructureManager = new ChamberStructureManager(this);
+            InitializeRoom();
         }
 
         public ChamberView ChamberView { get; private set; }

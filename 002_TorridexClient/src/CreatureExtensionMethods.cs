@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Torridex.Renderer;
+using Torridex.Service.Data;
+using Torridex.SkeletalAnimation;
 using Microsoft.Xna.Framework;
 
 namespace Torridex.Client
@@ -243,6 +246,8 @@ namespace Torridex.Client
         {
             charactar.GetMetopeList(sceneManager, ref lastPosition);
             Nullable<float> groundHeight = null;
+            // The ground hits are those of this step's position.
+            charactar.GetGroundHeight(sceneManager, ref groundHeight);
             // From high to low, the first should be ground.
             foreach (var g in from g in charactar.CollideGravitons orderby g.Item3.Position.Y descending select g)
             {
@@ -283,12 +288,13 @@ namespace Torridex.Client
 
         /// <summary>
         /// Casts down from 15 units above the character, for detectable entities within 15 units.
-        /// Hits go into CollideGravitons, which the next CollisionDetect call reads.
+        /// Hits replace those in CollideGravitons, which CollisionDetect then reads.
         /// </summary>
         private static void GetGroundHeight(this Charactar charactar, SceneManager sceneManager, ref Nullable<float> groundHeight)
         {
             var gravity = new Ray(charactar.Position + Vector3.Up * 15, -Vector3.Up);
             var collideGravitons = charactar.CollideGravitons.LinkedList;
+            collideGravitons.Clear();
             foreach (var entity in sceneManager.Root.Children)
             {
                 if (entity.IsDetectableRayRay && (charactar.Position - entity.Position).Length() < 15)
@@ -345,9 +351,47 @@ namespace Torridex.Client
         /// <param name="playDefaultBehavior"></param>
         public static void Load(this Charactar charactar, long avatar, bool playDefaultBehavior)
         {
-            // Ignores both avatar and playDefaultBehavior; only resets scale and skeleton.
             charactar.Scale = new Vector3(1, 1, 1);
             charactar.UseDefaultSkeleton();
+            // The avatar's bytes: hair, body texture, body, sex (1 male). The skeleton per sex
+            // (AppPath.Ske) gets a skin for the body and one for the hair (AppPath.Ski).
+            var bytes = BitConverter.GetBytes(avatar);
+            charactar.Avatar = avatar;
+            charactar.IsMale = bytes[3] == 1;
+            var sex = charactar.IsMale ? "male" : "female";
+            if (charactar.AnimationManager == null) return;
+            try
+            {
+                var skeleton = Path.Combine(AppPath.Ske ?? "Avatar", sex + ".ske");
+                if (charactar.Animation == null)
+                    charactar.Animation = new Torridex.SkeletalAnimation.SkeletalAnimation(charactar.AnimationManager, skeleton);
+                else
+                    charactar.Animation.UpdateSkeletal(skeleton);
+                charactar.Animation.AddSkin(Path.Combine(AppPath.Ski ?? "Avatar", sex + "_body_" + bytes[2] + ".ski"), 0, EffectType.Standard, true);
+                charactar.Animation.AddSkin(Path.Combine(AppPath.Ski ?? "Avatar", sex + "_hair_" + bytes[0] + ".ski"), 1, EffectType.Standard, true);
+            }
+            catch (Exception e)
+            {
+                Torridex.Service.LogFile.WriteLine(e.Message);
+            }
+            if (playDefaultBehavior) charactar.PlayBehavior(CharactarBehavior.stand);
+        }
+
+        /// <summary>
+        /// A move relayed for another user: walk and run go to the position, any other behaviour
+        /// is played where the user stands.
+        /// </summary>
+        public static void ApplyMovement(this Charactar charactar, CharactarBehavior behavior, Float3 position, Float3? direction)
+        {
+            if (direction.HasValue && (direction.Value.X != 0 || direction.Value.Z != 0))
+                charactar.Direction = new Vector3(direction.Value.X, 0, direction.Value.Z);
+            if (behavior.IsMovementBehavior())
+                charactar.AddMovement(behavior, new Vector3(position.X, position.Y, position.Z));
+            else
+            {
+                charactar.Position = new Vector3(position.X, position.Y, position.Z);
+                charactar.PlayBehavior(behavior);
+            }
         }
 
         public static void Load(this Charactar charactar, long avatar)

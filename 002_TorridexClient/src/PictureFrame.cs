@@ -30,7 +30,7 @@ namespace Torridex.Client
         bool _visabled;
         int _index;
 
-        Matrix _transform;
+        Matrix _transform = Matrix.Identity;
         BoundingBox _originalAabb, _aabb;
         GraphicsDevice _gd;
 
@@ -111,13 +111,10 @@ namespace Torridex.Client
             set { _position = value; }
         }
 
-        /// <summary>
-        /// Reads and writes _position, not _rotation, so setting Rotation overwrites Position.
-        /// </summary>
         public Vector3 Rotation
         {
-            get { return _position; }
-            set { _position = value; }
+            get { return _rotation; }
+            set { _rotation = value; }
         }
 
         public PictureFrame(
@@ -248,9 +245,10 @@ namespace Torridex.Client
 
                     _effect.DiffuseColor = new Vector3(1, 1, 1);
 
-                    // Indices above 5 skip one slot, so i = 6 reads plane 7. The last i then reads
-                    // past the end of ScopePlanes.
+                    // Indices above 5 skip one slot, so i = 6 reads plane 7; the slot past the last
+                    // plane is not read.
                     var index = i > 5 ? i + 1 : i;
+                    if (index >= renderer.Engine.ScopePlanes.Length) break;
                     Matrix mPlane = renderer.Engine.ScopePlanes[index];
                     PictureFrameData.Render(_effect, _mediaData, mPlane, renderer, _gd);
                 }

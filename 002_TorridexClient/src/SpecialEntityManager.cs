@@ -108,7 +108,7 @@ namespace Torridex.Client
 		}
 		internal void Render()
 		{
-			_basicEffect = new BasicEffect(Cs.Renderer.GraphicsDevice);
+			_basicEffect = _basicEffect ?? new BasicEffect(Cs.Renderer.GraphicsDevice);
 			foreach (var item in this._pictureFrameList)
 			{
 				item.Value.Render(_basicEffect);
@@ -163,17 +163,19 @@ namespace Torridex.Client
 			int? pfId = null;
 			foreach (var item in this._pictureFrameList)
 			{
+				// Only a frame nearer than those before it changes minDist.
+				var before = minDist;
 				item.Value.PickDetection(ray, ref  minDist);
 				if (spacing == null)
 				{
-					if (minDist != null)
+					if (minDist != before)
 					{
 						pfId = item.Key;
 					}
 				}
 				else
 				{
-					if (minDist != null)
+					if (minDist != before)
 					{
 						if (minDist < spacing)
 						{
@@ -181,6 +183,10 @@ namespace Torridex.Client
 						}
 					}
 				}
+			}
+			if (pfId != null)
+			{
+				spacing = minDist;
 			}
 
 			if (pfId != null)
@@ -216,8 +222,8 @@ namespace Torridex.Client
 						_overlapTimer.Tick -= this.OverlapTimer_Tick;
 					}
 					_overlapTimer = new DispatcherTimer();
-					var sg = SpecialGalleryList.Single(a => a.GallerySceneId == _selectedPictureFrame.Gsa.ID);
-					_overlapTimer.Interval = TimeSpan.FromMilliseconds(sg.OverlapTime);
+					var sg = SpecialGalleryList.FirstOrDefault(a => a.GallerySceneId == _selectedPictureFrame.Gsa.ID);
+					_overlapTimer.Interval = TimeSpan.FromMilliseconds(sg == null ? 0 : sg.OverlapTime);
 					_overlapTimer.Tick += this.OverlapTimer_Tick;
 					_overlapTimer.Start();
 				}

@@ -27,7 +27,17 @@ namespace Torridex.Client
         }
 
         private static string GetFilename() {
-            return Path.Combine(AppPath.User, "Chamber.config");
+            return Path.Combine(AppPath.User ?? AppDomain.CurrentDomain.BaseDirectory, "Chamber.config");
+        }
+
+        /// <summary>
+        /// 读入（登录时）：文件是 Save 写的大端 UTF-16 数字；没有文件时为没有点击过。
+        /// </summary>
+        public static void Load() {
+            Instance = new StressChamberSnapshotConfig();
+            if (File.Exists(GetFilename())) {
+                Instance.ClickDate = DateTime.FromBinary(long.Parse(Encoding.BigEndianUnicode.GetString(File.ReadAllBytes(GetFilename())), CultureInfo.InvariantCulture));
+            }
         }
 
         /// <summary>
