@@ -250,7 +250,8 @@ namespace Torridex.Client
 
         private void CompositionTarget_Rendering(object sender, EventArgs e)
         {
-            Render(sender, null);
+            // The control raises Render and presents the frame.
+            GraphicsDeviceControl.InternalRender();
         }
 
         private void Update(object sender, GraphicsDeviceEventArgs e)
@@ -267,7 +268,8 @@ namespace Torridex.Client
 
             _canvas.Begin();
 
-            _canvas.Draw(_avatarBackground, Vector2.Zero, Color.White);
+            if (_avatarBackground != null)
+                _canvas.Draw(_avatarBackground, Vector2.Zero, Color.White);
 
             _canvas.End();
 
@@ -304,6 +306,7 @@ namespace Torridex.Client
             _avatarData = _avatarData.Combine(_isMale ? new byte[] { 1 } : new byte[] { 0 });
             _avatarData = _avatarData.Combine(((byte) _bodyCount).ToBytes());
             _avatarData = _avatarData.Combine(((byte) _hairCount).ToBytes());
+            Avatar = BitConverter.ToInt64(_avatarData.Combine(new byte[2]), 0);
 
             if (Callback != null)
             {
@@ -318,13 +321,14 @@ namespace Torridex.Client
         #endregion
 
         /// <summary>
-        /// Blocks until the dialog closes. The callback then runs again here, so OK leads to two
-        /// calls and Cancel to one.
+        /// Blocks until the dialog closes. The callback runs on OK (Apply), with the new Avatar.
         /// </summary>
         public static void Show(Action<object> callback, object callbackState, long avatar)
         {
             ThemeWindow c = new ThemeWindow
             {
+                // 分层窗口中不显示图形控件（子窗口）
+                AllowsTransparency = false,
                 Content = (Instance = new ChamberPersonalProfile
                 { Callback = callback, CallbackState = callbackState, Avatar = avatar })
             };
@@ -332,21 +336,18 @@ namespace Torridex.Client
 
             ((ChamberPersonalProfile) c.Content).ChangeSex(((Torridex.Client.Avatar) avatar).IsMale);
             c.ShowDialog();
-
-            if (callback != null)
-            {
-                callback(callbackState);
-            }
         }
 
         #region IWindowContentManager Members
         public void LoadContent()
         {
-            base.Loaded += new RoutedEventHandler(ChamberPersonalProfile_Loaded);
 
-            // Any failure during device or character setup is only logged, which leaves later
-            // fields null.
-            GraphicsDeviceService gds = new GraphicsDeviceService(GraphicsDeviceControl);
+            // The device exists once the control's window does (its LoadContent). Any failure
+            // during device or character setup is only logged, which leaves later fields null.
+            GraphicsDeviceControl.Render += Render;
+            GraphicsDeviceControl.LoadContent += (sender, e) =>
+            {
+            GraphicsDeviceService gds = GraphicsDeviceControl.GraphicsService;
 
             try
             {
@@ -358,6 +359,9 @@ namespace Torridex.Client
                      Avatar);
 
                 _skeletalAnimationManager = new Torridex.SkeletalAnimation.SkeletalAnimationManager(_gd, _cm);
+                Charactar.LoadAvatarTextures(_cm);
+                _charactar.AnimationManager = _skeletalAnimationManager;
+                _charactar.Load(Avatar);
                 // Perspective width and height are both 500 units, with the near plane at 10 and
                 // the far plane at 100000.
                 _projection = Matrix.CreatePerspective(500, 500, 10f, 100000f);
@@ -374,6 +378,9 @@ namespace Torridex.Client
             {
                 LogFile.WriteLine(er.Message + er.StackTrace);
             }
+            // The background and lists need the device, so this runs once it is made.
+            ChamberPersonalProfile_Loaded(this, null);
+            };
         }
 
         public void UnloadContent()

@@ -55,9 +55,17 @@ namespace Torridex.Client
             this.Loaded += new RoutedEventHandler(BehaviorSelector_Loaded);
         }
         
+        /// <summary>
+        /// 选定的动作记入设置，在打开选择器的聊天室窗口中由自己的角色做出并发给服务器。
+        /// </summary>
         void BehaviorList_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-           
+            if (SelectedBehavior == null)
+                return;
+            Settings.Instance.ShowActions.Value = SelectedBehavior.Behavior;
+            var window = PlacementTarget == null ? null : Window.GetWindow(PlacementTarget) as ChamberClearWindow;
+            if (window != null && window.Renderer.Engine != null && SelectedBehavior.Behavior != CharactarBehavior.Normal)
+                window.Renderer.PlayActorBehavior(SelectedBehavior.Behavior, window.ChamberView.ID);
         }
         /// <summary>
         /// Clears only the selection; the list and popup stay as built.

@@ -430,6 +430,8 @@ namespace Torridex.Client {
                 // Each accepted message is saved at once, before it is shown.
                 AppResourceManager.SaveChamberMessages();
                 AddChamberMessage(chatTime, cmc, cd.Value.PrivateEventHandler.Subscribercw);
+                // 说话人头上的气泡
+                if(cd.Value.PrivateEventHandler.Subscribercw != null && cd.Value.PrivateEventHandler.Subscribercw.Renderer.Engine != null) cd.Value.PrivateEventHandler.Subscribercw.Renderer.Append(cmc.Id, new List<string> { cmc.Content });
                 break;
             }
         }

@@ -18,6 +18,7 @@ namespace Torridex.Client
             int count = isMale ? Charactar.MaleBodys.Length : Charactar.FemaleBodys.Length;
             if (count > 0)
                 SetBody(first + count - 1);
+            ApplyPreview();
         }
 
         /// <summary>
@@ -30,6 +31,7 @@ namespace Torridex.Client
             if (count == 0)
                 return;
             SetBody(first + Util.mod(_bodyIndex - first + (next ? 1 : -1), count));
+            ApplyPreview();
         }
 
         /// <summary>
@@ -40,6 +42,16 @@ namespace Torridex.Client
             if (_hairCount == 0)
                 return;
             _hairIndex = Util.mod(_hairIndex + (next ? 1 : -1), _hairCount);
+            ApplyPreview();
+        }
+
+        /// <summary>
+        /// 预览的角色换上选定的发型、身体与性别（形象编号的前四个字节）。
+        /// </summary>
+        private void ApplyPreview()
+        {
+            if (_charactar != null)
+                _charactar.Load(BitConverter.ToInt64(new byte[] { (byte)_hairIndex, (byte)_bodyTextureIndex, (byte)_bodyIndex, (byte)(_isMale ? 1 : 0), 0, 0, 0, 0 }, 0), true);
         }
 
         /// <summary>

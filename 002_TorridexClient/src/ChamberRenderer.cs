@@ -225,6 +225,7 @@ namespace Torridex.Client {
                 _chatBubbleManager.BubbleBackgroundList.Add(blank);
             }
             _skeletalAnimationManager = new SkeletalAnimationManager(_gd, _cm);
+            Charactar.LoadAvatarTextures(_cm);
             Engine = new ChamberScene(this) { Width = _gd.PresentationParameters.BackBufferWidth, Height = _gd.PresentationParameters.BackBufferHeight };
             _rendererState = ChamberRendererState.Initialized;
 
@@ -480,6 +481,15 @@ namespace Torridex.Client {
             Engine.CloseListSpecialGallery.AddRange(specialGalleries);
             if(_rendererState != ChamberRendererState.Loaded) return;
             foreach(var sg in specialGalleries) UpdateSceneElements(GetGallerySceneAsset(sg));
+        }
+
+        /// <summary>
+        /// 全部相框：锁定、解锁，或清除其图片。
+        /// </summary>
+        internal void SetGalleryAll(PictureFrameState state) {
+            if(state == PictureFrameState.LOCKED) Engine.Sem.LockAll();
+            else if(state == PictureFrameState.UNLOCKED) Engine.Sem.UnlockAll();
+            else foreach(var number in Engine.Sem.PictureFrameList.Keys.ToList()) DeleteGalleryPicture(number);
         }
 
         internal void UpdateSceneElements(GallerySceneAsset gsa) {

@@ -25,6 +25,25 @@ namespace Torridex.Client
         protected GraphicsDevice _gd;
 
         /// <summary>
+        /// 从内容目录 Avatar 读入发型与身体贴图（male_hair_0、male_hair_1 …，直到没有下一个）。
+        /// </summary>
+        public static void LoadAvatarTextures(Microsoft.Xna.Framework.Content.ContentManager cm)
+        {
+            MaleHairs = LoadTextures(cm, "male_hair_");
+            FemaleHairs = LoadTextures(cm, "female_hair_");
+            MaleBodys = LoadTextures(cm, "male_body_");
+            FemaleBodys = LoadTextures(cm, "female_body_");
+        }
+
+        private static Texture2D[] LoadTextures(Microsoft.Xna.Framework.Content.ContentManager cm, string prefix)
+        {
+            var textures = new List<Texture2D>();
+            while (System.IO.File.Exists(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, cm.RootDirectory, "Avatar", prefix + textures.Count + ".xnb")))
+                textures.Add(cm.Load<Texture2D>("Avatar/" + prefix + textures.Count));
+            return textures.ToArray();
+        }
+
+        /// <summary>
         /// 所在场景的视口大小（像素）。
         /// </summary>
         protected System.Drawing.Size _roomSize;

@@ -33,6 +33,7 @@ namespace Torridex.Client
                 {
                     case SuccessOperationType.Signin:
                         AppData.LoginData = args.Length > 0 ? args[0] as SigninResult : null;
+                        StressChamberSnapshotConfig.Load();
                         LoginPage.Instance.Completed();
                         break;
                     case SuccessOperationType.SigninFailed:
@@ -105,6 +106,40 @@ namespace Torridex.Client
                     case SuccessOperationType.GetGalleryElements:
                         // 图厅元素是当前聊天室当前频道的
                         ChamberManager.SetGalleryPictures(GlobalDataSingleton.GetInstance().CurrentChamber.Id, GlobalDataSingleton.GetInstance().CurrentChamber.ChannelId, (List<Torridex.Service.Data.SpecialGallery>)args[0]);
+                        break;
+                    case SuccessOperationType.UpdateGalleryElements:
+                        // 图厅有更新：重读当前频道的图厅
+                        Net.Current.GetGalleryElements(GlobalDataSingleton.GetInstance().CurrentChamber.Id, GlobalDataSingleton.GetInstance().CurrentChamber.ChannelId);
+                        break;
+                    case SuccessOperationType.FinishShareEmbeddedMedia:
+                        if (ChamberManager.ChamberDataList.ContainsKey((int)args[0]))
+                            ChamberManager.FinishShareEmbeddedMediaHandle((int)args[0]);
+                        break;
+                    case SuccessOperationType.ShareGalleryEmbeddedMedia:
+                        ChamberManager.ShareGalleryEmbeddedMediaHandle((int)args[0], (int)args[1], (int)args[2], (int)args[3], (long)args[4], (bool)args[5]);
+                        break;
+                    case SuccessOperationType.SendActorBehavior:
+                        // 别人的移动与动作：聊天室窗口的场景里那个人的角色
+                        _chamberManager.SetOnlinerMovement((int)args[0], (int)args[1], (CharactarBehavior)args[2], (Torridex.Service.Data.Float3)args[3], (Torridex.Service.Data.Float3?)args[4]);
+                        break;
+                    case SuccessOperationType.UpdateAvatar:
+                        // 自己的新形象（形象编辑器确定的）换到打开的聊天室中
+                        if ((bool)args[0] && ChamberPersonalProfile.Instance != null)
+                        {
+                            foreach (var chamberId in new List<int>(ChamberManager.ChamberDataList.Keys))
+                            {
+                                _chamberManager.UpdateAvatar(chamberId, LoginAccount.Instance.Id, ChamberPersonalProfile.Instance.Avatar);
+                                ChamberClearWindow window;
+                                if (ChamberManager.ChamberWindowList.TryGetValue(chamberId, out window) && window.Renderer.Engine != null)
+                                    window.Renderer.UpdateAvatar(LoginAccount.Instance.Id, ChamberPersonalProfile.Instance.Avatar);
+                            }
+                        }
+                        break;
+                    case SuccessOperationType.SetGalleryAll:
+                        // 全部相框锁定、解锁或清除（当前聊天室）
+                        ChamberClearWindow current;
+                        if (ChamberManager.ChamberWindowList.TryGetValue(GlobalDataSingleton.GetInstance().CurrentChamber.Id, out current) && current.Renderer.Engine != null)
+                            current.Renderer.SetGalleryAll((PictureFrameState)args[0]);
                         break;
                 }
             }));

@@ -98,6 +98,9 @@ namespace Torridex.Client {
                     case ModuleType.DELETE_GP:
                         DeleteGalleryPictureHandle(reader);
                         break;
+                    case ModuleType.SET_GALLERY_ALL:
+                        SetSpecialGalleryGlobalHandle(reader);
+                        break;
 
 
                     case ModuleType.CHAMBER_PAPER:

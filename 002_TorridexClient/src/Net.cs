@@ -86,6 +86,7 @@ namespace Torridex.Client
         {
             try
             {
+                RaiseSuccessOperation(SuccessOperationType.FinishShareEmbeddedMedia, reader.ReadInt32());
             }
             catch
             {
@@ -109,6 +110,8 @@ namespace Torridex.Client
         {
             try
             {
+                // 聊天室、频道、编号、分享者、同步时间、立即显示
+                RaiseSuccessOperation(SuccessOperationType.ShareGalleryEmbeddedMedia, reader.ReadInt32(), reader.ReadInt32(), reader.ReadInt32(), reader.ReadInt32(), reader.ReadInt64(), reader.ReadBool());
             }
             catch
             {
@@ -229,7 +232,19 @@ namespace Torridex.Client
 		/// </summary>
 		public void DeleteGalleryPicture(int chamberId, int channelId, int number)
         {
-            return;
+            m.Writer.Write(chamberId);
+            m.Writer.Write(channelId);
+            m.Writer.Write(number);
+            SetMessage(MessageCode.DeleteGalleryPicture);
+        }
+
+        /// <summary>
+        /// 全部相框的锁定、解锁或清除（回复：PictureFrameState 的值）。
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void SetSpecialGalleryGlobalHandle(BinaryReader reader)
+        {
+            RaiseSuccessOperation(SuccessOperationType.SetGalleryAll, (PictureFrameState)reader.ReadInt32());
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -339,7 +354,7 @@ namespace Torridex.Client
                     var ret = dao.GetData("select password from CHAMBER_CHANNEL where channelId = @channelId and chamberId = @chamberId", new SqlParameterEx("@channelId", GlobalDataSingleton.GetInstance().CurrentChamber.ChannelId),
                         new SqlParameterEx("@chamberId", GlobalDataSingleton.GetInstance().CurrentChamber.Id));
 
-                    cc.Password = ret.ToString();
+                    cc.Password = Convert.ToString(ret);
 
                     if (reader != null)
                     {
@@ -356,6 +371,9 @@ namespace Torridex.Client
                             {
                                 Focus = Float3.Value(x, y, z),
                                 Number = number,
+                                GallerySceneId = number,
+                                Title = number.ToString(),
+                                OverlapTime = 1000,
                                 Updated = date,
                                 HasImage = (date != "2048-01-01 00:00:00.000")
                             });
@@ -363,17 +381,27 @@ namespace Torridex.Client
                     }
                     else
                     {
-                        cc.Password = ret.ToString();
+                        cc.Password = Convert.ToString(ret);
 
                         for (int i = 1; i < 26; ++i)
                         {
                             Object obj = dao.GetData("select updated from SPECIAL_GALLERY where chamberId = @chamberId and channelId = @channelId and number = @number", new SqlParameterEx("@chamberId", GlobalDataSingleton.GetInstance().CurrentChamber.Id),
                                 new SqlParameterEx("@channelId", GlobalDataSingleton.GetInstance().CurrentChamber.ChannelId), new SqlParameterEx("@number", i));
+                            if (obj == null)
+                            {
+                                // 第一次读这个频道的图厅：写入空相框（updated 为 2048 年，没有图片）
+                                dao.Insert("INSERT INTO SPECIAL_GALLERY (chamberId, channelId, number) VALUES (@chamberId, @channelId, @number)", new SqlParameterEx("@chamberId", GlobalDataSingleton.GetInstance().CurrentChamber.Id),
+                                    new SqlParameterEx("@channelId", GlobalDataSingleton.GetInstance().CurrentChamber.ChannelId), new SqlParameterEx("@number", i));
+                                obj = new DateTime(2048, 1, 1);
+                            }
                             var obj2 = (DateTime)obj;
                             allGElements.Add(new SpecialGallery()
                                 {
                                     Focus = Float3.Value((i - 1) / 5, (i - 1) % 5, 0),
                                     Number = i,
+                                    GallerySceneId = i,
+                                    Title = i.ToString(),
+                                    OverlapTime = 1000,
                                     Updated = obj2.ToString(),
                                     HasImage = (obj2.Year != 2048)
                                 });
@@ -1009,9 +1037,20 @@ namespace Torridex.Client
             SetMessage(MessageCode.SendActorBehavior);
         }
 
+        /// <summary>
+        /// 别人的行为（服务器转发）：聊天室、用户、行为、位置、是否有方向、[方向]。
+        /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         void SendActorBehaviorHandle(BinaryReader reader)
         {
+            var chamberId = reader.ReadInt32();
+            var userId = reader.ReadInt32();
+            var behavior = (CharactarBehavior)reader.ReadInt32();
+            var position = Float3.Value(reader.ReadSingle(), reader.ReadSingle(), reader.ReadSingle());
+            Float3? direction = null;
+            if (reader.ReadBool())
+                direction = Float3.Value(reader.ReadSingle(), reader.ReadSingle(), reader.ReadSingle());
+            RaiseSuccessOperation(SuccessOperationType.SendActorBehavior, chamberId, userId, behavior, position, direction);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

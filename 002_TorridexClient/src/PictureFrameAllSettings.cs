@@ -126,8 +126,8 @@ namespace Torridex.Client
         #region Public Methods
         public static void Show(SpecialEntityManager sem)
         {
-            // Instance must already be assigned before Show is called. _sem is set before the
-            // window shows it so that Loaded sees it.
+            // _sem is set before the window shows it so that Loaded sees it.
+            Instance = new PictureFrameAllSettings();
             Instance._sem = sem;
             ThemeWindow host = new ThemeWindow();
             host.ShowWindow(Instance);

@@ -74,6 +74,14 @@ namespace Torridex.Client
 			_popupSpecialOverlap.StaysOpen = false;
 			var ui = new ChamberContent(Cs);
 			_pfc = new PictureFrameContent();
+			_pfc.ButtonSetPicture.Click += (sender, e) => SetPicture();
+			_pfc.ButtonDeletePicture.Click += (sender, e) =>
+			{
+				var sg = GetSpecialGallery();
+				if (sg != null && (_lastSelectedPictureFrame == null || !_lastSelectedPictureFrame.ZPictureFrame.Lock))
+					Net.Current.DeleteGalleryPicture(GlobalDataSingleton.GetInstance().CurrentChamber.Id, GlobalDataSingleton.GetInstance().CurrentChamber.ChannelId, sg.Number);
+			};
+			_pfc.ButtonSetAllPictures.Click += (sender, e) => PictureFrameAllSettings.Show(this);
 			ui.Children.Add(_pfc);
 			_popupSpecialOverlap.Child = ui;
 			_popupSpecialOverlap.Closed += (sender, e) =>
@@ -275,7 +283,9 @@ namespace Torridex.Client
 		private void OpenUrlPicture(ChamberContent ui, SpecialGallery sg)
 		{
 			ui.ButtonPictureOpen.Visibility = Visibility.Visible;
-			ui.ButtonPictureOpen.Click += (sender, e) =>
+			// One handler per button: the one set for the frame shown before is taken off.
+			ui.ButtonPictureOpen.Click -= _pictureOpenClick;
+			_pictureOpenClick = (sender, e) =>
 			{
 				if (sg.EmbeddedMedia is PictureMedia)
 				{
@@ -297,8 +307,10 @@ namespace Torridex.Client
 					}
 				}
 			};
+			ui.ButtonPictureOpen.Click += _pictureOpenClick;
 			ui.ButtonPictureDownload.Visibility = Visibility.Visible;
-			ui.ButtonPictureDownload.Click += (sender, e) =>
+			ui.ButtonPictureDownload.Click -= _pictureDownloadClick;
+			_pictureDownloadClick = (sender, e) =>
 			{
 				#region ButtonPictureDownload_Click
 
@@ -313,7 +325,8 @@ namespace Torridex.Client
 						mfp = new MFPicture();
 						mfp.Open(fs);
 						NetCryptography enco = Net.Current.GetCryptography(mfp.PublicKey);
-						mfp.Decryption(enco);
+						// A picture for a key this client does not hold cannot be read.
+						if (enco == null) mfp = null; else mfp.Decryption(enco);
 					}
 
 					if (mfp != null)
@@ -326,12 +339,15 @@ namespace Torridex.Client
 						// copy tempFilename to the embedded media file of the gallery
 						if (IsInsideZonePath(filename))
 						{
+							Directory.CreateDirectory(Path.GetDirectoryName(filename));
 							File.Copy(tempFilename, filename, true);
+							Net.Current.UpdateGalleryData(sg, sg.EmbeddedMedia.Url);
 						}
 					}
 				}
 				#endregion
 			};
+			ui.ButtonPictureDownload.Click += _pictureDownloadClick;
 		}
 
 		/// <summary>
@@ -339,10 +355,13 @@ namespace Torridex.Client
 		/// </summary>
 		/// <param name="ui"></param>
 		/// <param name="sg">SpecialGallery</param>
+		private static RoutedEventHandler _pictureOpenClick, _pictureDownloadClick;
+
 		private static void OpenPicture(ChamberContent ui, SpecialGallery sg)
 		{
 			ui.ButtonPictureDownload.Visibility = Visibility.Visible;
-			ui.ButtonPictureDownload.Click += (sender, e) =>
+			ui.ButtonPictureDownload.Click -= _pictureDownloadClick;
+			_pictureDownloadClick = (sender, e) =>
 			{
 				#region ButtonPictureDownload_Click
 
@@ -357,7 +376,8 @@ namespace Torridex.Client
 						mfp = new MFPicture();
 						mfp.Open(fs);
 						NetCryptography enco = Net.Current.GetCryptography(mfp.PublicKey);
-						mfp.Decryption(enco);
+						// A picture for a key this client does not hold cannot be read.
+						if (enco == null) mfp = null; else mfp.Decryption(enco);
 					}
 
 					if (mfp != null)
@@ -370,12 +390,15 @@ namespace Torridex.Client
 						// copy tempFilename to the embedded media file of the gallery
 						if (IsInsideZonePath(filename))
 						{
+							Directory.CreateDirectory(Path.GetDirectoryName(filename));
 							File.Copy(tempFilename, filename, true);
+							Net.Current.UpdateGalleryData(sg, sg.EmbeddedMedia.Url);
 						}
 					}
 				}
 				#endregion
 			};
+			ui.ButtonPictureDownload.Click += _pictureDownloadClick;
 		}
 
 		private static bool IsInsideZonePath(string path)
@@ -409,6 +432,7 @@ namespace Torridex.Client
 				#endregion
 
 				var sg = GetSpecialGallery();
+				ui.ButtonPictureOpen.Visibility = ui.ButtonPictureDownload.Visibility = ui.MediaElement.Visibility = ui.WebBrowserContainer.Visibility = Visibility.Collapsed;
 				ui.TextBlockPictureTitle.Text = sg.Title;
 				ui.TextBlockPictureDescription.Text = sg.Description;
 				if (sg.EmbeddedMedia != null)
@@ -455,6 +479,21 @@ namespace Torridex.Client
 			return result;
 		}
 		#endregion
+
+		/// <summary>
+		/// A picture of one's own for the frame shown (not when locked): kept as the frame's picture
+		/// in the chamber folder, its name sent to the server.
+		/// </summary>
+		private void SetPicture()
+		{
+			var sg = GetSpecialGallery();
+			if (sg == null || _lastSelectedPictureFrame.ZPictureFrame.Lock) return;
+			var fileDialog = new OpenFileDialog { Filter = "Picture (*.png;*.jpg)|*.png;*.jpg" };
+			if (fileDialog.ShowDialog() != true) return;
+			var filename = Path.Combine(AppPath.Chamber ?? AppDomain.CurrentDomain.BaseDirectory, _lastSelectedPictureFrame.Gsa.Object + ".png");
+			File.Copy(fileDialog.FileName, filename, true);
+			Net.Current.UpdateGalleryData(sg, Path.GetFileName(filename));
+		}
 
 		internal void LockAll()
 		{

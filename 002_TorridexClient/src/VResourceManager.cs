@@ -23,6 +23,20 @@ namespace Torridex.Client
         public static void InitializeResources()
         {
             LoadLocationData();
+            AppData.ChamberSceneName = Load<XmlData.ChamberSceneName>("ChamberSceneName.xml");
+            AppData.ChamberChannelColor = Load<XmlData.ChamberChannelColor>("ChamberChannelColor.xml");
+            AppData.SpecialGalleryData = Load<XmlData.SpecialGalleryData>("SpecialGalleryData.xml");
+        }
+
+        /// <summary>
+        /// 随程序发布的数据文件 Data/&lt;name&gt;。
+        /// </summary>
+        public static T Load<T>(string name)
+        {
+            using (FileStream fs = new FileStream(Path.Combine(GApp.ApplicationPath, "Data", name), FileMode.Open, FileAccess.Read))
+            {
+                return (T)new XmlSerializer(typeof(T)).Deserialize(fs);
+            }
         }
 
         /// <summary>
