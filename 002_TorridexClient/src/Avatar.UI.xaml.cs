@@ -386,6 +386,7 @@ namespace Torridex.Client
         public void UnloadContent()
         {
             System.Windows.Media.CompositionTarget.Rendering -= new EventHandler(CompositionTarget_Rendering);
+            GraphicsDeviceControl.ReleaseGraphicsService(true);
         }
         #endregion
     }

@@ -120,7 +120,8 @@ namespace Torridex.Client
                         break;
                     case SuccessOperationType.SendActorBehavior:
                         // 别人的移动与动作：聊天室窗口的场景里那个人的角色
-                        _chamberManager.SetOnlinerMovement((int)args[0], (int)args[1], (CharactarBehavior)args[2], (Torridex.Service.Data.Float3)args[3], (Torridex.Service.Data.Float3?)args[4]);
+                        if (ChamberManager.ChamberWindowList.ContainsKey((int)args[0]))
+                            _chamberManager.SetOnlinerMovement((int)args[0], (int)args[1], (CharactarBehavior)args[2], (Torridex.Service.Data.Float3)args[3], (Torridex.Service.Data.Float3?)args[4]);
                         break;
                     case SuccessOperationType.UpdateAvatar:
                         // 自己的新形象（形象编辑器确定的）换到打开的聊天室中
