@@ -146,7 +146,7 @@ namespace Torridex.Client {
         }
 
         private void LoadSceneUpdateDescription(SUD sud) {
-            var models = _sceneData.Get(Engine.SceneValue.ToString(), sud.Emid, sud.Cell) ?? _sceneData.Get(_sceneName, sud.Emid, sud.Cell);
+            var models = _sceneData.Get(_sceneName, sud.Emid, sud.Cell);
             if(models != null) LoadSceneModelData(models);
         }
 
