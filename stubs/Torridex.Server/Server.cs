@@ -46,8 +46,9 @@ namespace Torridex.Server
                     else if (code == MessageCode.Signup) Signup(s, r);
                     else if (s.Account != null) Dispatch(s, s.Account, code, r, length);
                 }
-                catch (Exception e) when (e is EndOfStreamException || e is IOException || e is FormatException || e is ArgumentException || e is System.Security.Cryptography.CryptographicException || e is NullReferenceException)
+                catch (Exception e)
                 {
+                    // a request whose fields cannot be read (or that names what is not there) is dropped, the session goes on
                     Log("request 0x" + ((int)code).ToString("X4") + " dropped: " + e.Message);
                 }
             }
@@ -193,7 +194,7 @@ namespace Torridex.Server
 
             // the client keeps the returned password as the one it signs in with next
             var content = RealExperienceSecurityService.EncryptionDesCbc(RealExperienceSecurityService.CacheKeyDes, 0, Encoding.UTF8.GetBytes(SecurityPassword.Convert(password)));
-            var myChambers = _chambers.Values.Where(c => c.OwnerId == a.Id && c.Channels.Count > 0)
+            var myChambers = _chambers.Values.Where(c => c.Roles.ContainsKey(a.Id) && c.Channels.Count > 0)
                 .Select(c => c.Id + ";" + c.Icon + ";" + c.Channels[0].Id).ToList();
             s.Send(ModuleType.SIGNIN, w =>
             {
