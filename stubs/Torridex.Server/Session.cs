@@ -50,6 +50,7 @@ namespace Torridex.Server
 
         public void Run()
         {
+            _rsa = RsaKeyPair.Create(); // made here, on the connection's thread, not under the server's lock
             var pb = new PacketBuffer();
             var resolver = new PacketResolver();
             var buffer = new byte[8192];
@@ -120,7 +121,6 @@ namespace Torridex.Server
         /// </summary>
         public void BeginKeyAgreement(byte[] heldBody)
         {
-            _rsa = RsaKeyPair.Create();
             _held = new List<byte[]> { heldBody };
             Send(ModuleType.KEY_AGREEMENT, w => w.WriteMessage(new KeyAgreementMessage
             {
