@@ -13,14 +13,21 @@ namespace Torridex.Client {
 	public partial class AddContactRequest : IWindowContent {
 		public static Dictionary<int, AddContactRequest> InstanceList = new Dictionary<int, AddContactRequest>();
 
+		private ContactSearchResponse _csrd;
+
 		private void ButtonCancel_Click(object sender, RoutedEventArgs e) {
 
-			this.Visibility = Visibility.Collapsed;
+			ThemeWindow.GetCurrentAccessWindow(this).CloseWindow(this);
 		}
 		/// <summary>
-		/// Show takes no further action once both checks pass.
+		/// Sends the request with the verify message, the comment and the group the contact will
+		/// have; the server's reply tells whether it was sent.
 		/// </summary>
 		private void ButtonOk_Click(object sender, RoutedEventArgs e) {
+			Net.Current.AddContact(AddContactState.Request, new AddContactData {
+				AskerId = LoginAccount.Instance.Id, AskerName = LoginAccount.Instance.NickName, AnswerId = _csrd.Id, AnswerName = _csrd.Name,
+				VerifyMessage = EditVerifyMessage.Text, AskerComment = EditComment.Text, AskerGroupName = EditGroupName.Text });
+			ThemeWindow.GetCurrentAccessWindow(this).CloseWindow(this);
 		}
 
 		/// <summary>
@@ -45,6 +52,16 @@ namespace Torridex.Client {
 				MessageBox.Show(StringResources.Instance.Request3);
 				return;
 			}
+
+			// Both checks passed: the request is written in a themed window, the first group preselected.
+			AddContactRequest request = new AddContactRequest();
+			request._csrd = csrd;
+			request.EditGroupName.ItemsSource = AppData.ContactList.Where(g => g.Name != "^陌生人^").Select(g => g.Name).ToList();
+			request.EditGroupName.SelectedItem = group.Name;
+			InstanceList[csrd.Id] = request;
+			ThemeWindow window = new ThemeWindow();
+			window.ShowWindow(request);
+			window.Show();
 		}
 
 		public AddContactRequest() {
@@ -56,6 +73,7 @@ namespace Torridex.Client {
 		public void LoadContent() {
 		}
 		public void UnloadContent() {
+			InstanceList.Remove(_csrd.Id);
 		}
 
 		#endregion

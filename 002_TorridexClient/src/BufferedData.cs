@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
 using Torridex.Service.Data;
 
 namespace Torridex.Client
@@ -71,12 +73,24 @@ namespace Torridex.Client
         }
 
         /// <summary>
-        /// 缓存好友列表，它也是当前的好友列表。
+        /// 缓存好友列表，它也是当前的好友列表；联系人树的分组（AppData.ContactList）随之重建。
         /// </summary>
         public void SetContactList(List<Contact> contacts)
         {
             ContactList = contacts;
             GlobalDataSingleton.GetInstance().ContactList = contacts;
+            // 每个分组名一个 ContactGroup，在线（Published）的计入 OnlineNumber；本机添加的空分组保留
+            var groups = contacts.GroupBy(c => c.GroupName).Select(g => new ContactGroup
+            {
+                Name = g.Key,
+                Contacts = new ObservableCollection<Contact>(g.OrderBy(c => c, ContactComparer.Instance)),
+                TotalNumber = g.Count(),
+                OnlineNumber = g.Count(c => c.ContactState == ContactStatusEnum.Published)
+            }).ToList();
+            if (AppData.ContactList != null)
+                groups.AddRange(AppData.ContactList.Where(g => (g.Contacts == null || g.Contacts.Count == 0) && !groups.Any(n => n.Name == g.Name)));
+            groups.Sort(ContactGroupComparer.Instance);
+            AppData.ContactList = new ObservableCollection<ContactGroup>(groups);
         }
 
         public void SetContactListStable(List<Contact> contacts)

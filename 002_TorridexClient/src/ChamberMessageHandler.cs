@@ -137,7 +137,8 @@ namespace Torridex.Client
 
         public int Compare(ContactGroup x, ContactGroup y)
         {
-            return x.Id - y.Id;
+            // 分组按名字
+            return string.Compare(x.Name, y.Name, System.StringComparison.CurrentCulture);
         }
 
         #endregion

@@ -8,8 +8,8 @@ namespace Torridex.Client
     public partial class ContactChamberItem : UserControl
     {
         /// <summary>
-        /// Read by both menu handlers without a null check, so it must be set before either menu
-        /// item is clicked.
+        /// Read by both menu handlers without a null check; the row's data (DataContext), taken
+        /// when the row loads.
         /// </summary>
         ChamberView _chamberView;
 
@@ -38,7 +38,7 @@ namespace Torridex.Client
 
         private void ChamberItem_Loaded(object sender, RoutedEventArgs e)
         {
-
+            _chamberView = DataContext as ChamberView;
         }
         #endregion
     }

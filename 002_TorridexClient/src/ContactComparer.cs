@@ -37,7 +37,7 @@ using Window = System.Windows.Window;
 namespace Torridex.Client
 {
     /// <summary>
-    /// Compare returns 0 for every pair, so a sort with this comparer ranks all contacts equal.
+    /// 联系人树中的次序：在线（Published）的在前，其余按名字。
     /// </summary>
     public class ContactComparer : IComparer<Contact>
     {
@@ -49,7 +49,8 @@ namespace Torridex.Client
 
         public int Compare(Contact x, Contact y)
         {
-            return 0;
+            int online = (y.ContactState == ContactStatusEnum.Published).CompareTo(x.ContactState == ContactStatusEnum.Published);
+            return online != 0 ? online : string.Compare(x.Name, y.Name, System.StringComparison.CurrentCulture);
         }
     }
 }

@@ -76,11 +76,14 @@ namespace Torridex.Client {
 
         /// <summary>
         /// Reads the portrait path on load, so the contact must be assigned before the control
-        /// enters the visual tree.
+        /// enters the visual tree. Without a portrait it is asked of the server; the reply keeps it
+        /// under AppPath.Portrait and sets Contact.Portrait, which the row shows.
         /// </summary>
         private void ContactItem_Loaded(object sender, RoutedEventArgs e) {
             _contact = Contact;
             contactportrait = _contact.Portrait;
+            if (contactportrait == null)
+                Net.Current.GetPortrait(_contact.ID);
         }
 
 

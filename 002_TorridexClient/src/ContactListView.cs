@@ -38,14 +38,18 @@ namespace Torridex.Client
         }
 
         /// <summary>
-        /// 双击一行：选中它；是联系人时打开与他的会话窗口。
+        /// 双击一行：选中它；是联系人时打开与他的会话窗口，他成为当前联系人并刷新其在线状态（回复写入 CurrentContact）。
         /// </summary>
         public void ClickDouble(object item)
         {
             SelectedItem = item;
             Contact contact = item as Contact;
             if (contact != null)
+            {
                 ContactWindowManager.OpenContactWindow(contact);
+                GlobalDataSingleton.GetInstance().CurrentContact = contact;
+                Net.Current.GetContactStatus(contact.ID);
+            }
         }
 
         /// <summary>

@@ -15,6 +15,19 @@ namespace Torridex.Client
     {
         public static ContactPersonalProfile Instance;
 
+        /// <summary>
+        /// 新选的头像文件；没有换头像时为 null。
+        /// </summary>
+        private string _portraitFile;
+
+        /// <summary>
+        /// 自己的资料（GET_CONTACT_PROFILE 的回复存入 BufferedData.Contacts）。
+        /// </summary>
+        private Contact PersonalData
+        {
+            get { return Manager.m.BufferedData.Contacts[LoginAccount.Instance.Id]; }
+        }
+
         public ContactPersonalProfile()
         {
             this.InitializeComponent();
@@ -32,6 +45,7 @@ namespace Torridex.Client
             if (openFileDialog.ShowDialog() == true)
             {
                 EditPortrait.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri(openFileDialog.FileName));
+                _portraitFile = openFileDialog.FileName;
             }
         }
 
@@ -67,9 +81,13 @@ namespace Torridex.Client
             }
         }
 
+        /// <summary>
+        /// 服务器的个人资料只收头像：换了头像时送出它（回复存入 LoginAccount.Portrait）。
+        /// </summary>
         private void Submit()
         {
-
+            if (_portraitFile != null)
+                Net.Current.SetPersonalProfile(System.IO.File.ReadAllBytes(_portraitFile));
         }
 
         private void ButtonCancel_Click(object sender, RoutedEventArgs e)
@@ -95,17 +113,30 @@ namespace Torridex.Client
             ButtonApply.IsEnabled = true;
         }
 
+        /// <summary>
+        /// 在主题窗口中打开自己的资料。
+        /// </summary>
+        public static void Show()
+        {
+            ThemeWindow window = new ThemeWindow();
+            ContactPersonalProfile profile = new ContactPersonalProfile();
+            // 性别列表在载入时才建，资料在其后填入
+            profile.Loaded += delegate { window.ShowWindow(profile); };
+            window.Content = profile;
+            window.Show();
+        }
+
         #endregion
         #region IWindowContent
 
         public void LoadContent()
         {
-            EditName.Text = AppData.PersonalData.Name;
+            EditName.Text = PersonalData.Name;
             // A missing signature shows as empty text.
-            EditSignature.Text = AppData.PersonalData.Signature == null ? "" : AppData.PersonalData.Signature;
-            EditCountryRegion.GetCountryRegionData(AppData.PersonalData.CountryRegion, AppData.PersonalData.State, AppData.PersonalData.City);
+            EditSignature.Text = PersonalData.Signature == null ? "" : PersonalData.Signature;
+            EditCountryRegion.GetCountryRegionData(PersonalData.CountryRegion, PersonalData.State, PersonalData.City);
             // The index is the gender's offset from Male in the value-ordered list.
-            EditSex.SelectedIndex = AppData.PersonalData.Sex - (int)Contact.GenderEnum.Male;
+            EditSex.SelectedIndex = PersonalData.Sex - (int)Contact.GenderEnum.Male;
             // Filling the fields above enables Apply, so it is disabled again afterwards.
             ButtonApply.IsEnabled = false;
         }

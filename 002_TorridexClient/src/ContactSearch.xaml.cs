@@ -30,8 +30,7 @@ namespace Torridex.Client
         }
 
         /// <summary>
-        /// Static and never set here; whoever creates the control must assign it before others read
-        /// it.
+        /// The open search, set while its window shows; the search reply fills it.
         /// </summary>
         public static ContactSearch Instance;
 
@@ -48,35 +47,58 @@ namespace Torridex.Client
 
 		private void ButtonContactProfile_Click(object sender, RoutedEventArgs e)
 		{
+			// 资料由服务器返回后打开
+			ContactSearchResponse csr = DataGridContact.SelectedItem as ContactSearchResponse;
+			if (csr != null)
+				Net.Current.GetContactProfile(csr.Id);
 		}
 
 		private void ButtonEnterChamber_Click(object sender, RoutedEventArgs e)
 		{
+			SelectedChamberView = DataGridChamber.SelectedItem as ChamberView;
+			if (SelectedChamberView != null)
+				Net.Current.EnterChamber(SelectedChamberView.ID);
 		}
 
 		private void ButtonReturnChamberSearch_Click(object sender, RoutedEventArgs e)
 		{
+			ChamberSearchReulstPanel.Visibility = Visibility.Collapsed;
+			ChamberSearchEditPanel.Visibility = Visibility.Visible;
 		}
 
+		/// <summary>
+		/// 展厅与联系人同一个查找：回复中的展厅进展厅标签。
+		/// </summary>
 		private void ButtonSearchChamber_Click(object sender, RoutedEventArgs e)
 		{
+			int id;
+			int.TryParse(EditChamberId.Text, out id);
+			Net.Current.ContactSearch(new ContactSearchRequest() { Id = id, Name = EditChamberName.Text });
 		}
 
 		private void ContactSearch_Loaded(object sender, RoutedEventArgs e)
 		{
+			EditName.Focus();
 		}
 
 		private void ButtonAddContact_Click(object sender, RoutedEventArgs e)
 		{
-
+			ContactSearchResponse csr = DataGridContact.SelectedItem as ContactSearchResponse;
+			if (csr != null)
+				AddContactRequest.Show(csr);
 		}
 
 		private void ButtonReturnContactSearch_Click(object sender, RoutedEventArgs e)
 		{
+			ContactSearchReulstPanel.Visibility = Visibility.Collapsed;
+			ContactSearchEditPanel.Visibility = Visibility.Visible;
 		}
 
 		private void ButtonSearch_Click(object sender, RoutedEventArgs e)
 		{
+			int id;
+			int.TryParse(EditId.Text, out id);
+			Net.Current.ContactSearch(new ContactSearchRequest() { Id = id, Name = EditName.Text, EmailAddress = EditEmailAddress.Text });
 		}
 
     	#endregion 事件
@@ -89,10 +111,26 @@ namespace Torridex.Client
 		/// </summary>
 		public void SetResult(List<ChamberView> resultList)
 		{
+			DataGridChamber.ItemsSource = resultList;
+			ChamberSearchEditPanel.Visibility = Visibility.Collapsed;
+			ChamberSearchReulstPanel.Visibility = Visibility.Visible;
 		}
 
 		public void SetResult(List<ContactSearchResponse> resultList)
 		{
+			DataGridContact.ItemsSource = resultList;
+			ContactSearchEditPanel.Visibility = Visibility.Collapsed;
+			ContactSearchReulstPanel.Visibility = Visibility.Visible;
+		}
+
+		/// <summary>
+		/// 在主题窗口中打开查找。
+		/// </summary>
+		public static void Show()
+		{
+			ThemeWindow window = new ThemeWindow();
+			window.ShowWindow(new ContactSearch());
+			window.Show();
 		}
 
 		#endregion 方法
@@ -101,10 +139,12 @@ namespace Torridex.Client
 
 		public void LoadContent()
 		{
+			Instance = this;
 		}
 
 		public void UnloadContent()
 		{
+			Instance = null;
 		}
 
 		#endregion 接口

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 using Torridex.Service;
 
@@ -60,6 +61,33 @@ namespace Torridex.Client
                     case SuccessOperationType.Signup:
                         AppData.PersonalData = new Torridex.Service.Data.AccountView() { ID = (int)args[0] };
                         RegisterPage.Instance.Completed(true);
+                        break;
+                    case SuccessOperationType.GetContactList:
+                    case SuccessOperationType.GetContactStatus:
+                    case SuccessOperationType.DeleteContact:
+                    case SuccessOperationType.AddContact:
+                        // 联系人树显示 Net 重建的分组（主页还没有载入时由它载入时显示）
+                        if (ContactListView.Instance != null)
+                            ContactListView.Instance.ItemsSource = AppData.ContactList;
+                        break;
+                    case SuccessOperationType.GetContactProfile:
+                        // 自己的资料在 ContactPersonalProfile 中编辑，别人的在 ContactProfile 中显示
+                        if (((Torridex.Service.Data.Contact)args[0]).ID == LoginAccount.Instance.Id)
+                            ContactPersonalProfile.Show();
+                        else
+                            ContactProfile.Show((Torridex.Service.Data.Contact)args[0]);
+                        break;
+                    case SuccessOperationType.AddContactRequst:
+                        AddContactConfirm.Show((Torridex.Service.Data.AddContactData)args[0]);
+                        break;
+                    case SuccessOperationType.ContactSearch:
+                        // 找到的联系人进联系标签，展厅进展厅标签
+                        var found = (Torridex.Service.Data.ContactSearchResult)args[0];
+                        if (ContactSearch.Instance != null)
+                        {
+                            ContactSearch.Instance.SetResult(found.ContactList.Select(c => new Torridex.Service.Data.ContactSearchResponse() { Id = c.ID, Name = c.Name, EmailAddress = c.EmailAddress }).ToList());
+                            ContactSearch.Instance.SetResult(found.ChamberSearchResult.Select(c => new Torridex.Service.Data.ChamberView() { ID = c.Id, Name = c.Name, Icon = c.Icon }).ToList());
+                        }
                         break;
                     case SuccessOperationType.GetChamberMessage:
                         // 打开着的聊天室直接显示，其余的先缓存，打开时补上

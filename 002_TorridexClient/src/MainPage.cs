@@ -35,9 +35,10 @@ namespace Torridex.Client
 
         private void ContactViewer_ContextMenuOpening(object sender, System.Windows.Controls.ContextMenuEventArgs e)
         {
-            // The cursor position in the event args is relative to ContactViewer. It is converted
-            // to screen coordinates before being handed to ClickUp.
-            System.Windows.Point point = ContactViewer.PointToScreen(new Point(e.CursorLeft, e.CursorTop));
+            // The cursor position in the event args is relative to the element under the mouse, so
+            // the position relative to ContactViewer is taken from the mouse. It is converted to
+            // screen coordinates before being handed to ClickUp.
+            System.Windows.Point point = ContactViewer.PointToScreen(System.Windows.Input.Mouse.GetPosition(ContactViewer));
             Point pointInfo = new Point(point.X, point.Y);
             
             ContactViewer.ClickUp(pointInfo);
@@ -90,6 +91,26 @@ namespace Torridex.Client
 
         private void ContactViewer_PreviewMouseRightButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
+        }
+
+        private void MenuContactSearch_Click(object sender, RoutedEventArgs e)
+        {
+            ContactSearch.Show();
+        }
+
+        private void MenuAddContactGroup_Click(object sender, RoutedEventArgs e)
+        {
+            AddContactGroup.Show();
+        }
+
+        /// <summary>
+        /// 分组行的菜单改它自己的名字；标题菜单改选中的分组。
+        /// </summary>
+        private void MenuRenameContactGroup_Click(object sender, RoutedEventArgs e)
+        {
+            ContactGroup group = ((FrameworkElement)sender).DataContext as ContactGroup ?? ContactViewer.SelectedItem as ContactGroup;
+            if (group != null)
+                RenameContactGroup.Show(group);
         }
         #endregion ContactViewer Event Handlers
 
@@ -269,7 +290,7 @@ namespace Torridex.Client
         }
 
         /// <summary>
-        /// 页面载入后：记下实例与调度器，让两个标题菜单能以 FindName 找到本页的菜单项，建立展厅树的根。
+        /// 页面载入后：记下实例与调度器，让两个标题菜单能以 FindName 找到本页的菜单项，请求好友列表，建立展厅树的根。
         /// </summary>
         private void Initialize()
         {
@@ -278,6 +299,10 @@ namespace Torridex.Client
 
             NameScope.SetNameScope(cmContactViewerHeader, NameScope.GetNameScope(this));
             NameScope.SetNameScope(cmChamberViewerHeader, NameScope.GetNameScope(this));
+
+            // 联系人树显示 Net 按分组整理的好友列表（回复到达时重建）
+            ContactViewer.ItemsSource = AppData.ContactList ?? (AppData.ContactList = new System.Collections.ObjectModel.ObservableCollection<ContactGroup>());
+            Net.Current.GetContactList();
 
             if (chamberManager == null)
             {

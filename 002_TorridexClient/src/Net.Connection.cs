@@ -208,6 +208,7 @@ namespace Torridex.Client
         AddContact,
         AddContactRequst,
         ContactSearch,
+        GetContactProfile,
         GetContactMessage,
         GetStrangerMessage,
         GetChamberMessage,

@@ -1034,6 +1034,12 @@ namespace Torridex.Client
             m.Writer.WriteUTF8(oldGroupName);
             m.Writer.WriteUTF8(newGroupName);
             SetMessage(MessageCode.RenameContactGroup);
+            // 服务器不回复：分组的成员随之改名
+            GlobalDataSingleton.GetInstance().ContactList.Where(x => x.GroupName == oldGroupName).ToList().ForEach(x => x.GroupName = newGroupName);
+            using (var dao = new DataAccessEmbeddedDB())
+            {
+                dao.Insert("UPDATE CONTACT SET ContactGroup = @newGroupName WHERE ContactGroup = @oldGroupName", new SqlParameterEx("@newGroupName", newGroupName), new SqlParameterEx("@oldGroupName", oldGroupName));
+            }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -1042,6 +1048,13 @@ namespace Torridex.Client
             m.Writer.Write(userId);
             m.Writer.WriteUTF8(groupName);
             SetMessage(MessageCode.UpdateContactGroup);
+            // 服务器不回复：联系人移入该分组，联系人树的分组随之重建
+            GlobalDataSingleton.GetInstance().ContactList.Find(x => x.ID == userId).GroupName = groupName;
+            using (var dao = new DataAccessEmbeddedDB())
+            {
+                dao.InsertOrUpdate("CONTACT", userId, new SqlParameterEx("@ContactGroup", groupName));
+            }
+            Manager.m.BufferedData.SetContactListStable(GlobalDataSingleton.GetInstance().ContactList);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -1050,6 +1063,11 @@ namespace Torridex.Client
             m.Writer.Write(userId);
             m.Writer.WriteUTF8(comment);
             SetMessage(MessageCode.UpdateContactComment);
+            // 服务器不回复：备注记入本机的 CONTACT 表
+            using (var dao = new DataAccessEmbeddedDB())
+            {
+                dao.InsertOrUpdate("CONTACT", userId, new SqlParameterEx("@Comment", comment));
+            }
         }
 
         #region 去角色
@@ -1603,7 +1621,21 @@ namespace Torridex.Client
         [MethodImpl(MethodImplOptions.NoInlining)]
         void GetPortraitHandle(BinaryReader reader)
         {
-
+            try
+            {
+                // 头像存为 AppPath.Portrait 下的 {id}.png（联系人行、任务栏图标从那里读）
+                var id = reader.ReadInt32();
+                var path = FileProperty.Instance.GetActualPath(FileProperty.FilePushType.ContactGroup, id + ".png");
+                Directory.CreateDirectory(Path.GetDirectoryName(path));
+                File.WriteAllBytes(path, reader.ReadBytes(reader.ReadInt32()));
+                var contact = GlobalDataSingleton.GetInstance().ContactList.Find(x => x.ID == id);
+                if (contact != null)
+                    contact.Portrait = path;
+            }
+            catch
+            {
+                EnterCostTimeLoggerWithSpikeDebug();
+            }
         }
 
         #region 聊天室取肖像句柄
@@ -1715,6 +1747,7 @@ namespace Torridex.Client
                 Manager.m.BufferedData.SetContact(contact);
                 if (contact.ID == Manager.m.LoginAccount.Id)
                     Manager.m.LoginAccount.Mood = contact.Signature;
+                RaiseSuccessOperation(SuccessOperationType.GetContactProfile, contact);
             }
             catch
             {
@@ -1811,6 +1844,7 @@ namespace Torridex.Client
                 if (reader.ReadInt32() == 0)
                 {
                     GlobalDataSingleton.GetInstance().CurrentContact.ContactState = (ContactStatusEnum)reader.ReadInt32();
+                    Manager.m.BufferedData.SetContactListStable(GlobalDataSingleton.GetInstance().ContactList);
                     RaiseSuccessOperation(SuccessOperationType.GetContactStatus);
                 }
                 return;
@@ -1882,7 +1916,7 @@ namespace Torridex.Client
                 // 否则缓存本次发回的联系人
                 if (contactList.Count == 0)
                 {
-                    GlobalDataSingleton.GetInstance().ContactList = Manager.m.BufferedData.ContactList;
+                    Manager.m.BufferedData.SetContactList(Manager.m.BufferedData.ContactList ?? new List<Contact>());
                 }
                 else
                 {
@@ -1954,6 +1988,7 @@ namespace Torridex.Client
                     Stranger = false
                 };
                 GlobalDataSingleton.GetInstance().ContactList.Add(target);
+                Manager.m.BufferedData.SetContactListStable(GlobalDataSingleton.GetInstance().ContactList);
 
                 Task.Run((Action)(() =>
                 {
@@ -1974,7 +2009,8 @@ namespace Torridex.Client
         {
             try
             {
-                var answerId = ((ContainsClosure)GlobalDataSingleton.GetInstance().CurrentContact).Context;
+                // 拒绝的回复不带对方号：是最近一次请求的对方（AddContact 记下的）
+                var answerId = (int?)Manager.m.BufferedData.RequestReasonAlert.Keys.LastOrDefault();
                 var answerName = Manager.m.BufferedData.GetRequestReasonAlert(answerId.GetValueOrDefault());
                 Manager.m.BufferedData.RequestReasonAlert.Remove(answerId.GetValueOrDefault());
 
@@ -1991,7 +2027,7 @@ namespace Torridex.Client
         [MethodImpl(MethodImplOptions.NoInlining)]
         void AddContactConfirmHandleCallback(object state)
         {
-            RaiseSuccessOperation(SuccessOperationType.AddContactRequst);
+            RaiseSuccessOperation(SuccessOperationType.AddContactRequst, state);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -2008,8 +2044,6 @@ namespace Torridex.Client
                 {
                     RaiseSystemMessage(Constants.REQUEST_CONTACT_SOMETHING_ERROR);
                 }
-
-                ((ContainsClosure)GlobalDataSingleton.GetInstance().CurrentContact).Context = -1;
 
                 return;
             }
@@ -2050,6 +2084,7 @@ namespace Torridex.Client
                 }
 
                 Task.Run((Action)(() => RaiseSystemMessage(protmoteMessage)));
+                AddContactConfirmHandleCallback(new AddContactData { AskerId = applyingId, AskerName = applyingName });
                 return;
             }
             catch
@@ -2062,6 +2097,8 @@ namespace Torridex.Client
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void AddContact(AddContactState state, AddContactData data)
         {
+            if (state == AddContactState.Request)
+                Manager.m.BufferedData.RequestReasonAlert[data.AnswerId] = data.AnswerName;
             m.Writer.Write((int)state);
             m.Writer.WriteMessage(data);
             SetMessage(MessageCode.AddContact);

@@ -5,8 +5,7 @@ using Torridex.Service.Data;
 namespace Torridex.Client.Converter
 {
     /// <summary>
-    /// The attribute only declares the intended ContactStatus to int mapping for designers and
-    /// tooling; WPF does not enforce it at runtime.
+    /// 联系人状态 -> 状态号（ContactStatus）。好友关系的状态（ContactStatusEnum）中 Published 为在线，其余为离线。
     /// </summary>
     [ValueConversion(typeof(ContactStatus), typeof(int))]
     public class ContactStatusConverter : IValueConverter
@@ -18,12 +17,14 @@ namespace Torridex.Client.Converter
 
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            return null;
+            if (value is ContactStatusEnum)
+                return (int)((ContactStatusEnum)value == ContactStatusEnum.Published ? ContactStatus.Online : ContactStatus.Offline);
+            return System.Convert.ToInt32(value);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            return null;
+            return (ContactStatus)(int)value;
         }
     }
 }

@@ -19,9 +19,18 @@ namespace Torridex.Client.Converter {
         /// <param name="culture"></param>
         /// <returns></returns>
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture) {
-            // The ValueConversion attribute is only metadata for tools; it does not limit what
-            // value reaches this method. A null result sets the target to null.
-            return null;
+            // 状态图标与状态选择（ContactStatusSelector）的相同；离线与隐身同图
+            switch ((ContactStatus)(int)ContactStatusConverter.Instance.Convert(value, typeof(int), parameter, culture)) {
+                case ContactStatus.Online:
+                    return ContactStatusSelector.OnlineImage;
+                case ContactStatus.OnlineMobile:
+                    return ContactStatusSelector.OnlineMobileImage;
+                case ContactStatus.Busy:
+                case ContactStatus.AwayFromKeyboard:
+                    return ContactStatusSelector.OnlineBusyImage;
+                default:
+                    return ContactStatusSelector.OnlineHideImage;
+            }
         }
 
         /// <summary>
