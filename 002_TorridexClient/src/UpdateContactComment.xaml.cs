@@ -57,11 +57,12 @@ namespace Torridex.Client
             {
                 contact.Comment = TextBoxComment.Text;
 
-                // The update goes to the server through Net; without a connection it fails.
+                // The update goes to the server through Net (which also keeps it in the CONTACT
+                // table); without a connection it fails. The server sends no reply, so no success
+                // is reported; the contact's row shows the new comment.
                 if (Net.Current != null && Net.Current.IsConnected)
                 {
                     Net.Current.UpdateContactComment(contact.ID, contact.Comment);
-                    MessageBox.Show(StringResources.Instance.CommitSuccessful);
                 }
                 else
                 {

@@ -104,19 +104,10 @@ namespace Torridex.Client
         }
         private void Apply()
         {
-            // A contact without a group gets a new group and is moved into it; otherwise only the
-            // current group's display name changes.
-            if (string.IsNullOrEmpty(_contact.GroupName))
-            {
-                // SelectedValue must not be null here, since ToString on null throws.
-                if (!AppData.ContactList.Any(a => a.Name == EditGroupName.SelectedValue.ToString()))
-                    AppData.ContactList.Add(new ContactGroup() { Name = EditGroupName.SelectedValue.ToString() });
-                Net.Current.UpdateContactGroup(_contact.ID, EditGroupName.SelectedValue.ToString());
-            }
-            else
-            {
-                Net.Current.RenameContactGroup(_contact.GroupName, EditGroupName.Text);
-            }
+            // The contact moves into the picked or typed group. Net keeps the contact, its CONTACT
+            // row and the contact tree's groups (AppData.ContactList), which the tree then shows.
+            Net.Current.UpdateContactGroup(_contact.ID, EditGroupName.Text);
+            ContactListView.Instance.ItemsSource = AppData.ContactList;
         }
         // This method is called when the user closes the user control
         private static void Close()
