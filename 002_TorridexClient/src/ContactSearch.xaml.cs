@@ -67,13 +67,11 @@ namespace Torridex.Client
 		}
 
 		/// <summary>
-		/// 展厅与联系人同一个查找：回复中的展厅进展厅标签。
+		/// 按名称查找展厅：回复交给展厅标签（SetResult）。
 		/// </summary>
 		private void ButtonSearchChamber_Click(object sender, RoutedEventArgs e)
 		{
-			int id;
-			int.TryParse(EditChamberId.Text, out id);
-			Net.Current.ContactSearch(new ContactSearchRequest() { Id = id, Name = EditChamberName.Text });
+			Net.Current.ChamberSearch(new ChamberSearchRequest() { Name = EditChamberName.Text });
 		}
 
 		private void ContactSearch_Loaded(object sender, RoutedEventArgs e)

@@ -66,7 +66,8 @@ namespace Torridex.Client
                     case SuccessOperationType.GetContactStatus:
                     case SuccessOperationType.DeleteContact:
                     case SuccessOperationType.AddContact:
-                        // 联系人树显示 Net 重建的分组（主页还没有载入时由它载入时显示）
+                        // 联系人树显示 Net 重建的分组（主页还没有载入时由它载入时显示）；黑名单从个人设置恢复
+                        GlobalDataSingleton.GetInstance().ContactList.Where(c => AppData.PersonalSettings.ContactBlacklist.Contains(c.ID)).ToList().ForEach(c => c.UserStatus = Torridex.Service.Data.MessengerStatus.BlackList);
                         if (ContactListView.Instance != null)
                             ContactListView.Instance.ItemsSource = AppData.ContactList;
                         break;
@@ -81,13 +82,9 @@ namespace Torridex.Client
                         AddContactConfirm.Show((Torridex.Service.Data.AddContactData)args[0]);
                         break;
                     case SuccessOperationType.ContactSearch:
-                        // 找到的联系人进联系标签，展厅进展厅标签
-                        var found = (Torridex.Service.Data.ContactSearchResult)args[0];
+                        // 找到的联系人进查找窗口的联系标签（展厅由展厅查找的回复填入）
                         if (ContactSearch.Instance != null)
-                        {
-                            ContactSearch.Instance.SetResult(found.ContactList.Select(c => new Torridex.Service.Data.ContactSearchResponse() { Id = c.ID, Name = c.Name, EmailAddress = c.EmailAddress }).ToList());
-                            ContactSearch.Instance.SetResult(found.ChamberSearchResult.Select(c => new Torridex.Service.Data.ChamberView() { ID = c.Id, Name = c.Name, Icon = c.Icon }).ToList());
-                        }
+                            ContactSearch.Instance.SetResult(((Torridex.Service.Data.ContactSearchResult)args[0]).ContactList.Select(c => new Torridex.Service.Data.ContactSearchResponse() { Id = c.ID, Name = c.Name, EmailAddress = c.EmailAddress }).ToList());
                         break;
                     case SuccessOperationType.GetChamberMessage:
                         // 打开着的聊天室直接显示，其余的先缓存，打开时补上
@@ -108,6 +105,9 @@ namespace Torridex.Client
                         // 与对方的会话窗口开着时消息显示在窗口里；否则别人发来的消息提示为新消息。自己发出的（服务器的回执）只进开着的窗口
                         foreach (var chat in (List<Torridex.Service.Data.ContactChat>)args[0])
                         {
+                            // 黑名单中的联系人发来的消息不显示、不提示
+                            if (AppData.PersonalSettings != null && AppData.PersonalSettings.ContactBlacklist.Contains(chat.SenderId))
+                                continue;
                             ContactContent cc;
                             int contactId = chat.SenderId == LoginAccount.Instance.Id ? chat.ReceiverId : chat.SenderId;
                             Window window = ContactWindowManager.GetContactWindow(contactId, out cc);

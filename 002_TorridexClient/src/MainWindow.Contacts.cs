@@ -26,11 +26,15 @@ namespace Torridex.Client
         }
 
         /// <summary>
-        /// 加入或移出黑名单（本机的状态）。
+        /// 加入或移出黑名单（本机的状态，保存在个人设置中，载入好友列表时恢复）。
         /// </summary>
         public void SetContactMoveBlacklist(Contact contact)
         {
             contact.UserStatus = contact.UserStatus == MessengerStatus.BlackList ? MessengerStatus.Normal : MessengerStatus.BlackList;
+            AppData.PersonalSettings.ContactBlacklist.Remove(contact.ID);
+            if (contact.UserStatus == MessengerStatus.BlackList)
+                AppData.PersonalSettings.ContactBlacklist.Add(contact.ID);
+            AppData.PersonalSettings.Save(PersonalSettings.GetPath(LoginAccount.Instance.LoginName));
         }
 
         public void SetContactGroup(Contact contact)
