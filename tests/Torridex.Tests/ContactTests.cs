@@ -115,6 +115,21 @@ public class ContactTests : IDisposable
     }
 
     [Fact]
+    public void PortraitReplyIsKeptWhereTheRowReadsIt()
+    {
+        var portraits = AppPath.Portrait;
+        AppPath.Portrait = Path.Combine(folder, "Portrait");
+        try
+        {
+            Reply(ContactList((7, "zoe", "work", ContactStatusEnum.Offline)),
+                NetTests.Frame(0, (ushort)ModuleType.PORTRAIT_REQUEST, w => { w.Write(7); w.Write(3); w.Write(new byte[] { 1, 2, 3 }); }));
+            Assert.Equal(Path.Combine(AppPath.Portrait, "7.png"), GlobalDataSingleton.GetInstance().ContactList[0].Portrait);
+            Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(Path.Combine(AppPath.Portrait, "7.png")));
+        }
+        finally { AppPath.Portrait = portraits; }
+    }
+
+    [Fact]
     public void GroupMoveRenameAndDeleteFollowInTheListTableAndGroups()
     {
         Reply(ContactList((7, "zoe", "work", ContactStatusEnum.Offline), (8, "bob", "work", ContactStatusEnum.Offline)));
