@@ -93,7 +93,7 @@ public class ContactTests : IDisposable
     [Fact]
     public void ContactListReplyIsGroupedAndSortedAndAnEmptyOneKeepsAList()
     {
-        Reply(NetTests.Frame(0, (ushort)ModuleType.CONTACT_LIST, w => w.Write(0)));
+        Reply(ContactList());
         Assert.Empty(GlobalDataSingleton.GetInstance().ContactList);
         Assert.Empty(AppData.ContactList);
 
@@ -109,7 +109,7 @@ public class ContactTests : IDisposable
         Assert.Equal("work:yan,zoe,bob 2/3", Groups()[2]);
 
         // an empty reply keeps the cached list
-        Reply(NetTests.Frame(0, (ushort)ModuleType.CONTACT_LIST, w => w.Write(0)));
+        Reply(ContactList());
         Assert.Equal(4, GlobalDataSingleton.GetInstance().ContactList.Count);
         Assert.Equal(3, AppData.ContactList.Count);
     }
