@@ -1,5 +1,4 @@
 namespace Torridex.Client {
-	using System.Linq;
 	using System.Windows;
 	using System.Windows.Media.Animation;
 	using Torridex.Service.Data;
@@ -46,7 +45,8 @@ namespace Torridex.Client {
 		public static void Show(AddContactData data) {
 			AddContactConfirm confirm = new AddContactConfirm() { _data = data };
 			confirm.ConfirmStepTwo.Visibility = Visibility.Collapsed;
-			confirm.EditGroupName.ItemsSource = AppData.ContactList.Select(g => g.Name).ToList();
+			confirm.EditGroupName.DisplayMemberPath = "Name";
+			confirm.EditGroupName.ItemsSource = AppData.ContactList;
 			confirm.EditGroupName.Text = Constants.DEFAULT_CONTACT_GROUP;
 			ThemeWindow window = new ThemeWindow();
 			window.Title = data.AskerName;
