@@ -215,6 +215,7 @@ namespace Torridex.Client
         AddContact,
         AddContactRequst,
         ContactSearch,
+        GetContactProfile,
         GetContactMessage,
         GetStrangerMessage,
         GetChamberMessage,

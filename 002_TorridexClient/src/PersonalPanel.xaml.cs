@@ -52,8 +52,8 @@ namespace Torridex.Client {
 		}
 
 		private void ButtonPortrait_Click(object sender, RoutedEventArgs e) {
-			// 自己的资料由服务器返回后交给界面
-			Net.Current.GetContactProfile(LoginAccount.Instance.Id);
+			// 自己的资料在登录时取得（BufferedData.Contacts）
+			ContactPersonalProfile.Show();
 		}
 
 		private void EditStatus_SelectionChanged(object sender, SelectionChangedEventArgs e) {
