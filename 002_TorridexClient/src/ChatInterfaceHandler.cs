@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data.SqlServerCe;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -218,6 +219,19 @@ namespace Torridex.Client
 
         private void ButtonSearchDate_Click(object sender, RoutedEventArgs e)
         {
+            // 选定日期后跳到该日记录所在的页
+            DateSelector.Show(DateTime.Today, selector =>
+            {
+                var date = ((DateSelector)selector).Calendar.SelectedDate.Value;
+                TextBlockDate.Text = date.ToString("yyyy-MM-dd");
+                if (_historyPageViewData == null)
+                    return;
+                int count;
+                var rows = GetHistoryPage(ContactData.ID, 1, int.MaxValue, out count);
+                int row = rows.FindIndex(r => r.ChatTime.Date >= date);
+                _historyPageViewData.Index = (row < 0 ? count - 1 : row) / _historyPageViewData.Size + 1;
+                SetHistoryPageNavigation();
+            }, ButtonSearchDate);
         }
 
         private void ButtonHistory_Unchecked(object sender, RoutedEventArgs e)
@@ -229,6 +243,51 @@ namespace Torridex.Client
         private void ButtonHistory_Checked(object sender, RoutedEventArgs e)
         {
             HistoryPanel.Visibility = Visibility.Visible;
+
+            // 从最后一页看起
+            int count;
+            GetHistoryPage(ContactData.ID, 1, 0, out count);
+            _historyPageViewData = new PageViewData { Size = PageViewData.HistoryPageSize, DataLength = count };
+            _historyPageViewData.Count = (count + _historyPageViewData.Size - 1) / _historyPageViewData.Size;
+            _historyPageViewData.Index = _historyPageViewData.Count;
+            TextBlockHistoryPageCount.Text = "/" + _historyPageViewData.Count;
+            SetHistoryPageNavigation();
+        }
+
+        /// <summary>
+        /// 与联系人的聊天记录（本帐户的 CHAT 表，按时间）的第 index 页（从 1 起，每页 size 条）；count 为记录总数。
+        /// </summary>
+        internal static List<ContactChat> GetHistoryPage(int contactId, int index, int size, out int count)
+        {
+            var table = "CHAT" + LoginAccount.Instance.Id;
+            Manager.local_connection_setting.CreateChatTable(table);
+            var rows = new List<ContactChat>();
+            using (SqlCeConnection cnn = Manager.local_connection_setting.getSqlCeConnection())
+            {
+                cnn.Open();
+                SqlCeCommand command = new SqlCeCommand("SELECT createTime, content, nickname FROM " + table + " WHERE speaker = @speaker ORDER BY createTime, number", cnn);
+                command.Parameters.Add(new SqlParameterEx("@speaker", contactId));
+                SqlCeDataReader reader = command.ExecuteReader();
+                while (reader.Read())
+                    rows.Add(new ContactChat { SenderId = contactId, ChatTime = reader.GetDateTime(0), Content = reader.GetString(1), Sender_NickName = reader.GetString(2) });
+            }
+            count = rows.Count;
+            return rows.Skip((index - 1) * size).Take(size).ToList();
+        }
+
+        /// <summary>
+        /// 在记录框中显示当前页。
+        /// </summary>
+        private void LoadHistoryPage()
+        {
+            int count;
+            ClearText(MessageHistory.Document);
+            foreach (var chat in GetHistoryPage(ContactData.ID, _historyPageViewData.Index, _historyPageViewData.Size, out count))
+            {
+                MessageHistory.AppendTime(chat.ChatTime);
+                MessageHistory.AppendMessage(new ChatMessageContent { Name = chat.Sender_NickName, Content = chat.Content });
+            }
+            MessageHistory.ScrollToEnd();
         }
 
         public void Loaded()
@@ -245,7 +304,11 @@ namespace Torridex.Client
 
             foreach (string filename in filenames)
             {
-                MessageEditor.InsertPicture(filename);
+                // 图片放入编辑框，其他文件发给对方（文件传输）
+                if (System.Text.RegularExpressions.Regex.IsMatch(Path.GetExtension(filename), @"^\.(jpg|jpeg|png|bmp|gif)$", System.Text.RegularExpressions.RegexOptions.IgnoreCase))
+                    MessageEditor.InsertPicture(filename);
+                else if (File.Exists(filename))
+                    FileTransferViewer.SendFile(ContactData.ID, filename);
             }
         }
 
@@ -268,6 +331,7 @@ namespace Torridex.Client
 
         private void ButtonFont_Click(object sender, RoutedEventArgs e)
         {
+            TextContentStyleSelector.Show(ButtonFont);
         }
 
         /// <summary>
@@ -285,14 +349,29 @@ namespace Torridex.Client
             emotion.MyEmotionViewer.PreviewKeyUp += emotion.EmotionRadioButton_PreviewKeyUp;
             // Removes exactly the handlers added above, so the host window stops holding the
             // closed picker through its event list. It also unchecks the toggle.
+            // 表情面板弹出在按钮上方；选中的表情放入编辑框
+            var popup = new Popup { Child = emotion, PlacementTarget = ButtonEmotion, Placement = PlacementMode.Top, StaysOpen = true };
+            SelectionChangedEventHandler pick = delegate (object s, SelectionChangedEventArgs a)
+            {
+                var selector = s == emotion.MyEmotionViewer.EmotionList ? emotion.MyEmotionViewer : emotion.HotEmotionViewer;
+                if (selector.SelectedEmotion == null)
+                    return;
+                MessageEditor.InsertEmotion(selector.SelectedEmotion);
+                emotion.Close();
+                MessageEditor.Focus();
+            };
+            emotion.HotEmotionViewer.EmotionList.SelectionChanged += pick;
+            emotion.MyEmotionViewer.EmotionList.SelectionChanged += pick;
             emotion.Closed += delegate
             {
+                popup.IsOpen = false;
                 Host.MouseLeftButtonDown -= emotion.WindowClick;
                 emotion.PreviewKeyUp -= emotion.EmotionRadioButton_PreviewKeyUp;
                 emotion.HotEmotionViewer.PreviewKeyUp -= emotion.EmotionRadioButton_PreviewKeyUp;
                 emotion.MyEmotionViewer.PreviewKeyUp -= emotion.EmotionRadioButton_PreviewKeyUp;
                 ButtonEmotion.IsChecked = false;
             };
+            popup.IsOpen = true;
         }
 
         private void ButtonEmotion_Click(object sender, RoutedEventArgs e)
@@ -318,9 +397,10 @@ namespace Torridex.Client
 
         private void MessageEditor_PreviewKeyDown(object sender, KeyEventArgs e)
         {
-            // Modifiers are not checked, so Shift+Enter also sends. Handling the key in the
-            // preview stage keeps the editor from inserting a line break.
-            if (e.Key == Key.Enter)
+            // Enter or Ctrl+Enter sends, as chosen (PersonalSettings.MessageSendMode); in Enter mode
+            // Shift+Enter also sends. Handling the key in the preview stage keeps the editor from
+            // inserting a line break.
+            if (e.Key == Key.Enter && (Keyboard.Modifiers == ModifierKeys.Control) == (AppData.PersonalSettings != null && AppData.PersonalSettings.MessageSendMode == MessageSendMode.CtrlEnter))
             {
                 SendMessage();
                 e.Handled = true;
@@ -334,7 +414,8 @@ namespace Torridex.Client
 
         private bool OverrunMessageEditorLength()
         {
-            return true;
+            // 会话窗口发送的上限为 50000 字
+            return new TextRange(MessageEditor.Document.ContentStart, MessageEditor.Document.ContentEnd).Text.Length > 50000;
         }
 
         /// <summary>
@@ -398,7 +479,7 @@ namespace Torridex.Client
                 {
                     var pg = block as Paragraph;
 
-                    foreach (var inline in pg.Inlines)
+                    foreach (var inline in pg.Inlines.ToList())
                     {
                         if (inline is Run)
                         {
@@ -487,8 +568,23 @@ namespace Torridex.Client
                             else
                             {
                                 // An untagged run contributes its whole text as one item.
-                                message.Add(run.Text);
+                                if (run.Text != string.Empty)
+                                    message.Add("<html/>" + run.Text);
                             }
+                        }
+                        else if (inline is InlineUIContainer && inline.Tag is EmbeddedImage)
+                        {
+                            pictures.Add(((EmbeddedImage)inline.Tag).Uri);
+                        }
+                        else if (inline is InlineUIContainer && inline.Tag is Emotion)
+                        {
+                            message.Add("<emot/>");
+                            message.Add(((Emotion)inline.Tag).Path);
+                        }
+                        else if (inline is Hyperlink)
+                        {
+                            message.Add("<a_>");
+                            message.Add(((Hyperlink)inline).NavigateUri.AbsoluteUri);
                         }
                     }
                 }
@@ -601,6 +697,8 @@ namespace Torridex.Client
         {
             if (_historyPageViewData == null)
                 return;
+
+            LoadHistoryPage();
 
             ButtonHistoryPageBegin.IsEnabled = true;
             ButtonHistoryPagePrevious.IsEnabled = true;

@@ -44,6 +44,15 @@ namespace Torridex.Client {
                     if (_host != null)
                         _host.Title = String.Format("{0} {1}", _contact.Name, _contact.EndPoint == null ? null : _contact.EndPoint.Address);
                     this.LayoutWindow();
+                    // 窗口未打开时暂存的消息
+                    foreach (var item in HistoryCache.FindAll(h => h.StartsWith(value.ID + ";"))) {
+                        var parts = item.Split(';');
+                        var cmc = ChatMessageContent.FromBytes(Convert.FromBase64String(parts[2]));
+                        SetChatTime(parts[1].ToDateTime());
+                        AppendToHistory(cmc);
+                        Append(cmc);
+                        HistoryCache.Remove(item);
+                    }
                 }
 
                 _chatInterfaceHandler.ContactData = _contact;
@@ -65,6 +74,10 @@ namespace Torridex.Client {
         /// </summary>
         public static List<string> HistoryCache = new List<string>();
 
+        static ContactContent() {
+            new Thread(MessageCacheQueueHandle) { IsBackground = true }.Start();
+        }
+
         /// <summary>
         /// 初始化一个新的会话窗口内容。
         /// </summary>
@@ -75,7 +88,26 @@ namespace Torridex.Client {
 
             _chatInterfaceHandler = new ChatInterfaceHandler();
             _chatInterfaceHandler.ChatInterface = this;
+            _chatInterfaceHandler.ButtonSend = ButtonSend;
+            _chatInterfaceHandler.ButtonFont = ButtonFont;
+            _chatInterfaceHandler.ButtonEmotion = ButtonEmotion;
+            _chatInterfaceHandler.ButtonImage = ButtonImage;
+            _chatInterfaceHandler.MessageViewer = MessageViewer;
+            _chatInterfaceHandler.MessageEditor = MessageEditor;
+            _chatInterfaceHandler.MessageHistory = MessageHistory;
+            _chatInterfaceHandler.HistoryPanel = HistoryPanel;
+            _chatInterfaceHandler.ButtonHistory = ButtonHistory;
+            _chatInterfaceHandler.ButtonSearchDate = MessageHistoryPanel.ButtonSearchDate;
+            _chatInterfaceHandler.TextBlockDate = MessageHistoryPanel.TextBlockDate;
+            _chatInterfaceHandler.ButtonHistoryPagePrevious = MessageHistoryPanel.ButtonHistoryPagePrevious;
+            _chatInterfaceHandler.ButtonHistoryPageNext = MessageHistoryPanel.ButtonHistoryPageNext;
+            _chatInterfaceHandler.ButtonHistoryPageBegin = MessageHistoryPanel.ButtonHistoryPageBegin;
+            _chatInterfaceHandler.ButtonHistoryPageEnd = MessageHistoryPanel.ButtonHistoryPageEnd;
+            _chatInterfaceHandler.TextBoxHistoryPageIndex = MessageHistoryPanel.TextBoxHistoryPageIndex;
+            _chatInterfaceHandler.TextBlockHistoryPageCount = MessageHistoryPanel.TextBlockHistoryPageCount;
             _chatInterfaceHandler.ProcessSendMessage += _chatInterfaceHandler_ProcessSendMessage;
+            _chatInterfaceHandler.Initialize();
+            ButtonCrypto.IsChecked = AppData.PersonalSettings != null && AppData.PersonalSettings.CryptoMessage;
 
             MessageEditor.AcceptsReturn = true;
 
@@ -138,6 +170,9 @@ namespace Torridex.Client {
         /// </summary>
         public static void MessageCacheQueueHandle() {
             while (true) {
+                // 队列与窗口都在界面线程上处理
+                if (MessageCacheQueue.Count > 0 && Application.Current != null)
+                Application.Current.Dispatcher.Invoke(new Action(() => {
                 while (MessageCacheQueue.Count > 0) {
                     var tp = MessageCacheQueue.Peek();
                     // Messages for contacts without an open panel go to the history cache as
@@ -160,6 +195,7 @@ namespace Torridex.Client {
                                 System.Diagnostics.Debug.WriteLine(MainWindow.Instance.ContactDictionary[fd.Item1].ID + " 添加");
                                 InstanceList[fd.Item1].AppendToHistory(fd.Item3);
                                 InstanceList[fd.Item1].Append(fd.Item3);
+                                if (Window.GetWindow(InstanceList[fd.Item1]).IsActive) SetUnreadMark(fd.Item1, false);
                             }
                             else {
                                 System.Diagnostics.Debug.WriteLine(MainWindow.Instance.ContactDictionary[fd.Item1].ID + " 暂存");
@@ -169,9 +205,11 @@ namespace Torridex.Client {
                     }
                     else {
                         if(tp.Item3 != null) HistoryCache.Add(tp.Item1 + ";" + tp.Item2.ToIsoString() + ";" + tp.Item3.ToDataString());
+                        if(tp.Item3 != null) SetUnreadMark(tp.Item1, true);
                         MessageCacheQueue.Dequeue();
                     }
                 }
+                }));
                 Thread.Sleep(1);
             }
         }
@@ -228,6 +266,45 @@ namespace Torridex.Client {
         /// 内容窗口被激活。
         /// </summary>
         private void ActivatedHandle(object sender, EventArgs e) {
+            if (_contact != null)
+                SetUnreadMark(_contact.ID, false);
+        }
+
+        /// <summary>
+        /// 联系人行上的未读标记：有新消息时显示，会话窗口被看到时去掉。
+        /// </summary>
+        static void SetUnreadMark(int id, bool unread) {
+            Contact contact;
+            ContactItem cont;
+            if (!MainWindow.Instance.ContactDictionary.TryGetValue(id, out contact))
+                return;
+            ContactWindowManager.ExsitWindow(contact, out cont);
+            if (cont == null)
+                return;
+            if (unread)
+                cont.ImageStatus.SetResourceReference(Image.SourceProperty, "chat32x32");
+            else
+                cont.ImageStatus.ClearValue(Image.SourceProperty);
+        }
+
+        /// <summary>
+        /// 在消息框中显示一行提示（如"对方不在线"）。
+        /// </summary>
+        public void Promote(string text) {
+            MessageViewer.Add(new System.Windows.Documents.Run(text));
+            MessageViewer.Add(new System.Windows.Documents.LineBreak());
+            MessageViewer.ScrollToEnd();
+        }
+
+        /// <summary>
+        /// 加密聊天：记下设置；打开时与对方交换密钥。
+        /// </summary>
+        private void ButtonCrypto_Click(object sender, RoutedEventArgs e) {
+            AppData.PersonalSettings.CryptoMessage = ButtonCrypto.IsChecked == true;
+            if (Manager.m.HasLoginAccount)
+                AppData.PersonalSettings.Save(PersonalSettings.GetPath(LoginAccount.Instance.LoginName));
+            if (AppData.PersonalSettings.CryptoMessage && _contact != null)
+                Net.Current.CreateCryptography(_contact.ID);
         }
 
         /// <summary>
@@ -254,6 +331,13 @@ namespace Torridex.Client {
         public void LoadContent() {
             _host = Parent as ThemeWindow;
             _chatInterfaceHandler.Host = _host;
+            if (_host != null) {
+                // 窗口按内容定大小时，空的消息框会收得很小
+                _host.SizeToContent = SizeToContent.Manual;
+                _host.Width = 560;
+                _host.Height = 520;
+                _host.Activated += ActivatedHandle;
+            }
             LayoutWindow();
         }
 

@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
+using System.Windows.Media;
 
 namespace Torridex.Client
 {
@@ -78,6 +79,23 @@ namespace Torridex.Client
                     break;
                 }
             }
+        }
+
+        /// <summary>
+        /// 按消息的文字样式（字体、字号、斜体、粗体、颜色）显示；没有样式时不变。
+        /// </summary>
+        private static void ApplyTextContentStyle(Inline inline, TextContentStyle tcs)
+        {
+            if (inline == null || tcs == null)
+                return;
+            if (!string.IsNullOrEmpty(tcs.FontFamily))
+                inline.FontFamily = new FontFamily(tcs.FontFamily);
+            if (tcs.FontSize > 0)
+                inline.FontSize = tcs.FontSize;
+            inline.FontStyle = tcs.FontItalic ? FontStyles.Italic : FontStyles.Normal;
+            inline.FontWeight = tcs.FontBold ? FontWeights.Bold : FontWeights.Normal;
+            if (!string.IsNullOrEmpty(tcs.Foreground))
+                inline.Foreground = new SolidColorBrush((Color)ColorConverter.ConvertFromString(tcs.Foreground));
         }
 
         /// <summary>

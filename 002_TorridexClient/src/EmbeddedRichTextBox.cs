@@ -59,17 +59,37 @@ namespace Torridex.Client
         void OnCut(object sender, ExecutedRoutedEventArgs e)
         {
             TextRange selection = new TextRange(this.Selection.Start, this.Selection.End);
-            this.GetSelectedData();
+            this.SetClipboard(selection, this.GetSelectedData());
+            if (!IsReadOnly)
+                selection.Text = string.Empty;
         }
 
         void OnCopy(object sender, ExecutedRoutedEventArgs e)
         {
             TextRange selection = new TextRange(this.Selection.Start, this.Selection.End);
-            this.GetSelectedData();
+            this.SetClipboard(selection, this.GetSelectedData());
         }
 
         void OnPaste(object sender, ExecutedRoutedEventArgs e)
         {
+            // 本程序复制的内容（各段的列表）按段放入，其他的作为文字
+            if (IsReadOnly)
+                return;
+            if (System.Windows.Clipboard.ContainsData(DefaultString.ClipboardFormat))
+                this.InsertData(new List<string>(((string)System.Windows.Clipboard.GetData(DefaultString.ClipboardFormat)).Split('\n')));
+            else if (System.Windows.Clipboard.ContainsText())
+                this.Selection.Text = System.Windows.Clipboard.GetText();
+        }
+
+        /// <summary>
+        /// 把选中的内容放入剪贴板：各段的列表（DefaultString.ClipboardFormat）与纯文字。
+        /// </summary>
+        void SetClipboard(TextRange selection, List<string> data)
+        {
+            var dataObject = new DataObject();
+            dataObject.SetData(DefaultString.ClipboardFormat, string.Join("\n", data));
+            dataObject.SetText(selection.Text);
+            System.Windows.Clipboard.SetDataObject(dataObject, true);
         }
 
         /// <summary>
@@ -124,6 +144,12 @@ namespace Torridex.Client
                     this.InsertEmotion(new Emotion() { Path = path }, first);
                     index += 1;
                 }
+                else
+                {
+                    // 没有标记的段（服务器转来的纯文字）
+                    this.InsertText(messages[index], first);
+                }
+                ApplyTextContentStyle(first.Inlines.LastInline, tcs);
                 index = index + 1;
             }
         }
@@ -240,7 +266,7 @@ namespace Torridex.Client
             {
                 Document.Blocks.Add(new Paragraph());
             }
-            Paragraph first = (Paragraph)Document.Blocks.FirstBlock;
+            Paragraph first = (Paragraph)Document.Blocks.LastBlock;
 
             InsertEmotion(emotion, first);
         }
@@ -253,13 +279,14 @@ namespace Torridex.Client
                 image.Source = new BitmapImage(new Uri(emotion.Path, UriKind.RelativeOrAbsolute));
                 image.Stretch = Stretch.None;
                 image.Margin = new Thickness(0, 0, 0, -4);
-                image.Tag = new TextRange(paragraph.Inlines.FirstInline.ContentStart, paragraph.Inlines.FirstInline.ContentEnd);
+                image.Tag = new TextRange(paragraph.ContentStart, paragraph.ContentEnd);
                 image.MouseLeftButtonDown += new MouseButtonEventHandler(image_MouseLeftButtonDown);
 
                 InlineUIContainer inlineUIConitainer = new InlineUIContainer();
                 inlineUIConitainer.Child = image;
+                inlineUIConitainer.Tag = emotion;
 
-                paragraph.Inlines.InsertAfter(paragraph.Inlines.FirstInline, inlineUIConitainer);
+                paragraph.Inlines.Add(inlineUIConitainer);
             }
             catch
             {
@@ -277,7 +304,7 @@ namespace Torridex.Client
             {
                 Document.Blocks.Add(new Paragraph());
             }
-            Paragraph first = (Paragraph)Document.Blocks.FirstBlock;
+            Paragraph first = (Paragraph)Document.Blocks.LastBlock;
 
             if (String.IsNullOrEmpty(text))
             {
@@ -302,10 +329,10 @@ namespace Torridex.Client
                 return;
             }
 
-            TextRange insertionPoint = new TextRange(paragraph.Inlines.FirstInline.ContentEnd, paragraph.Inlines.FirstInline.ContentEnd);
-            TextPointer line = insertionPoint.Start.GetPositionAtOffset(1);
-            line.InsertLineBreak();
-            insertionPoint.Text = text;
+            // 接在段末：前面已有内容时先换行
+            if (paragraph.Inlines.LastInline != null && !(paragraph.Inlines.LastInline is LineBreak))
+                paragraph.Inlines.Add(new LineBreak());
+            paragraph.Inlines.Add(new Run(text));
         }
 
         private List<string> GetSelectedData()
@@ -319,14 +346,22 @@ namespace Torridex.Client
 
                 if (caretPosition.Parent is Hyperlink)
                 {
-                    data.Add(string.Format("<a_{0}>{0}</a_>", ((Hyperlink)caretPosition.Parent).NavigateUri.AbsoluteUri));
+                    data.Add("<a_>");
+                    data.Add(((Hyperlink)caretPosition.Parent).NavigateUri.AbsoluteUri);
                     System.Diagnostics.Trace.WriteLine(string.Format("Run: {0}", ((Hyperlink)caretPosition.Parent).NavigateUri.AbsoluteUri));
                     caretPosition = ((Run)((Hyperlink)caretPosition.Parent).Inlines.FirstInline).ContentEnd;
                 }
                 else if (caretPosition.Parent is InlineUIContainer && (caretPosition.Parent as InlineUIContainer).Tag is EmbeddedImage)
                 {
-                    data.Add(string.Format("<img/>{0}", (caretPosition.Parent as InlineUIContainer).BaselineAlignment == BaselineAlignment.Center ? (EmbeddedImageExcludeBoard)(caretPosition.Parent as InlineUIContainer).Tag : ((EmbeddedImage)(caretPosition.Parent as InlineUIContainer).Tag).Uri));
+                    data.Add("<img/>");
+                    data.Add(string.Format("{0}", (caretPosition.Parent as InlineUIContainer).BaselineAlignment == BaselineAlignment.Center ? (EmbeddedImageExcludeBoard)(caretPosition.Parent as InlineUIContainer).Tag : ((EmbeddedImage)(caretPosition.Parent as InlineUIContainer).Tag).Uri));
                     caretPosition = Selection.End;
+                }
+                else if (caretPosition.Parent is InlineUIContainer && (caretPosition.Parent as InlineUIContainer).Tag is Emotion)
+                {
+                    data.Add("<emot/>");
+                    data.Add(((Emotion)(caretPosition.Parent as InlineUIContainer).Tag).Path);
+                    caretPosition = (caretPosition.Parent as InlineUIContainer).ElementEnd;
                 }
                 else
                 {
@@ -364,7 +399,7 @@ namespace Torridex.Client
             {
                 Document.Blocks.Add(new Paragraph());
             }
-            Paragraph first = (Paragraph)Document.Blocks.FirstBlock;
+            Paragraph first = (Paragraph)Document.Blocks.LastBlock;
 
             InsertPicture(path, first);
         }
@@ -445,7 +480,7 @@ namespace Torridex.Client
 
                     inlineUIConitainer.Tag = pictureResource;
                     inlineUIConitainer.Child = image;
-                    paragraph.Inlines.InsertAfter(paragraph.Inlines.FirstInline, inlineUIConitainer);
+                    paragraph.Inlines.Add(inlineUIConitainer);
 
                     Button button = new UIHelper.HyperlinkButton();
                     if (pictureResourceBar.Uri != string.Empty)

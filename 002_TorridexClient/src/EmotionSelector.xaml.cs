@@ -32,23 +32,30 @@ namespace Torridex.Client {
 
 		public Emotion SelectedEmotion {
 			get {
-				return null;
+				return _selectedEmotion;
 			}
 
 			set {
+				_selectedEmotion = value;
 			}
 		}
 		public EmotionSelector() {
 			InitializeComponent();
 
 			Instance = this;
-			EmotionList.ItemsSource = null;
+			// 表情目录中的图片
+			_emotionList = new List<Emotion>();
+			if (AppPath.Emotion != null && System.IO.Directory.Exists(AppPath.Emotion))
+				foreach (var file in System.IO.Directory.GetFiles(AppPath.Emotion))
+					_emotionList.Add(new Emotion { Path = file });
+			EmotionList.ItemsSource = _emotionList;
 		}
 		
 		/// <summary>
 		/// Any selection change closes the popup, including the clear done by Reset.
 		/// </summary>
 		private void EmotionList_SelectionChanged(object sender, SelectionChangedEventArgs e) {
+			this.SelectedEmotion = EmotionList.SelectedItem as Emotion;
 			this.Close();
 		}
 		public void Reset() {
@@ -65,7 +72,9 @@ namespace Torridex.Client {
 				storyboard.Begin(this);
 		}
 		public void Close() {
-			_host.IsOpen = false;
+			// 放在表情面板（EmotionRadioButton）里时没有自己的 Popup，由面板关闭
+			if (_host != null)
+				_host.IsOpen = false;
 		}
 
 		private void EmotionSelector_Loaded(object sender, RoutedEventArgs e) {

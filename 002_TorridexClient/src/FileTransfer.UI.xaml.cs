@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -37,22 +38,44 @@ namespace Torridex.Client
                         if (item.Direction == Td.Upload)
                         {
                             // Uploads are flushed before closing, and downloads are only closed.
-                            item.Stream.Flush();
-                            item.Stream.Close();
-                            item.Stream.Dispose();
+                            item.Stream?.Flush();
+                            item.Stream?.Close();
+                            item.Stream?.Dispose();
                         }
 
                         if (item.Direction == Td.Download)
                         {
-                            item.Stream.Close();
-                            item.Stream.Dispose();
+                            item.Stream?.Close();
+                            item.Stream?.Dispose();
                         }
 
                         FileTransferViewer.Data.Remove(item);
+                        Net.FileTransfers.TryRemove(item.Id, out _);
                     }
                 }
             });
-            Instance.Dispatcher.Invoke(aciton);
+            Application.Current.Dispatcher.Invoke(aciton);
+        }
+
+        /// <summary>
+        /// 向联系人发送文件：请求对方接收（对方接收后 Net 逐块发出），并显示传输列表。
+        /// </summary>
+        public static void SendFile(int userId, string path)
+        {
+            var info = new FileTransferInfo { Id = Guid.NewGuid(), UserId = userId, Direction = Td.Upload, FilePath = Path.GetDirectoryName(path), Filename = Path.GetFileName(path), FileSize = new FileInfo(path).Length, State = FileTransferState.RequestSend };
+            Net.FileTransfers[info.Id] = info;
+            Data.Add(info);
+            Net.Current.FileTransferRequest(userId, info.Id, path, info.FileSize);
+            ShowIfClosed();
+        }
+
+        /// <summary>
+        /// 传输列表没有显示时显示它。
+        /// </summary>
+        public static void ShowIfClosed()
+        {
+            if (Instance == null || Window.GetWindow(Instance) == null)
+                Show();
         }
 
         public static void Show()

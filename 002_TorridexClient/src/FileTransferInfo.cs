@@ -175,6 +175,8 @@ namespace Torridex.Client
 
             // 关闭文件发送
             StopSend();
+            if (cancel)
+                State = FileTransferState.SendCanceled;
         }
 
         public void StopSend()
@@ -182,7 +184,9 @@ namespace Torridex.Client
             // Dropping the buffer makes any later SendData call fail, so SendData must not run
             // after StopSend.
             _buffer = null;
-            _fileStream.Close();
+            // 对方接收之前取消时文件还没有打开
+            if (_fileStream != null)
+                _fileStream.Close();
             State = FileTransferState.CompletedSend;
         }
 
@@ -210,7 +214,8 @@ namespace Torridex.Client
                 // 文件已接收信息
                 Net.Current.FileTransferReceive(UserId, Id);
             }
-            _fileStream.Close();
+            if (_fileStream != null)
+                _fileStream.Close();
             State = cancel ? FileTransferState.ReceiveCanceled : FileTransferState.CompletedReceive;
         }
     }

@@ -34,18 +34,30 @@ namespace Torridex.Client
             {
                 // Overwrite prompting is turned off, so a receive replaces an existing file with
                 // this name.
-                SaveFileDialog.FileName = _context.FilePath + "\\" + Path.GetFileName(_context.Filename);
+                SaveFileDialog.FileName = Path.Combine(_context.FilePath, Path.GetFileName(_context.Filename));
                 SaveFileDialog.OverwritePrompt = false;
             }
+            Util.ProcessStart(_context.FilePath);
         }
 
         private void ButtonOpenFile_Click(object sender, RoutedEventArgs e)
         {
-
+            Util.ProcessStart(Path.Combine(_context.FilePath, Path.GetFileName(_context.Filename)));
         }
 
         private void ButtonReceive_Click(object sender, RoutedEventArgs e)
         {
+            // 选择保存位置（从上次保存的目录开始）；不选时不接收
+            if (SaveFileDialog == null)
+                SaveFileDialog = new Microsoft.Win32.SaveFileDialog();
+            SaveFileDialog.FileName = Path.GetFileName(_context.Filename);
+            SaveFileDialog.InitialDirectory = AppData.PersonalSettings.SaveFileDialogInitialDirectory;
+            if (SaveFileDialog.ShowDialog() != true)
+                return;
+            _context.FilePath = Path.GetDirectoryName(SaveFileDialog.FileName);
+            _context.Filename = Path.GetFileName(SaveFileDialog.FileName);
+            AppData.PersonalSettings.SaveFileDialogInitialDirectory = _context.FilePath;
+
             if (SaveFileDialog != null)
             {
                 // An existing file is deleted first because StartReceive opens with OpenOrCreate,
@@ -54,15 +66,14 @@ namespace Torridex.Client
                 {
                     System.IO.File.Delete(SaveFileDialog.FileName);
                 }
-                // StopReceive closes any open stream and signals the peer before a new receive
-                // stream is opened.
-                _context.StopReceive();
+                // The receive stream is opened first, then the peer is told to start sending.
                 _context.StartReceive();
+                Net.Current.FileTransferReceive(_context.UserId, _context.Id);
             }
 
             // A new handler is added on every click, so repeated clicks run the state switch
             // several times per change.
-            _context.PropertyChanged += (objsend, arge) =>
+            _context.PropertyChanged += (objsend, arge) => Dispatcher.BeginInvoke(new Action(() =>
             {
                 if (arge.PropertyName == "State")
                 {
@@ -104,24 +115,32 @@ namespace Torridex.Client
                             break;
                     }
                 }
-            };
+            }));
         }
 
         private void ButtonRefuse_Click(object sender, RoutedEventArgs e)
         {
-
+            Net.Current.FileTransferRefuse(_context.UserId, _context.Id);
+            _context.State = FileTransferState.RefuseReceived;
         }
 
         private void ButtonCancel_Click(object sender, RoutedEventArgs e)
         {
-            _context.StopReceive(true);
+            if (_context.Direction == TransferDirection.Upload)
+                _context.StopSend(true);
+            else
+                _context.StopReceive(true);
         }
 
         void FileTransferInfoItem_Loaded(object sender, RoutedEventArgs e)
         {
             _context = this.DataContext as FileTransferInfo;
+            // 发出的文件没有接收与拒绝
+            if (_context.Direction == TransferDirection.Upload)
+                this.ButtonReceive.Visibility = this.ButtonRefuse.Visibility = Visibility.Collapsed;
 
-            _context.PropertyChanged += (objsend, arge) =>
+            // Net changes the transfer on its own thread, so the row is updated through the dispatcher.
+            _context.PropertyChanged += (objsend, arge) => Dispatcher.BeginInvoke(new Action(() =>
             {
                 if (arge.PropertyName == "TransferProgress")
                 {
@@ -182,7 +201,7 @@ namespace Torridex.Client
                             break;
                     }
                 }
-            };
+            }));
         }
     }
 }

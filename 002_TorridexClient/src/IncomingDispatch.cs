@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 using Torridex.Service;
 
@@ -23,6 +24,17 @@ namespace Torridex.Client
             Net.SystemMessageRaised += OnSystemMessage;
             GlobalDataSingleton.GetInstance().OtherData.MessageArrived -= OnTipMessage;
             GlobalDataSingleton.GetInstance().OtherData.MessageArrived += OnTipMessage;
+            Net.OnDisconnection -= OnDisconnection;
+            Net.OnDisconnection += OnDisconnection;
+        }
+
+        /// <summary>
+        /// 与服务器断开：与各对方的文件传输都结束。
+        /// </summary>
+        private void OnDisconnection()
+        {
+            foreach (var userId in Net.FileTransfers.Values.Select(t => t.UserId).Distinct().ToList())
+                FileTransferViewer.ConnectionLostHandle(userId);
         }
 
         private void OnSuccessOperation(SuccessOperationType type, object[] args)
@@ -71,26 +83,46 @@ namespace Torridex.Client
                             else
                             {
                                 _chamberManager.SetChamberMessageCache(chat.ChamberId, chat.SendTime, cmc);
-                                ShowMessage(MessageHolderType.Chamber, chat.ChamberId, chat.Nickname, chat.UserId, chat.Message);
+                                ShowMessage(MessageHolderType.Chamber, chat.ChamberId, chat.Nickname, chat.UserId, new List<string> { "<html/>" + chat.Message });
                             }
                         }
                         break;
                     case SuccessOperationType.GetContactMessage:
                     case SuccessOperationType.GetStrangerMessage:
-                        // 与对方的会话窗口开着时消息显示在窗口里；否则别人发来的消息提示为新消息。自己发出的（服务器的回执）只进开着的窗口
+                        // 时间标记与消息进会话窗口的接收队列（窗口开着时显示，否则暂存并在联系人行上标出未读）；窗口没有显示时别人发来的消息提示为新消息。自己发出的（服务器的回执）只进开着的窗口
                         foreach (var chat in (List<Torridex.Service.Data.ContactChat>)args[0])
                         {
                             ContactContent cc;
                             int contactId = chat.SenderId == LoginAccount.Instance.Id ? chat.ReceiverId : chat.SenderId;
                             Window window = ContactWindowManager.GetContactWindow(contactId, out cc);
-                            if (window != null && window.IsVisible)
+                            var cmc = new ChatMessageContent() { Id = chat.SenderId, Name = chat.Sender_NickName ?? string.Empty, Content = chat.Content };
+                            foreach (var picture in chat.Pictures ?? new List<string>())
                             {
-                                var cmc = new ChatMessageContent() { Id = chat.SenderId, Name = chat.Sender_NickName, Content = chat.Content };
-                                cc.AppendToHistory(cmc);
-                                cc.Append(cmc);
+                                cmc.Message.Add("<img/>");
+                                cmc.Message.Add(picture);
                             }
-                            else if (contactId == chat.SenderId)
-                                ShowMessage(MessageHolderType.Contact, contactId, chat.Sender_NickName, chat.SenderId, chat.Content);
+                            if (contactId != chat.SenderId && AppData.PersonalSettings != null)
+                                cmc.TextContentStyle = AppData.PersonalSettings.MessageTextContentStyle;
+                            if (window != null || contactId == chat.SenderId)
+                            {
+                                ContactContent.MessageCacheQueue.Enqueue(new Tuple<int, DateTime, ChatMessageContent, List<string>>(contactId, chat.ChatTime, null, new List<string> { chat.ChatTime.ToIsoString() }));
+                                ContactContent.MessageCacheQueue.Enqueue(new Tuple<int, DateTime, ChatMessageContent, List<string>>(contactId, chat.ChatTime, cmc, null));
+                            }
+                            if ((window == null || !window.IsVisible) && contactId == chat.SenderId)
+                                ShowMessage(MessageHolderType.Contact, contactId, chat.Sender_NickName, chat.SenderId, cmc.Message);
+                        }
+                        break;
+                    case SuccessOperationType.FileTransferRequest:
+                        // 对方要发来的文件列入传输列表，由用户接收或拒绝
+                        FileTransferViewer.Data.Add((FileTransferInfo)args[0]);
+                        FileTransferViewer.ShowIfClosed();
+                        break;
+                    case SuccessOperationType.SendMessageTimeOut:
+                        // "对方不在线"显示在正在使用的会话窗口
+                        foreach (var cc in ContactContent.InstanceList.Values)
+                        {
+                            if (Window.GetWindow(cc) != null && Window.GetWindow(cc).IsActive)
+                                cc.Promote(((Torridex.Service.Data.ContactGetMessageObject)args[0]).PromoteMessage);
                         }
                         break;
                     case SuccessOperationType.CreateChamberChannel:
@@ -111,9 +143,9 @@ namespace Torridex.Client
         }
 
         /// <summary>
-        /// 新消息的提示（托盘气球、消息列表、图标闪烁）。ShowMessage 读的是消息段的 JSON 列表：文字整段作为一个 "&lt;html/&gt;" 段，原样显示。
+        /// 新消息的提示（托盘气球、消息列表、图标闪烁）。ShowMessage 读的是消息段的 JSON 列表：聊天室的文字整段作为一个 "&lt;html/&gt;" 段，联系人的消息按它的各段。
         /// </summary>
-        private static void ShowMessage(MessageHolderType type, int id, string name, int memberId, string text)
+        private static void ShowMessage(MessageHolderType type, int id, string name, int memberId, List<string> parts)
         {
             // 闪烁的托盘图标：联系人的消息用其头像，聊舱的消息用聊舱图标
             MainWindow.Instance.Dispatcher.Invoke(new Action(() =>
@@ -128,7 +160,7 @@ namespace Torridex.Client
                 Type = type,
                 Id = id,
                 Name = name,
-                Tag = new ChatMessage() { PlainContent = System.Text.Json.JsonSerializer.Serialize(new List<string> { "<html/>" + text }), MemberID = memberId }
+                Tag = new ChatMessage() { PlainContent = System.Text.Json.JsonSerializer.Serialize(parts), MemberID = memberId }
             });
         }
 

@@ -535,6 +535,8 @@ namespace Torridex.Client
                     Application.Current.Shutdown();
                 }
             }
+            // 聊天表情（图片）的目录
+            AppPath.Emotion = Path.Combine(GApp.ApplicationPath ?? string.Empty, "Emotion");
         }
 
         protected override void OnClosing(CancelEventArgs e)

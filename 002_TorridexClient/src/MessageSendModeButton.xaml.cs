@@ -13,14 +13,33 @@ namespace Torridex.Client {
         /// </summary>
         public MessageSendModeButton() {
             // The markup gives the Enter and Ctrl+Enter menu items no Click wiring, so the static
-            // handlers below run only if attached from code.
+            // handlers below are attached here; the button opens the menu.
             this.InitializeComponent();
+            MenuItemEnterMode.Click += MenuItemEnterMode_Click;
+            MenuItemCtrlEnterMode.Click += MenuItemCtrlEnterMode_Click;
+            ButtonMessageSendMode.Click += (sender, e) => {
+                Reset();
+                ContextMenuMessageSendMode.PlacementTarget = this;
+                ContextMenuMessageSendMode.IsOpen = true;
+            };
         }
 
         /// <summary>
         /// 复位
         /// </summary>
         private void Reset() {
+            var mode = AppData.PersonalSettings == null ? MessageSendMode.Enter : AppData.PersonalSettings.MessageSendMode;
+            MenuItemEnterMode.IsChecked = mode == MessageSendMode.Enter;
+            MenuItemCtrlEnterMode.IsChecked = mode == MessageSendMode.CtrlEnter;
+        }
+
+        /// <summary>
+        /// 记下发送键（帐户的个人设置）。
+        /// </summary>
+        private static void SetMode(MessageSendMode mode) {
+            AppData.PersonalSettings.MessageSendMode = mode;
+            if (Manager.m.HasLoginAccount)
+                AppData.PersonalSettings.Save(PersonalSettings.GetPath(LoginAccount.Instance.LoginName));
         }
 
         /// <summary>
@@ -29,6 +48,7 @@ namespace Torridex.Client {
         /// <param name="sender"></param>
         /// <param name="e"></param>
         private static void MenuItemEnterMode_Click(object sender, RoutedEventArgs e) {
+            SetMode(MessageSendMode.Enter);
         }
 
         /// <summary>
@@ -37,6 +57,7 @@ namespace Torridex.Client {
         /// <param name="sender"></param>
         /// <param name="e"></param>
         private static void MenuItemCtrlEnterMode_Click(object sender, RoutedEventArgs e) {
+            SetMode(MessageSendMode.CtrlEnter);
         }
         #endregion
     }

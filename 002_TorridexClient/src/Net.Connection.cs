@@ -261,5 +261,6 @@ namespace Torridex.Client
         DeleteRedemptionCode,
         ShareRedemptionSuccess,
         ExpressionAddSuccess,
+        FileTransferRequest,
     }
 }

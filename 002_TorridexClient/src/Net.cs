@@ -2593,12 +2593,39 @@ namespace Torridex.Client
 
         #region 文件传输
 
+        /// <summary>
+        /// 进行中的文件传输（以传输号为键）：发出的由 FileTransferViewer.SendFile 放入，收到的由对方的请求放入。
+        /// </summary>
+        internal static readonly System.Collections.Concurrent.ConcurrentDictionary<Guid, FileTransferInfo> FileTransfers = new System.Collections.Concurrent.ConcurrentDictionary<Guid, FileTransferInfo>();
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         void FileTransferHandle(BinaryReader reader)
         {
             try
             {
-
+                // 对方号、操作、传输号，之后是该操作的字段（与发出时相同）；各操作的处理从头读起
+                var position = reader.BaseStream.Position;
+                reader.ReadInt32();
+                var operate = (FileTransferNetOperate)reader.ReadByte();
+                reader.BaseStream.Position = position;
+                switch (operate)
+                {
+                    case FileTransferNetOperate.Request:
+                        FileTransferRequestHandle(reader);
+                        break;
+                    case FileTransferNetOperate.Cancel:
+                        FileTransferCancelHandle(reader);
+                        break;
+                    case FileTransferNetOperate.Refuse:
+                        FileTransferRefuseHandle(reader);
+                        break;
+                    case FileTransferNetOperate.Send:
+                        FileTransferSendHandle(reader);
+                        break;
+                    case FileTransferNetOperate.Receive:
+                        FileTransferReceiveHandle(reader);
+                        break;
+                }
             }
             catch
             {
@@ -2607,34 +2634,78 @@ namespace Torridex.Client
             }
         }
 
+        /// <summary>
+        /// 读出对方号、操作与传输号，返回与该对方的这个传输（没有时为 null）。
+        /// </summary>
+        static FileTransferInfo ReadFileTransfer(BinaryReader reader)
+        {
+            var userId = reader.ReadInt32();
+            reader.ReadByte();
+            FileTransferInfo info;
+            FileTransfers.TryGetValue(new Guid(reader.ReadBytes(16)), out info);
+            return info != null && info.UserId == userId ? info : null;
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         void FileTransferSendHandle(BinaryReader reader)
         {
-            return;
+            // 对方发来的一块数据；空块表示发完（收完后回复已接收）
+            var info = ReadFileTransfer(reader);
+            var data = reader.ReadBytes(reader.ReadInt32());
+            if (info == null || info.State != FileTransferState.Receiving)
+                return;
+            if (data.Length > 0)
+                info.ReceiveData(data);
+            else
+                info.StopReceive();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         void FileTransferReceiveHandle(BinaryReader reader)
         {
-            return;
+            // 对方接收了请求：逐块发出文件（对方收完后的回复不再处理）
+            var info = ReadFileTransfer(reader);
+            if (info == null || info.State != FileTransferState.RequestSend)
+                return;
+            info.StartSend();
+            Task.Run(() =>
+            {
+                while (info.State == FileTransferState.Sending)
+                    info.SendData();
+            });
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         void FileTransferRefuseHandle(BinaryReader reader)
         {
-            return;
+            var info = ReadFileTransfer(reader);
+            if (info != null)
+                info.State = FileTransferState.RefuseSent;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         void FileTransferCancelHandle(BinaryReader reader)
         {
-            return;
+            // 对方取消：关闭文件，不再回复
+            var info = ReadFileTransfer(reader);
+            if (info == null)
+                return;
+            if (info.Stream != null)
+                info.Stream.Close();
+            info.State = info.Direction == TransferDirection.Upload ? FileTransferState.SendCanceled : FileTransferState.ReceiveCanceled;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        static void FileTransferRequestHandle(BinaryReader reader)
+        void FileTransferRequestHandle(BinaryReader reader)
         {
-            return;
+            // 对方要发来文件：记下，交给界面（传输列表），由用户接收或拒绝
+            var info = new FileTransferInfo { UserId = reader.ReadInt32(), Direction = TransferDirection.Download, State = FileTransferState.RequestReceive };
+            reader.ReadByte();
+            info.Id = new Guid(reader.ReadBytes(16));
+            info.Filename = reader.ReadUTF8();
+            info.FileSize = reader.ReadInt64();
+            FileTransfers[info.Id] = info;
+            RaiseSuccessOperation(SuccessOperationType.FileTransferRequest, info);
         }
 
         // 发送文件请求

@@ -10,8 +10,14 @@ namespace Torridex.Client
     {
         public static void AppendColor(string userPath, string color)
         {
+            // 没有用户目录时不记；已记下的颜色不再重复
+            if (userPath == null)
+                return;
             Directory.CreateDirectory(userPath);
-            File.AppendAllText(Path.Combine(userPath, "Colors.txt"), color + Environment.NewLine);
+            var file = Path.Combine(userPath, "Colors.txt");
+            if (File.Exists(file) && Array.IndexOf(File.ReadAllLines(file), color) >= 0)
+                return;
+            File.AppendAllText(file, color + Environment.NewLine);
         }
     }
 }

@@ -27,7 +27,12 @@ namespace Torridex.Client
         public void Initialize() {
             // _tcs refers to the client's current style object, so ButtonOk_Click edits that
             // object in place.
-            _tcs = AppData.PersonalSettings.MessageTextContentStyle;
+            _tcs = AppData.PersonalSettings.MessageTextContentStyle ?? new TextContentStyle();
+
+            // 颜色块：常用色
+            foreach (var color in new[] { Colors.Black, Colors.DimGray, Colors.Red, Colors.OrangeRed, Colors.Orange, Colors.Green, Colors.Teal, Colors.Blue, Colors.Purple, Colors.DeepPink }) {
+                CreateColor(color);
+            }
 
             // Both lists start on their first entry and stay there when no style is set or no
             // match is found below.
@@ -153,6 +158,8 @@ namespace Torridex.Client
                     AppEvents.OnSetActorColor?.Invoke(LoginAccount.Instance.LoginName, (Color)ColorConverter.ConvertFromString(_tcs.Foreground));
                 }
             }
+
+            Window.GetWindow(this).Close();
         }
 
         #endregion

@@ -34,6 +34,11 @@ namespace System.Data.SqlServerCe
             return reader.GetString(ordinal);
         }
 
+        public DateTime GetDateTime(int ordinal)
+        {
+            return reader.GetDateTime(ordinal);
+        }
+
         internal static object GetValue(SqliteDataReader reader, int ordinal)
         {
             if (reader.IsDBNull(ordinal))
