@@ -291,8 +291,8 @@ namespace Torridex.Client {
         /// 在消息框中显示一行提示（如"对方不在线"）。
         /// </summary>
         public void Promote(string text) {
-            MessageViewer.Add(new System.Windows.Documents.Run(text));
             MessageViewer.Add(new System.Windows.Documents.LineBreak());
+            MessageViewer.Add(new System.Windows.Documents.Run(text));
             MessageViewer.ScrollToEnd();
         }
 

@@ -15,6 +15,9 @@ namespace Torridex.Client
         /// </summary>
         public void AppendMessage(ChatMessageContent cmc)
         {
+            // 发言者的名字在前
+            if (!string.IsNullOrEmpty(cmc.Name))
+                Add(new Run(cmc.Name) { Foreground = SystemColors.HighlightBrush });
             Append(cmc.TextContentStyle, cmc.Message);
         }
 
@@ -23,6 +26,10 @@ namespace Torridex.Client
         /// </summary>
         public void AppendTime(DateTime time)
         {
+            // 前一条消息的末行之后另起一行
+            Paragraph last = Document.Blocks.LastBlock as Paragraph;
+            if (last != null && last.Inlines.LastInline != null && !(last.Inlines.LastInline is LineBreak))
+                Add(new LineBreak());
             Add(new Run(time.ToString("yyyy-MM-dd HH:mm:ss")));
             Add(new LineBreak());
         }

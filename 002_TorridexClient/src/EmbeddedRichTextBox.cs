@@ -72,11 +72,13 @@ namespace Torridex.Client
 
         void OnPaste(object sender, ExecutedRoutedEventArgs e)
         {
-            // 本程序复制的内容（各段的列表）按段放入，其他的作为文字
+            // 本程序复制的内容（各段的列表）有图片、表情或链接时按段放入，其他的作为文字放在光标处
             if (IsReadOnly)
                 return;
-            if (System.Windows.Clipboard.ContainsData(DefaultString.ClipboardFormat))
-                this.InsertData(new List<string>(((string)System.Windows.Clipboard.GetData(DefaultString.ClipboardFormat)).Split('\n')));
+            List<string> data = System.Windows.Clipboard.ContainsData(DefaultString.ClipboardFormat)
+                ? new List<string>(((string)System.Windows.Clipboard.GetData(DefaultString.ClipboardFormat)).Split('\n')) : null;
+            if (data != null && data.Exists(d => !d.StartsWith("<html/>")))
+                this.InsertData(data);
             else if (System.Windows.Clipboard.ContainsText())
                 this.Selection.Text = System.Windows.Clipboard.GetText();
         }
@@ -338,7 +340,7 @@ namespace Torridex.Client
         private List<string> GetSelectedData()
         {
             List<string> data = new List<string>();
-            TextPointer caretPosition = this.Selection.Start.Paragraph.ContentStart;
+            TextPointer caretPosition = this.Selection.Start;
             for (; ; )
             {
                 if (caretPosition.CompareTo(Selection.End) >= 0)
@@ -355,7 +357,7 @@ namespace Torridex.Client
                 {
                     data.Add("<img/>");
                     data.Add(string.Format("{0}", (caretPosition.Parent as InlineUIContainer).BaselineAlignment == BaselineAlignment.Center ? (EmbeddedImageExcludeBoard)(caretPosition.Parent as InlineUIContainer).Tag : ((EmbeddedImage)(caretPosition.Parent as InlineUIContainer).Tag).Uri));
-                    caretPosition = Selection.End;
+                    caretPosition = (caretPosition.Parent as InlineUIContainer).ElementEnd;
                 }
                 else if (caretPosition.Parent is InlineUIContainer && (caretPosition.Parent as InlineUIContainer).Tag is Emotion)
                 {
@@ -368,8 +370,10 @@ namespace Torridex.Client
                     var emotions = System.Text.RegularExpressions.Regex.Matches(caretPosition.GetTextInRun(LogicalDirection.Forward), @"<emot/>(?<title>([^})]+))");
                     if (emotions.Count == 0)
                     {
-                        data.Add("<html/>" + caretPosition.GetTextInRun(LogicalDirection.Forward));
-                        caretPosition = caretPosition.GetNextContextPosition(LogicalDirection.Forward);
+                        // 只取选中的部分
+                        TextPointer next = caretPosition.GetNextContextPosition(LogicalDirection.Forward);
+                        data.Add("<html/>" + new TextRange(caretPosition, next.CompareTo(Selection.End) > 0 ? Selection.End : next).Text);
+                        caretPosition = next;
                     }
                     else if (emotions[0].Index == 0)
                     {

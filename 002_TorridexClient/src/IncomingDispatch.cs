@@ -99,7 +99,7 @@ namespace Torridex.Client
                             foreach (var picture in chat.Pictures ?? new List<string>())
                             {
                                 cmc.Message.Add("<img/>");
-                                cmc.Message.Add(picture);
+                                cmc.Message.Add(System.IO.Path.GetFullPath(picture));
                             }
                             if (contactId != chat.SenderId && AppData.PersonalSettings != null)
                                 cmc.TextContentStyle = AppData.PersonalSettings.MessageTextContentStyle;
