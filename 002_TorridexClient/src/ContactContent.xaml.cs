@@ -281,10 +281,17 @@ namespace Torridex.Client {
             ContactWindowManager.ExsitWindow(contact, out cont);
             if (cont == null)
                 return;
-            if (unread)
+            // 状态图标的绑定（若有）记在 Tag 中，去掉标记时恢复
+            if (unread) {
+                if (cont.ImageStatus.Tag == null)
+                    cont.ImageStatus.Tag = (object)System.Windows.Data.BindingOperations.GetBindingBase(cont.ImageStatus, Image.SourceProperty) ?? string.Empty;
                 cont.ImageStatus.SetResourceReference(Image.SourceProperty, "chat32x32");
-            else
+            }
+            else {
                 cont.ImageStatus.ClearValue(Image.SourceProperty);
+                if (cont.ImageStatus.Tag is System.Windows.Data.BindingBase)
+                    cont.ImageStatus.SetBinding(Image.SourceProperty, (System.Windows.Data.BindingBase)cont.ImageStatus.Tag);
+            }
         }
 
         /// <summary>

@@ -66,7 +66,8 @@ namespace Torridex.Client
             Net.FileTransfers[info.Id] = info;
             Data.Add(info);
             Net.Current.FileTransferRequest(userId, info.Id, path, info.FileSize);
-            ShowIfClosed();
+            // 拖放结束后再显示（模态窗口）
+            Application.Current.Dispatcher.BeginInvoke(new Action(ShowIfClosed));
         }
 
         /// <summary>

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Windows;
 using Torridex.Service;
 
@@ -33,7 +32,10 @@ namespace Torridex.Client
         /// </summary>
         private void OnDisconnection()
         {
-            foreach (var userId in Net.FileTransfers.Values.Select(t => t.UserId).Distinct().ToList())
+            var users = new HashSet<int>();
+            foreach (var transfer in Net.FileTransfers.Values)
+                users.Add(transfer.UserId);
+            foreach (var userId in users)
                 FileTransferViewer.ConnectionLostHandle(userId);
         }
 
@@ -89,12 +91,13 @@ namespace Torridex.Client
                         break;
                     case SuccessOperationType.GetContactMessage:
                     case SuccessOperationType.GetStrangerMessage:
-                        // 时间标记与消息进会话窗口的接收队列（窗口开着时显示，否则暂存并在联系人行上标出未读）；窗口没有显示时别人发来的消息提示为新消息。自己发出的（服务器的回执）只进开着的窗口
+                        // 与对方的会话窗口开着时消息显示在窗口里；否则别人发来的消息提示为新消息。自己发出的（服务器的回执）只进开着的窗口
                         foreach (var chat in (List<Torridex.Service.Data.ContactChat>)args[0])
                         {
                             ContactContent cc;
                             int contactId = chat.SenderId == LoginAccount.Instance.Id ? chat.ReceiverId : chat.SenderId;
                             Window window = ContactWindowManager.GetContactWindow(contactId, out cc);
+                            // 时间标记与消息进会话窗口的接收队列：窗口开着时显示，否则暂存（打开时补上）并在联系人行上标出未读；消息带着收到的图片
                             var cmc = new ChatMessageContent() { Id = chat.SenderId, Name = chat.Sender_NickName ?? string.Empty, Content = chat.Content };
                             foreach (var picture in chat.Pictures ?? new List<string>())
                             {

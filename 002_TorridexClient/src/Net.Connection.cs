@@ -212,6 +212,7 @@ namespace Torridex.Client
         GetStrangerMessage,
         GetChamberMessage,
         SendMessageTimeOut,
+        FileTransferRequest,
         GetChamberShowMessage,
         GetRecommendedChamberList,
         CreateChamber,
@@ -261,6 +262,5 @@ namespace Torridex.Client
         DeleteRedemptionCode,
         ShareRedemptionSuccess,
         ExpressionAddSuccess,
-        FileTransferRequest,
     }
 }
