@@ -125,6 +125,8 @@ namespace Torridex.Client
 
         private void MessageEditor_TextChanged(object sender, TextChangedEventArgs e)
         {
+            // 编辑框有改动：发送时先锁定撤销单元（SendMessage 读 Tag）
+            MessageEditor.Tag = true;
         }
 
         private void TextBoxHistoryPageIndex_KeyDown(object sender, KeyEventArgs e)
