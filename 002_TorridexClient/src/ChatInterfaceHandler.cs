@@ -349,8 +349,6 @@ namespace Torridex.Client
             emotion.PreviewKeyUp += emotion.EmotionRadioButton_PreviewKeyUp;
             emotion.HotEmotionViewer.PreviewKeyUp += emotion.EmotionRadioButton_PreviewKeyUp;
             emotion.MyEmotionViewer.PreviewKeyUp += emotion.EmotionRadioButton_PreviewKeyUp;
-            // Removes exactly the handlers added above, so the host window stops holding the
-            // closed picker through its event list. It also unchecks the toggle.
             // 表情面板弹出在按钮上方；选中的表情放入编辑框
             var popup = new Popup { Child = emotion, PlacementTarget = ButtonEmotion, Placement = PlacementMode.Top, StaysOpen = true };
             SelectionChangedEventHandler pick = delegate (object s, SelectionChangedEventArgs a)
@@ -364,14 +362,16 @@ namespace Torridex.Client
             };
             emotion.HotEmotionViewer.EmotionList.SelectionChanged += pick;
             emotion.MyEmotionViewer.EmotionList.SelectionChanged += pick;
+            // Removes exactly the handlers added above, so the host window stops holding the
+            // closed picker through its event list. It also unchecks the toggle.
             emotion.Closed += delegate
             {
-                popup.IsOpen = false;
                 Host.MouseLeftButtonDown -= emotion.WindowClick;
                 emotion.PreviewKeyUp -= emotion.EmotionRadioButton_PreviewKeyUp;
                 emotion.HotEmotionViewer.PreviewKeyUp -= emotion.EmotionRadioButton_PreviewKeyUp;
                 emotion.MyEmotionViewer.PreviewKeyUp -= emotion.EmotionRadioButton_PreviewKeyUp;
                 ButtonEmotion.IsChecked = false;
+                popup.IsOpen = false;
             };
             popup.IsOpen = true;
         }
