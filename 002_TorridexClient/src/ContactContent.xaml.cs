@@ -187,7 +187,7 @@ namespace Torridex.Client {
                             if (fd.Item3 == null) continue;
                             ContactItem cont;
                             if (ContactWindowManager.ExsitWindow(MainWindow.Instance.ContactDictionary[fd.Item1], out cont)) {
-                                if (cont != null) cont.ImageStatus.SetResourceReference(Image.SourceProperty, "chat32x32");
+                                if (cont != null) SetUnreadMark(fd.Item1, true);
                             }
                             // Messages for a shown window go to both the history and the live
                             // view; otherwise they are cached in the same format as above.
@@ -285,7 +285,7 @@ namespace Torridex.Client {
             if (unread) {
                 if (cont.ImageStatus.Tag == null)
                     cont.ImageStatus.Tag = (object)System.Windows.Data.BindingOperations.GetBindingBase(cont.ImageStatus, Image.SourceProperty) ?? string.Empty;
-                cont.ImageStatus.SetResourceReference(Image.SourceProperty, "chat32x32");
+                cont.ImageStatus.Source = ThemeResourceManager.Current.FindResource("chat32x32") as System.Windows.Media.ImageSource;
             }
             else {
                 cont.ImageStatus.ClearValue(Image.SourceProperty);
