@@ -185,7 +185,7 @@ namespace Torridex.Client {
             _sceneName = sceneName;
             _sceneData = _sceneData ?? new SceneData();
             try {
-                _sceneData.Load(Path.Combine(AppPath.SceneData ?? Path.Combine(GApp.ApplicationPath ?? "", "Scenes"), sceneName + ".db"));
+                _sceneData.Load(Path.Combine(AppPath.SceneData, sceneName + ".db"));
             }
             catch(Exception e) {
                 L.WriteLine(e.Message);

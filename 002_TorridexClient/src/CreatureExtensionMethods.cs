@@ -362,13 +362,13 @@ namespace Torridex.Client
             if (charactar.AnimationManager == null) return;
             try
             {
-                var skeleton = Path.Combine(AppPath.Ske ?? "Avatar", sex + ".ske");
+                var skeleton = Path.Combine(AppPath.Ske, sex + ".ske");
                 if (charactar.Animation == null)
                     charactar.Animation = new Torridex.SkeletalAnimation.SkeletalAnimation(charactar.AnimationManager, skeleton);
                 else
                     charactar.Animation.UpdateSkeletal(skeleton);
-                charactar.Animation.AddSkin(Path.Combine(AppPath.Ski ?? "Avatar", sex + "_body_" + bytes[2] + ".ski"), 0, EffectType.Standard, true);
-                charactar.Animation.AddSkin(Path.Combine(AppPath.Ski ?? "Avatar", sex + "_hair_" + bytes[0] + ".ski"), 1, EffectType.Standard, true);
+                charactar.Animation.AddSkin(Path.Combine(AppPath.Ski, sex + "_body_" + bytes[2] + ".ski"), 0, EffectType.Standard, true);
+                charactar.Animation.AddSkin(Path.Combine(AppPath.Ski, sex + "_hair_" + bytes[0] + ".ski"), 1, EffectType.Standard, true);
             }
             catch (Exception e)
             {

@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
+using System.Windows.Media;
 
 namespace Torridex.Client
 {
@@ -14,6 +15,9 @@ namespace Torridex.Client
         /// </summary>
         public void AppendMessage(ChatMessageContent cmc)
         {
+            // 发言者的名字在前
+            if (!string.IsNullOrEmpty(cmc.Name))
+                Add(new Run(cmc.Name) { Foreground = SystemColors.HighlightBrush });
             Append(cmc.TextContentStyle, cmc.Message);
         }
 
@@ -22,6 +26,10 @@ namespace Torridex.Client
         /// </summary>
         public void AppendTime(DateTime time)
         {
+            // 前一条消息的末行之后另起一行
+            Paragraph last = Document.Blocks.LastBlock as Paragraph;
+            if (last != null && last.Inlines.LastInline != null && !(last.Inlines.LastInline is LineBreak))
+                Add(new LineBreak());
             Add(new Run(time.ToString("yyyy-MM-dd HH:mm:ss")));
             Add(new LineBreak());
         }
@@ -78,6 +86,23 @@ namespace Torridex.Client
                     break;
                 }
             }
+        }
+
+        /// <summary>
+        /// 按消息的文字样式（字体、字号、斜体、粗体、颜色）显示；没有样式时不变。
+        /// </summary>
+        private static void ApplyTextContentStyle(Inline inline, TextContentStyle tcs)
+        {
+            if (inline == null || tcs == null)
+                return;
+            if (!string.IsNullOrEmpty(tcs.FontFamily))
+                inline.FontFamily = new FontFamily(tcs.FontFamily);
+            if (tcs.FontSize > 0)
+                inline.FontSize = tcs.FontSize;
+            inline.FontStyle = tcs.FontItalic ? FontStyles.Italic : FontStyles.Normal;
+            inline.FontWeight = tcs.FontBold ? FontWeights.Bold : FontWeights.Normal;
+            if (!string.IsNullOrEmpty(tcs.Foreground))
+                inline.Foreground = new SolidColorBrush((Color)ColorConverter.ConvertFromString(tcs.Foreground));
         }
 
         /// <summary>

@@ -59,17 +59,39 @@ namespace Torridex.Client
         void OnCut(object sender, ExecutedRoutedEventArgs e)
         {
             TextRange selection = new TextRange(this.Selection.Start, this.Selection.End);
-            this.GetSelectedData();
+            this.SetClipboard(selection, this.GetSelectedData());
+            if (!IsReadOnly)
+                selection.Text = string.Empty;
         }
 
         void OnCopy(object sender, ExecutedRoutedEventArgs e)
         {
             TextRange selection = new TextRange(this.Selection.Start, this.Selection.End);
-            this.GetSelectedData();
+            this.SetClipboard(selection, this.GetSelectedData());
         }
 
         void OnPaste(object sender, ExecutedRoutedEventArgs e)
         {
+            // 本程序复制的内容（各段的列表）有图片、表情或链接时按段放入，其他的作为文字放在光标处
+            if (IsReadOnly)
+                return;
+            List<string> data = System.Windows.Clipboard.ContainsData(DefaultString.ClipboardFormat)
+                ? new List<string>(((string)System.Windows.Clipboard.GetData(DefaultString.ClipboardFormat)).Split('\n')) : null;
+            if (data != null && data.Exists(d => !d.StartsWith("<html/>")))
+                this.InsertData(data);
+            else if (System.Windows.Clipboard.ContainsText())
+                this.Selection.Text = System.Windows.Clipboard.GetText();
+        }
+
+        /// <summary>
+        /// 把选中的内容放入剪贴板：各段的列表（DefaultString.ClipboardFormat）与纯文字。
+        /// </summary>
+        void SetClipboard(TextRange selection, List<string> data)
+        {
+            var dataObject = new DataObject();
+            dataObject.SetData(DefaultString.ClipboardFormat, string.Join("\n", data));
+            dataObject.SetText(selection.Text);
+            System.Windows.Clipboard.SetDataObject(dataObject, true);
         }
 
         /// <summary>
@@ -124,6 +146,12 @@ namespace Torridex.Client
                     this.InsertEmotion(new Emotion() { Path = path }, first);
                     index += 1;
                 }
+                else
+                {
+                    // 没有标记的段（服务器转来的纯文字）
+                    this.InsertText(messages[index], first);
+                }
+                ApplyTextContentStyle(first.Inlines.LastInline, tcs);
                 index = index + 1;
             }
         }
@@ -240,7 +268,7 @@ namespace Torridex.Client
             {
                 Document.Blocks.Add(new Paragraph());
             }
-            Paragraph first = (Paragraph)Document.Blocks.FirstBlock;
+            Paragraph first = (Paragraph)Document.Blocks.LastBlock;
 
             InsertEmotion(emotion, first);
         }
@@ -253,13 +281,14 @@ namespace Torridex.Client
                 image.Source = new BitmapImage(new Uri(emotion.Path, UriKind.RelativeOrAbsolute));
                 image.Stretch = Stretch.None;
                 image.Margin = new Thickness(0, 0, 0, -4);
-                image.Tag = new TextRange(paragraph.Inlines.FirstInline.ContentStart, paragraph.Inlines.FirstInline.ContentEnd);
+                image.Tag = new TextRange(paragraph.ContentStart, paragraph.ContentEnd);
                 image.MouseLeftButtonDown += new MouseButtonEventHandler(image_MouseLeftButtonDown);
 
                 InlineUIContainer inlineUIConitainer = new InlineUIContainer();
                 inlineUIConitainer.Child = image;
+                inlineUIConitainer.Tag = emotion;
 
-                paragraph.Inlines.InsertAfter(paragraph.Inlines.FirstInline, inlineUIConitainer);
+                paragraph.Inlines.Add(inlineUIConitainer);
             }
             catch
             {
@@ -277,7 +306,7 @@ namespace Torridex.Client
             {
                 Document.Blocks.Add(new Paragraph());
             }
-            Paragraph first = (Paragraph)Document.Blocks.FirstBlock;
+            Paragraph first = (Paragraph)Document.Blocks.LastBlock;
 
             if (String.IsNullOrEmpty(text))
             {
@@ -302,16 +331,16 @@ namespace Torridex.Client
                 return;
             }
 
-            TextRange insertionPoint = new TextRange(paragraph.Inlines.FirstInline.ContentEnd, paragraph.Inlines.FirstInline.ContentEnd);
-            TextPointer line = insertionPoint.Start.GetPositionAtOffset(1);
-            line.InsertLineBreak();
-            insertionPoint.Text = text;
+            // 接在段末：前面已有内容时先换行
+            if (paragraph.Inlines.LastInline != null && !(paragraph.Inlines.LastInline is LineBreak))
+                paragraph.Inlines.Add(new LineBreak());
+            paragraph.Inlines.Add(new Run(text));
         }
 
         private List<string> GetSelectedData()
         {
             List<string> data = new List<string>();
-            TextPointer caretPosition = this.Selection.Start.Paragraph.ContentStart;
+            TextPointer caretPosition = this.Selection.Start;
             for (; ; )
             {
                 if (caretPosition.CompareTo(Selection.End) >= 0)
@@ -319,22 +348,32 @@ namespace Torridex.Client
 
                 if (caretPosition.Parent is Hyperlink)
                 {
-                    data.Add(string.Format("<a_{0}>{0}</a_>", ((Hyperlink)caretPosition.Parent).NavigateUri.AbsoluteUri));
+                    data.Add("<a_>");
+                    data.Add(((Hyperlink)caretPosition.Parent).NavigateUri.AbsoluteUri);
                     System.Diagnostics.Trace.WriteLine(string.Format("Run: {0}", ((Hyperlink)caretPosition.Parent).NavigateUri.AbsoluteUri));
                     caretPosition = ((Run)((Hyperlink)caretPosition.Parent).Inlines.FirstInline).ContentEnd;
                 }
                 else if (caretPosition.Parent is InlineUIContainer && (caretPosition.Parent as InlineUIContainer).Tag is EmbeddedImage)
                 {
-                    data.Add(string.Format("<img/>{0}", (caretPosition.Parent as InlineUIContainer).BaselineAlignment == BaselineAlignment.Center ? (EmbeddedImageExcludeBoard)(caretPosition.Parent as InlineUIContainer).Tag : ((EmbeddedImage)(caretPosition.Parent as InlineUIContainer).Tag).Uri));
-                    caretPosition = Selection.End;
+                    data.Add("<img/>");
+                    data.Add(string.Format("{0}", (caretPosition.Parent as InlineUIContainer).BaselineAlignment == BaselineAlignment.Center ? (EmbeddedImageExcludeBoard)(caretPosition.Parent as InlineUIContainer).Tag : ((EmbeddedImage)(caretPosition.Parent as InlineUIContainer).Tag).Uri));
+                    caretPosition = (caretPosition.Parent as InlineUIContainer).ElementEnd;
+                }
+                else if (caretPosition.Parent is InlineUIContainer && (caretPosition.Parent as InlineUIContainer).Tag is Emotion)
+                {
+                    data.Add("<emot/>");
+                    data.Add(((Emotion)(caretPosition.Parent as InlineUIContainer).Tag).Path);
+                    caretPosition = (caretPosition.Parent as InlineUIContainer).ElementEnd;
                 }
                 else
                 {
                     var emotions = System.Text.RegularExpressions.Regex.Matches(caretPosition.GetTextInRun(LogicalDirection.Forward), @"<emot/>(?<title>([^})]+))");
                     if (emotions.Count == 0)
                     {
-                        data.Add("<html/>" + caretPosition.GetTextInRun(LogicalDirection.Forward));
-                        caretPosition = caretPosition.GetNextContextPosition(LogicalDirection.Forward);
+                        // 只取选中的部分
+                        TextPointer next = caretPosition.GetNextContextPosition(LogicalDirection.Forward);
+                        data.Add("<html/>" + new TextRange(caretPosition, next.CompareTo(Selection.End) > 0 ? Selection.End : next).Text);
+                        caretPosition = next;
                     }
                     else if (emotions[0].Index == 0)
                     {
@@ -364,7 +403,7 @@ namespace Torridex.Client
             {
                 Document.Blocks.Add(new Paragraph());
             }
-            Paragraph first = (Paragraph)Document.Blocks.FirstBlock;
+            Paragraph first = (Paragraph)Document.Blocks.LastBlock;
 
             InsertPicture(path, first);
         }
@@ -445,7 +484,7 @@ namespace Torridex.Client
 
                     inlineUIConitainer.Tag = pictureResource;
                     inlineUIConitainer.Child = image;
-                    paragraph.Inlines.InsertAfter(paragraph.Inlines.FirstInline, inlineUIConitainer);
+                    paragraph.Inlines.Add(inlineUIConitainer);
 
                     Button button = new UIHelper.HyperlinkButton();
                     if (pictureResourceBar.Uri != string.Empty)

@@ -26,6 +26,20 @@ namespace Torridex.Client
             Net.SystemMessageRaised += OnSystemMessage;
             GlobalDataSingleton.GetInstance().OtherData.MessageArrived -= OnTipMessage;
             GlobalDataSingleton.GetInstance().OtherData.MessageArrived += OnTipMessage;
+            Net.OnDisconnection -= OnDisconnection;
+            Net.OnDisconnection += OnDisconnection;
+        }
+
+        /// <summary>
+        /// 与服务器断开：与各对方的文件传输都结束。
+        /// </summary>
+        private void OnDisconnection()
+        {
+            var users = new HashSet<int>();
+            foreach (var transfer in Net.FileTransfers.Values)
+                users.Add(transfer.UserId);
+            foreach (var userId in users)
+                FileTransferViewer.ConnectionLostHandle(userId);
         }
 
         private void OnSuccessOperation(SuccessOperationType type, object[] args)
@@ -102,7 +116,7 @@ namespace Torridex.Client
                             else
                             {
                                 _chamberManager.SetChamberMessageCache(chat.ChamberId, chat.SendTime, cmc);
-                                ShowMessage(MessageHolderType.Chamber, chat.ChamberId, chat.Nickname, chat.UserId, chat.Message);
+                                ShowMessage(MessageHolderType.Chamber, chat.ChamberId, chat.Nickname, chat.UserId, new List<string> { "<html/>" + chat.Message });
                             }
                         }
                         break;
@@ -117,14 +131,35 @@ namespace Torridex.Client
                             ContactContent cc;
                             int contactId = chat.SenderId == LoginAccount.Instance.Id ? chat.ReceiverId : chat.SenderId;
                             Window window = ContactWindowManager.GetContactWindow(contactId, out cc);
-                            if (window != null && window.IsVisible)
+                            // 时间标记与消息进会话窗口的接收队列：窗口开着时显示，否则暂存（打开时补上）并在联系人行上标出未读；消息带着收到的图片
+                            var cmc = new ChatMessageContent() { Id = chat.SenderId, Name = chat.Sender_NickName ?? string.Empty, Content = chat.Content };
+                            foreach (var picture in chat.Pictures ?? new List<string>())
                             {
-                                var cmc = new ChatMessageContent() { Id = chat.SenderId, Name = chat.Sender_NickName, Content = chat.Content };
-                                cc.AppendToHistory(cmc);
-                                cc.Append(cmc);
+                                cmc.Message.Add("<img/>");
+                                cmc.Message.Add(System.IO.Path.GetFullPath(picture));
                             }
-                            else if (contactId == chat.SenderId)
-                                ShowMessage(MessageHolderType.Contact, contactId, chat.Sender_NickName, chat.SenderId, chat.Content);
+                            if (contactId != chat.SenderId && AppData.PersonalSettings != null)
+                                cmc.TextContentStyle = AppData.PersonalSettings.MessageTextContentStyle;
+                            if (window != null || contactId == chat.SenderId)
+                            {
+                                ContactContent.MessageCacheQueue.Enqueue(new Tuple<int, DateTime, ChatMessageContent, List<string>>(contactId, chat.ChatTime, null, new List<string> { chat.ChatTime.ToIsoString() }));
+                                ContactContent.MessageCacheQueue.Enqueue(new Tuple<int, DateTime, ChatMessageContent, List<string>>(contactId, chat.ChatTime, cmc, null));
+                            }
+                            if ((window == null || !window.IsVisible) && contactId == chat.SenderId)
+                                ShowMessage(MessageHolderType.Contact, contactId, chat.Sender_NickName, chat.SenderId, cmc.Message);
+                        }
+                        break;
+                    case SuccessOperationType.FileTransferRequest:
+                        // 对方要发来的文件列入传输列表，由用户接收或拒绝
+                        FileTransferViewer.Data.Add((FileTransferInfo)args[0]);
+                        FileTransferViewer.ShowIfClosed();
+                        break;
+                    case SuccessOperationType.SendMessageTimeOut:
+                        // "对方不在线"显示在正在使用的会话窗口
+                        foreach (var cc in ContactContent.InstanceList.Values)
+                        {
+                            if (Window.GetWindow(cc) != null && Window.GetWindow(cc).IsActive)
+                                cc.Promote(((Torridex.Service.Data.ContactGetMessageObject)args[0]).PromoteMessage);
                         }
                         break;
                     case SuccessOperationType.CreateChamberChannel:
@@ -187,9 +222,9 @@ namespace Torridex.Client
         }
 
         /// <summary>
-        /// 新消息的提示（托盘气球、消息列表、图标闪烁）。ShowMessage 读的是消息段的 JSON 列表：文字整段作为一个 "&lt;html/&gt;" 段，原样显示。
+        /// 新消息的提示（托盘气球、消息列表、图标闪烁）。ShowMessage 读的是消息段的 JSON 列表：聊天室的文字整段作为一个 "&lt;html/&gt;" 段，联系人的消息按它的各段。
         /// </summary>
-        private static void ShowMessage(MessageHolderType type, int id, string name, int memberId, string text)
+        private static void ShowMessage(MessageHolderType type, int id, string name, int memberId, List<string> parts)
         {
             // 提示音（个人设置可分别关闭联系人、聊舱消息的提示音）
             Graphics.AudioManager.Singleton.uiSoundSound((type == MessageHolderType.Contact ? Sounds.Message : Sounds.ChamberMessage).ToString());
@@ -206,7 +241,7 @@ namespace Torridex.Client
                 Type = type,
                 Id = id,
                 Name = name,
-                Tag = new ChatMessage() { PlainContent = System.Text.Json.JsonSerializer.Serialize(new List<string> { "<html/>" + text }), MemberID = memberId }
+                Tag = new ChatMessage() { PlainContent = System.Text.Json.JsonSerializer.Serialize(parts), MemberID = memberId }
             });
         }
 

@@ -503,6 +503,10 @@ namespace Torridex.Client
             AppPath.Configuration = GApp.ApplicationConfigPath;
             AppPath.Users = Path.Combine(AppPath.Configuration, "Users");
             AppPath.Chamber = Directory.CreateDirectory(Path.Combine(GApp.ApplicationPath, "Chamber")).FullName;
+            // 聊天表情（图片）、场景文件、形象的骨骼与皮肤的目录
+            AppPath.Emotion = Path.Combine(GApp.ApplicationPath, "Emotion");
+            AppPath.SceneData = Path.Combine(GApp.ApplicationPath, "Scenes");
+            AppPath.Ske = AppPath.Ski = Path.Combine(GApp.ApplicationPath, "Avatar");
         }
 
         protected override void OnClosing(CancelEventArgs e)

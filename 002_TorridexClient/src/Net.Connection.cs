@@ -220,6 +220,7 @@ namespace Torridex.Client
         GetStrangerMessage,
         GetChamberMessage,
         SendMessageTimeOut,
+        FileTransferRequest,
         GetChamberShowMessage,
         GetRecommendedChamberList,
         CreateChamber,

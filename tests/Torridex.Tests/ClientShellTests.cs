@@ -45,6 +45,7 @@ public class ClientShellTests
         finally
         {
             AppData.ServiceSettings = new ServiceSettings();
+            Settings.Instance = new Settings();         // DebugMode 2 would send every log line to the WPF debug viewer
             Directory.Delete(GApp.ApplicationPath, true);
         }
     }

@@ -19,7 +19,7 @@ public class Room3DTests : IDisposable
 
     public Room3DTests() { Directory.CreateDirectory(_dir); }
 
-    public void Dispose() { AppPath.Ske = null; Directory.Delete(_dir, true); }
+    public void Dispose() { AppPath.Ske = AppPath.Ski = null; Directory.Delete(_dir, true); }
 
     // A camera 10 above and 10 behind the origin, looking at it, over a 100 x 100 view.
     static SceneManager Scene()
@@ -150,7 +150,7 @@ public class Room3DTests : IDisposable
     public void BehaviourPlaysOnTheAvatarsSkeleton()
     {
         WriteSkeleton();
-        AppPath.Ske = _dir;
+        AppPath.Ske = AppPath.Ski = _dir;
         var sam = new SkeletalAnimationManager(null, null);
         var onliner = new Onliner { AnimationManager = sam };
         onliner.Load(BitConverter.ToInt64(new byte[] { 0, 0, 0, 1, 0, 0, 0, 0 }, 0));       // male; its skins are art, absent here
