@@ -39,6 +39,18 @@ namespace Torridex.Client
         /// </summary>
         public static void SyncInvoke(ThreadStart action, bool wait)
         {
+            // 没有界面（WPF 不在，如测试中）时就地执行
+            if (System.Type.GetType("System.Windows.Application, PresentationFramework", false) == null)
+            {
+                action();
+                return;
+            }
+            DispatcherInvoke(action, wait);
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        static void DispatcherInvoke(ThreadStart action, bool wait)
+        {
             var dispatcher = Application.Current.Dispatcher;
             if (dispatcher.CheckAccess())
                 action();

@@ -12,11 +12,11 @@ namespace Torridex.Client
 
 
         /// <summary>
-        /// Every pair compares equal, so sorting with this comparer imposes no order.
+        /// 按频道的顺序（SortID），相同的按号码。
         /// </summary>
         public int Compare( ChamberChannel x, ChamberChannel y )
         {
-            return 0;
+            return x.SortID != y.SortID ? x.SortID.CompareTo(y.SortID) : x.ID.CompareTo(y.ID);
         }
     }
 }

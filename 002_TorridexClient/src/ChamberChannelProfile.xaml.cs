@@ -17,6 +17,11 @@ namespace Torridex.Client
         /// </summary>
         public static ChamberChannelProfile Instance;
 
+        /// <summary>
+        /// 新频道的号码到来时（CREATE_CHAMBER_CHANNEL 的回复）发送创建时填写的其余资料。
+        /// </summary>
+        public static Action<int> Created;
+
         public ChamberChannelProfile()
         {
             Instance = this;
@@ -79,6 +84,11 @@ namespace Torridex.Client
                 _cc.UserLimit = int.Parse(this.cUserLimit.Text);
 
                 Net.Current.CreateChamberChannel(_cc.ChamberID, _cc.Name); // 创建新密室频道
+                Created = channelId =>
+                {
+                    Created = null;
+                    Net.Current.UpdateChamberChannelProfile(channelId, _cc.Name, _cc.Comment, _cc.Scene ?? 0, _cc.Color ?? 0, _cc.Access ?? 0, _cc.UserLimit ?? 0, _cc.Password);
+                };
                 #endregion
             }
             else
@@ -141,7 +151,7 @@ namespace Torridex.Client
                 this.cUserLimit.Text = _cc.UserLimit.ToString();
 
                 // 场景
-                this.tScene.SelectedIndex = Util.mod((int)_cc.Scene - 1, 17);
+                this.tScene.SelectedIndex = Util.mod((_cc.Scene ?? 0) - 1, 17);
                 this.tScene.IsEnabled = false;
             }
 

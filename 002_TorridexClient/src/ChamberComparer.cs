@@ -11,11 +11,12 @@ namespace Torridex.Client
         public static readonly ChamberComparer Instance = new ChamberComparer();
 
         /// <summary>
-        /// Returns 0 for every pair, so sorting treats all rooms as equal.
+        /// 按名字，同名的按号码。
         /// </summary>
         public int Compare(ChamberView x, ChamberView y)
         {
-            return 0;
+            int result = string.Compare(x.Name, y.Name, System.StringComparison.CurrentCulture);
+            return result != 0 ? result : x.ID.CompareTo(y.ID);
         }
     }
 }

@@ -18,7 +18,12 @@ namespace Torridex.Client {
         /// key값에 ChamberId를 하여 선언하였습니다.
         /// value값에 Window를 하여 선언하였습니다.
         /// </summary>
-        public static Dictionary<int, ChamberClearWindow> ChamberWindowList = new Dictionary<int, ChamberClearWindow>();
+        public static Dictionary<int, ChamberClearWindow> ChamberWindowList { get { return OpenWindows.List; } }
+
+        // 窗口类型（WPF）只在用到时才加载
+        static class OpenWindows {
+            internal static readonly Dictionary<int, ChamberClearWindow> List = new Dictionary<int, ChamberClearWindow>();
+        }
 
         /// <summary>
         /// 필요한 ChamberData를 접근할 수 있도록 ChamberDataList에 정보를 저장하며 보관 합니다.
@@ -129,9 +134,21 @@ namespace Torridex.Client {
             ChamberManager cm = new ChamberManager();
             ChamberClearWindow chamberWindow = cm.GenerateChamberContent(chamberView);
 
+            // 已经打开的聊天室（不在 TemporaryChamber 中）：显示它登记的窗口
+            if(chamberWindow == null) {
+                if(ChamberWindowList.TryGetValue(chamberView.ID, out chamberWindow)) chamberWindow.Show();
+                return;
+            }
+
             // Add throws ArgumentException if a window for this id is already registered, so a
             // chamber is generated once until its entry is removed.
             ChamberWindowList.Add(chamberView.ID, chamberWindow);
+
+            // 窗口的数据：聊天室的数据、打开之前收到的消息；进入后图厅的更新才接收
+            cm.AddChamberData(chamberView.ID);
+            chamberWindow.ChamberStructureManager.ChamberCore.SetDataContext(ChamberDataList[chamberView.ID]);
+            chamberWindow.ChamberStructureManager.ChamberSDED.SetIsolatedChatMessage();
+            ChamberDataList[chamberView.ID].ClientEventStatemachine.CurState = new Hot();
 
             // Only a window whose runtime type name is exactly "ChamberClearWindow" is shown; other
             // types stay registered but hidden.
@@ -269,6 +286,25 @@ namespace Torridex.Client {
             }
         }
 
+        /// <summary>
+        /// 聊天室的用户（CHAMBER_USER_PROFILES）：换上用户列表（在线的、按身份排在前），记下自己的资料，再交给自己所在频道的用户列表
+        /// （其他用户；频道的成员含自己，空频道的处理在其中）。
+        /// </summary>
+        internal static void SetChamberUserProfiles(int chamberId, List<ChamberUserView> users) {
+            ChamberData cd;
+            if(!ChamberDataList.TryGetValue(chamberId, out cd)) return;
+            ChamberUserView self = users.FirstOrDefault(x => x.ID == Manager.m.LoginAccount.Id);
+            users.Sort(ChamberUserComparer.Instance);
+            AppCore.SyncInvoke(new ThreadStart(() => {
+                if(self != null) Cache.Retention.ChamberUser = cd.ChamberPersonalData = self;
+                cd.MemberList = users;
+                cd.UserViewerSource.Clear();
+                users.ForEach(cd.UserViewerSource.Add);
+            }), true);
+            List<ChamberUserView> channelUsers = users.Where(x => x.ChannelID == cd.ChannelId).ToList();
+            new ChamberManager().SetChamberUserList(chamberId, cd.ChannelId, channelUsers.Where(x => x != self).ToList(), channelUsers);
+        }
+
         internal void SetChamberUserStatus(int id, ContactStatus status, int?chamberId) {
             // A null chamberId updates the user in every open chamber; otherwise only the chamber
             // with that key. Both the member list and each channel's user list are updated.
@@ -340,9 +376,9 @@ namespace Torridex.Client {
             // Member or Viewer record nothing.
             if(user.ID == Manager.m.LoginAccount.Id) {
                 switch((ChamberUserRole)user.Role) {
-                    case ChamberUserRole.Creator: Cache.Chamber.OwnerChambers.Add(chamberId, true); break;
-                    case ChamberUserRole.Member: Cache.Chamber.OwnerChambers.Add(chamberId, false); break;
-                    case ChamberUserRole.Visitor: Cache.Chamber.OwnerChambers.Add(chamberId, false); break;
+                    case ChamberUserRole.Creator: Cache.Chamber.OwnerChambers[chamberId] = true; break;
+                    case ChamberUserRole.Member: Cache.Chamber.OwnerChambers[chamberId] = false; break;
+                    case ChamberUserRole.Visitor: Cache.Chamber.OwnerChambers[chamberId] = false; break;
                 }
                 // ChamberDataList must hold chamberId here, including when the call comes from the
                 // view-cache loop.
@@ -504,9 +540,9 @@ namespace Torridex.Client {
             AppCore.SyncInvoke(new ThreadStart(
                 () => {
                     switch((ChamberUserRole)role) {
-                        case ChamberUserRole.Creator: Cache.Chamber.OwnerChambers.Add(chamberId, true); break;
-                        case ChamberUserRole.Member: Cache.Chamber.OwnerChambers.Add(chamberId, false); break;
-                        case ChamberUserRole.Visitor: Cache.Chamber.OwnerChambers.Add(chamberId, false); break;
+                        case ChamberUserRole.Creator: Cache.Chamber.OwnerChambers[chamberId] = true; break;
+                        case ChamberUserRole.Member: Cache.Chamber.OwnerChambers[chamberId] = false; break;
+                        case ChamberUserRole.Visitor: Cache.Chamber.OwnerChambers[chamberId] = false; break;
                     }
 
                     ChamberView cv;
@@ -676,9 +712,13 @@ namespace Torridex.Client {
         }
 
         internal void InvalidChamberUserHandle(int chamberId) {
+            // 被踢出：离开，窗口隐藏
+            InvalidChamberChannelHandle(chamberId);
         }
 
         internal void InvalidChamberHandle(int chamberId) {
+            // 聊天室不在了：同解散
+            DisbandChamber(chamberId);
         }
 
         internal void DeleteChamberChannel(int chamberId, int channelId) {
@@ -797,8 +837,14 @@ namespace Torridex.Client {
         internal static void LeaveChamber(int chamberId, bool showInformation) {
             // Disconnect always runs, and the window is hidden only when showInformation is true.
             // Both lookups require chamberId to be present.
-            ChamberDataList[chamberId].Disconnect();
-            if(showInformation == true) ChamberWindowList[chamberId].Hide();
+            // 离开后聊天室从窗口、数据和缓存的列表中去掉，可以再次进入
+            ChamberData cd;
+            ChamberClearWindow window;
+            if(ChamberDataList.TryGetValue(chamberId, out cd)) cd.Disconnect();
+            if(ChamberWindowList.TryGetValue(chamberId, out window) && showInformation == true) window.Hide();
+            ChamberWindowList.Remove(chamberId);
+            ChamberDataList.Remove(chamberId);
+            Cache.Chamber.ChamberList.Remove(chamberId);
         }
 
         internal static void FinishShareEmbeddedMediaHandle(int chamberId) {

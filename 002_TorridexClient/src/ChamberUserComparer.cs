@@ -11,14 +11,17 @@ namespace Torridex.Client
         [MethodImpl(MethodImplOptions.NoInlining)]
         bool IsOnline(ChamberUserView c)
         {
-            return true;
+            return c.Status != ContactStatus.Offline && c.Status != ContactStatus.Hide;
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public int Compare(ChamberUserView x, ChamberUserView y)
         {
-            // Returning zero makes every pair compare equal, so sorting leaves no defined order;
-            // List.Sort is unstable and may still reorder participants.
-            return 0;
+            // 在线的在前，再按身份（拥有者、管理员……访客），再按名字
+            if (IsOnline(x) != IsOnline(y))
+                return IsOnline(x) ? -1 : 1;
+            if (x.Role != y.Role)
+                return x.Role.CompareTo(y.Role);
+            return string.Compare(x.Name, y.Name, System.StringComparison.CurrentCulture);
         }
     }
 }

@@ -27,8 +27,10 @@ namespace Torridex.Client
         #region Public Methods
         public int Compare(Color x, Color y)
         {
-            // Every pair of colors compares as equal.
-            return 0;
+            // 按色相，再按亮度
+            System.Drawing.Color a = System.Drawing.Color.FromArgb(x.A, x.R, x.G, x.B), b = System.Drawing.Color.FromArgb(y.A, y.R, y.G, y.B);
+            int result = a.GetHue().CompareTo(b.GetHue());
+            return result != 0 ? result : a.GetBrightness().CompareTo(b.GetBrightness());
         }
         #endregion Public Methods
     }

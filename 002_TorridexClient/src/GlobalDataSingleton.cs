@@ -31,6 +31,11 @@ namespace Torridex.Client
         /// </summary>
         public string CreateChamberWaiter;
 
+        /// <summary>
+        /// 回复不带号码的请求所记下的号码（取频道列表、删除频道、解散聊天室：聊天室号[, 频道号]），回复按它交给接收者。
+        /// </summary>
+        public Dictionary<MessageCode, int[]> Waiters = new Dictionary<MessageCode, int[]>();
+
         public OtherData OtherData = new OtherData();
 
         public AppSetting AppData = new AppSetting();

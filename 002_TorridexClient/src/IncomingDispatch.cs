@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using System.Windows;
 using Torridex.Service;
 
@@ -11,6 +13,18 @@ namespace Torridex.Client
     /// </summary>
     public class IncomingDispatch
     {
+        /// <summary>
+        /// 用户的名字：联系人的，或聊天室用户列表中的；都没有时为其号码。
+        /// </summary>
+        private static string ChamberUserName(int id)
+        {
+            Torridex.Service.Data.Contact contact;
+            if (Manager.m.BufferedData.Contacts.TryGetValue(id, out contact))
+                return contact.Name;
+            var user = Manager.m.BufferedData.ChamberUserProfiles.Values.SelectMany(u => u).FirstOrDefault(u => u.ID == id);
+            return user != null ? user.Name : id.ToString();
+        }
+
         public static readonly IncomingDispatch Current = new IncomingDispatch();
 
         private readonly ChamberManager _chamberManager = new ChamberManager();
@@ -34,6 +48,14 @@ namespace Torridex.Client
                     case SuccessOperationType.Signin:
                         AppData.LoginData = args.Length > 0 ? args[0] as SigninResult : null;
                         LoginPage.Instance.Completed();
+                        // 重新登录：打开着的聊天室重新载入、重新进入原来的频道
+                        ChamberManager.ReloadChamberDataContext();
+                        ChamberManager.ReenterVirtualScene();
+                        foreach (var cd in ChamberManager.ChamberDataList.Values.ToList())
+                        {
+                            Net.Current.EnterChamber(cd.Id, cd.ChannelId);
+                            ChamberManager.ReenterChamberFinishHandle(cd);
+                        }
                         break;
                     case SuccessOperationType.SigninFailed:
                         if ((Torridex.Service.Data.SigninResult)(byte)args[0] == Torridex.Service.Data.SigninResult.Kicked)
@@ -95,12 +117,71 @@ namespace Torridex.Client
                         break;
                     case SuccessOperationType.CreateChamberChannel:
                         // 新频道属于当前聊天室，名字是创建时记下的
-                        _chamberManager.CreateChamberChannel(GlobalDataSingleton.GetInstance().CurrentChamber.Id, new Torridex.Service.Data.ChamberChannel()
+                        _chamberManager.CreateChamberChannel((int)args[1], new Torridex.Service.Data.ChamberChannel()
                         {
                             ID = ((Torridex.Service.Data.ChamberChannelMessage)args[0]).ChannelId,
                             Name = GlobalDataSingleton.GetInstance().CreateChamberWaiter,
-                            ChamberID = GlobalDataSingleton.GetInstance().CurrentChamber.Id
+                            ChamberID = (int)args[1]
                         });
+                        // 创建时填写的其余资料随后更新
+                        if (ChamberChannelProfile.Created != null)
+                            ChamberChannelProfile.Created(((Torridex.Service.Data.ChamberChannelMessage)args[0]).ChannelId);
+                        break;
+                    case SuccessOperationType.EnterChamber:
+                        // 进入的聊天室：打开（或显示）它的窗口
+                        _chamberManager.Generate((Torridex.Service.Data.ChamberView)args[0]);
+                        break;
+                    case SuccessOperationType.EnterChamberCheck:
+                        // 不能进入：申请加入
+                        int[] entering;
+                        if (!(bool)args[0] && GlobalDataSingleton.GetInstance().Waiters.TryGetValue(Torridex.Service.Data.MessageCode.EnterChamber, out entering))
+                            ChamberPetition.Show(new Torridex.Service.Data.ChamberView { ID = entering[0] });
+                        break;
+                    case SuccessOperationType.GetChamberList:
+                        if (MainPage.Instance != null)
+                            MainPage.Instance.SetChamberList((List<Torridex.Service.Data.ChamberView>)args[0]);
+                        break;
+                    case SuccessOperationType.GetRecommendedChamberList:
+                        // 推荐的聊天室（本地的频道表，按人数）
+                        if (MainPage.Instance != null)
+                        {
+                            var recommended = ((List<Torridex.Service.Data.RecommendedChamberView>)args[0]).GroupBy(r => r.Id).Select(g => new Torridex.Service.Data.ChamberView { ID = g.Key, Name = g.First().Name ?? g.Key.ToString(), Icon = g.First().Icon, ChamberStatus = Torridex.Service.Data.ChamberStatus.Active }).ToList();
+                            MainPage.Instance.SetRecommendedChamberList(recommended, recommended.Select(r => r.ID).ToList());
+                        }
+                        break;
+                    case SuccessOperationType.CreateChamber:
+                        // 新的聊天室：刷新聊天室树
+                        Net.Current.GetChamberList();
+                        break;
+                    case SuccessOperationType.ChamberSearch:
+                        if (ContactSearch.Instance != null)
+                            ContactSearch.Instance.SetResult((List<Torridex.Service.Data.ChamberView>)args[0]);
+                        break;
+                    case SuccessOperationType.GetChamberPetition:
+                        if (ChamberUserManager.Instance != null)
+                            ChamberUserManager.SetPetition(ChamberUserManager.Instance.ChamberId, ((List<int>)args[0]).Select(id => new Torridex.Service.Data.SelectableChamberPetition { Id = id, Name = ChamberUserName(id) }).ToList());
+                        break;
+                    case SuccessOperationType.GetChamberBlackList:
+                        if (ChamberUserManager.Instance != null)
+                            ChamberUserManager.SetBlacklist(ChamberUserManager.Instance.ChamberId, ((List<int>)args[0]).Select(id => new Torridex.Service.Data.SelectableChamberBlacklist { Id = id, Name = ChamberUserName(id) }).ToList());
+                        break;
+                    case SuccessOperationType.ChamberInvite:
+                    case SuccessOperationType.EnterChamberOutside:
+                        var invitation = (Torridex.Service.Data.ChamberInvitationMessage)args[0];
+                        _chamberManager.ChamberInvite(invitation.UserId, invitation.ChamberView, invitation.ChannelId, invitation.ChannelName);
+                        break;
+                    case SuccessOperationType.GetChamberProfile:
+                        if (ChamberProfile.Instance != null)
+                            ChamberProfile.Instance.DataContext = args[0];
+                        break;
+                    case SuccessOperationType.GetChamberUserPortrait:
+                        // 用户头像存入 LocalAvatar，各聊天室的用户行显示它
+                        var portraitPath = Path.Combine(ApplicationManager.AppStore.LocalAvatar, args[0].ToString());
+                        Directory.CreateDirectory(ApplicationManager.AppStore.LocalAvatar);
+                        File.WriteAllBytes(portraitPath, (byte[])args[1]);
+                        foreach (var cd in ChamberManager.ChamberDataList.Values)
+                            foreach (var user in cd.UserViewerSource.Where(u => u.ID == (int)args[0]))
+                                user.Portrait = portraitPath;
                         break;
                     case SuccessOperationType.GetGalleryElements:
                         // 图厅元素是当前聊天室当前频道的

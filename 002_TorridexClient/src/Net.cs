@@ -550,7 +550,20 @@ namespace Torridex.Client
 
         void ChamberKickHandle(BinaryReader reader)
         {
-
+            try
+            {
+                // 聊天室号、被踢的用户：是自己则离开这个聊天室
+                var chamberId = reader.ReadInt32();
+                var userId = reader.ReadInt32();
+                if (userId == Manager.m.LoginAccount.Id)
+                    new ChamberManager().InvalidChamberUserHandle(chamberId);
+                else
+                    RaiseSystemMessage(Constants.OPERATION_COMPLETE);
+            }
+            catch
+            {
+                EnterCostTimeLoggerWithSpikeDebug();
+            }
         }
 
         /// <summary>
@@ -694,6 +707,7 @@ namespace Torridex.Client
         /// </summary>
         public void DeleteChamberChannel(int chamberId, int channelId)
         {
+            GlobalDataSingleton.GetInstance().Waiters[MessageCode.DeleteChamberChannel] = new[] { chamberId, channelId };
             m.Writer.Write(chamberId);
             m.Writer.Write(channelId);
             SetMessage(MessageCode.DeleteChamberChannel);
@@ -705,6 +719,13 @@ namespace Torridex.Client
             try
             {
                 RaiseSuccessOperation(SuccessOperationType.DeleteChamberChannel);
+                int[] ids;
+                if (GlobalDataSingleton.GetInstance().Waiters.TryGetValue(MessageCode.DeleteChamberChannel, out ids))
+                {
+                    using (var dao = new DataAccessEmbeddedDB())
+                        dao.Insert("DELETE FROM CHAMBER_CHANNEL WHERE chamberId = @chamberId AND ChannelId = @channelId", new SqlParameterEx("@chamberId", ids[0]), new SqlParameterEx("@channelId", ids[1]));
+                    new ChamberManager().DeleteChamberChannel(ids[0], ids[1]);
+                }
                 return;
             }
             catch
@@ -728,7 +749,34 @@ namespace Torridex.Client
         [MethodImpl(MethodImplOptions.NoInlining)]
         void ChangeChamberChannelHandle(BinaryReader reader)
         {
-
+            try
+            {
+                // 聊天室号、频道号、结果（0 已换到这个频道，1 频道已满，2 密码不对）；换频道时用的密码记入 CHAMBER_CHANNEL
+                var chamberId = reader.ReadInt32();
+                var channelId = reader.ReadInt32();
+                var result = reader.ReadByte();
+                string password;
+                ChamberManager.ChannelPasswordList.TryRemove(channelId, out password);
+                ChamberData cd;
+                if (result == 0 && ChamberManager.ChamberDataList.TryGetValue(chamberId, out cd))
+                {
+                    GlobalDataSingleton.GetInstance().CurrentChamber.ChannelId = cd.ChannelId = channelId;
+                    foreach (var channel in cd.ChannelViewerSource)
+                        channel.Entered = channel.ID == channelId;
+                    if (password != null)
+                        using (var dao = new DataAccessEmbeddedDB())
+                            dao.Insert("UPDATE CHAMBER_CHANNEL SET password = @password WHERE chamberId = @chamberId AND ChannelId = @channelId", new SqlParameterEx("@password", password), new SqlParameterEx("@chamberId", chamberId), new SqlParameterEx("@channelId", channelId));
+                    ChamberManager.ChangeChamberChannel(chamberId);
+                }
+                else if (result == 1)
+                    new ChamberManager().ChamberChannelFull(chamberId);
+                else if (result == 2)
+                    new ChamberManager().InvalidChamberChannelPassword(chamberId);
+            }
+            catch
+            {
+                EnterCostTimeLoggerWithSpikeDebug();
+            }
         }
 
         /// <summary>
@@ -737,6 +785,7 @@ namespace Torridex.Client
         public void CreateChamberChannel(int chamberId, string channelName)
         {
             GlobalDataSingleton.GetInstance().CreateChamberWaiter = channelName;
+            GlobalDataSingleton.GetInstance().Waiters[MessageCode.CreateChamberChannel] = new[] { chamberId };
             m.Writer.Write(chamberId);
             m.Writer.WriteUTF8(channelName);
             SetMessage(MessageCode.CreateChamberChannel);
@@ -750,8 +799,9 @@ namespace Torridex.Client
                 var message = reader.ReadMessage<ChamberChannelMessage>();
                 finishflag = true;
 
-                ChamberChannelManager.GetInstance().AddChamberChannel(GlobalDataSingleton.GetInstance().CurrentChamber.Id, GlobalDataSingleton.GetInstance().CreateChamberWaiter, message.ChannelId);
-                RaiseSuccessOperation(SuccessOperationType.CreateChamberChannel, message);
+                var chamberId = GlobalDataSingleton.GetInstance().Waiters[MessageCode.CreateChamberChannel][0];
+                ChamberChannelManager.GetInstance().AddChamberChannel(chamberId, GlobalDataSingleton.GetInstance().CreateChamberWaiter, message.ChannelId);
+                RaiseSuccessOperation(SuccessOperationType.CreateChamberChannel, message, chamberId);
                 RaiseSystemMessage(Constants.PROMOTE_CREATE_CHAMBER_CHANNEL);
                 return;
             }
@@ -767,6 +817,7 @@ namespace Torridex.Client
         /// </summary>
         public void GetChamberChannelList(int chamberId)
         {
+            GlobalDataSingleton.GetInstance().Waiters[MessageCode.GetChamberChannelList] = new[] { chamberId };
             m.Writer.Write(chamberId);
             SetMessage(MessageCode.GetChamberChannelList);
         }
@@ -788,6 +839,7 @@ namespace Torridex.Client
                 }
 
                 Task.Run((Action)(() => RaiseSuccessOperation(SuccessOperationType.GetChamberChannelList, chamberChannelList)));
+                SetChamberChannels(GlobalDataSingleton.GetInstance().Waiters[MessageCode.GetChamberChannelList][0], chamberChannelList);
                 return;
 
             }
@@ -802,6 +854,7 @@ namespace Torridex.Client
         /// </summary>
         public void DisbandChamber(int chamberId)
         {
+            GlobalDataSingleton.GetInstance().Waiters[MessageCode.DisbandChamber] = new[] { chamberId };
             m.Writer.Write(chamberId);
             SetMessage(MessageCode.DisbandChamber);
         }
@@ -812,6 +865,8 @@ namespace Torridex.Client
             try
             {
                 finishflag = true;
+                new ChamberManager().DisbandChamber(GlobalDataSingleton.GetInstance().Waiters[MessageCode.DisbandChamber][0]);
+                GetChamberList();
                 RaiseSystemMessage(Constants.OPERATION_COMPLETE);
                 return;
             }
@@ -1068,6 +1123,12 @@ namespace Torridex.Client
         {
             try
             {
+                // 聊天室号、用户：回到成员
+                var chamberId = reader.ReadInt32();
+                var userId = reader.ReadInt32();
+                new ChamberManager().RemoveChamberRole(chamberId, userId);
+                if (userId == Manager.m.LoginAccount.Id)
+                    ChamberManager.UpdateChamberRole(chamberId, (short)ChamberUserRole.Member);
                 finishflag = true;
                 RaiseSystemMessage(Constants.OPERATION_COMPLETE);
                 return;
@@ -1097,6 +1158,15 @@ namespace Torridex.Client
         {
             try
             {
+                // 聊天室号、用户、新身份；成为拥有者是转让，聊天室列表和窗口换上新的拥有者
+                var chamberId = reader.ReadInt32();
+                var userId = reader.ReadInt32();
+                var role = (short)reader.ReadInt32();
+                new ChamberManager().AddChamberRole(chamberId, userId, role);
+                if (userId == Manager.m.LoginAccount.Id)
+                    ChamberManager.UpdateChamberRole(chamberId, role);
+                if (role == (short)ChamberUserRole.Creator && Cache.Chamber.ChamberList.ContainsKey(chamberId))
+                    ChamberManager.TransferChamberRole(Cache.Chamber.ChamberList[chamberId]);
                 finishflag = true;
 
                 RaiseSystemMessage(Constants.OPERATION_COMPLETE);
@@ -1164,6 +1234,7 @@ namespace Torridex.Client
                 {
                     Manager.m.BufferedData.SetChamberUserProfiles(chamberUserProfile.C, chamberUserProfile.U);
                     RaiseSuccessOperation(SuccessOperationType.GetChamberUserProfile, chamberUserProfile.C, chamberUserProfile.U);
+                    ChamberManager.SetChamberUserProfiles(chamberUserProfile.C, chamberUserProfile.U);
                 }
                 Response(Result.VALIDATE_OK);
                 return;
@@ -1301,7 +1372,10 @@ namespace Torridex.Client
         {
             try
             {
-                // do nothing
+                // 聊天室号（0 为所有聊天室）、进来的用户
+                var chamberId = reader.ReadInt32();
+                var user = reader.ReadMessage<ChamberUserView>();
+                AppCore.SyncInvoke(new ThreadStart(() => new ChamberManager().SetChamberUser(chamberId, user)), false);
                 return;
             }
             catch
@@ -1314,6 +1388,11 @@ namespace Torridex.Client
         {
             try
             {
+                // 用户、状态、聊天室号（0 为所有聊天室）
+                var userId = reader.ReadInt32();
+                var status = (ContactStatus)reader.ReadInt32();
+                var chamberId = reader.ReadInt32();
+                new ChamberManager().SetChamberUserStatus(userId, status, chamberId == 0 ? (int?)null : chamberId);
                 return;
             }
             catch
@@ -1338,6 +1417,8 @@ namespace Torridex.Client
         {
             try
             {
+                // 找到的聊天室
+                RaiseSuccessOperation(SuccessOperationType.ChamberSearch, reader.ReadCollection(() => reader.ReadMessage<ChamberView>()));
             }
             catch
             {
@@ -1376,6 +1457,7 @@ namespace Torridex.Client
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void EnterChamber(int chamberId, int channelId, string password)
         {
+            GlobalDataSingleton.GetInstance().Waiters[MessageCode.EnterChamber] = new[] { chamberId };
             m.Writer.Write(chamberId);
             m.Writer.Write(channelId);
             m.Writer.WriteUTF8(password);
@@ -1385,7 +1467,28 @@ namespace Torridex.Client
         [MethodImpl(MethodImplOptions.NoInlining)]
         void EnterChamberHandle(BinaryReader reader)
         {
-
+            try
+            {
+                // 进入的聊天室（ChamberView）和频道号：记为当前聊天室，建立它的数据（已打开的换上频道），再取其频道列表；窗口由界面打开
+                var cv = reader.ReadMessage<ChamberView>();
+                var channelId = reader.ReadInt32();
+                GlobalDataSingleton.GetInstance().CurrentChamber.Id = Cache.Retention.ChamberId = cv.ID;
+                GlobalDataSingleton.GetInstance().CurrentChamber.ChannelId = channelId;
+                ChamberData cd;
+                if (!ChamberManager.ChamberDataList.TryGetValue(cv.ID, out cd))
+                {
+                    ChamberManager.ChamberDataList.Add(cv.ID, cd = new ChamberData { Id = cv.ID, UserViewerSource = new System.Collections.ObjectModel.ObservableCollection<ChamberUserView>(), MemberList = new List<ChamberUserView>(), ChannelViewerSource = new System.Collections.ObjectModel.ObservableCollection<ChamberChannel>() });
+                    Cache.TemporaryChamber.ChamberList[cv.ID] = cv;
+                }
+                cd.ChannelId = channelId;
+                cd.EnterState = ChamberEnterState.Entered;
+                GetChamberChannelList(cv.ID);
+                RaiseSuccessOperation(SuccessOperationType.EnterChamber, cv);
+            }
+            catch
+            {
+                EnterCostTimeLoggerWithSpikeDebug();
+            }
         }
 
         /// <summary>
@@ -1441,7 +1544,55 @@ namespace Torridex.Client
         [MethodImpl(MethodImplOptions.NoInlining)]
         void GetChamberListHandle(BinaryReader reader)
         {
-            return;
+            try
+            {
+                // 自己的聊天室（主页的聊天室树）
+                RaiseSuccessOperation(SuccessOperationType.GetChamberList, reader.ReadCollection(() => reader.ReadMessage<ChamberView>()));
+            }
+            catch
+            {
+                EnterCostTimeLoggerWithSpikeDebug();
+            }
+        }
+
+        /// <summary>
+        /// 频道列表的回复：写入 CHAMBER_CHANNEL（保留记下的频道密码），交给打开着的聊天室（频道的用户、在线人数、所在的频道）。
+        /// </summary>
+        void SetChamberChannels(int chamberId, List<ChamberChannelView> channelViews)
+        {
+            ChamberView cv;
+            if (!Cache.Chamber.ChamberList.TryGetValue(chamberId, out cv) && !Cache.TemporaryChamber.ChamberList.TryGetValue(chamberId, out cv))
+                cv = new ChamberView { ID = chamberId };
+            ChamberData cd;
+            ChamberManager.ChamberDataList.TryGetValue(chamberId, out cd);
+            var channels = new List<ChamberChannel>();
+            using (var dao = new DataAccessEmbeddedDB())
+            {
+                foreach (var view in channelViews)
+                {
+                    var channel = new ChamberChannel { ID = view.ChannelId, ChamberID = chamberId, Name = view.ChannelName, Icon = cv.Icon, SortID = channels.Count };
+                    if (cd != null)
+                    {
+                        channel.Users = new System.Collections.ObjectModel.ObservableCollection<ChamberUserView>(cd.UserViewerSource.Where(u => u.ChannelID == view.ChannelId));
+                        channel.OnlineNumber = channel.Users.Count;
+                        channel.Entered = view.ChannelId == cd.ChannelId;
+                    }
+                    channel.Password = dao.GetData("SELECT password FROM CHAMBER_CHANNEL WHERE chamberId = @chamberId AND ChannelId = @channelId", new SqlParameterEx("@chamberId", chamberId), new SqlParameterEx("@channelId", view.ChannelId)) as string ?? "";
+                    dao.Insert("DELETE FROM CHAMBER_CHANNEL WHERE chamberId = @chamberId AND ChannelId = @channelId", new SqlParameterEx("@chamberId", chamberId), new SqlParameterEx("@channelId", view.ChannelId));
+                    dao.Insert("INSERT INTO CHAMBER_CHANNEL (Id, chamberId, ChannelId, Name, ChannelName, Icon, Count, password) VALUES (@chamberId, @chamberId, @channelId, @name, @channelName, @icon, @count, @password)",
+                        new SqlParameterEx("@chamberId", chamberId), new SqlParameterEx("@channelId", view.ChannelId), new SqlParameterEx("@name", cv.Name ?? ""), new SqlParameterEx("@channelName", view.ChannelName ?? ""),
+                        new SqlParameterEx("@icon", cv.Icon ?? ""), new SqlParameterEx("@count", channel.OnlineNumber), new SqlParameterEx("@password", channel.Password));
+                    ChamberChannelManager.GetInstance().SetChamberPasswordStruct(channel);
+                    channels.Add(channel);
+                }
+            }
+            channels.Sort(ChamberChannelComparer.Instance);
+            AppCore.SyncInvoke(new ThreadStart(() =>
+            {
+                new ChamberManager().SetChamberChannelList(chamberId, channels);
+                if (cd != null)
+                    cd.PrivateEventHandler.UpdateChamberWindowItemSource();
+            }), false);
         }
 
         #region 聊天室创建
@@ -1655,7 +1806,8 @@ namespace Torridex.Client
         [MethodImpl(MethodImplOptions.NoInlining)]
         void RequestEnterChamberHandle(BinaryReader reader)
         {
-
+            // 服务器同意：进入它给出的聊天室
+            EnterChamber(reader.ReadInt32());
         }
 
         #endregion
