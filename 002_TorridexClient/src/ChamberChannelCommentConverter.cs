@@ -6,14 +6,15 @@ using Torridex.Service.Data;
 namespace Torridex.Client
 {
     /// <summary>
-    /// Declared string to string; Convert returns null for every input.
+    /// Declared string to string: the comment, or null when there is none.
     /// </summary>
     [ValueConversion(typeof(string), typeof(string))]
     public class ChamberChannelCommentConverter : IValueConverter
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            return null;
+            // 没有说明的频道不显示提示
+            return string.IsNullOrEmpty((string)value) ? null : value;
         }
 
         /// <summary>

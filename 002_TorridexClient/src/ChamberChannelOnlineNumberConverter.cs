@@ -5,14 +5,15 @@ using System.Globalization;
 namespace Torridex.Client
 {
     /// <summary>
-    /// Declared int to string; Convert returns null for every count.
+    /// Declared int to string: the online count in brackets.
     /// </summary>
     [ValueConversion(typeof(int), typeof(string))]
     public class ChamberChannelOnlineNumberConverter : IValueConverter
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            return null;
+            // 在线人数，如 "(3)"
+            return "(" + value + ")";
         }
 
         /// <summary>

@@ -9,14 +9,77 @@ namespace Torridex.Client
     /// <summary>
     /// 聊天室窗口（ChamberManager.Generate 打开，按聊天室号登记在 ChamberWindowList）。
     /// </summary>
-    public class ChamberClearWindow : ThemeWindow
+    public partial class ChamberClearWindow : ThemeWindow
     {
         public ChamberClearWindow(ChamberView chamberView, ChamberManager chamberManager)
         {
             ChamberView = chamberView;
             ChamberManager = chamberManager;
+            // 3D 房间是原生子窗口，窗口不能是分层（透明）的
+            AllowsTransparency = false;
+            InitializeComponent();
             Title = chamberView.Name;
             ChamberStructureManager = new ChamberStructureManager(this);
+            ItemsControlMessages.ItemsSource = ChamberStructureManager.ChamberDataContexts.ChatMessageManager;
+            ChamberStructureManager.ChamberDataContexts.ChatMessageManager.CollectionChanged += (sender, e) => ScrollViewerMessages.ScrollToEnd();
+            ChamberStructureManager.ChamberCore.ChannelChanged += () => ListBoxChannels.Items.Refresh();
+            ChamberStructureManager.ChamberCore.ChamberRoleUpdated += () => ListBoxUsers.Items.Refresh();
+            DataContextChanged += ChamberClearWindow_DataContextChanged;
+            // 关闭窗口即离开聊天室
+            Closed += (sender, e) => ChamberManager.LeaveChamber(ChamberView.ID, false);
+        }
+
+        void ChamberClearWindow_DataContextChanged(object sender, System.Windows.DependencyPropertyChangedEventArgs e)
+        {
+            ChamberData cd = (ChamberData)e.NewValue;
+            // 频道、用户列表整体换过：重新绑定
+            cd.PrivateEventHandler.ChamberWindowItemSourceUpdated += () => { ListBoxChannels.ItemsSource = cd.ChannelViewerSource; ListBoxUsers.ItemsSource = cd.UserViewerSource; };
+            cd.PrivateEventHandler.ChamberViewWindowItemSourceUpdated += () => Title = ChamberView.Name;
+        }
+
+        private void ButtonSend_Click(object sender, System.Windows.RoutedEventArgs e)
+        {
+            if (string.IsNullOrEmpty(TextBoxInput.Text))
+                return;
+            // 自己的消息由服务器转回（CHAMBER_CHAT），那时显示
+            Net.Current.SendChamberMessage(ChamberView.ID, DateTime.Now, new ChatMessageContent { Id = LoginAccount.Instance.Id, Name = LoginAccount.Instance.NickName, Content = TextBoxInput.Text, ChatType = MessageHolderType.Chamber }, ChamberPermissiblePlaceElement.None);
+            TextBoxInput.Clear();
+        }
+
+        private void TextBoxInput_KeyDown(object sender, System.Windows.Input.KeyEventArgs e)
+        {
+            if (e.Key == System.Windows.Input.Key.Enter)
+                ButtonSend_Click(sender, e);
+        }
+
+        private void ButtonChamberMenu_Click(object sender, System.Windows.RoutedEventArgs e)
+        {
+            // 申请与黑名单只给拥有者
+            bool owner;
+            MenuChamberUserManager.IsEnabled = Cache.Chamber.OwnerChambers.TryGetValue(ChamberView.ID, out owner) && owner;
+            ButtonChamberMenu.ContextMenu.PlacementTarget = ButtonChamberMenu;
+            ButtonChamberMenu.ContextMenu.IsOpen = true;
+        }
+
+        private void MenuInvite_Click(object sender, System.Windows.RoutedEventArgs e)
+        {
+            // 选中的联系人各收到一个进入本频道的邀请
+            Torridex.Service.Data.ChamberChannel channel = ChamberManager.GetEnteredChamberChannel(ChamberStructureManager.ChamberCore.DataContext);
+            ContactSelector.Show(result =>
+            {
+                foreach (Contact contact in (List<object>)result)
+                    Net.Current.ChamberInvite(contact.ID, ChamberView, ChamberStructureManager.ChamberCore.DataContext.ChannelId, channel == null ? null : channel.Name);
+            }, this);
+        }
+
+        private void MenuChamberUserManager_Click(object sender, System.Windows.RoutedEventArgs e)
+        {
+            ChamberUserManager.Show(ChamberView.ID);
+        }
+
+        private void MenuChamberProfile_Click(object sender, System.Windows.RoutedEventArgs e)
+        {
+            ChamberProfile.Show(ChamberView);
         }
 
         public ChamberView ChamberView { get; private set; }
@@ -157,7 +220,7 @@ namespace Torridex.Client
 
     public class ChamberDataContexts
     {
-        public ObservableCollection<ChatMessageContentManager> ChatMessageManager = new ObservableCollection<ChatMessageContentManager>();
+        public ObservableCollection<ChatMessageContentManager> ChatMessageManager { get; } = new ObservableCollection<ChatMessageContentManager>();
     }
 
     /// <summary>
@@ -165,11 +228,31 @@ namespace Torridex.Client
     /// </summary>
     public class ChatMessageContentManager
     {
-        public ObservableCollection<ChatMessageContent> ChatMessageContents = new ObservableCollection<ChatMessageContent>();
+        public ObservableCollection<ChatMessageContent> ChatMessageContents { get; } = new ObservableCollection<ChatMessageContent>();
 
         public void AddChatMessageContent(ChatMessageContent cmc)
         {
             ChatMessageContents.Add(cmc);
+        }
+    }
+
+    /// <summary>
+    /// 一条消息的内容（各行、图片、文件）显示为界面元素（ChamberMessageHandler）。
+    /// </summary>
+    public class ChamberMessageConverter : System.Windows.Data.IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            var panel = new System.Windows.Controls.StackPanel();
+            if (value != null)
+                foreach (System.Windows.UIElement element in ChamberManager.ChamberMessageHandler.Receive((List<string>)value))
+                    panel.Children.Add(element);
+            return panel;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            return null;
         }
     }
 }

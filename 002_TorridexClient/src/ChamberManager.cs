@@ -763,17 +763,20 @@ namespace Torridex.Client {
 
         internal static void ChangeChamberChannel(int chamberId) {
             AppCore.SyncInvoke(new ThreadStart(() => {
+                ChamberChannelItem.RemoveChangingChamberId(chamberId);
                 ChamberManager.ChamberDataList[chamberId].ChamberCore.ChannelChangeEventHander();
             }), true);
         }
 
         internal void ChamberChannelFull(int chamberId) {
             AppCore.SyncInvoke(new ThreadStart(() => {
+                ChamberChannelItem.RemoveChangingChamberId(chamberId);
                 MainWindow.Instance.TaskbarIcon.ShowNotification("채널이 가득 차 있습니다.", "");
             }), true);
         }
 
         internal void InvalidChamberChannelPassword(int chamberId) {
+            ChamberChannelItem.RemoveChangingChamberId(chamberId);
             MainWindow.Instance.TaskbarIcon.ShowNotification("잘못된 암호입니다.", "");
         }
 

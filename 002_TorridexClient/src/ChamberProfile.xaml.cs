@@ -81,13 +81,11 @@ namespace Torridex.Client
                 cv.Icon = cIconSelector.SelectedIndex.ToString();
                 cv.Name = tChamberName.Text;
                 cv.Comment = tChamberComment.Text;
-                // int.Parse throws when tCreator is empty or not a number, for example if
-                // SetCreator was never called.
-                cv.AccountID = int.Parse(tCreator.Text);
+                // SetCreator 把创建者的号码放在 tChamberId，名字放在 tCreator
+                cv.AccountID = int.Parse(tChamberId.Text);
 
                 // 创建者即登录的帐户；回复（CreateChamber）之后重新取聊天室列表
                 Net.Current.CreateChamber(new Chamber() { Name = cv.Name, Comment = cv.Comment });
-                Net.Current.GetChamberList();
 
                 Close();
             }

@@ -1570,7 +1570,7 @@ namespace Torridex.Client
             {
                 foreach (var view in channelViews)
                 {
-                    var channel = new ChamberChannel { ID = view.ChannelId, ChamberID = chamberId, Name = view.ChannelName, Icon = cv.Icon, SortID = channels.Count };
+                    var channel = new ChamberChannel { ID = view.ChannelId, ChamberID = chamberId, Name = view.ChannelName, Icon = cv.Icon, SortID = channels.Count, Access = (int)(view.HasPassword ? ChamberAccess.Password : ChamberAccess.Public) };
                     if (cd != null)
                     {
                         channel.Users = new System.Collections.ObjectModel.ObservableCollection<ChamberUserView>(cd.UserViewerSource.Where(u => u.ChannelID == view.ChannelId));

@@ -91,7 +91,7 @@ namespace Torridex.Client
         {
             if (Callback != null)
             {
-                Callback(CallbackState);
+                Callback(CallbackState ?? Password);
             }
         }
         #endregion

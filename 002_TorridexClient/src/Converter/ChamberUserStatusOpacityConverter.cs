@@ -5,11 +5,11 @@ namespace Torridex.Client.Converter {
 	using Torridex.Service.Data;
 
 	/// <summary>
-	/// Multi-value converter; Convert and ConvertBack both return null for every input.
+	/// Multi-value converter: the user's status (values[0]) to an opacity, faint when offline or hidden.
 	/// </summary>
 	public class ChamberUserStatusOpacityConverter : IMultiValueConverter {
 		public object Convert(object[] values, Type targetType, object parameter, System.Globalization.CultureInfo culture) {
-			return null;
+			return values[0] is ContactStatus && ((ContactStatus)values[0] == ContactStatus.Offline || (ContactStatus)values[0] == ContactStatus.Hide) ? 0.5 : 1.0;
 		}
 
 		public object[] ConvertBack(object value, Type[] targetTypes, object parameter, System.Globalization.CultureInfo culture) {
