@@ -62,6 +62,11 @@ namespace Torridex.Client
         public int LastEntry { get; set; }
 
         public int Owner { get; set; }
+
+        /// <summary>
+        /// 展厅的名字（最近访问的列表显示它）。
+        /// </summary>
+        public string Name { get; set; }
     }
 
     /// <summary>

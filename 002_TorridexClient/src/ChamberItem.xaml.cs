@@ -9,8 +9,7 @@ namespace Torridex.Client
     public partial class ChamberItem : UserControl
     {
         /// <summary>
-        /// Read by every handler, including the Loaded handler, without a null check, so it must be
-        /// set before the item loads.
+        /// The row's chamber, taken from its DataContext when the item loads.
         /// </summary>
         ChamberView _chamberView;
 
@@ -47,6 +46,8 @@ namespace Torridex.Client
         /// </summary>
         private void ChamberItem_Loaded(object sender, RoutedEventArgs e)
         {
+            // 行的数据即其展厅
+            _chamberView = (ChamberView)DataContext;
             if (_chamberView.AccountID == Manager.m.LoginAccount.Id)
             {
                 // For the creator the leave item is relabelled and still calls DisjoinChamber.

@@ -92,12 +92,16 @@ namespace Torridex.Client {
                 chamberRecentVisit.LastEntry = ApplicationManager.AppStore.DataRecord.ChamberRecentVisitList.Count == 0 ? 1 : ApplicationManager.AppStore.DataRecord.ChamberRecentVisitList.Max(x => x.LastEntry) + 1;
             }
 
+            chamberRecentVisit.Name = chamberView.Name;
             AppResourceManager.SaveChamberRecentVisit();
 
             // The recent-visit list control is created on first use.
             if(MainWindow.Instance.ChamberLastVisistedListUserControl == null) MainWindow.Instance.SetChamberLastVisistedListUserControl();
 
             // The view is added to the visible list only once that control has a data context.
+            // 列表中同号的旧项换成这一项，排在最后（最近）
+            RangeObservableCollection<ChamberView> visited = (RangeObservableCollection<ChamberView>)MainWindow.Instance.ChamberLastVisistedListUserControl.DataContext;
+            visited.Where(x => x.ID == chamberView.ID).ToList().ForEach(x => visited.Remove(x));
             if(MainWindow.Instance.ChamberLastVisistedListUserControl.DataContext != null) Listbox.Add((RangeObservableCollection<ChamberView>)MainWindow.Instance.ChamberLastVisistedListUserControl.DataContext, chamberView);
         }
 

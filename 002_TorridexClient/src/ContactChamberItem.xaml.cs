@@ -8,8 +8,7 @@ namespace Torridex.Client
     public partial class ContactChamberItem : UserControl
     {
         /// <summary>
-        /// Read by both menu handlers without a null check, so it must be set before either menu
-        /// item is clicked.
+        /// The row's chamber, taken from its DataContext when the item loads.
         /// </summary>
         ChamberView _chamberView;
 
@@ -38,7 +37,8 @@ namespace Torridex.Client
 
         private void ChamberItem_Loaded(object sender, RoutedEventArgs e)
         {
-
+            // 行的数据即其展厅
+            _chamberView = (ChamberView)DataContext;
         }
         #endregion
     }

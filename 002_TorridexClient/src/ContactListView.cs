@@ -84,11 +84,13 @@ namespace Torridex.Client
         }
 
         /// <summary>
-        /// 双击一行：选中它。
+        /// 双击一行：选中它；是展厅则进入。
         /// </summary>
         public void ClickDouble(object item)
         {
             SelectedItem = item;
+            if (item is ChamberView)
+                Net.Current.EnterChamber(((ChamberView)item).ID);
         }
     }
 

@@ -16,6 +16,16 @@ namespace Torridex.Client
         /// <summary>
         /// 用户的名字：联系人的，或聊天室用户列表中的；都没有时为其号码。
         /// </summary>
+        private static string ChamberName(int chamberId)
+        {
+            // 提示按聊天室分组，标题是聊天室的名字（进入过的，或最近访问的记录）
+            Torridex.Service.Data.ChamberView cv;
+            if (Cache.Chamber.ChamberList.TryGetValue(chamberId, out cv))
+                return cv.Name;
+            var visit = ApplicationManager.AppStore.DataRecord.ChamberRecentVisitList.FirstOrDefault(r => r.ChamberId == chamberId);
+            return visit != null ? visit.Name : null;
+        }
+
         private static string ChamberUserName(int id)
         {
             Torridex.Service.Data.Contact contact;
@@ -93,7 +103,7 @@ namespace Torridex.Client
                             else
                             {
                                 _chamberManager.SetChamberMessageCache(chat.ChamberId, chat.SendTime, cmc);
-                                ShowMessage(MessageHolderType.Chamber, chat.ChamberId, chat.Nickname, chat.UserId, chat.Message);
+                                ShowMessage(MessageHolderType.Chamber, chat.ChamberId, ChamberName(chat.ChamberId) ?? chat.Nickname, chat.UserId, chat.Message);
                             }
                         }
                         break;

@@ -6,6 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Threading;
 
 using Torridex.Service.Data;
+using Torridex.WpfUI;
 
 namespace Torridex.Client
 {
@@ -161,6 +162,30 @@ namespace Torridex.Client
 
         private void MenuClearVisitedChamber_Click(object sender, RoutedEventArgs e)
         {
+            // 清除并保存最近访问的展厅
+            ApplicationManager.AppStore.DataRecord.ChamberRecentVisitList.Clear();
+            AppResourceManager.SaveChamberRecentVisit();
+            ((RangeObservableCollection<ChamberView>)MainWindow.Instance.ChamberLastVisistedListUserControl.DataContext).Clear();
+        }
+
+        private void MenuCreateChamber_Click(object sender, RoutedEventArgs e)
+        {
+            // 创建模式：创建者为登录的帐户
+            ChamberProfile profile = new ChamberProfile();
+            profile.SetCreator(LoginAccount.Instance.Id, LoginAccount.Instance.NickName);
+            ThemeWindow host = new ThemeWindow();
+            host.ShowWindow(profile);
+            host.Show();
+        }
+
+        private void MenuChamberSearch_Click(object sender, RoutedEventArgs e)
+        {
+            // 查找窗口的展厅标签
+            ContactSearch search = ContactSearch.Instance = new ContactSearch();
+            search.TabItemChamber.IsSelected = true;
+            ThemeWindow host = new ThemeWindow();
+            host.ShowWindow(search);
+            host.Show();
         }
         #endregion ChamberViewer Event Handlers
 
@@ -250,7 +275,7 @@ namespace Torridex.Client
                 (bChamberViewerHeader.ContextMenu.FindName("MenuCreateChamber") as MenuItem).IsEnabled = true;
                 (bChamberViewerHeader.ContextMenu.FindName("MenuChamberSearch") as MenuItem).IsEnabled = true;
                 // With no chamberManager, the Clear Visited entry is collapsed.
-                if (chamberManager != null && chamberManager.IsExistActiveVisitedChambers())
+                if (ApplicationManager.AppStore.DataRecord.ChamberRecentVisitList.Count > 0)
                 {
                     (bChamberViewerHeader.ContextMenu.FindName("MenuClearVisitedChamber") as MenuItem).Visibility = System.Windows.Visibility.Visible;
                 }
@@ -285,6 +310,19 @@ namespace Torridex.Client
                 ChamberViewer.ItemContainerGenerator.StatusChanged += new EventHandler(ChamberViewer_ItemContainerGenerator_StatusChanged);
                 ChamberViewer.ItemsSource = new[] { chamberManager };
                 PopulateChamberGroup();
+
+                // 最近访问的展厅（最近的在最后），双击进入
+                if (MainWindow.Instance.ChamberLastVisistedListUserControl == null) MainWindow.Instance.SetChamberLastVisistedListUserControl();
+                ListBox visited = MainWindow.Instance.ChamberLastVisistedListUserControl;
+                foreach (ChamberRecentVisit record in ApplicationManager.AppStore.DataRecord.ChamberRecentVisitList.OrderBy(r => r.LastEntry))
+                    ((RangeObservableCollection<ChamberView>)visited.DataContext).Add(new ChamberView() { ID = record.ChamberId, Name = record.Name ?? record.ChamberId.ToString(), AccountID = record.Owner });
+                visited.MouseDoubleClick += (s, args) => { if (visited.SelectedItem != null) Net.Current.EnterChamber(((ChamberView)visited.SelectedItem).ID); };
+                ExpanderVisitedChambers.Content = visited;
+
+                // 自己的展厅：登录时带来的，再取推荐的（本地频道表）和服务器的列表
+                if (AppData.LoginData != null && AppData.LoginData.MyChamberList != null)
+                    SetChamberList(AppData.LoginData.MyChamberList.Select(r => new ChamberView() { ID = r.Id, Name = r.Name ?? r.Id.ToString(), Icon = r.Icon, AccountID = LoginAccount.Instance.Id, ChamberStatus = ChamberStatus.Active }).ToList());
+                Net.Current.GetRecommendedChamberList();
             }
         }
 
