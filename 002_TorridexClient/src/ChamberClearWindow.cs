@@ -79,7 +79,8 @@ namespace Torridex.Client
 
         private void MenuChamberProfile_Click(object sender, System.Windows.RoutedEventArgs e)
         {
-            ChamberProfile.Show(ChamberView);
+            // 回复（GetChamberProfile）打开资料
+            Net.Current.GetChamberProfile(ChamberView.ID);
         }
 
         public ChamberView ChamberView { get; private set; }

@@ -23,6 +23,8 @@ namespace Torridex.Client
         private void MenuDisjoinChamber_Click(object sender, RoutedEventArgs e)
         {
             Net.Current.DisjoinChamber(_chamberView.ID);
+            // 退出没有回复：重新取展厅列表
+            Net.Current.GetChamberList();
         }
 
         private void MenuChamberProfile_Click(object sender, RoutedEventArgs e)

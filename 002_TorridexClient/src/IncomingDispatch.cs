@@ -181,8 +181,8 @@ namespace Torridex.Client
                         _chamberManager.ChamberInvite(invitation.UserId, invitation.ChamberView, invitation.ChannelId, invitation.ChannelName);
                         break;
                     case SuccessOperationType.GetChamberProfile:
-                        if (ChamberProfile.Instance != null)
-                            ChamberProfile.Instance.DataContext = args[0];
+                        // 取来的展厅资料：查看、修改
+                        ChamberProfile.Show((Torridex.Service.Data.ChamberView)args[0]);
                         break;
                     case SuccessOperationType.GetChamberUserPortrait:
                         // 用户头像存入 LocalAvatar，各聊天室的用户行显示它

@@ -865,7 +865,7 @@ namespace Torridex.Client
             try
             {
                 finishflag = true;
-                new ChamberManager().DisbandChamber(GlobalDataSingleton.GetInstance().Waiters[MessageCode.DisbandChamber][0]);
+                new ChamberManager().InvalidChamberHandle(GlobalDataSingleton.GetInstance().Waiters[MessageCode.DisbandChamber][0]);
                 GetChamberList();
                 RaiseSystemMessage(Constants.OPERATION_COMPLETE);
                 return;
@@ -1865,6 +1865,8 @@ namespace Torridex.Client
                     Manager.m.BufferedData.Avatars = new Dictionary<int, long>();
                 Manager.m.BufferedData.SetContactChamberDictionary(contact.ID, chamberViewList.ToList());
                 Manager.m.BufferedData.SetContact(contact);
+                // 聊天室中这个用户的名字、签名、性别随之更新
+                new ChamberManager().UpdateUserProfile(contact);
                 if (contact.ID == Manager.m.LoginAccount.Id)
                     Manager.m.LoginAccount.Mood = contact.Signature;
             }
