@@ -307,6 +307,9 @@ namespace Torridex.Client {
             }), true);
             List<ChamberUserView> channelUsers = users.Where(x => x.ChannelID == cd.ChannelId).ToList();
             new ChamberManager().SetChamberUserList(chamberId, cd.ChannelId, channelUsers.Where(x => x != self).ToList(), channelUsers);
+            // 没有本地头像的用户：取其头像（GetChamberUserPortrait 的回复放到行上）
+            users.Where(x => x.Portrait == null && Manager.m.BufferedData.ChamberUserPortraits.ContainsKey(x.ID)).ToList().ForEach(x => x.Portrait = Path.Combine(ApplicationManager.AppStore.LocalAvatar, x.ID.ToString()));
+            users.Where(x => x.Portrait == null).ToList().ForEach(x => Net.Current.GetChamberUserPortrait(x.ID));
         }
 
         internal void SetChamberUserStatus(int id, ContactStatus status, int?chamberId) {
