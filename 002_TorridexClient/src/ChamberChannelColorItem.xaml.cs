@@ -29,8 +29,10 @@ namespace Torridex.Client {
         /// <param name="culture"></param>
         /// <returns></returns>
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture) {
-            // A null result makes the binding set the target property to null.
-            return null;
+            // 频道的颜色序号到 AppData 颜色表中那一色的画刷；没有的为 null
+            if (value == null || AppData.ChamberChannelColor == null || (int)value < 0 || (int)value >= AppData.ChamberChannelColor.Items.Length)
+                return null;
+            return new System.Windows.Media.BrushConverter().ConvertFromString(AppData.ChamberChannelColor.Items[(int)value].Color1);
         }
 
         /// <summary>

@@ -194,13 +194,14 @@ namespace Torridex.Client
         public object Convert(object value, Type targetType, object parameter,
           System.Globalization.CultureInfo culture)
         {
-            return null;
+            // 场景值（1 起）到下拉框的序号，同 Loaded 中的换算
+            return value == null ? -1 : Util.mod((int)value - 1, 17);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter,
           System.Globalization.CultureInfo culture)
         {
-            return null;
+            return (int)value + 1;
         }
     }
     [ValueConversion(typeof(int?), typeof(System.Int32))]
@@ -209,12 +210,13 @@ namespace Torridex.Client
         public object Convert(object value, Type targetType, object parameter,
           System.Globalization.CultureInfo culture)
         {
-            return null;
+            // 颜色值即下拉框的序号
+            return value ?? -1;
         }
         public object ConvertBack(object value, Type targetType, object parameter,
           System.Globalization.CultureInfo culture)
         {
-            return null;
+            return (int)value < 0 ? null : value;
         }
     }
 }

@@ -17,13 +17,15 @@ namespace Torridex.Client
             public object Convert(object value, Type targetType,
                 object parameter, CultureInfo culture)
             {
-                return null;
+                // 图标（序号的文字）到图标列表的序号；没有的为 -1
+                int index;
+                return int.TryParse((string)value, out index) ? index : -1;
             }
 
             public object ConvertBack(object value, Type targetType,
                 object parameter, CultureInfo culture)
             {
-                return null;
+                return value.ToString();
             }
         }
 }

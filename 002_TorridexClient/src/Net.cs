@@ -724,7 +724,7 @@ namespace Torridex.Client
                 {
                     using (var dao = new DataAccessEmbeddedDB())
                         dao.Insert("DELETE FROM CHAMBER_CHANNEL WHERE chamberId = @chamberId AND ChannelId = @channelId", new SqlParameterEx("@chamberId", ids[0]), new SqlParameterEx("@channelId", ids[1]));
-                    new ChamberManager().DeleteChamberChannel(ids[0], ids[1]);
+                    AppCore.SyncInvoke(new ThreadStart(() => new ChamberManager().DeleteChamberChannel(ids[0], ids[1])), false);
                 }
                 return;
             }
