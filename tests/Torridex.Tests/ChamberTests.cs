@@ -80,14 +80,18 @@ public class ChamberTests : IDisposable
     }
 
     [Fact]
-    public void RoleRepliesChangeTheUsersRole()
+    public void UserRoleAndStatusRepliesReachTheUserList()
     {
         NetTests.Run(new Net(), int.MaxValue, Entered((short)ChamberUserRole.Member, 7).Concat(new[]
         {
             Frame(ModuleType.CHAMBER_ROLE_ADD, w => { w.Write(5); w.Write(7); w.Write((int)ChamberUserRole.Manager); }),
+            Frame(ModuleType.SET_CHAMBER_USER, w => { w.Write(5); w.WriteMessage(new ChamberUserView { ID = 9, ChannelID = 2 }); }),
+            Frame(ModuleType.SET_CHAMBER_USER_STATUS, w => { w.Write(7); w.Write((int)ContactStatus.Busy); w.Write(0); }),
         }).ToArray());
-        var user = ChamberManager.ChamberDataList[5].UserViewerSource.Single(u => u.ID == 7);
-        Assert.Equal((short)ChamberUserRole.Manager, user.Role);
+        var users = ChamberManager.ChamberDataList[5].UserViewerSource;
+        var user = users.Single(u => u.ID == 7);
+        Assert.Equal(((short)ChamberUserRole.Manager, ContactStatus.Busy), (user.Role, user.Status));
+        Assert.Contains(users, u => u.ID == 9);
 
         NetTests.Run(new Net(), int.MaxValue, Frame(ModuleType.CHAMBER_ROLE_REMOVE, w => { w.Write(5); w.Write(7); }));
         Assert.Equal((short)ChamberUserRole.Member, user.Role);
