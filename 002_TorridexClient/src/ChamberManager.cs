@@ -304,6 +304,8 @@ namespace Torridex.Client {
                 cd.MemberList = users;
                 cd.UserViewerSource.Clear();
                 users.ForEach(cd.UserViewerSource.Add);
+                // 各频道的在线人数
+                foreach(Torridex.Service.Data.ChamberChannel channel in cd.ChannelViewerSource) channel.OnlineNumber = users.Count(x => x.ChannelID == channel.ID);
             }), true);
             List<ChamberUserView> channelUsers = users.Where(x => x.ChannelID == cd.ChannelId).ToList();
             new ChamberManager().SetChamberUserList(chamberId, cd.ChannelId, channelUsers.Where(x => x != self).ToList(), channelUsers);

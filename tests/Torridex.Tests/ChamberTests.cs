@@ -66,6 +66,8 @@ public class ChamberTests : IDisposable
         var cd = ChamberManager.ChamberDataList[5];
         Assert.Equal(new[] { 3, 2 }, cd.ChannelViewerSource.Select(c => c.ID));
         Assert.Equal(new[] { 1001, 7 }, cd.ChannelViewerSource.Single(c => c.Entered).Users.Select(u => u.ID));
+        NetTests.Run(new Net(), int.MaxValue, Entered((short)ChamberUserRole.Member, 8));
+        Assert.Equal(new[] { 1, 1 }, cd.ChannelViewerSource.Select(c => c.OnlineNumber));
 
         // full, then a wrong password: still in channel 2, no password kept; then allowed: the password is kept
         foreach (byte result in new byte[] { 1, 2, 0 })
