@@ -98,10 +98,11 @@ namespace Torridex.Client {
             // The recent-visit list control is created on first use.
             if(MainWindow.Instance.ChamberLastVisistedListUserControl == null) MainWindow.Instance.SetChamberLastVisistedListUserControl();
 
-            // The view is added to the visible list only once that control has a data context.
             // 列表中同号的旧项换成这一项，排在最后（最近）
             RangeObservableCollection<ChamberView> visited = (RangeObservableCollection<ChamberView>)MainWindow.Instance.ChamberLastVisistedListUserControl.DataContext;
             visited.Where(x => x.ID == chamberView.ID).ToList().ForEach(x => visited.Remove(x));
+
+            // The view is added to the visible list only once that control has a data context.
             if(MainWindow.Instance.ChamberLastVisistedListUserControl.DataContext != null) Listbox.Add((RangeObservableCollection<ChamberView>)MainWindow.Instance.ChamberLastVisistedListUserControl.DataContext, chamberView);
         }
 
@@ -847,8 +848,7 @@ namespace Torridex.Client {
         }
 
         internal static void LeaveChamber(int chamberId, bool showInformation) {
-            // Disconnect always runs, and the window is hidden only when showInformation is true.
-            // Both lookups require chamberId to be present.
+            // Disconnect runs for an open chamber, and the window is hidden only when showInformation is true.
             // 离开后聊天室从窗口、数据和缓存的列表中去掉，可以再次进入
             ChamberData cd;
             ChamberClearWindow window;

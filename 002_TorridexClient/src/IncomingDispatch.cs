@@ -14,11 +14,10 @@ namespace Torridex.Client
     public class IncomingDispatch
     {
         /// <summary>
-        /// 用户的名字：联系人的，或聊天室用户列表中的；都没有时为其号码。
+        /// 聊天室的名字（进入过的，或最近访问的记录）；消息提示按聊天室分组，以它为标题。
         /// </summary>
         private static string ChamberName(int chamberId)
         {
-            // 提示按聊天室分组，标题是聊天室的名字（进入过的，或最近访问的记录）
             Torridex.Service.Data.ChamberView cv;
             if (Cache.Chamber.ChamberList.TryGetValue(chamberId, out cv))
                 return cv.Name;
@@ -26,6 +25,9 @@ namespace Torridex.Client
             return visit != null ? visit.Name : null;
         }
 
+        /// <summary>
+        /// 用户的名字：联系人的，或聊天室用户列表中的；都没有时为其号码。
+        /// </summary>
         private static string ChamberUserName(int id)
         {
             Torridex.Service.Data.Contact contact;
@@ -126,7 +128,7 @@ namespace Torridex.Client
                         }
                         break;
                     case SuccessOperationType.CreateChamberChannel:
-                        // 新频道属于当前聊天室，名字是创建时记下的
+                        // 新频道属于请求创建它的聊天室，名字是创建时记下的
                         _chamberManager.CreateChamberChannel((int)args[1], new Torridex.Service.Data.ChamberChannel()
                         {
                             ID = ((Torridex.Service.Data.ChamberChannelMessage)args[0]).ChannelId,

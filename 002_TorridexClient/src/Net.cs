@@ -763,6 +763,9 @@ namespace Torridex.Client
                     GlobalDataSingleton.GetInstance().CurrentChamber.ChannelId = cd.ChannelId = channelId;
                     foreach (var channel in cd.ChannelViewerSource)
                         channel.Entered = channel.ID == channelId;
+                    ChamberChannel saved;
+                    if (password != null && ChamberChannelManager.GetInstance().ChamberChannels.TryGetValue(channelId, out saved))
+                        saved.Password = password;
                     if (password != null)
                         using (var dao = new DataAccessEmbeddedDB())
                             dao.Insert("UPDATE CHAMBER_CHANNEL SET password = @password WHERE chamberId = @chamberId AND ChannelId = @channelId", new SqlParameterEx("@password", password), new SqlParameterEx("@chamberId", chamberId), new SqlParameterEx("@channelId", channelId));
