@@ -22,6 +22,7 @@ public class ChamberTests : IDisposable
         LoginAccount.Instance.Id = 1001;
         ChamberManager.ChamberDataList.Clear();
         Cache.TemporaryChamber.ChamberList.Clear();
+        Cache.Chamber.ChamberList.Clear();
     }
 
     static byte[] Frame(ModuleType module, Action<BinaryWriter> body) => NetTests.Frame(0, (ushort)module, body);
@@ -79,6 +80,12 @@ public class ChamberTests : IDisposable
         }
         Assert.Empty(ChamberManager.ChannelPasswordList);
         Assert.Equal(3, GlobalDataSingleton.GetInstance().CurrentChamber.ChannelId);
+
+        // channel 2 deleted: its row goes (the lists are the window's, WPF)
+        Net.Current.DeleteChamberChannel(5, 2);
+        NetTests.Run(new Net(), int.MaxValue, Frame(ModuleType.DELETE_CHAMBER_CHANNEL, w => { }));
+        Assert.Null(Password(2));
+        Assert.Equal("pw", Password(3));
     }
 
     [Fact]
