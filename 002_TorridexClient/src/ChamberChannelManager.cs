@@ -17,17 +17,18 @@ namespace Torridex.Client
         }
 
         /// <summary>
-        /// 打开的频道窗口（按聊天室号）。
+        /// 打开的频道窗口（按聊天室号）：登记在 AppCore（CoreKey.ChamberChannel）的那一个，按它所列的聊天室。
         /// </summary>
         public static Dictionary<int, ChamberChannelWindow> ChamberChannelList
         {
-            get { return OpenChannelWindows.List; }
-        }
-
-        // 窗口类型（WPF）只在用到时才加载
-        static class OpenChannelWindows
-        {
-            internal static readonly Dictionary<int, ChamberChannelWindow> List = new Dictionary<int, ChamberChannelWindow>();
+            get
+            {
+                var list = new Dictionary<int, ChamberChannelWindow>();
+                ChamberChannelWindow window = AppCore.ContainsKey(CoreKey.ChamberChannel) ? (ChamberChannelWindow)AppCore.Get(CoreKey.ChamberChannel) : null;
+                if (window != null && window.SelectedChannelView != null)
+                    list[window.SelectedChannelView.ID] = window;
+                return list;
+            }
         }
 
         public Dictionary<int, List<RecommendedChamberView>> DataDictionary = new Dictionary<int, List<RecommendedChamberView>>();

@@ -15,6 +15,9 @@ namespace Torridex.Client
             ChamberChannelUserControl = new ChamberChannelUserControl(this);
             ChamberManager = new ChamberChannelListManager(ChamberChannelUserControl);
             Content = ChamberChannelUserControl;
+            // 频道窗口登记在 AppCore，关闭时去掉
+            AppCore.Store[CoreKey.ChamberChannel] = this;
+            Closed += (sender, e) => AppCore.Store.Remove(CoreKey.ChamberChannel);
         }
 
         /// <summary>
