@@ -100,6 +100,9 @@ namespace Torridex.Client
                         foreach (var chat in (List<Torridex.Service.Data.ChamberChat>)args[0])
                         {
                             var cmc = new ChatMessageContent() { Id = chat.UserId, Name = chat.Nickname, Content = chat.Message };
+                            // 图片随消息显示：ChamberMessageHandler 按"路径、扩展名"两段认出图片
+                            foreach (var picture in chat.Pictures ?? new List<string>())
+                                cmc.Message.AddRange(new[] { Path.ChangeExtension(Path.GetFullPath(picture), null), Path.GetExtension(picture) });
                             if (ChamberManager.ChamberDataList.ContainsKey(chat.ChamberId))
                                 _chamberManager.SetChamberMessage(chat.ChamberId, chat.SendTime, cmc);
                             else

@@ -1349,7 +1349,8 @@ namespace Torridex.Client
                     // 检验Url是否已经写入数据库（保留用）
                     var url = reader.ReadUTF8();
                     var bytes = reader.ReadBytes(reader.ReadInt32());
-                    var newFileName = Path.Combine(savePath, Guid.NewGuid().ToString());
+                    // 保留图片的扩展名（显示时按它认出图片）
+                    var newFileName = Path.Combine(savePath, Guid.NewGuid().ToString() + Path.GetExtension(url));
                     File.WriteAllBytes(newFileName, bytes);
                     pictures.Add(newFileName);
 
