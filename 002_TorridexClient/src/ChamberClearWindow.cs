@@ -42,7 +42,7 @@ namespace Torridex.Client
             if (string.IsNullOrEmpty(TextBoxInput.Text))
                 return;
             // 自己的消息由服务器转回（CHAMBER_CHAT），那时显示
-            Net.Current.SendChamberMessage(ChamberView.ID, DateTime.Now, new ChatMessageContent { Id = LoginAccount.Instance.Id, Name = LoginAccount.Instance.NickName, Content = TextBoxInput.Text, ChatType = MessageHolderType.Chamber }, ChamberPermissiblePlaceElement.None);
+            Net.Current.SendChamberMessage(ChamberView.ID, DateTime.Now, new ChatMessageContent { Id = LoginAccount.Instance.Id, Name = Cache.Retention.ChamberUser.Name ?? LoginAccount.Instance.NickName ?? LoginAccount.Instance.LoginName, Content = TextBoxInput.Text, ChatType = MessageHolderType.Chamber }, ChamberPermissiblePlaceElement.None);
             TextBoxInput.Clear();
         }
 
