@@ -24,14 +24,12 @@ namespace Torridex.Client
         public ChamberRenderer Renderer { get; private set; }
 
         /// <summary>
-        /// 场景与其按钮（放在窗口的内容中）。
+        /// 场景与其按钮（放在窗口的 SceneHost 中）。
         /// </summary>
         public Grid RoomPanel { get; private set; }
 
         private void InitializeRoom()
         {
-            // 分层窗口（AllowsTransparency）中不显示子窗口
-            AllowsTransparency = false;
             RoomHost = new GraphicsDeviceControl { MinWidth = 480, MinHeight = 360 };
             Renderer = new ChamberRenderer(RoomHost, new ChamberContent(null)) { ChamberId = ChamberView.ID };
 
@@ -55,8 +53,7 @@ namespace Torridex.Client
             RoomPanel.Children.Add(RoomHost);
             Grid.SetRow(buttons, 1);
             RoomPanel.Children.Add(buttons);
-            if (Content == null)
-                Content = RoomPanel;
+            SceneHost.Child = RoomPanel;
 
             RoomHost.LoadContent += (sender, e) =>
             {

@@ -18,7 +18,12 @@ namespace Torridex.Client {
         /// key값에 ChamberId를 하여 선언하였습니다.
         /// value값에 Window를 하여 선언하였습니다.
         /// </summary>
-        public static Dictionary<int, ChamberClearWindow> ChamberWindowList = new Dictionary<int, ChamberClearWindow>();
+        public static Dictionary<int, ChamberClearWindow> ChamberWindowList { get { return OpenWindows.List; } }
+
+        // 窗口类型（WPF）只在用到时才加载
+        static class OpenWindows {
+            internal static readonly Dictionary<int, ChamberClearWindow> List = new Dictionary<int, ChamberClearWindow>();
+        }
 
         /// <summary>
         /// 필요한 ChamberData를 접근할 수 있도록 ChamberDataList에 정보를 저장하며 보관 합니다.
@@ -87,10 +92,15 @@ namespace Torridex.Client {
                 chamberRecentVisit.LastEntry = ApplicationManager.AppStore.DataRecord.ChamberRecentVisitList.Count == 0 ? 1 : ApplicationManager.AppStore.DataRecord.ChamberRecentVisitList.Max(x => x.LastEntry) + 1;
             }
 
+            chamberRecentVisit.Name = chamberView.Name;
             AppResourceManager.SaveChamberRecentVisit();
 
             // The recent-visit list control is created on first use.
             if(MainWindow.Instance.ChamberLastVisistedListUserControl == null) MainWindow.Instance.SetChamberLastVisistedListUserControl();
+
+            // 列表中同号的旧项换成这一项，排在最后（最近）
+            RangeObservableCollection<ChamberView> visited = (RangeObservableCollection<ChamberView>)MainWindow.Instance.ChamberLastVisistedListUserControl.DataContext;
+            visited.Where(x => x.ID == chamberView.ID).ToList().ForEach(x => visited.Remove(x));
 
             // The view is added to the visible list only once that control has a data context.
             if(MainWindow.Instance.ChamberLastVisistedListUserControl.DataContext != null) Listbox.Add((RangeObservableCollection<ChamberView>)MainWindow.Instance.ChamberLastVisistedListUserControl.DataContext, chamberView);
@@ -129,9 +139,21 @@ namespace Torridex.Client {
             ChamberManager cm = new ChamberManager();
             ChamberClearWindow chamberWindow = cm.GenerateChamberContent(chamberView);
 
+            // 已经打开的聊天室（不在 TemporaryChamber 中）：显示它登记的窗口
+            if(chamberWindow == null) {
+                if(ChamberWindowList.TryGetValue(chamberView.ID, out chamberWindow)) chamberWindow.Show();
+                return;
+            }
+
             // Add throws ArgumentException if a window for this id is already registered, so a
             // chamber is generated once until its entry is removed.
             ChamberWindowList.Add(chamberView.ID, chamberWindow);
+
+            // 窗口的数据：聊天室的数据、打开之前收到的消息；进入后图厅的更新才接收
+            cm.AddChamberData(chamberView.ID);
+            chamberWindow.ChamberStructureManager.ChamberCore.SetDataContext(ChamberDataList[chamberView.ID]);
+            chamberWindow.ChamberStructureManager.ChamberSDED.SetIsolatedChatMessage();
+            ChamberDataList[chamberView.ID].ClientEventStatemachine.CurState = new Hot();
 
             // Only a window whose runtime type name is exactly "ChamberClearWindow" is shown; other
             // types stay registered but hidden.
@@ -269,6 +291,30 @@ namespace Torridex.Client {
             }
         }
 
+        /// <summary>
+        /// 聊天室的用户（CHAMBER_USER_PROFILES）：换上用户列表（在线的、按身份排在前），记下自己的资料，再交给自己所在频道的用户列表
+        /// （其他用户；频道的成员含自己，空频道的处理在其中）。
+        /// </summary>
+        internal static void SetChamberUserProfiles(int chamberId, List<ChamberUserView> users) {
+            ChamberData cd;
+            if(!ChamberDataList.TryGetValue(chamberId, out cd)) return;
+            ChamberUserView self = users.FirstOrDefault(x => x.ID == Manager.m.LoginAccount.Id);
+            users.Sort(ChamberUserComparer.Instance);
+            AppCore.SyncInvoke(new ThreadStart(() => {
+                if(self != null) Cache.Retention.ChamberUser = cd.ChamberPersonalData = self;
+                cd.MemberList = users;
+                cd.UserViewerSource.Clear();
+                users.ForEach(cd.UserViewerSource.Add);
+                // 各频道的在线人数
+                foreach(Torridex.Service.Data.ChamberChannel channel in cd.ChannelViewerSource) channel.OnlineNumber = users.Count(x => x.ChannelID == channel.ID);
+            }), true);
+            List<ChamberUserView> channelUsers = users.Where(x => x.ChannelID == cd.ChannelId).ToList();
+            new ChamberManager().SetChamberUserList(chamberId, cd.ChannelId, channelUsers.Where(x => x != self).ToList(), channelUsers);
+            // 没有本地头像的用户：取其头像（GetChamberUserPortrait 的回复放到行上）
+            users.Where(x => x.Portrait == null && Manager.m.BufferedData.ChamberUserPortraits.ContainsKey(x.ID)).ToList().ForEach(x => x.Portrait = Path.Combine(ApplicationManager.AppStore.LocalAvatar, x.ID.ToString()));
+            users.Where(x => x.Portrait == null).ToList().ForEach(x => Net.Current.GetChamberUserPortrait(x.ID));
+        }
+
         internal void SetChamberUserStatus(int id, ContactStatus status, int?chamberId) {
             // A null chamberId updates the user in every open chamber; otherwise only the chamber
             // with that key. Both the member list and each channel's user list are updated.
@@ -340,9 +386,9 @@ namespace Torridex.Client {
             // Member or Viewer record nothing.
             if(user.ID == Manager.m.LoginAccount.Id) {
                 switch((ChamberUserRole)user.Role) {
-                    case ChamberUserRole.Creator: Cache.Chamber.OwnerChambers.Add(chamberId, true); break;
-                    case ChamberUserRole.Member: Cache.Chamber.OwnerChambers.Add(chamberId, false); break;
-                    case ChamberUserRole.Visitor: Cache.Chamber.OwnerChambers.Add(chamberId, false); break;
+                    case ChamberUserRole.Creator: Cache.Chamber.OwnerChambers[chamberId] = true; break;
+                    case ChamberUserRole.Member: Cache.Chamber.OwnerChambers[chamberId] = false; break;
+                    case ChamberUserRole.Visitor: Cache.Chamber.OwnerChambers[chamberId] = false; break;
                 }
                 // ChamberDataList must hold chamberId here, including when the call comes from the
                 // view-cache loop.
@@ -506,9 +552,9 @@ namespace Torridex.Client {
             AppCore.SyncInvoke(new ThreadStart(
                 () => {
                     switch((ChamberUserRole)role) {
-                        case ChamberUserRole.Creator: Cache.Chamber.OwnerChambers.Add(chamberId, true); break;
-                        case ChamberUserRole.Member: Cache.Chamber.OwnerChambers.Add(chamberId, false); break;
-                        case ChamberUserRole.Visitor: Cache.Chamber.OwnerChambers.Add(chamberId, false); break;
+                        case ChamberUserRole.Creator: Cache.Chamber.OwnerChambers[chamberId] = true; break;
+                        case ChamberUserRole.Member: Cache.Chamber.OwnerChambers[chamberId] = false; break;
+                        case ChamberUserRole.Visitor: Cache.Chamber.OwnerChambers[chamberId] = false; break;
                     }
 
                     ChamberView cv;
@@ -678,9 +724,13 @@ namespace Torridex.Client {
         }
 
         internal void InvalidChamberUserHandle(int chamberId) {
+            // 被踢出：离开，窗口隐藏
+            InvalidChamberChannelHandle(chamberId);
         }
 
         internal void InvalidChamberHandle(int chamberId) {
+            // 聊天室不在了：同解散
+            DisbandChamber(chamberId);
         }
 
         internal void DeleteChamberChannel(int chamberId, int channelId) {
@@ -725,17 +775,20 @@ namespace Torridex.Client {
 
         internal static void ChangeChamberChannel(int chamberId) {
             AppCore.SyncInvoke(new ThreadStart(() => {
+                ChamberChannelItem.RemoveChangingChamberId(chamberId);
                 ChamberManager.ChamberDataList[chamberId].ChamberCore.ChannelChangeEventHander();
             }), true);
         }
 
         internal void ChamberChannelFull(int chamberId) {
             AppCore.SyncInvoke(new ThreadStart(() => {
+                ChamberChannelItem.RemoveChangingChamberId(chamberId);
                 MainWindow.Instance.TaskbarIcon.ShowNotification("채널이 가득 차 있습니다.", "");
             }), true);
         }
 
         internal void InvalidChamberChannelPassword(int chamberId) {
+            ChamberChannelItem.RemoveChangingChamberId(chamberId);
             MainWindow.Instance.TaskbarIcon.ShowNotification("잘못된 암호입니다.", "");
         }
 
@@ -797,10 +850,15 @@ namespace Torridex.Client {
         }
 
         internal static void LeaveChamber(int chamberId, bool showInformation) {
-            // Disconnect always runs, and the window is hidden only when showInformation is true.
-            // Both lookups require chamberId to be present.
-            ChamberDataList[chamberId].Disconnect();
-            if(showInformation == true) ChamberWindowList[chamberId].Hide();
+            // Disconnect runs for an open chamber, and the window is hidden only when showInformation is true.
+            // 离开后聊天室从窗口、数据和缓存的列表中去掉，可以再次进入
+            ChamberData cd;
+            ChamberClearWindow window;
+            if(ChamberDataList.TryGetValue(chamberId, out cd)) cd.Disconnect();
+            if(ChamberWindowList.TryGetValue(chamberId, out window) && showInformation == true) window.Hide();
+            ChamberWindowList.Remove(chamberId);
+            ChamberDataList.Remove(chamberId);
+            Cache.Chamber.ChamberList.Remove(chamberId);
         }
 
         internal static void FinishShareEmbeddedMediaHandle(int chamberId) {
