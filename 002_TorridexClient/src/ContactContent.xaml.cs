@@ -271,11 +271,18 @@ namespace Torridex.Client {
         }
 
         /// <summary>
+        /// 有未读消息的联系人（号码）。
+        /// </summary>
+        internal static readonly HashSet<int> UnreadContacts = new HashSet<int>();
+
+        /// <summary>
         /// 联系人行上的未读标记：有新消息时显示，会话窗口被看到时去掉。
         /// </summary>
-        static void SetUnreadMark(int id, bool unread) {
+        internal static void SetUnreadMark(int id, bool unread) {
             Contact contact;
             ContactItem cont;
+            // 记下未读的联系人：联系人树重建（或还没有载入）时，行载入后再标出
+            if (unread) UnreadContacts.Add(id); else UnreadContacts.Remove(id);
             if (!MainWindow.Instance.ContactDictionary.TryGetValue(id, out contact))
                 return;
             ContactWindowManager.ExsitWindow(contact, out cont);
@@ -287,7 +294,8 @@ namespace Torridex.Client {
                     cont.ImageStatus.Tag = (object)System.Windows.Data.BindingOperations.GetBindingBase(cont.ImageStatus, Image.SourceProperty) ?? string.Empty;
                 cont.ImageStatus.Source = ThemeResourceManager.Current.FindResource("chat32x32") as System.Windows.Media.ImageSource;
             }
-            else {
+            // 标过的行才恢复：没有标记时状态图标的绑定还在
+            else if (cont.ImageStatus.Tag != null) {
                 cont.ImageStatus.ClearValue(Image.SourceProperty);
                 if (cont.ImageStatus.Tag is System.Windows.Data.BindingBase)
                     cont.ImageStatus.SetBinding(Image.SourceProperty, (System.Windows.Data.BindingBase)cont.ImageStatus.Tag);

@@ -84,6 +84,9 @@ namespace Torridex.Client {
             contactportrait = _contact.Portrait;
             if (contactportrait == null)
                 Net.Current.GetPortrait(_contact.ID);
+            // 新建的行（联系人树重建后）标出还没有看的消息
+            if (ContactContent.UnreadContacts.Contains(_contact.ID))
+                ContactContent.SetUnreadMark(_contact.ID, true);
         }
 
 

@@ -109,7 +109,7 @@ namespace Torridex.Client
                         TextBoxCountryRegion.Clear();
                         TextBoxCountryRegion.Tag = string.Empty;
                     }
-                    if (_chamberList.Count == 1)
+                    else if (_chamberList.Count == 1)
                     {
                         // The container exists, since the status is ContainersGenerated at this
                         // point.

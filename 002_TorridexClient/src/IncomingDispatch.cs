@@ -127,9 +127,11 @@ namespace Torridex.Client
                             ContactListView.Instance.ItemsSource = AppData.ContactList;
                         break;
                     case SuccessOperationType.GetContactProfile:
-                        // 别人的资料在 ContactProfile 中显示；自己的（登录时取得）由个人面板的头像在 ContactPersonalProfile 中打开
+                        // 别人的资料在 ContactProfile 中显示；自己的（登录时取得）由个人面板的头像在 ContactPersonalProfile 中打开，头像在它到达之前按下时到达后打开
                         if (((Torridex.Service.Data.Contact)args[0]).ID != LoginAccount.Instance.Id)
                             ContactProfile.Show((Torridex.Service.Data.Contact)args[0]);
+                        else if (GlobalDataSingleton.GetInstance().Waiters.Remove(Torridex.Service.Data.MessageCode.GetContactProfile))
+                            ContactPersonalProfile.Show();
                         break;
                     case SuccessOperationType.AddContactRequst:
                         AddContactConfirm.Show((Torridex.Service.Data.AddContactData)args[0]);

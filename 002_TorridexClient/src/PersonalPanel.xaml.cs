@@ -52,8 +52,13 @@ namespace Torridex.Client {
 		}
 
 		private void ButtonPortrait_Click(object sender, RoutedEventArgs e) {
-			// 自己的资料在登录时取得（BufferedData.Contacts）
-			ContactPersonalProfile.Show();
+			// 自己的资料在登录时取得（BufferedData.Contacts）；还没有到时再取，到了打开（IncomingDispatch）
+			if (Manager.m.BufferedData.Contacts.ContainsKey(LoginAccount.Instance.Id))
+				ContactPersonalProfile.Show();
+			else {
+				GlobalDataSingleton.GetInstance().Waiters[MessageCode.GetContactProfile] = new[] { LoginAccount.Instance.Id };
+				Net.Current.GetContactProfile(LoginAccount.Instance.Id);
+			}
 		}
 
 		private void EditStatus_SelectionChanged(object sender, SelectionChangedEventArgs e) {

@@ -213,6 +213,7 @@ public class NetTests : IDisposable
 
         Assert.Equal(7, Manager.m.BufferedData.Contacts[7].ID);
         Assert.Equal(new[] { 3 }, Manager.m.BufferedData.ContactChambers[7].Select(c => c.ID));
+        Assert.Equal(new[] { 7, 1001 }, operations.Where(o => o.Item1 == SuccessOperationType.GetContactProfile).Select(o => ((Contact)o.Item2[0]).ID));
         Assert.Equal("away", LoginAccount.Instance.Mood);
         Assert.Equal("me", LoginAccount.Instance.NickName);
     }
