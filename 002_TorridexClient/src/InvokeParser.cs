@@ -137,7 +137,8 @@ namespace Torridex.Client
         /// </summary>
         private static void VerifySessionHandle(string instanceName, string url)
         {
-           
+            // 网页要求重新验证：以当前的登录状态重新载入这个网页（同一地址时 WebContent.Navigate 先清空再载入）
+            WebContent.Navigate(instanceName, url);
         }
 
         private static void ShowMessageHandle(string text, int dialogMode)

@@ -7,7 +7,7 @@ using Torridex.Service.Data;
 using Xunit;
 
 // The client's local database (DataAccessEmbeddedDB, SqlCe* over the stand-in), filled and read by Net's own handlers
-// from the frames the server sends; CHAMBER_CHANNEL and SPECIAL_GALLERY rows are laid in as the channel and gallery jobs leave them.
+// from the frames the server sends: CHAMBER_CHANNEL by the channel list and channel change replies, SPECIAL_GALLERY by the gallery's first read.
 [Collection("Manager.local_connection_setting")]
 public class LocalDatabaseTests : IDisposable
 {
@@ -16,6 +16,7 @@ public class LocalDatabaseTests : IDisposable
     public void Dispose()
     {
         Net.SuccessOperation -= OnOperation;
+        ClearChambers();
         try { Directory.Delete(folder, true); } catch (IOException) { }
     }
 
@@ -29,9 +30,17 @@ public class LocalDatabaseTests : IDisposable
         Manager.local_connection_setting = new LocalConnectionSetting(Path.Combine(folder, "LocalData", "Torridex.db"));
         Manager.m.configuration.SharedKey = 0;
         LoginAccount.Instance.Id = 1001;
+        ClearChambers();
+        Net.SuccessOperation += OnOperation;
+    }
+
+    // the chambers entered and the channels kept in memory (as at a new start of the program)
+    static void ClearChambers()
+    {
+        ChamberManager.ChamberDataList.Clear();
+        Cache.TemporaryChamber.ChamberList.Clear();
         ChamberChannelManager.GetInstance().DataDictionary.Clear();
         ChamberChannelManager.GetInstance().ChamberChannels.Clear();
-        Net.SuccessOperation += OnOperation;
     }
 
     static string Enc(string text) => Torridex.Security.RealExperienceSecurityService.EncryptionDesCbc(0, 0, text);
@@ -69,20 +78,34 @@ public class LocalDatabaseTests : IDisposable
         }
     }
 
-    // CHAMBER_CHANNEL rows: chamber (Id), channel, chamber name, channel name, icon, Count, password
-    static void FillChannels(params (int, int, string, string, string, int, string)[] rows)
+    static byte[] Frame(ModuleType module, Action<BinaryWriter> body) => NetTests.Frame(0, (ushort)module, body);
+
+    // The server's answers to entering a chamber (in its first channel): the chamber, its users (so many in each channel), its channel list.
+    static IEnumerable<byte[]> Chamber(int id, string name, string icon, params (int channel, string channelName, int users)[] channels)
     {
-        using (var dao = new DataAccessEmbeddedDB())
-            foreach (var r in rows)
-                dao.Insert("INSERT INTO CHAMBER_CHANNEL (Id, chamberId, ChannelId, Name, ChannelName, Icon, Count, password) VALUES (@Id, @Id, @ChannelId, @Name, @ChannelName, @Icon, @Count, @password)",
-                    new SqlParameterEx("@Id", r.Item1), new SqlParameterEx("@ChannelId", r.Item2), new SqlParameterEx("@Name", r.Item3),
-                    new SqlParameterEx("@ChannelName", r.Item4), new SqlParameterEx("@Icon", r.Item5), new SqlParameterEx("@Count", r.Item6), new SqlParameterEx("@password", r.Item7));
+        yield return Frame(ModuleType.ENTERCHAMBER, w => { w.WriteMessage(new ChamberView { ID = id, Name = name, Icon = icon }); w.Write(channels[0].channel); });
+        yield return Frame(ModuleType.CHAMBER_USER_PROFILES, w => w.WriteMessage(new SerializedChamberUser { C = id,
+            U = channels.SelectMany(c => Enumerable.Range(0, c.users).Select(i => new ChamberUserView { ID = c.channel * 100 + i, ChannelID = c.channel })).ToList() }));
+        yield return Frame(ModuleType.GET_CHAMBER_CHANNEL_LIST, w =>
+        {
+            w.Write(channels.Length);
+            foreach (var c in channels) { w.Write(c.channel); w.WriteASCII(c.channelName); w.WriteBool(false); }
+        });
+    }
+
+    // The server lets one into a channel entered with a password.
+    static byte[] Change(int chamberId, int channelId, string password)
+    {
+        ChamberManager.ChannelPasswordList[channelId] = password;
+        return Frame(ModuleType.CHANGE_CHAMBER_CHANNEL, w => { w.Write(chamberId); w.Write(channelId); w.Write((byte)0); });
     }
 
     [Fact]
     public void ChamberShowMessageListsChambersByChannelsAndKeepsPasswords()
     {
-        FillChannels((1, 10, "A", "a10", "a.png", 1, ""), (2, 20, "B", "b20", "b.png", 1, ""), (2, 21, "B", "b21", "b.png", 1, "pw21"));
+        NetTests.Run(new Net(), int.MaxValue, Chamber(1, "A", "a.png", (10, "a10", 1))
+            .Concat(Chamber(2, "B", "b.png", (20, "b20", 1), (21, "b21", 1))).Append(Change(2, 21, "pw21")).ToArray());
+        ClearChambers();                                    // read back from CHAMBER_CHANNEL only
         Manager.m.BufferedData.ChamberCarouseObject.CHAMBER_CAROUSE_RESOUCES_LIST = new List<string> { "c.png;http://127.0.0.1/c" };
         GlobalDataSingleton.GetInstance().OtherData.ChamberCommend = "cmd";
 
@@ -99,7 +122,8 @@ public class LocalDatabaseTests : IDisposable
     [Fact]
     public void RecommendedChambersComeByCount()
     {
-        FillChannels((1, 10, "A", "a", "a.png", 3, ""), (2, 20, "B", "b", "b.png", 9, ""), (3, 30, "C", "c", "c.png", 5, ""));
+        NetTests.Run(new Net(), int.MaxValue, Chamber(1, "A", "a.png", (10, "a", 3)).Concat(Chamber(2, "B", "b.png", (20, "b", 9)))
+            .Concat(Chamber(3, "C", "c.png", (30, "c", 5))).ToArray());
         var net = new Net();
         var stream = new MemoryStream();
         net.Start(stream);
@@ -113,20 +137,22 @@ public class LocalDatabaseTests : IDisposable
     }
 
     [Fact]
-    public void GalleryPictureUpdatedIsReadBackFromTheLocalState()
+    public void GalleryRowsAreWrittenOnTheFirstReadAndAnUpdatedPictureIsReadBack()
     {
-        GlobalDataSingleton.GetInstance().CurrentChamber.Id = 5;
-        GlobalDataSingleton.GetInstance().CurrentChamber.ChannelId = 2;
-        FillChannels((5, 2, "E", "e2", "e.png", 1, "secret"), (5, 3, "E", "e3", "e.png", 1, "other"));
-        using (var dao = new DataAccessEmbeddedDB())
-            for (int i = 1; i < 26; ++i)
-                foreach (var channelId in new[] { 2, 3 })
-                    dao.Insert("INSERT INTO SPECIAL_GALLERY (chamberId, channelId, number) VALUES (5, @ch, @n)", new SqlParameterEx("@ch", channelId), new SqlParameterEx("@n", i));
+        // chamber 5 entered in channel 3 and its gallery read, then channel 2 entered with its password and its gallery read:
+        // each first read writes the channel's 25 empty frames
+        NetTests.Run(new Net(), int.MaxValue, Chamber(5, "E", "e.png", (3, "e3", 1), (2, "e2", 0)).ToArray());
+        new Net().GetGalleryElements(5, 3);
+        NetTests.Run(new Net(), int.MaxValue, Change(5, 2, "secret"));
+        new Net().GetGalleryElements(5, 2);
+        Func<List<List<SpecialGallery>>> galleries = () => operations.Where(o => o.Item1 == SuccessOperationType.GetGalleryElements).Select(o => (List<SpecialGallery>)o.Item2[0]).ToList();
+        Assert.All(galleries(), g => Assert.DoesNotContain(g, p => p.HasImage));
 
         // the server says picture 7 of the current channel changed (no slices): Net marks it updated=getdate() and reads the gallery back
-        NetTests.Run(new Net(), int.MaxValue, NetTests.Frame(0, (ushort)ModuleType.UPDATE_GALLERY_DATA, w => { w.Write(7); w.Write(0); }));
+        NetTests.Run(new Net(), int.MaxValue, Frame(ModuleType.UPDATE_GALLERY_DATA, w => { w.Write(7); w.Write(0); }));
 
-        var gallery = (List<SpecialGallery>)Result(SuccessOperationType.GetGalleryElements)[0];
+        var gallery = galleries().Last();
+        Assert.Equal(3, galleries().Count);
         Assert.Equal(Enumerable.Range(1, 25), gallery.Select(g => g.Number));
         Assert.Equal(new[] { 7 }, gallery.Where(g => g.HasImage).Select(g => g.Number));
         Assert.Equal(Float3.Value(1, 1, 0), gallery[6].Focus);
