@@ -814,6 +814,8 @@ namespace Torridex.Client
                             Torridex.Client.UI.NoticeWindow w = new Torridex.Client.UI.NoticeWindow(ChatFrame.Current.NoticeMessages);
                             w.Closing += new CancelEventHandler((a, b) =>
                             {
+                                // 通知已看过：下次单击打开消息窗口（通知的元素留在关闭的窗口里）
+                                ChatFrame.Current.NoticeMessages.Clear();
                                 ChatFrame.Current.ChatPanel.ButtonNotice.Visibility = Visibility.Hidden;
                             });
                             w.Show();

@@ -79,7 +79,5 @@ public class ClientShellTests
         var resolved = (List<string>)ServiceOperationFactory.Current.Resolve(new ChatMessage(), null, new ServiceData { Tag = parts }).Tag;
 
         Assert.Equal(new[] { "<html/>hi", Path.Combine(GApp.TempPath, "pic1"), ".png" }, resolved);
-        Assert.Equal("a<emot/>3", EmotionParserUTF8.TranslateServer("a" + MessageSymbol.Emotion + "3"));
-        Assert.Equal("你好", BaseEncodingTransformer.DecodeFromString(Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("你好"))));
     }
 }

@@ -253,5 +253,6 @@ public class NetTests : IDisposable
         Settings.Instance.Accounts = null;
         Settings.Load();
         Assert.Equal("new1", SecurityPassword.Convert(Settings.Instance.Accounts.Single().Password));
+        Settings.Instance = new Settings();
     }
 }
