@@ -1,16 +1,19 @@
 // Stand-in for the Torridex server: chambers (create, list, search, profile, enter and leave with the users told,
-// channels with password and user limit, roles, petitions, invitations), chamber messages and avatar behaviours relayed
-// to the chamber's users.
+// channels with password and user limit, roles, petitions, invitations, kicks), chamber messages and avatar behaviours
+// relayed to the chamber's users, and the gallery requests the chamber window sends.
 //
-// Replies whose handler reads nothing in the client yet carry the stand-in's own layout (the client's chamber issue
-// defines its readers); they are:
-//   ENTERCHAMBER 0x0303, CHANGE_CHAMBER_CHANNEL 0x0325: I32 result (0 entered, 1 channel full, 2 wrong password,
-//     3 no such chamber or channel), I32 chamber, I32 channel; ENTERCHAMBER then (result 0) Msg<ChamberView>.
-//     After an entry the user gets GET_CHAMBER_CHANNEL_LIST, and everyone in the chamber CHAMBER_USER_PROFILES.
-//   GET_CHAMBER_LIST 0x0302, CHAMBER_SEARCH 0x0305: a Collection of Msg<ChamberView>.
-//   REQUEST_ENTER_CHAMBER 0x0328: Msg<ChamberView>.
+// Each reply carries what the client's handler reads (Net.cs), among them:
+//   ENTERCHAMBER 0x0303: Msg<ChamberView>, I32 channel (the client then asks for the channel list); then everyone in the
+//     chamber gets CHAMBER_USER_PROFILES. Entry refused (a members-only channel, wrong password, full): ENTERCHAMBERCHECK
+//     0x051A Bool false (the client offers a petition); so is a change to a members-only channel. Channel 0 is the first
+//     channel the user may enter.
+//   CHANGE_CHAMBER_CHANNEL 0x0325: I32 chamber, I32 channel, byte result (0 changed, 1 full, 2 wrong password).
+//   REQUEST_ENTER_CHAMBER 0x0328: I32 chamber.   CHAMBER_KICK 0x032C (to the kicked user and the kicker): I32 chamber, I32 user.
+//   CHAMBER_ROLE_ADD 0x0310: I32 chamber, I32 user, I32 role; CHAMBER_ROLE_REMOVE 0x0311: I32 chamber, I32 user (to the
+//     requester and the user concerned).   SET_CHAMBER_USER_STATUS 0x0308: I32 user, I32 status, I32 0 (all chambers).
 //   SENDACTORBEHAVIOR 0x0322: I32 chamber, I32 user, then the request's behaviour, position, Bool, [direction].
-//   CHAMBER_KICK 0x032C (to the user kicked): I32 chamber.
+//   DELETE_GP 0x0405: I32 number.   SET_GALLERY_ALL 0x0404 (to the channel's users): I32 PictureFrameState.
+//   UPDATE_GALLERY_DATA 0x0403: I32 number, I32 0 (the picture stays on the client that set it; no parts are sent).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -25,9 +28,6 @@ namespace Torridex.Server
         readonly Dictionary<int, ChamberRoom> _chambers = new Dictionary<int, ChamberRoom>();
         int _nextChamberId = 1;
         int _nextChannelId = 1;
-
-        const ushort GetChamberUserPortraitReply = 0x030B;
-        const ushort GetChamberProfileReply = 0x030D;
 
         void DispatchChamber(Session s, Account a, MessageCode code, BinaryReader r, int length)
         {
@@ -46,21 +46,21 @@ namespace Torridex.Server
                     SendChamberViews(s, ModuleType.CHAMBER_SEARCH, a, _chambers.Values.Where(c => name != null && c.Name.Contains(name)));
                     break;
                 case MessageCode.EnterChamber:
-                    EnterChamber(s, a, r.ReadInt32(), r.ReadInt32(), r.ReadUTF8(), ModuleType.ENTERCHAMBER);
+                    EnterChamber(s, a, r.ReadInt32(), r.ReadInt32(), r.ReadUTF8(), false);
                     break;
                 case MessageCode.ChangeChamberChannel:
-                    EnterChamber(s, a, r.ReadInt32(), r.ReadInt32(), r.ReadUTF8(), ModuleType.CHANGE_CHAMBER_CHANNEL);
+                    EnterChamber(s, a, r.ReadInt32(), r.ReadInt32(), r.ReadUTF8(), true);
                     break;
                 case MessageCode.LeaveChamber:
                     if (_chambers.TryGetValue(r.ReadInt32(), out chamber)) LeaveChamber(a, chamber);
                     break;
                 case MessageCode.RequestEnterChamber:
                     if (_chambers.TryGetValue(r.ReadInt32(), out chamber))
-                        s.Send(ModuleType.REQUEST_ENTER_CHAMBER, w => w.WriteMessage(ToView(chamber, a.Id)));
+                        s.Send(ModuleType.REQUEST_ENTER_CHAMBER, w => w.Write(chamber.Id));
                     break;
                 case MessageCode.GetChamberProfile:
                     if (_chambers.TryGetValue(r.ReadInt32(), out chamber))
-                        s.Send((ModuleType)GetChamberProfileReply, w => w.WriteMessage(ToView(chamber, a.Id)));
+                        s.Send(ModuleType.GET_CHAMBER_PROFILE, w => w.WriteMessage(ToView(chamber, a.Id)));
                     break;
                 case MessageCode.UpdateChamberProfile:
                     if (_chambers.TryGetValue(r.ReadInt32(), out chamber))
@@ -95,7 +95,7 @@ namespace Torridex.Server
                 case MessageCode.GetChamberUserPortrait:
                     Account user;
                     if (_accounts.TryGetValue(r.ReadInt32(), out user))
-                        s.Send((ModuleType)GetChamberUserPortraitReply, w => { w.Write(user.Id); w.Write(user.Portrait.Length); w.Write(user.Portrait); });
+                        s.Send(ModuleType.GET_CHAMBER_USER_PORTRAIT, w => { w.Write(user.Id); w.Write(user.Portrait.Length); w.Write(user.Portrait); });
                     break;
                 // 频道
                 case MessageCode.GetChamberChannelList:
@@ -116,9 +116,9 @@ namespace Torridex.Server
                     if (_chambers.TryGetValue(r.ReadInt32(), out chamber))
                     {
                         var id = r.ReadInt32();
-                        if (chamber.Channels.Count > 1 && !chamber.Users.Values.Any(u => u.ChannelID == id))
-                            chamber.Channels.RemoveAll(c => c.Id == id);
-                        s.Send(ModuleType.DELETE_CHAMBER_CHANNEL, null);
+                        // the client's handler removes the channel on any reply: none when it stays (the last one, or in use)
+                        if (chamber.Channels.Count > 1 && !chamber.Users.Values.Any(u => u.ChannelID == id) && chamber.Channels.RemoveAll(c => c.Id == id) > 0)
+                            s.Send(ModuleType.DELETE_CHAMBER_CHANNEL, null);
                     }
                     break;
                 case MessageCode.ChangeChamberChannelSort:
@@ -131,9 +131,14 @@ namespace Torridex.Server
                     {
                         r.ReadInt32(); // channel
                         var userId = r.ReadInt32();
-                        if (code == MessageCode.AddChamberRole) chamber.Roles[userId] = (ChamberUserRole)r.ReadInt32();
+                        var add = code == MessageCode.AddChamberRole;
+                        var role = add ? (ChamberUserRole)r.ReadInt32() : ChamberUserRole.Member;
+                        if (add) chamber.Roles[userId] = role;
                         else if (userId != chamber.OwnerId) chamber.Roles.Remove(userId);
-                        s.Send(code == MessageCode.AddChamberRole ? ModuleType.CHAMBER_ROLE_ADD : ModuleType.CHAMBER_ROLE_REMOVE, null);
+                        Account target;
+                        _accounts.TryGetValue(userId, out target);
+                        foreach (var session in new[] { s, target == null ? null : target.Session }.Where(x => x != null).Distinct())
+                            session.Send(add ? ModuleType.CHAMBER_ROLE_ADD : ModuleType.CHAMBER_ROLE_REMOVE, w => { w.Write(chamber.Id); w.Write(userId); if (add) w.Write((int)role); });
                         SendChamberUsers(chamber, null);
                     }
                     break;
@@ -145,10 +150,11 @@ namespace Torridex.Server
                     if (_chambers.TryGetValue(r.ReadInt32(), out chamber))
                     {
                         Account kicked;
-                        if (_accounts.TryGetValue(r.ReadInt32(), out kicked) && chamber.Users.ContainsKey(kicked.Id))
+                        if (_accounts.TryGetValue(r.ReadInt32(), out kicked) && chamber.Users.ContainsKey(kicked.Id) && RoleOf(chamber, a.Id) <= ChamberUserRole.Manager)
                         {
                             LeaveChamber(kicked, chamber);
-                            kicked.Session.Send(ModuleType.CHAMBER_KICK, w => w.Write(chamber.Id));
+                            foreach (var session in new[] { kicked.Session, s }.Where(x => x != null).Distinct())
+                                session.Send(ModuleType.CHAMBER_KICK, w => { w.Write(chamber.Id); w.Write(kicked.Id); });
                         }
                     }
                     break;
@@ -194,6 +200,26 @@ namespace Torridex.Server
                     {
                         c.Users[a.Id].Avatar = a.Avatar;
                         SendChamberUsers(c, null);
+                    }
+                    break;
+                // 图厅
+                case MessageCode.DeleteGalleryPicture:
+                    r.ReadInt32(); r.ReadInt32(); // chamber, channel
+                    var number = r.ReadInt32();
+                    s.Send(ModuleType.DELETE_GP, w => w.Write(number));
+                    break;
+                case MessageCode.UpdateGalleryData:
+                    r.ReadInt32(); r.ReadInt32(); // chamber, channel
+                    var updated = r.ReadInt32();
+                    s.Send(ModuleType.UPDATE_GALLERY_DATA, w => { w.Write(updated); w.Write(0); });
+                    break;
+                case MessageCode.SetGalleryAll:
+                    if (_chambers.TryGetValue(r.ReadInt32(), out chamber))
+                    {
+                        var channelId = r.ReadInt32();
+                        var state = r.ReadInt32();
+                        foreach (var session in chamber.Users.Values.Where(u => u.ChannelID == channelId).Select(u => _accounts[u.ID].Session).Where(x => x != null).ToList())
+                            session.Send(ModuleType.SET_GALLERY_ALL, w => w.Write(state));
                     }
                     break;
                 case MessageCode.UploadMicroblogImage:
@@ -252,29 +278,26 @@ namespace Torridex.Server
         }
 
         /// <summary>
-        /// EnterChamber / ChangeChamberChannel: channel 0 is the chamber's first channel; the channel's password and user
-        /// limit are checked.
+        /// EnterChamber / ChangeChamberChannel: channel 0 is the chamber's first channel the user may enter; a members-only
+        /// channel (Access Member) admits the chamber's members, the channel's password and user limit are checked.
         /// </summary>
-        void EnterChamber(Session s, Account a, int chamberId, int channelId, string password, ModuleType reply)
+        void EnterChamber(Session s, Account a, int chamberId, int channelId, string password, bool change)
         {
             ChamberRoom chamber;
-            Channel channel = null;
-            if (_chambers.TryGetValue(chamberId, out chamber))
-                channel = channelId == 0 ? chamber.Channels.FirstOrDefault() : chamber.Channels.FirstOrDefault(c => c.Id == channelId);
-            int result;
-            if (channel == null) result = 3;
-            else if (!string.IsNullOrEmpty(channel.Password) && channel.Password != password) result = 2;
-            else if (channel.UserLimit > 0 && chamber.Users.Values.Count(u => u.ChannelID == channel.Id && u.ID != a.Id) >= channel.UserLimit) result = 1;
-            else result = 0;
-
-            var enteredChannel = channel == null ? channelId : channel.Id;
-            s.Send(reply, w =>
-            {
-                w.Write(result);
-                w.Write(chamberId);
-                w.Write(enteredChannel);
-                if (result == 0 && reply == ModuleType.ENTERCHAMBER) w.WriteMessage(ToView(chamber, a.Id));
-            });
+            if (!_chambers.TryGetValue(chamberId, out chamber)) return;
+            Func<Channel, int> check = c =>
+                c.Access == (int)ChamberAccess.Member && !chamber.Roles.ContainsKey(a.Id) ? 3
+                : !string.IsNullOrEmpty(c.Password) && c.Password != password ? 2
+                : c.UserLimit > 0 && chamber.Users.Values.Count(u => u.ChannelID == c.Id && u.ID != a.Id) >= c.UserLimit ? 1 : 0;
+            var channel = channelId == 0 ? chamber.Channels.FirstOrDefault(c => check(c) == 0) : chamber.Channels.FirstOrDefault(c => c.Id == channelId);
+            var result = channel == null ? 3 : check(channel);
+            if (change && channel == null) return;
+            if (result == 3 || (result != 0 && !change))
+                s.Send(ModuleType.ENTERCHAMBERCHECK, w => w.WriteBool(false));
+            else if (change)
+                s.Send(ModuleType.CHANGE_CHAMBER_CHANNEL, w => { w.Write(chamberId); w.Write(channel.Id); w.Write((byte)result); });
+            else
+                s.Send(ModuleType.ENTERCHAMBER, w => { w.WriteMessage(ToView(chamber, a.Id)); w.Write(channel.Id); });
             if (result != 0) return;
 
             ChamberUserView user;
@@ -286,7 +309,6 @@ namespace Torridex.Server
             user.ChannelID = channel.Id;
             user.Avatar = a.Avatar;
             user.Status = a.Status;
-            if (reply == ModuleType.ENTERCHAMBER) SendChannelList(s, chamber);
             SendChamberUsers(chamber, null);
             Log(a.Id + " in chamber " + chamber.Id + " channel " + channel.Id);
         }
@@ -308,6 +330,17 @@ namespace Torridex.Server
             var sessions = to != null ? new List<Session> { to } : ChamberSessions(chamber).ToList();
             foreach (var session in sessions)
                 session.Send(ModuleType.CHAMBER_USER_PROFILES, w => w.WriteMessage(message));
+        }
+
+        /// <summary>
+        /// SET_CHAMBER_USER_STATUS: the account's new status to the users who share a chamber with it.
+        /// </summary>
+        void TellChamberStatus(Account a)
+        {
+            var rooms = _chambers.Values.Where(c => c.Users.ContainsKey(a.Id)).ToList();
+            rooms.ForEach(c => c.Users[a.Id].Status = a.Status);
+            foreach (var session in rooms.SelectMany(ChamberSessions).Where(x => x.Account != a).Distinct().ToList())
+                session.Send(ModuleType.SET_CHAMBER_USER_STATUS, w => { w.Write(a.Id); w.Write((int)a.Status); w.Write(0); });
         }
 
         IEnumerable<Session> ChamberSessions(ChamberRoom chamber)

@@ -135,14 +135,12 @@ namespace Torridex.Server
             if (!a.Contacts.TryGetValue(id, out e)) return;
             if (group != null) e.Group = group;
             if (comment != null) e.Comment = comment;
-            SendContactList(a);
         }
 
         void RenameContactGroup(Account a, string oldName, string newName)
         {
             foreach (var e in a.Contacts.Values.Where(e => e.Group == oldName))
                 e.Group = newName ?? DefaultGroup;
-            SendContactList(a);
         }
 
         void GetContactStatus(Session s, Account a, int id)

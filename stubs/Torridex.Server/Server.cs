@@ -96,6 +96,7 @@ namespace Torridex.Server
                     a.Status = (ContactStatus)r.ReadInt32();
                     s.Send(ModuleType.SET_CONTACT_STATUS, w => w.Write(0));
                     TellContacts(a);
+                    TellChamberStatus(a);
                     break;
                 case MessageCode.GetContactProfile:
                     GetContactProfile(s, r.ReadInt32());
@@ -107,8 +108,9 @@ namespace Torridex.Server
                     s.Send(ModuleType.SET_PERSONAL_PROFILE, w => { w.Write(portrait.Length); w.Write(portrait); });
                     break;
                 case MessageCode.GetPortrait:
-                    r.ReadInt32();
-                    s.Send(ModuleType.PORTRAIT_REQUEST, null);
+                    Account owner;
+                    if (_accounts.TryGetValue(r.ReadInt32(), out owner))
+                        s.Send(ModuleType.PORTRAIT_REQUEST, w => { w.Write(owner.Id); w.Write(owner.Portrait.Length); w.Write(owner.Portrait); });
                     break;
                 case MessageCode.SendContactMessage:
                     SendContactMessage(s, a, r);
