@@ -41,7 +41,7 @@ namespace Torridex.Server
                         return;
                     }
                     var r = new BinaryReader(new MemoryStream(body, 2, length));
-                    if (code == MessageCode.KeyAgreement) s.EndKeyAgreement(r);
+                    if (code == MessageCode.KeyAgreement) KeyAgreement(s, r.ReadMessage<KeyAgreementMessage>(), r, length);
                     else if (code == MessageCode.Signin) Signin(s, r);
                     else if (code == MessageCode.Signup) Signup(s, r);
                     else if (s.Account != null) Dispatch(s, s.Account, code, r, length);
@@ -158,6 +158,26 @@ namespace Torridex.Server
             _accounts.Add(account.Id, account);
             Log("sign-up " + account.Id + " " + account.Name);
             s.Send(ModuleType.USER_REGISTER, w => { w.WriteUTF8(((uint)ActionResultEnum.OK).ToString()); w.Write(account.Id); });
+        }
+
+        /// <summary>
+        /// KeyAgreement: UserId 0 answers the connection's own agreement; another UserId is one user's agreement with another
+        /// (ContactContent's encrypted messages): relayed to that user as KEY_AGREEMENT with the sender's id, the rest as sent.
+        /// </summary>
+        void KeyAgreement(Session s, KeyAgreementMessage message, BinaryReader r, int length)
+        {
+            Account target;
+            if (message == null || message.UserId == 0)
+                s.EndKeyAgreement(message, r);
+            else if (s.Account != null && _accounts.TryGetValue(message.UserId, out target) && target.Session != null)
+            {
+                var rest = r.ReadBytes(length); // what follows the message (EncryptedSharedKey: the BinaryDataMessage)
+                target.Session.Send(ModuleType.KEY_AGREEMENT, w =>
+                {
+                    w.WriteMessage(new KeyAgreementMessage { UserId = s.Account.Id, State = message.State, Key = message.Key });
+                    w.Write(rest);
+                });
+            }
         }
 
         void Signin(Session s, BinaryReader r)

@@ -134,9 +134,8 @@ namespace Torridex.Server
         /// The client's answer (EncryptedSharedKey + the key under the server's public key): both directions switch to it,
         /// the previous key stays as a fallback for requests the client encrypted while it switched.
         /// </summary>
-        public void EndKeyAgreement(BinaryReader reader)
+        public void EndKeyAgreement(KeyAgreementMessage message, BinaryReader reader)
         {
-            var message = reader.ReadMessage<KeyAgreementMessage>();
             if (_held == null || message == null || (message.State & KeyAgreementStateEnum.EncryptedSharedKey) == 0) return;
             var data = reader.ReadMessage<BinaryDataMessage>();
             _previousKey = _key;
