@@ -161,7 +161,8 @@ namespace Torridex.Client {
                 return;
             }
 
-            Net.Current.SendContactMessage(_contact.ID, e.SendTime, e.Cmc, e.Pictures);
+            // 加密聊天关闭时名字与文字不另加密（服务器的回执、转发仍按会话密钥加密，见 SendContactMessageHandle）
+            Net.Current.SendContactMessage(_contact.ID, e.SendTime, e.Cmc, e.Pictures, AppData.PersonalSettings.CryptoMessage);
         }
 
         /// <summary>
@@ -177,7 +178,8 @@ namespace Torridex.Client {
                     var tp = MessageCacheQueue.Peek();
                     // Messages for contacts without an open panel go to the history cache as
                     // "key;isoTime;data" and are removed from the queue.
-                    if (InstanceList.ContainsKey(tp.Item1)) {
+                    // 陌生人（不在联系人表中，如窗口开着时被删除的联系人）的消息暂存
+                    if (InstanceList.ContainsKey(tp.Item1) && MainWindow.Instance.ContactDictionary.ContainsKey(tp.Item1)) {
                         if (tp.Item3 == null) {
                             var fd = MessageCacheQueue.Dequeue();
                             InstanceList[fd.Item1].SetChatTime(fd.Item4[0].ToDateTime());
@@ -273,7 +275,7 @@ namespace Torridex.Client {
         /// <summary>
         /// 联系人行上的未读标记：有新消息时显示，会话窗口被看到时去掉。
         /// </summary>
-        static void SetUnreadMark(int id, bool unread) {
+        internal static void SetUnreadMark(int id, bool unread) {
             Contact contact;
             ContactItem cont;
             if (!MainWindow.Instance.ContactDictionary.TryGetValue(id, out contact))

@@ -84,6 +84,9 @@ namespace Torridex.Client {
             contactportrait = _contact.Portrait;
             if (contactportrait == null)
                 Net.Current.GetPortrait(_contact.ID);
+            // 暂存着未看的消息（窗口没有打开时收到的，如登录后的离线消息）：行重建或展开后仍标出
+            if (ContactContent.HistoryCache.Exists(h => h.StartsWith(_contact.ID + ";")))
+                ContactContent.SetUnreadMark(_contact.ID, true);
         }
 
 

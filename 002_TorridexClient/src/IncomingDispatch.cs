@@ -125,6 +125,13 @@ namespace Torridex.Client
                         GlobalDataSingleton.GetInstance().ContactList.Where(c => AppData.PersonalSettings.ContactBlacklist.Contains(c.ID)).ToList().ForEach(c => c.UserStatus = Torridex.Service.Data.MessengerStatus.BlackList);
                         if (ContactListView.Instance != null)
                             ContactListView.Instance.ItemsSource = AppData.ContactList;
+                        // 下线的联系人：与他的文件传输结束，与他的密钥交换作废
+                        foreach (var contact in GlobalDataSingleton.GetInstance().ContactList.Where(c => c.ContactState == Torridex.Service.Data.ContactStatusEnum.Offline))
+                        {
+                            Net.Current.Remove(contact.ID);
+                            if (Net.FileTransfers.Values.Any(t => t.UserId == contact.ID))
+                                FileTransferViewer.ConnectionLostHandle(contact.ID);
+                        }
                         break;
                     case SuccessOperationType.GetContactProfile:
                         // 别人的资料在 ContactProfile 中显示；自己的（登录时取得）由个人面板的头像在 ContactPersonalProfile 中打开
@@ -167,20 +174,10 @@ namespace Torridex.Client
                             ContactContent cc;
                             int contactId = chat.SenderId == LoginAccount.Instance.Id ? chat.ReceiverId : chat.SenderId;
                             Window window = ContactWindowManager.GetContactWindow(contactId, out cc);
-                            // 时间标记与消息进会话窗口的接收队列：窗口开着时显示，否则暂存（打开时补上）并在联系人行上标出未读；消息带着收到的图片
-                            var cmc = new ChatMessageContent() { Id = chat.SenderId, Name = chat.Sender_NickName ?? string.Empty, Content = chat.Content };
-                            foreach (var picture in chat.Pictures ?? new List<string>())
-                            {
-                                cmc.Message.Add("<img/>");
-                                cmc.Message.Add(System.IO.Path.GetFullPath(picture));
-                            }
+                            // 时间标记与消息进会话窗口的接收队列：窗口开着时显示，否则暂存（打开时补上）并在联系人行上标出未读
+                            var cmc = ContactMessage(chat, contactId, window != null || contactId == chat.SenderId ? ContactContent.MessageCacheQueue : null);
                             if (contactId != chat.SenderId && AppData.PersonalSettings != null)
                                 cmc.TextContentStyle = AppData.PersonalSettings.MessageTextContentStyle;
-                            if (window != null || contactId == chat.SenderId)
-                            {
-                                ContactContent.MessageCacheQueue.Enqueue(new Tuple<int, DateTime, ChatMessageContent, List<string>>(contactId, chat.ChatTime, null, new List<string> { chat.ChatTime.ToIsoString() }));
-                                ContactContent.MessageCacheQueue.Enqueue(new Tuple<int, DateTime, ChatMessageContent, List<string>>(contactId, chat.ChatTime, cmc, null));
-                            }
                             if ((window == null || !window.IsVisible) && contactId == chat.SenderId)
                                 ShowMessage(MessageHolderType.Contact, contactId, chat.Sender_NickName, chat.SenderId, cmc.Message);
                         }
@@ -314,6 +311,25 @@ namespace Torridex.Client
                         break;
                 }
             }));
+        }
+
+        /// <summary>
+        /// 与 contactId 的一条消息（带着收到的图片）；queue 不为 null 时时间标记与消息进这个接收队列。
+        /// </summary>
+        internal static ChatMessageContent ContactMessage(Torridex.Service.Data.ContactChat chat, int contactId, Queue<Tuple<int, DateTime, ChatMessageContent, List<string>>> queue)
+        {
+            var cmc = new ChatMessageContent() { Id = chat.SenderId, Name = chat.Sender_NickName ?? string.Empty, Content = chat.Content };
+            foreach (var picture in chat.Pictures ?? new List<string>())
+            {
+                cmc.Message.Add("<img/>");
+                cmc.Message.Add(System.IO.Path.GetFullPath(picture));
+            }
+            if (queue != null)
+            {
+                queue.Enqueue(new Tuple<int, DateTime, ChatMessageContent, List<string>>(contactId, chat.ChatTime, null, new List<string> { chat.ChatTime.ToIsoString() }));
+                queue.Enqueue(new Tuple<int, DateTime, ChatMessageContent, List<string>>(contactId, chat.ChatTime, cmc, null));
+            }
+            return cmc;
         }
 
         /// <summary>

@@ -250,7 +250,8 @@ namespace Torridex.Server
         }
 
         /// <summary>
-        /// A chat field the client encrypted under its session key (or under the previous one while it switched).
+        /// A chat field the client encrypted under its session key (or under the previous one while it switched); a field
+        /// it sent plain (a contact message with its encrypted chat off) is taken as it is.
         /// </summary>
         static string Decrypt(Session s, string text)
         {
@@ -259,9 +260,16 @@ namespace Torridex.Server
             {
                 return RealExperienceSecurityService.DecryptionDesCbc(s.Key, 0, text);
             }
-            catch (System.Security.Cryptography.CryptographicException)
+            catch (Exception)
             {
-                return RealExperienceSecurityService.DecryptionDesCbc(s.PreviousKey, 0, text);
+                try
+                {
+                    return RealExperienceSecurityService.DecryptionDesCbc(s.PreviousKey, 0, text);
+                }
+                catch (Exception)
+                {
+                    return text;
+                }
             }
         }
 

@@ -68,9 +68,11 @@ public class ChatTests : IDisposable
         var stream = new MemoryStream();
         net.Start(stream);
         net.SendContactMessage(7, Time, cmc, new List<string> { picture });
+        net.SendContactMessage(7, Time, cmc, new List<string>(), false);
 
         var sent = new BinaryReader(new MemoryStream(stream.ToArray()));
-        var request = new BinaryReader(new MemoryStream(RealExperienceSecurityService.DecryptionDesCbc(0, 0, sent.ReadBytes(System.Net.IPAddress.NetworkToHostOrder(sent.ReadInt32())))));
+        BinaryReader Request() => new BinaryReader(new MemoryStream(RealExperienceSecurityService.DecryptionDesCbc(0, 0, sent.ReadBytes(System.Net.IPAddress.NetworkToHostOrder(sent.ReadInt32())))));
+        var request = Request();
         Assert.Equal((ushort)MessageCode.SendContactMessage, request.ReadUInt16());
         Assert.Equal(7, request.ReadInt32());
         Assert.Equal(Time, request.ReadDateTime());
@@ -79,6 +81,10 @@ public class ChatTests : IDisposable
         Assert.Equal(1, request.ReadInt32());
         Assert.Equal("p.png", request.ReadUTF8());
         Assert.Equal(new byte[] { 1, 2, 3 }, request.ReadBytes(request.ReadInt32()));
+        // encrypted chat off (ContactContent passes PersonalSettings.CryptoMessage): name and text go as they are
+        var plain = Request();
+        plain.ReadBytes(2 + 4 + 8);
+        Assert.Equal(("me", cmc.Content), (plain.ReadUTF8(), plain.ReadUTF8()));
 
         NetTests.Run(new Net(), int.MaxValue, Echo(7, Time, cmc.Content, ("p.png", new byte[] { 1, 2, 3 })));
         var chat = ((List<ContactChat>)Raised(SuccessOperationType.GetContactMessage)[0][0]).Single();
@@ -86,6 +92,15 @@ public class ChatTests : IDisposable
         Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(chat.Pictures.Single()));
         using (var dao = new DataAccessEmbeddedDB())
             Assert.Equal(cmc.Content, dao.GetData("SELECT content FROM CHAT1001 WHERE speaker = 7 AND nickname = 'me'"));
+
+        // IncomingDispatch hands it to the contact's chat window queue (ContactContent.MessageCacheQueue, a WPF type):
+        // a time marker, then the message with the picture it came with
+        var queue = new Queue<Tuple<int, DateTime, ChatMessageContent, List<string>>>();
+        IncomingDispatch.ContactMessage(chat, 7, queue);
+        var (marker, message) = (queue.Dequeue(), queue.Dequeue());
+        Assert.Equal((7, null, Time), (marker.Item1, marker.Item3, marker.Item4[0].ToDateTime()));
+        Assert.Equal((7, Time), (message.Item1, message.Item2));
+        Assert.Equal(cmc.Message.Concat(new[] { "<img/>", Path.GetFullPath(chat.Pictures.Single()) }), message.Item3.Message);
     }
 
     [Fact]
