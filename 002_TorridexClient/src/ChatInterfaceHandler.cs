@@ -581,7 +581,8 @@ namespace Torridex.Client
                         else if (inline is InlineUIContainer && inline.Tag is Emotion)
                         {
                             message.Add("<emot/>");
-                            message.Add(((Emotion)inline.Tag).Path);
+                            // 表情以程序目录下的相对路径发出，对方在自己的程序目录中找到它
+                            message.Add(Path.GetRelativePath(GApp.ApplicationPath, ((Emotion)inline.Tag).Path));
                         }
                         else if (inline is Hyperlink)
                         {

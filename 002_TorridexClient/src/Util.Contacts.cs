@@ -19,7 +19,8 @@ namespace Torridex.Client
         /// </summary>
         public static string NormalizePath(string path)
         {
-            return Path.GetFullPath(path);
+            // 相对路径（如收到的表情）相对于程序目录
+            return Path.GetFullPath(path, GApp.ApplicationPath);
         }
 
         /// <summary>
