@@ -162,7 +162,7 @@ namespace Torridex.Client {
             }
 
             // 加密聊天关闭时名字与文字不另加密（服务器的回执、转发仍按会话密钥加密，见 SendContactMessageHandle）
-            Net.Current.SendContactMessage(_contact.ID, e.SendTime, e.Cmc, e.Pictures, AppData.PersonalSettings.CryptoMessage);
+            Net.Current.SendContactMessage(_contact.ID, e.SendTime, e.Cmc, e.Pictures, AppData.PersonalSettings != null && AppData.PersonalSettings.CryptoMessage);
         }
 
         /// <summary>
