@@ -51,7 +51,9 @@ namespace Torridex.Client
                             });
                     }
                     KeyAgreementSendPrivateKey(message.UserId, message.Key.Encrypt(CryptographyDictionary[message.UserId].SharedKey.ToBytes()));
-                    Manager.m.configuration.SharedKey = CryptographyDictionary[message.UserId].SharedKey;
+                    // 0 是与服务器的交换：其共享密钥即连接的密钥；与联系人的只记在其 NetCryptography 中
+                    if (message.UserId == 0)
+                        Manager.m.configuration.SharedKey = CryptographyDictionary[message.UserId].SharedKey;
                 }
                 else if ((message.State & KeyAgreementStateEnum.EncryptedSharedKey) > 0)
                 {
@@ -64,7 +66,8 @@ namespace Torridex.Client
                     var sharedKey = RealExperienceSecurityService.DecryptionRsaPkcs8(m.LoginAccount.RsaKeyPair, eskMessage.Data).ToAsInt32();
                     LogFile.WriteLine("接收到发起者发送的共享密钥");
                     CryptographyDictionary[userId].SharedKey = sharedKey;
-                    Manager.m.configuration.SharedKey = sharedKey;
+                    if (userId == 0)
+                        Manager.m.configuration.SharedKey = sharedKey;
                 }
                 return;
             }

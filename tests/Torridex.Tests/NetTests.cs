@@ -165,24 +165,25 @@ public class NetTests : IDisposable
     [Fact]
     public void KeyAgreementSetsTheKeyTheFramingUses()
     {
-        // 1: a peer's public key comes; Net answers with its shared key encrypted by that key.
+        // 1: the server's (user 0) public key comes; Net answers with its shared key encrypted by that key.
         var peer = RsaKeyPair.Create();
         var requests = Run(new Net(), int.MaxValue, Frame(0, (ushort)ModuleType.KEY_AGREEMENT,
-            w => w.WriteMessage(new KeyAgreementMessage { UserId = 9, State = KeyAgreementStateEnum.PublicKey, Key = new RsaKeyPair { PublicKey = peer.PublicKey } })));
+            w => w.WriteMessage(new KeyAgreementMessage { UserId = 0, State = KeyAgreementStateEnum.PublicKey, Key = new RsaKeyPair { PublicKey = peer.PublicKey } })));
         var reply = requests.Single();
         Assert.Equal((ushort)MessageCode.KeyAgreement, reply.ReadUInt16());
         Assert.Equal(KeyAgreementStateEnum.EncryptedSharedKey, reply.ReadMessage<KeyAgreementMessage>().State);
         var shared = RealExperienceSecurityService.DecryptionRsaPkcs8(peer, reply.ReadMessage<BinaryDataMessage>().Data).ToAsInt32();
         Assert.Equal(shared, Manager.m.configuration.SharedKey);
 
-        // 2: a new connection (a second sign-in) starts at key 0; a peer's shared key comes encrypted by our public key,
-        // then again from the same peer (the repeated agreement replaces the first); frames after it use the last key.
-        Func<int, int, byte[]> sharedKey = (key, next) => Frame(key, (ushort)ModuleType.KEY_AGREEMENT, w =>
+        // 2: a new connection (a second sign-in) starts at key 0; the server's shared key comes encrypted by our public key,
+        // then again (the repeated agreement replaces the first); frames after it use the last key. A contact's (user 10)
+        // agreement leaves the connection's key.
+        Func<int, int, int, byte[]> sharedKey = (user, key, next) => Frame(key, (ushort)ModuleType.KEY_AGREEMENT, w =>
         {
-            w.WriteMessage(new KeyAgreementMessage { UserId = 10, State = KeyAgreementStateEnum.EncryptedSharedKey });
+            w.WriteMessage(new KeyAgreementMessage { UserId = user, State = KeyAgreementStateEnum.EncryptedSharedKey });
             w.WriteMessage(new BinaryDataMessage { Data = LoginAccount.Instance.RsaKeyPair.Encrypt(next.ToBytes()) });
         });
-        Run(new Net(), int.MaxValue, sharedKey(0, shared + 1), sharedKey(shared + 1, shared + 2), Notice(shared + 2, 0x10));
+        Run(new Net(), int.MaxValue, sharedKey(0, 0, shared + 1), sharedKey(0, shared + 1, shared + 2), sharedKey(10, shared + 2, shared + 3), Notice(shared + 2, 0x10));
         Assert.Equal(shared + 2, Manager.m.configuration.SharedKey);
         Assert.Equal(new uint[] { 0x1010 }, notices);
     }
