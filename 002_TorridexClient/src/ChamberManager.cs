@@ -717,14 +717,14 @@ namespace Torridex.Client {
                 if(cv.Key != chamberId) continue;
 
                 // Leaves only when the chamber is in the view cache; showInformation true also
-                // hides its window.
+                // closes its window.
                 AppCore.SyncInvoke(new ThreadStart(() => { ChamberManager.LeaveChamber(chamberId, true); }), false);
                 break;
             }
         }
 
         internal void InvalidChamberUserHandle(int chamberId) {
-            // 被踢出：离开，窗口隐藏
+            // 被踢出：离开，窗口关上
             InvalidChamberChannelHandle(chamberId);
         }
 
@@ -850,15 +850,17 @@ namespace Torridex.Client {
         }
 
         internal static void LeaveChamber(int chamberId, bool showInformation) {
-            // Disconnect runs for an open chamber, and the window is hidden only when showInformation is true.
+            // Disconnect runs for an open chamber, and the window is closed only when showInformation is true.
             // 离开后聊天室从窗口、数据和缓存的列表中去掉，可以再次进入
             ChamberData cd;
             ChamberClearWindow window;
             if(ChamberDataList.TryGetValue(chamberId, out cd)) cd.Disconnect();
-            if(ChamberWindowList.TryGetValue(chamberId, out window) && showInformation == true) window.Hide();
+            ChamberWindowList.TryGetValue(chamberId, out window);
             ChamberWindowList.Remove(chamberId);
             ChamberDataList.Remove(chamberId);
             Cache.Chamber.ChamberList.Remove(chamberId);
+            // 被踢出：窗口关上（不再登记，隐藏的窗口不会再显示）；它的 Closed 再来离开时已无事可做
+            if(window != null && showInformation == true) window.Close();
         }
 
         internal static void FinishShareEmbeddedMediaHandle(int chamberId) {

@@ -126,6 +126,8 @@ namespace Torridex.Client
             // box still has no items.
             window.cIconSelector.SelectedIndex = iconIndex;
             window.tCreator.Text = cv.AccountID.ToString();
+            // 创建者的名字随回复（GetChamberCreator）换上
+            Net.Current.GetChamberCreator(cv.ID);
             window.tChamberName.Text = cv.Name;
             window.tChamberComment.Text = cv.Comment;
 

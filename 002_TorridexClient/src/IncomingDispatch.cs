@@ -152,7 +152,8 @@ namespace Torridex.Client
                             else
                             {
                                 _chamberManager.SetChamberMessageCache(chat.ChamberId, chat.SendTime, cmc);
-                                ShowMessage(MessageHolderType.Chamber, chat.ChamberId, ChamberName(chat.ChamberId) ?? chat.Nickname, chat.UserId, new List<string> { "<html/>" + chat.Message });
+                                // 提示中的图片：MainWindow.ShowMessage 把"路径__扩展名"分成路径与扩展名
+                                ShowMessage(MessageHolderType.Chamber, chat.ChamberId, ChamberName(chat.ChamberId) ?? chat.Nickname, chat.UserId, new List<string> { "<html/>" + chat.Message }.Concat((chat.Pictures ?? new List<string>()).Select(p => Path.ChangeExtension(Path.GetFullPath(p), null) + "__" + Path.GetExtension(p).TrimStart('.'))).ToList());
                             }
                         }
                         break;
@@ -225,10 +226,11 @@ namespace Torridex.Client
                             MainPage.Instance.SetChamberList((List<Torridex.Service.Data.ChamberView>)args[0]);
                         break;
                     case SuccessOperationType.GetRecommendedChamberList:
-                        // 推荐的聊天室（本地的频道表，按人数）
+                    case SuccessOperationType.GetChamberShowMessage:
+                        // 推荐的聊天室（本地的频道表，按人数；服务器的展示信息带着聊天室的名字）
                         if (MainPage.Instance != null)
                         {
-                            var recommended = ((List<Torridex.Service.Data.RecommendedChamberView>)args[0]).GroupBy(r => r.Id).Select(g => new Torridex.Service.Data.ChamberView { ID = g.Key, Name = g.First().Name ?? g.Key.ToString(), Icon = g.First().Icon, ChamberStatus = Torridex.Service.Data.ChamberStatus.Active }).ToList();
+                            var recommended = (args[0] as List<Torridex.Service.Data.RecommendedChamberView> ?? ((Torridex.Service.Data.ChamberShowMessage)args[0]).RecommendedChamber).GroupBy(r => r.Id).Select(g => new Torridex.Service.Data.ChamberView { ID = g.Key, Name = g.First().Name ?? g.Key.ToString(), Icon = g.First().Icon, ChamberStatus = Torridex.Service.Data.ChamberStatus.Active }).ToList();
                             MainPage.Instance.SetRecommendedChamberList(recommended, recommended.Select(r => r.ID).ToList());
                         }
                         break;
@@ -256,6 +258,11 @@ namespace Torridex.Client
                     case SuccessOperationType.GetChamberProfile:
                         // 取来的展厅资料：查看、修改
                         ChamberProfile.Show((Torridex.Service.Data.ChamberView)args[0]);
+                        break;
+                    case SuccessOperationType.GetChamberCreator:
+                        // 展厅资料中的创建者：名字（同创建时 SetCreator）
+                        if (ChamberProfile.Instance != null && ChamberProfile.Instance.IsEditMode)
+                            ChamberProfile.Instance.tCreator.Text = (string)args[1];
                         break;
                     case SuccessOperationType.GetChamberUserPortrait:
                         // 用户头像存入 LocalAvatar，各聊天室的用户行显示它
