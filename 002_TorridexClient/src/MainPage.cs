@@ -501,6 +501,8 @@ namespace Torridex.Client
                 if (chamberList != null)
                 {
                     chamberManager.Reset();
+                    // 各分组中按名字排列
+                    chamberList.Sort(ChamberComparer.Instance);
                     foreach (ChamberView chamberView in chamberList)
                     {
                         if (chamberView != null)
