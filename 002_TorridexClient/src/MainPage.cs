@@ -352,12 +352,14 @@ namespace Torridex.Client
         }
 
         /// <summary>
-        /// 重建展厅树的分组：三个顶层分组，分别含 Personal、Moderation Required 以及各自的 Default
+        /// 展厅树的分组（没有时建立）：三个顶层分组，分别含 Personal、Moderation Required 以及各自的 Default
         /// （SetChamberList 的四条放置规则按这些名称查找）。
         /// </summary>
         private void PopulateChamberGroup()
         {
-            chamberManager.Childs.Clear();
+            // 只建一次：其中的展厅由 Reset 清除，推荐的分组（SetRecommendedChamberList）留在它们之后
+            if (chamberManager.IsExistChildsByName("Default"))
+                return;
             foreach (string name in new[] { "Personal", "Moderation Required", "Default" })
             {
                 var top = new ChamberGroup() { Name = name };
@@ -397,6 +399,8 @@ namespace Torridex.Client
                 if (chamberList != null && topChamberList != null)
                 {
                     chamberManager.Reset();
+                    // 上次推荐的分组换成这次的
+                    chamberManager.Childs.Where(c => c is ChamberGroup && ((ChamberGroup)c).Name == "TOP RECOMMEND").ToList().ForEach(c => chamberManager.Childs.Remove(c));
 
                     List<ChamberGroup> uncategorizedRecommandList = new List<ChamberGroup>();
                     foreach (ChamberView chamberView in chamberList)
