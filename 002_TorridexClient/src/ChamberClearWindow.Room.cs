@@ -75,6 +75,14 @@ namespace Torridex.Client
                 Renderer.DeactivatedHandle();
             };
             Closed += (sender, e) => RoomHost.Dispose();
+            // 窗口隐藏时（被踢出、频道被删除）不再画，再显示时接着画
+            IsVisibleChanged += (sender, e) =>
+            {
+                if (IsVisible)
+                    RoomHost.StartRender();
+                else
+                    RoomHost.StopRender();
+            };
 
             // 别人的移动与动作（ChamberManager.SetOnlinerMovement 记在 CharactarControl）
             ChamberStructureManager.ChamberCore.ChamberMoved += userId =>
@@ -97,9 +105,12 @@ namespace Torridex.Client
         private void JoinRoom(ChamberData cd)
         {
             EnterChannel(cd);
+            // 用户列表整体换过（先清空再逐个加入）：全部加入之后才载入，自己的角色不被卸下重建
             if (cd.UserViewerSource != null)
-                cd.UserViewerSource.CollectionChanged += (sender, e) => Renderer.LoadOnliner(cd.UserViewerSource);
-            cd.PrivateEventHandler.ReEntered += () => Renderer.LoadOnliner(cd.UserViewerSource);
+                cd.UserViewerSource.CollectionChanged += (sender, e) => Dispatcher.BeginInvoke(new Action(() => LoadChannelOnliners(cd)));
+            cd.PrivateEventHandler.ReEntered += () => LoadChannelOnliners(cd);
+            // 频道列表（进入之后才到）换过：频道的场景、颜色与图厅重新载入
+            cd.PrivateEventHandler.ChamberWindowItemSourceUpdated += () => EnterChannel(cd);
             cd.PrivateEventHandler.SpecialGalleriesLoaded += () =>
             {
                 var channel = cd.ChannelViewerSource == null ? null : cd.ChannelViewerSource.FirstOrDefault(c => c.ID == cd.ChannelId);
@@ -115,9 +126,18 @@ namespace Torridex.Client
             var channel = cd.ChannelViewerSource == null ? null : cd.ChannelViewerSource.FirstOrDefault(c => c.ID == cd.ChannelId);
             Renderer.EnterScene(channel == null ? 0 : channel.Scene ?? 0, channel == null ? null : channel.Color, Microsoft.Xna.Framework.Vector3.Zero);
             if (cd.UserViewerSource != null)
-                Renderer.LoadOnliner(cd.UserViewerSource);
+                LoadChannelOnliners(cd);
             // 图厅（本地记录），回到 ChamberManager.SetGalleryPictures
             Net.Current.GetGalleryElements(cd.Id, cd.ChannelId);
+        }
+
+        /// <summary>
+        /// 场景中的角色：所在频道的用户（聊天室的用户列表含各频道的用户）。
+        /// </summary>
+        private void LoadChannelOnliners(ChamberData cd)
+        {
+            if (Renderer.Engine != null)
+                Renderer.LoadOnliner(new System.Collections.ObjectModel.ObservableCollection<ChamberUserView>(cd.UserViewerSource.Where(u => u.ChannelID == cd.ChannelId)));
         }
 
         /// <summary>

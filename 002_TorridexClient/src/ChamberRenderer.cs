@@ -100,6 +100,9 @@ namespace Torridex.Client {
         private Vector2 _mousePosition;
 
         public void LeaveScene() {
+            // 没载入完的场景不再载入，其进度窗口关闭
+            _loadVersion++;
+            ProgressEnd();
             if(Engine == null) return;
             Engine.Sem.UnloadAsset();
             Engine.Sem.PictureFrameList.Clear();
@@ -141,6 +144,8 @@ namespace Torridex.Client {
 
         private void LoadCompletedHandle() {
             ProgressEnd();
+            // 场景运行起来（GameBase.IsRunning）：在进度窗口关闭之后
+            _gdc.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new Action(() => Core.GameBase.Instance.GraphicsDevice = _gd));
             _rendererState = ChamberRendererState.Loaded;
             if(Engine.CloseListSpecialGallery.Count > 0) SetGalleryPictures(new List<SpecialGallery>(Engine.CloseListSpecialGallery));
         }
@@ -177,6 +182,7 @@ namespace Torridex.Client {
         }
 
         private string _sceneName;
+        private int _loadVersion;
 
         /// <summary>
         /// 场景文件 AppPath.SceneData\&lt;sceneName&gt;.db 的全部模型放入场景（按拥有者与格子）。
@@ -198,12 +204,15 @@ namespace Torridex.Client {
             int count = 0;
             foreach(var owner in level.Content.Values) foreach(var cell in owner.Content.Values) count += cell.Count;
             ProgressBegin(count);
+            // 各格子依次在界面线程的后台优先级上载入：其间进度窗口显示、更新
+            int version = _loadVersion;
             foreach(var owner in level.Content) {
                 foreach(var cell in owner.Value.Content.Keys) {
-                    SceneLoadHandle(new SUD { Type = SceneUpdateType.Load, Emid = owner.Key, Cell = cell });
+                    var sud = new SUD { Type = SceneUpdateType.Load, Emid = owner.Key, Cell = cell };
+                    _gdc.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new Action(() => { if(version == _loadVersion) SceneLoadHandle(sud); }));
                 }
             }
-            LoadCompletedHandle();
+            _gdc.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new Action(() => { if(version == _loadVersion) LoadCompletedHandle(); }));
         }
 
         public void Initialize() {
@@ -295,8 +304,8 @@ namespace Torridex.Client {
                 var lastBehavior = _actor.IsRun() ? CharactarBehavior.run : CharactarBehavior.stand;
                 _actor.Update(gameTime, Engine.Camera);
                 _actor.AdjustCamera(Engine.Camera);
-                // 行为或位置变了就告诉服务器
-                if(lastBehavior != _lastActorBehavior || (_actor.Onliner.Position - _lastActorPosition).Length() > 0.5f) {
+                // 跑、停或位置变了就告诉服务器（选定的动作由 PlayActorBehavior 发出，不被下一帧的站立盖过）
+                if((lastBehavior != _lastActorBehavior && (lastBehavior == CharactarBehavior.run || _lastActorBehavior == CharactarBehavior.run)) || (_actor.Onliner.Position - _lastActorPosition).Length() > 0.5f) {
                     SetLastActorBehavior(lastBehavior, _actor.Onliner.Position);
                     SendActorBehaviorHandle(ChamberId);
                 }
@@ -534,7 +543,7 @@ namespace Torridex.Client {
         /// </summary>
         private static Stream GetTextureStream(GallerySceneAsset gsa) {
             if(gsa.Sg == null || !gsa.Sg.HasImage) return null;
-            var file = Path.Combine(AppPath.Chamber ?? AppDomain.CurrentDomain.BaseDirectory, gsa.Object + ".png");
+            var file = Path.Combine(AppPath.Chamber, gsa.Object + ".png");
             return File.Exists(file) ? File.OpenRead(file) : null;
         }
 

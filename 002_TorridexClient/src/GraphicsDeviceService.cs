@@ -27,7 +27,6 @@ namespace Torridex.Client
             GraphicsDevice = new GraphicsDevice(GraphicsAdapter.DefaultAdapter, GraphicsProfile.HiDef, parameters);
             // 设置面板的各向异性过滤
             GraphicsDevice.SamplerStates[0] = Core.GameBase.Settings.AllowAnisotropicFiltering ? SamplerState.AnisotropicWrap : SamplerState.LinearWrap;
-            Core.GameBase.Instance.GraphicsDevice = GraphicsDevice;
 
             var services = new GameServiceContainer();
             services.AddService(typeof(IGraphicsDeviceService), this);

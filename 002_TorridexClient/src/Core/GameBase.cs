@@ -24,7 +24,7 @@ namespace Torridex.Client.Core
         }
 
         /// <summary>
-        /// 场景运行时的图形设备（由三维场景创建设备时设置，场景关闭时为 null）。
+        /// 场景运行时的图形设备（场景第一次载入完成后设置，此前的载入显示进度窗口；场景关闭时为 null）。
         /// </summary>
         public GraphicsDevice GraphicsDevice { get; set; }
 
