@@ -365,7 +365,8 @@ namespace Torridex.Client {
 
         // Handle Chatting and Actor Performance
         internal void LoadOnliner(ObservableCollection<ChamberUserView> chamberUserList) {
-            foreach(var user in chamberUserList) LoadOnliner(user);
+            // 已在场景中的用户换了形象（服务器重发的用户列表）：换上
+            foreach(var user in chamberUserList) if(LoadOnliner(user).Avatar != (user.Avatar ?? 0)) UpdateAvatar(user.ID, user.Avatar ?? 0);
             foreach(var onliner in _onlinerList.ToArray()) {
                 if(!chamberUserList.Any(u => u.ID == onliner.Id)) UnloadOnliner(onliner.Id);
             }

@@ -75,8 +75,9 @@ namespace Torridex.Client
                 {
                     case SuccessOperationType.Signin:
                         AppData.LoginData = args.Length > 0 ? args[0] as SigninResult : null;
-                        StressChamberSnapshotConfig.Load();
                         LoginPage.Instance.Completed();
+                        // 帐户目录（AppPath.User）在 Completed 中设置之后
+                        StressChamberSnapshotConfig.Load();
                         // 重新登录：打开着的聊天室重新载入、重新进入原来的频道
                         ChamberManager.ReloadChamberDataContext();
                         ChamberManager.ReenterVirtualScene();

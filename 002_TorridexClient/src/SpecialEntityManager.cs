@@ -490,7 +490,7 @@ namespace Torridex.Client
 			if (sg == null || _lastSelectedPictureFrame.ZPictureFrame.Lock) return;
 			var fileDialog = new OpenFileDialog { Filter = "Picture (*.png;*.jpg)|*.png;*.jpg" };
 			if (fileDialog.ShowDialog() != true) return;
-			var filename = Path.Combine(AppPath.Chamber ?? AppDomain.CurrentDomain.BaseDirectory, _lastSelectedPictureFrame.Gsa.Object + ".png");
+			var filename = Path.Combine(AppPath.Chamber, _lastSelectedPictureFrame.Gsa.Object + ".png");
 			File.Copy(fileDialog.FileName, filename, true);
 			Net.Current.UpdateGalleryData(sg, Path.GetFileName(filename));
 		}

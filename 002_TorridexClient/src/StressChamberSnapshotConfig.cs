@@ -27,7 +27,7 @@ namespace Torridex.Client
         }
 
         private static string GetFilename() {
-            return Path.Combine(AppPath.User ?? AppDomain.CurrentDomain.BaseDirectory, "Chamber.config");
+            return Path.Combine(AppPath.User, "Chamber.config");
         }
 
         /// <summary>
