@@ -251,7 +251,8 @@ namespace Torridex.Client {
                 _lastMouseOver = true;
                 SetActorMouse(e);
             };
-            _gdc.HwndLButtonDown += (sender, e) => { SetActorMouse(e); if(Engine != null) Engine.Camera.ClickMousePosition = _mousePosition; };
+            // 按下鼠标：相框的弹出计时停止（Sem.Renderer_MouseDown）
+            _gdc.HwndLButtonDown += (sender, e) => { SetActorMouse(e); if(Engine != null) { Engine.Camera.ClickMousePosition = _mousePosition; Engine.Sem.Renderer_MouseDown(sender, null); } };
             _gdc.HwndLButtonUp += (sender, e) => SetActorMouse(e);
             _gdc.HwndMouseLeave += (sender, e) => { _lastMouseOver = false; SetActorMouse(e); };
             _gdc.HwndRButtonDown += (sender, e) => _gdc.CaptureMouse();
@@ -549,7 +550,7 @@ namespace Torridex.Client {
         }
 
         internal void DeactivatedHandle() {
-            if(Engine != null) Engine.Sem.DeactivatedHandle();
+            if(Engine != null) { Engine.Sem.DeactivatedHandle(); Engine.Sem.Renderer_Deactivated(this, EventArgs.Empty); }
             if(_actor != null) {
                 var released = Microsoft.Xna.Framework.Input.ButtonState.Released;
                 _actor.MouseState = new Microsoft.Xna.Framework.Input.MouseState(0, 0, 0, released, released, released, released, released);

@@ -574,7 +574,7 @@ namespace Torridex.Client
 			}
 		}
 
-		private void Renderer_MouseDown(object sender, MouseEventArgs e)
+		internal void Renderer_MouseDown(object sender, MouseEventArgs e)
 		{
 			if (_overlapTimer != null)
 			{
@@ -618,7 +618,7 @@ namespace Torridex.Client
 			}
 		}
 
-		private void Renderer_Deactivated(object sender, EventArgs e)
+		internal void Renderer_Deactivated(object sender, EventArgs e)
 		{
 			if (_overlapTimer != null)
 			{
