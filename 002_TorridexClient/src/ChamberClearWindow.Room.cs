@@ -74,7 +74,12 @@ namespace Torridex.Client
                 RoomHost.Deactivated();
                 Renderer.DeactivatedHandle();
             };
-            Closed += (sender, e) => RoomHost.Dispose();
+            Closed += (sender, e) =>
+            {
+                if (Renderer.Engine != null)
+                    Net.Current.LeaveVirtualScene(ChamberView.ID);
+                RoomHost.Dispose();
+            };
             // 窗口隐藏时（被踢出、频道被删除）不再画，再显示时接着画
             IsVisibleChanged += (sender, e) =>
             {
@@ -124,6 +129,8 @@ namespace Torridex.Client
         private void EnterChannel(ChamberData cd)
         {
             var channel = cd.ChannelViewerSource == null ? null : cd.ChannelViewerSource.FirstOrDefault(c => c.ID == cd.ChannelId);
+            // 进入频道的三维场景（服务器的 EnterVirtualScene；关窗时 LeaveVirtualScene）
+            Net.Current.EnterVirtualScene(cd.Id);
             Renderer.EnterScene(channel == null ? 0 : channel.Scene ?? 0, channel == null ? null : channel.Color, Microsoft.Xna.Framework.Vector3.Zero);
             if (cd.UserViewerSource != null)
                 LoadChannelOnliners(cd);
