@@ -222,6 +222,26 @@ public class Room3DTests : IDisposable
         Assert.Equal("hello", onliner.CurrentAnimationController.Name);
     }
 
+    [Fact]
+    public void SnapshotDayIsKeptInTheAccountFolderAndReadAtSignIn()
+    {
+        var user = AppPath.User;
+        AppPath.User = _dir;
+        try
+        {
+            StressChamberSnapshotConfig.Instance = new StressChamberSnapshotConfig { ClickDate = DateTime.Now.AddDays(-1) };
+            StressChamberSnapshotConfig.Save();
+            StressChamberSnapshotConfig.Load();
+            Assert.False(StressChamberSnapshotConfig.IsSameDayClick());
+            StressChamberSnapshotConfig.Instance.ClickDate = DateTime.Now;
+            StressChamberSnapshotConfig.Save();
+            StressChamberSnapshotConfig.Instance = null;
+            StressChamberSnapshotConfig.Load();
+            Assert.True(StressChamberSnapshotConfig.IsSameDayClick());
+        }
+        finally { AppPath.User = user; StressChamberSnapshotConfig.Instance = null; }
+    }
+
     // A frame of the gallery as the renderer places it (its device-side parts are not made here).
     static PictureFrame Frame(Tuple<Vector3, Vector3> layout)
     {
