@@ -145,7 +145,7 @@ namespace Torridex.Client {
         private void LoadCompletedHandle() {
             ProgressEnd();
             // 场景运行起来（GameBase.IsRunning）：在进度窗口关闭之后
-            _gdc.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new Action(() => Core.GameBase.Instance.GraphicsDevice = _gd));
+            Later(() => Core.GameBase.Instance.GraphicsDevice = _gd);
             _rendererState = ChamberRendererState.Loaded;
             if(Engine.CloseListSpecialGallery.Count > 0) SetGalleryPictures(new List<SpecialGallery>(Engine.CloseListSpecialGallery));
         }
@@ -185,6 +185,12 @@ namespace Torridex.Client {
         private int _loadVersion;
 
         /// <summary>
+        /// 在界面线程上稍后（后台优先级，先于它排入的进度窗口操作之后）执行。
+        /// </summary>
+        private void Later(Action action) =>
+            _gdc.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, action);
+
+        /// <summary>
         /// 场景文件 AppPath.SceneData\&lt;sceneName&gt;.db 的全部模型放入场景（按拥有者与格子）。
         /// </summary>
         private void LoadSceneData(string sceneName) {
@@ -209,10 +215,10 @@ namespace Torridex.Client {
             foreach(var owner in level.Content) {
                 foreach(var cell in owner.Value.Content.Keys) {
                     var sud = new SUD { Type = SceneUpdateType.Load, Emid = owner.Key, Cell = cell };
-                    _gdc.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new Action(() => { if(version == _loadVersion) SceneLoadHandle(sud); }));
+                    Later(() => { if(version == _loadVersion) SceneLoadHandle(sud); });
                 }
             }
-            _gdc.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new Action(() => { if(version == _loadVersion) LoadCompletedHandle(); }));
+            Later(() => { if(version == _loadVersion) LoadCompletedHandle(); });
         }
 
         public void Initialize() {
