@@ -303,6 +303,10 @@ namespace Torridex.Client
                     );
             }
 
+            // 打开着的聊天室：场景中这个相框换成空白的（ChamberManager.DeleteGalleryPicture）
+            var current = GlobalDataSingleton.GetInstance().CurrentChamber;
+            if (ChamberManager.ChamberDataList.ContainsKey(current.Id))
+                AppCore.SyncInvoke(new ThreadStart(() => ChamberManager.DeleteGalleryPicture(current.Id, current.ChannelId, number)), false);
             Task.Run((Action)(() => RaiseSystemMessage(Constants.CHAMBER_DELETED)));
 
         }

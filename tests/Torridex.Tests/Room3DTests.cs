@@ -242,6 +242,22 @@ public class Room3DTests : IDisposable
         finally { AppPath.User = user; StressChamberSnapshotConfig.Instance = null; }
     }
 
+    [Fact]
+    public void DeletedGalleryPictureReachesTheOpenChamber()
+    {
+        Manager.m.configuration.SharedKey = 0;
+        var current = GlobalDataSingleton.GetInstance().CurrentChamber;
+        var (id, channel) = (current.Id, current.ChannelId);
+        (current.Id, current.ChannelId) = (5, 2);
+        var cd = new ChamberData { Id = 5 };
+        (int, int)? deleted = null;
+        cd.PrivateEventHandler.GalleryPictureDeleted += (channelId, number) => deleted = (channelId, number);
+        ChamberManager.ChamberDataList.Add(5, cd);
+        try { NetTests.Run(new Net(), int.MaxValue, NetTests.Frame(0, (ushort)ModuleType.DELETE_GP, w => w.Write(7))); }
+        finally { ChamberManager.ChamberDataList.Remove(5); (current.Id, current.ChannelId) = (id, channel); }
+        Assert.Equal((2, 7), deleted);
+    }
+
     // A frame of the gallery as the renderer places it (its device-side parts are not made here).
     static PictureFrame Frame(Tuple<Vector3, Vector3> layout)
     {
