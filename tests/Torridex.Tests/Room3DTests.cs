@@ -253,8 +253,15 @@ public class Room3DTests : IDisposable
         (int, int)? deleted = null;
         cd.PrivateEventHandler.GalleryPictureDeleted += (channelId, number) => deleted = (channelId, number);
         ChamberManager.ChamberDataList.Add(5, cd);
-        try { NetTests.Run(new Net(), int.MaxValue, NetTests.Frame(0, (ushort)ModuleType.DELETE_GP, w => w.Write(7))); }
-        finally { ChamberManager.ChamberDataList.Remove(5); (current.Id, current.ChannelId) = (id, channel); }
+        var told = new System.Threading.ManualResetEventSlim();                              // Net's notice comes from a task
+        Action<uint, string> notice = (code, text) => { if (text == Constants.CHAMBER_DELETED) told.Set(); };
+        Net.SystemMessageRaised += notice;
+        try
+        {
+            NetTests.Run(new Net(), int.MaxValue, NetTests.Frame(0, (ushort)ModuleType.DELETE_GP, w => w.Write(7)));
+            Assert.True(told.Wait(5000));
+        }
+        finally { Net.SystemMessageRaised -= notice; ChamberManager.ChamberDataList.Remove(5); (current.Id, current.ChannelId) = (id, channel); }
         Assert.Equal((2, 7), deleted);
     }
 
