@@ -492,6 +492,9 @@ namespace Torridex.Client {
             }
             foreach(KeyValuePair<int, ChamberData> cd in ChamberDataList) {
                 SetChamberUserProfile(contact, avatar, cd.Value.UserViewerSource);
+                // 场景中这个用户的名字（与形象）
+                ChamberClearWindow window = cd.Value.PrivateEventHandler.Subscribercw;
+                if(window != null) AppCore.SyncInvoke(new ThreadStart(() => { if(window.Renderer.Engine != null) window.Renderer.SetOnlinerProfile(contact, avatar); }), false);
 
                 foreach(Torridex.Service.Data.ChamberChannel ch in cd.Value.ChannelViewerSource) {
                     SetChamberUserProfile(contact, avatar, ch.Users);
