@@ -492,14 +492,19 @@ namespace Torridex.Client {
             }
             foreach(KeyValuePair<int, ChamberData> cd in ChamberDataList) {
                 SetChamberUserProfile(contact, avatar, cd.Value.UserViewerSource);
-                // 场景中这个用户的名字（与形象）
-                ChamberClearWindow window = cd.Value.PrivateEventHandler.Subscribercw;
-                if(window != null) AppCore.SyncInvoke(new ThreadStart(() => { if(window.Renderer.Engine != null) window.Renderer.SetOnlinerProfile(contact, avatar); }), false);
+                // 打开着窗口（Hot）的聊天室：场景中这个用户的名字（与形象）
+                if(cd.Value.ClientEventStatemachine.CurState is Hot) SetOnlinerProfile(cd.Value, contact, avatar);
 
                 foreach(Torridex.Service.Data.ChamberChannel ch in cd.Value.ChannelViewerSource) {
                     SetChamberUserProfile(contact, avatar, ch.Users);
                 }
             }
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static void SetOnlinerProfile(ChamberData cd, Torridex.Service.Data.Contact contact, long? avatar) {
+            ChamberClearWindow window = cd.PublicEventHandler.Publishercw;
+            AppCore.SyncInvoke(new ThreadStart(() => { if(window.Renderer.Engine != null) window.Renderer.SetOnlinerProfile(contact, avatar); }), false);
         }
 
         private static void SetChamberUserProfile(Torridex.Service.Data.Contact contact, long? avatar, ObservableCollection<ChamberUserView> source) {
