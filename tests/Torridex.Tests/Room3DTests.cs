@@ -222,6 +222,49 @@ public class Room3DTests : IDisposable
         Assert.Equal("hello", onliner.CurrentAnimationController.Name);
     }
 
+    [Fact]
+    public void SnapshotDayIsKeptInTheAccountFolderAndReadAtSignIn()
+    {
+        var user = AppPath.User;
+        AppPath.User = _dir;
+        try
+        {
+            StressChamberSnapshotConfig.Instance = new StressChamberSnapshotConfig { ClickDate = DateTime.Now.AddDays(-1) };
+            StressChamberSnapshotConfig.Save();
+            StressChamberSnapshotConfig.Load();
+            Assert.False(StressChamberSnapshotConfig.IsSameDayClick());
+            StressChamberSnapshotConfig.Instance.ClickDate = DateTime.Now;
+            StressChamberSnapshotConfig.Save();
+            StressChamberSnapshotConfig.Instance = null;
+            StressChamberSnapshotConfig.Load();
+            Assert.True(StressChamberSnapshotConfig.IsSameDayClick());
+        }
+        finally { AppPath.User = user; StressChamberSnapshotConfig.Instance = null; }
+    }
+
+    [Fact]
+    public void DeletedGalleryPictureReachesTheOpenChamber()
+    {
+        Manager.m.configuration.SharedKey = 0;
+        var current = GlobalDataSingleton.GetInstance().CurrentChamber;
+        var (id, channel) = (current.Id, current.ChannelId);
+        (current.Id, current.ChannelId) = (5, 2);
+        var cd = new ChamberData { Id = 5 };
+        (int, int)? deleted = null;
+        cd.PrivateEventHandler.GalleryPictureDeleted += (channelId, number) => deleted = (channelId, number);
+        ChamberManager.ChamberDataList.Add(5, cd);
+        var told = new System.Threading.ManualResetEventSlim();                              // Net's notice comes from a task
+        Action<uint, string> notice = (code, text) => { if (text == Constants.CHAMBER_DELETED) told.Set(); };
+        Net.SystemMessageRaised += notice;
+        try
+        {
+            NetTests.Run(new Net(), int.MaxValue, NetTests.Frame(0, (ushort)ModuleType.DELETE_GP, w => w.Write(7)));
+            Assert.True(told.Wait(5000));
+        }
+        finally { Net.SystemMessageRaised -= notice; ChamberManager.ChamberDataList.Remove(5); (current.Id, current.ChannelId) = (id, channel); }
+        Assert.Equal((2, 7), deleted);
+    }
+
     // A frame of the gallery as the renderer places it (its device-side parts are not made here).
     static PictureFrame Frame(Tuple<Vector3, Vector3> layout)
     {
