@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
@@ -24,8 +25,9 @@ public class ContactTests : IDisposable
     readonly string folder = Path.Combine(Path.GetTempPath(), "torridex-" + Guid.NewGuid().ToString("N"));
     readonly SentStream stream = new SentStream();
     readonly Net net = new Net();
-    readonly List<(SuccessOperationType type, object[] args)> operations = new List<(SuccessOperationType, object[])>();
-    readonly List<string> notices = new List<string>();
+    // Net raises some results from tasks (also a previous test's, late): thread-safe queues
+    readonly ConcurrentQueue<(SuccessOperationType type, object[] args)> operations = new ConcurrentQueue<(SuccessOperationType, object[])>();
+    readonly ConcurrentQueue<string> notices = new ConcurrentQueue<string>();
 
     public ContactTests()
     {
@@ -48,8 +50,8 @@ public class ContactTests : IDisposable
         try { Directory.Delete(folder, true); } catch (IOException) { }
     }
 
-    void OnOperation(SuccessOperationType type, object[] args) => operations.Add((type, args));
-    void OnNotice(uint code, string text) => notices.Add(text);
+    void OnOperation(SuccessOperationType type, object[] args) => operations.Enqueue((type, args));
+    void OnNotice(uint code, string text) => notices.Enqueue(text);
 
     // Each request Net wrote, as the server reads it (code first).
     List<BinaryReader> Sent()

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -20,8 +21,8 @@ public class LocalDatabaseTests : IDisposable
         try { Directory.Delete(folder, true); } catch (IOException) { }
     }
 
-    readonly List<(SuccessOperationType, object[])> operations = new List<(SuccessOperationType, object[])>();
-    void OnOperation(SuccessOperationType type, object[] args) => operations.Add((type, args));
+    readonly ConcurrentQueue<(SuccessOperationType, object[])> operations = new ConcurrentQueue<(SuccessOperationType, object[])>();
+    void OnOperation(SuccessOperationType type, object[] args) => operations.Enqueue((type, args));
     object[] Result(SuccessOperationType type) => operations.Single(o => o.Item1 == type).Item2;
 
     public LocalDatabaseTests()

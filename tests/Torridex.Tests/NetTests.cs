@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -23,8 +24,8 @@ public class NetTests : IDisposable
         public override void Write(byte[] buffer, int offset, int count) => Sent.Write(buffer, offset, count);
     }
 
-    readonly List<(SuccessOperationType, object[])> operations = new List<(SuccessOperationType, object[])>();
-    readonly List<uint> notices = new List<uint>();
+    readonly ConcurrentQueue<(SuccessOperationType, object[])> operations = new ConcurrentQueue<(SuccessOperationType, object[])>();
+    readonly ConcurrentQueue<uint> notices = new ConcurrentQueue<uint>();
     int disconnections;
     readonly string folder = Path.Combine(Path.GetTempPath(), "torridex-" + Guid.NewGuid().ToString("N"));
 
@@ -47,8 +48,8 @@ public class NetTests : IDisposable
         try { Directory.Delete(folder, true); } catch (IOException) { }
     }
 
-    void OnOperation(SuccessOperationType type, object[] args) => operations.Add((type, args));
-    void OnNotice(uint code, string text) => notices.Add(code);
+    void OnOperation(SuccessOperationType type, object[] args) => operations.Enqueue((type, args));
+    void OnNotice(uint code, string text) => notices.Enqueue(code);
     void OnDisconnection() => disconnections++;
 
     internal static byte[] Frame(int key, ushort module, Action<BinaryWriter> body)
