@@ -1955,14 +1955,14 @@ namespace Torridex.Client
                     Manager.m.BufferedData.Avatars = new Dictionary<int, long>();
                 Manager.m.BufferedData.SetContactChamberDictionary(contact.ID, chamberViewList.ToList());
                 Manager.m.BufferedData.SetContact(contact);
-                // 聊天室中这个用户的名字、签名、性别随之更新
-                new ChamberManager().UpdateUserProfile(contact);
                 if (contact.ID == Manager.m.LoginAccount.Id)
                 {
                     Manager.m.LoginAccount.Mood = contact.Signature;
                     Manager.m.LoginAccount.NickName = contact.Name;
                 }
                 RaiseSuccessOperation(SuccessOperationType.GetContactProfile, contact);
+                // 聊天室中这个用户的名字、签名、性别随之更新
+                new ChamberManager().UpdateUserProfile(contact);
             }
             catch
             {
