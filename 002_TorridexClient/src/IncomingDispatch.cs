@@ -123,7 +123,7 @@ namespace Torridex.Client
                     case SuccessOperationType.DeleteContact:
                     case SuccessOperationType.AddContact:
                         // 联系人树显示 Net 重建的分组（主页还没有载入时由它载入时显示）；黑名单从个人设置恢复
-                        GlobalDataSingleton.GetInstance().ContactList.Where(c => AppData.PersonalSettings.ContactBlacklist.Contains(c.ID)).ToList().ForEach(c => c.UserStatus = Torridex.Service.Data.MessengerStatus.BlackList);
+                        GlobalDataSingleton.GetInstance().ContactList.Where(c => AppData.PersonalSettings != null && AppData.PersonalSettings.ContactBlacklist.Contains(c.ID)).ToList().ForEach(c => c.UserStatus = Torridex.Service.Data.MessengerStatus.BlackList);
                         if (ContactListView.Instance != null)
                             ContactListView.Instance.ItemsSource = AppData.ContactList;
                         // 下线的联系人：与他的文件传输结束，与他的密钥交换作废

@@ -337,7 +337,8 @@ namespace Torridex.Client
                 PopulateChamberGroup();
 
                 // 最近访问的展厅（最近的在最后），双击进入
-                if (MainWindow.Instance.ChamberLastVisistedListUserControl == null) MainWindow.Instance.SetChamberLastVisistedListUserControl();
+                // 每次登录的主页一个新的列表（上一个还是旧主页的 Expander 的内容）
+                MainWindow.Instance.SetChamberLastVisistedListUserControl();
                 ListBox visited = MainWindow.Instance.ChamberLastVisistedListUserControl;
                 foreach (ChamberRecentVisit record in ApplicationManager.AppStore.DataRecord.ChamberRecentVisitList.OrderBy(r => r.LastEntry))
                     ((RangeObservableCollection<ChamberView>)visited.DataContext).Add(new ChamberView() { ID = record.ChamberId, Name = record.Name ?? record.ChamberId.ToString(), AccountID = record.Owner });

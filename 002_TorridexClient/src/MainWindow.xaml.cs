@@ -551,8 +551,8 @@ namespace Torridex.Client
 
             this.Dispatcher.Invoke(new Action(delegate
             {
-                // 与注销一样收拾登录的状态，再转到离线页
-                Cancel();
+                // 与注销一样收拾登录的状态（聊天室留着，重新登录时重新进入），再转到离线页
+                Cancel(true);
                 this.SetOfflineTaskbarIconSource();
                 this.AdjustTaskbarIconMenu();
                 _startFrame.Navigate(StartFramePage.Offline);
@@ -678,7 +678,12 @@ namespace Torridex.Client
         public void ShowSignin()
         {
             AppData.PersonalSettings = PersonalSettings.Load(PersonalSettings.GetPath(LoginAccount.Instance.LoginName));
+            // 断线后换了帐户登录：上一个帐户留下的聊天室不重新进入
+            if (AppPath.User != null && AppPath.User != Path.Combine(AppPath.Users, LoginAccount.Instance.LoginName))
+                LeaveChambers();
             AppPath.User = Path.Combine(AppPath.Users, LoginAccount.Instance.LoginName);
+            // 最近访问的聊天室按帐户的目录读入
+            ApplicationManager.AppStore.DataRecord.ChamberRecentVisitList = AppResourceManager.LoadChamberRecentVisit();
             AppPath.Portrait = Directory.CreateDirectory(Path.Combine(AppPath.User, "Portrait")).FullName;
             ThemeSelector.ApplyTheme(AppData.PersonalSettings);
             SetDefaultTaskbarIconSource();
@@ -690,8 +695,13 @@ namespace Torridex.Client
         /// <summary>
         /// 回到登录页面（被踢下线或注销）
         /// </summary>
-        public void Cancel()
+        public void Cancel(bool keepChambers = false)
         {
+            // 会话窗口关上（它们读个人设置）；注销、被踢时离开聊天室并关窗，登录后不再重新进入
+            foreach (var cc in ContactContent.InstanceList.Values.ToList())
+                Window.GetWindow(cc)?.Close();
+            if (!keepChambers)
+                LeaveChambers();
             if (AppData.PersonalSettings != null)
             {
                 AppData.PersonalSettings.Save(PersonalSettings.GetPath(LoginAccount.Instance.LoginName));
@@ -704,6 +714,15 @@ namespace Torridex.Client
             AdjustTaskbarIconMenu();
             SystemEvents_TimeChanged(null, null);
             _startFrame.Navigate(StartFramePage.Login);
+        }
+
+        /// <summary>
+        /// 离开所有进入的聊天室并关上它们的窗口
+        /// </summary>
+        void LeaveChambers()
+        {
+            foreach (var id in ChamberManager.ChamberDataList.Keys.ToList())
+                ChamberManager.LeaveChamber(id, true);
         }
 
         /// <summary>

@@ -2501,6 +2501,13 @@ namespace Torridex.Client
                 MyChamberList = new List<RecommendedChamberView>(),
             };
 
+            // 换了帐户登录（注销、被踢或断线之后）：上一个帐户缓存的联系人、资料、聊天室与好友列表不再用
+            if (Manager.m.userofconfiguration != Manager.m.LoginAccount.Id)
+            {
+                Manager.m.BufferedData = new BufferedData();
+                GlobalDataSingleton.GetInstance().ContactList = new List<Contact>();
+                AppData.ContactList = null;
+            }
             LoadPersonalSettings();
             Manager.m.BufferedData.Avatars = new Dictionary<int, long>();
 

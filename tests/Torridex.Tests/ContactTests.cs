@@ -93,9 +93,9 @@ public class ContactTests : IDisposable
     static string[] Groups() => AppData.ContactList.Select(g => g.Name + ":" + string.Join(",", (g.Contacts ?? new ObservableCollection<Contact>()).Select(c => c.Name)) + " " + g.OnlineNumber + "/" + g.TotalNumber).ToArray();
 
     [Fact]
-    public void ContactListReplyIsGroupedAndSortedAndAnEmptyOneKeepsAList()
+    public void ContactListReplyIsGroupedAndSortedAndAnEmptyOneKeepsTheAccountsList()
     {
-        Reply(ContactList());
+        Reply(NetTests.SigninReply(), ContactList());
         Assert.Empty(GlobalDataSingleton.GetInstance().ContactList);
         Assert.Empty(AppData.ContactList);
 
@@ -110,10 +110,14 @@ public class ContactTests : IDisposable
         Reply(NetTests.Frame(0, (ushort)ModuleType.GET_CONTACT_STATUS, w => { w.Write(0); w.Write((int)ContactStatusEnum.Published); }));
         Assert.Equal("work:yan,zoe,bob 2/3", Groups()[2]);
 
-        // an empty reply keeps the cached list
-        Reply(ContactList());
+        // an empty reply keeps the cached list, also after the same account signs in again; another account's is empty
+        Reply(NetTests.SigninReply(), ContactList());
         Assert.Equal(4, GlobalDataSingleton.GetInstance().ContactList.Count);
         Assert.Equal(3, AppData.ContactList.Count);
+        LoginAccount.Instance.Id = 1002;
+        Reply(NetTests.SigninReply(), ContactList());
+        Assert.Empty(GlobalDataSingleton.GetInstance().ContactList);
+        Assert.Empty(AppData.ContactList);
     }
 
     [Fact]

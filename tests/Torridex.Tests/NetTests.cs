@@ -62,6 +62,20 @@ public class NetTests : IDisposable
         return BitConverter.GetBytes(IPAddress.HostToNetworkOrder(data.Length)).Concat(data).ToArray();
     }
 
+    // SIGNIN as the server accepts it: password, queue states, own chambers.
+    internal static byte[] SigninReply()
+    {
+        var password = RealExperienceSecurityService.EncryptionDesCbc(RealExperienceSecurityService.CacheKeyDes, 0, System.Text.Encoding.UTF8.GetBytes("pw"));
+        return Frame(0, (ushort)ModuleType.SIGNIN, w =>
+        {
+            w.Write((byte)0);
+            w.Write(password.Length);
+            w.Write(password);
+            w.Write(new byte[] { (byte)InLineTypeEnum.Ready, (byte)InLineTypeEnum.InLine });
+            w.WriteLines(new List<string> { "5;room.png;7" });
+        });
+    }
+
     static byte[] Notice(int key, uint code) => Frame(key, (ushort)ModuleType.SYSTEM_MESSAGE,
         w => w.WriteMessage(new SystemMessage { AlertCode1 = code, AlertCode2 = (uint)OfflineNoticeMap.TIP_MESSAGE }));
 
@@ -134,16 +148,7 @@ public class NetTests : IDisposable
     [Fact]
     public void SigninReplyIsHandedOnAsResultOrFailure()
     {
-        var password = RealExperienceSecurityService.EncryptionDesCbc(RealExperienceSecurityService.CacheKeyDes, 0, System.Text.Encoding.UTF8.GetBytes("pw"));
-        Run(new Net(), int.MaxValue,
-            Frame(0, (ushort)ModuleType.SIGNIN, w =>
-            {
-                w.Write((byte)0);
-                w.Write(password.Length);
-                w.Write(password);
-                w.Write(new byte[] { (byte)InLineTypeEnum.Ready, (byte)InLineTypeEnum.InLine });
-                w.WriteLines(new List<string> { "5;room.png;7" });
-            }),
+        Run(new Net(), int.MaxValue, SigninReply(),
             Frame(0, (ushort)ModuleType.SIGNIN, w => { w.Write((byte)Torridex.Service.Data.SigninResult.Kicked); w.Write(0); }));
 
         var result = (Torridex.Client.SigninResult)operations.Single(o => o.Item1 == SuccessOperationType.Signin).Item2[0];
