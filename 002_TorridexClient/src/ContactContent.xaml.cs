@@ -128,7 +128,8 @@ namespace Torridex.Client {
         /// </summary>
         private void InitializeDrop() {
             MessageEditor.AllowDrop = true;
-            MessageEditor.DragOver += DragOverHandler;
+            // 编辑框自己的 DragOver 拒绝文件（不是可粘贴的格式）并标为已处理，所以在 Preview 阶段接受
+            MessageEditor.PreviewDragOver += DragOverHandler;
             MessageEditor.Drop += DropHandler;
         }
 
