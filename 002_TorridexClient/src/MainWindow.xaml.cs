@@ -681,6 +681,12 @@ namespace Torridex.Client
             // 断线后换了帐户登录：上一个帐户留下的聊天室不重新进入
             if (AppPath.User != null && AppPath.User != Path.Combine(AppPath.Users, LoginAccount.Instance.LoginName))
                 LeaveChambers();
+            // 换了帐户登录：上一个帐户暂存的（没有看的）联系人消息与未读标记不留给这个帐户
+            if (AppPath.User != null && AppPath.User != Path.Combine(AppPath.Users, LoginAccount.Instance.LoginName))
+            {
+                ContactContent.HistoryCache.Clear();
+                ContactContent.UnreadContacts.Clear();
+            }
             AppPath.User = Path.Combine(AppPath.Users, LoginAccount.Instance.LoginName);
             // 最近访问的聊天室按帐户的目录读入
             ApplicationManager.AppStore.DataRecord.ChamberRecentVisitList = AppResourceManager.LoadChamberRecentVisit();
