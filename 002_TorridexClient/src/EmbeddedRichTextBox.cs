@@ -351,7 +351,8 @@ namespace Torridex.Client
                     data.Add("<a_>");
                     data.Add(((Hyperlink)caretPosition.Parent).NavigateUri.AbsoluteUri);
                     System.Diagnostics.Trace.WriteLine(string.Format("Run: {0}", ((Hyperlink)caretPosition.Parent).NavigateUri.AbsoluteUri));
-                    caretPosition = ((Run)((Hyperlink)caretPosition.Parent).Inlines.FirstInline).ContentEnd;
+                    // 跳过整个链接（停在其 Run 的末尾时，下一位置又在链接之内，复制不会结束）
+                    caretPosition = ((Hyperlink)caretPosition.Parent).ElementEnd;
                 }
                 else if (caretPosition.Parent is InlineUIContainer && (caretPosition.Parent as InlineUIContainer).Tag is EmbeddedImage)
                 {
