@@ -1836,7 +1836,10 @@ namespace Torridex.Client
                 var id = reader.ReadInt32();
                 var path = FileProperty.Instance.GetActualPath(FileProperty.FilePushType.ContactGroup, id + ".png");
                 Directory.CreateDirectory(Path.GetDirectoryName(path));
-                File.WriteAllBytes(path, reader.ReadBytes(reader.ReadInt32()));
+                var portrait = reader.ReadBytes(reader.ReadInt32());
+                // 显示着的头像（行的 Image）锁着这个文件：内容没有变时不重写（每次列表重建后行都再取一次）
+                if (!File.Exists(path) || !File.ReadAllBytes(path).SequenceEqual(portrait))
+                    File.WriteAllBytes(path, portrait);
                 var contact = GlobalDataSingleton.GetInstance().ContactList.Find(x => x.ID == id);
                 if (contact != null)
                     contact.Portrait = path;

@@ -125,12 +125,19 @@ public class ContactTests : IDisposable
     {
         var portraits = AppPath.Portrait;
         AppPath.Portrait = Path.Combine(folder, "Portrait");
+        var portrait = NetTests.Frame(0, (ushort)ModuleType.PORTRAIT_REQUEST, w => { w.Write(7); w.Write(3); w.Write(new byte[] { 1, 2, 3 }); });
         try
         {
-            Reply(ContactList((7, "zoe", "work", ContactStatusEnum.Offline)),
-                NetTests.Frame(0, (ushort)ModuleType.PORTRAIT_REQUEST, w => { w.Write(7); w.Write(3); w.Write(new byte[] { 1, 2, 3 }); }));
+            Reply(ContactList((7, "zoe", "work", ContactStatusEnum.Offline)), portrait);
             Assert.Equal(Path.Combine(AppPath.Portrait, "7.png"), GlobalDataSingleton.GetInstance().ContactList[0].Portrait);
             Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(Path.Combine(AppPath.Portrait, "7.png")));
+
+            // the rebuilt row asks again: the same picture is not written over the file the shown row holds
+            var written = new DateTime(2020, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+            File.SetLastWriteTimeUtc(Path.Combine(AppPath.Portrait, "7.png"), written);
+            Reply(ContactList((7, "zoe", "work", ContactStatusEnum.Offline)), portrait);
+            Assert.Equal(written, File.GetLastWriteTimeUtc(Path.Combine(AppPath.Portrait, "7.png")));
+            Assert.Equal(Path.Combine(AppPath.Portrait, "7.png"), GlobalDataSingleton.GetInstance().ContactList[0].Portrait);
         }
         finally { AppPath.Portrait = portraits; }
     }
