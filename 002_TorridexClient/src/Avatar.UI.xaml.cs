@@ -276,6 +276,8 @@ namespace Torridex.Client
             _gd.BlendState = BlendState.Opaque;
             // The preview always shows the standing pose, whatever action was set before.
             _charactar.Action = CharactarBehavior.stand;
+            // 蒙皮变换只在骨骼动画的 Update 中算出：不算就画不出角色
+            _charactar.Update(e.GameTime, null);
             _charactar.Draw(_view, _projection);
         }
         #endregion

@@ -60,12 +60,14 @@ namespace Torridex.Client
         /// </summary>
         void BehaviorList_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            if (SelectedBehavior == null)
+            // 打开时（Loaded）选中的是已记下的动作：不做，只有新选的才做
+            if (SelectedBehavior == null || SelectedBehavior.Behavior == Settings.Instance.ShowActions.Value)
                 return;
             Settings.Instance.ShowActions.Value = SelectedBehavior.Behavior;
             var window = PlacementTarget == null ? null : Window.GetWindow(PlacementTarget) as ChamberClearWindow;
             if (window != null && window.Renderer.Engine != null && SelectedBehavior.Behavior != CharactarBehavior.Normal)
                 window.Renderer.PlayActorBehavior(SelectedBehavior.Behavior, window.ChamberView.ID);
+            Close();
         }
         /// <summary>
         /// Clears only the selection; the list and popup stay as built.
@@ -89,6 +91,8 @@ namespace Torridex.Client
                 _host.PopupAnimation = System.Windows.Controls.Primitives.PopupAnimation.Fade;
 
                 _host.AllowsTransparency = true;
+                // 点在别处时关上
+                _host.StaysOpen = false;
                 _host.Child = this;
 
                 // Position comes from the placement target, so PlacementTarget must be set before
@@ -102,6 +106,8 @@ namespace Torridex.Client
 
             if (_host.IsOpen == false)
             {
+                // 位置相对于打开它的按钮（CustomPopupPlacementCallback）
+                _host.PlacementTarget = PlacementTarget;
                 // Binds IsOpen to the owning window's IsActive, so the popup shuts when that
                 // window loses activation. This step is skipped when the control has no window
                 // yet.
