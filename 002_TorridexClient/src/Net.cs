@@ -802,6 +802,8 @@ namespace Torridex.Client
                 ChamberData cd;
                 if (result == 0 && ChamberManager.ChamberDataList.TryGetValue(chamberId, out cd))
                 {
+                    // 当前聊天室与频道成对记下（图厅按这一对读写）
+                    GlobalDataSingleton.GetInstance().CurrentChamber.Id = chamberId;
                     GlobalDataSingleton.GetInstance().CurrentChamber.ChannelId = cd.ChannelId = channelId;
                     foreach (var channel in cd.ChannelViewerSource)
                         channel.Entered = channel.ID == channelId;

@@ -71,6 +71,7 @@ public class ChamberTests : IDisposable
         Assert.Equal(new[] { 1, 1 }, cd.ChannelViewerSource.Select(c => c.OnlineNumber));
 
         // full, then a wrong password: still in channel 2, no password kept; then allowed: the password is kept
+        GlobalDataSingleton.GetInstance().CurrentChamber.Id = 1;           // another chamber entered since
         foreach (byte result in new byte[] { 1, 2, 0 })
         {
             ChamberManager.ChannelPasswordList[3] = "pw";
@@ -79,7 +80,7 @@ public class ChamberTests : IDisposable
             Assert.Equal(result == 0 ? "pw" : "", Password(3));
         }
         Assert.Empty(ChamberManager.ChannelPasswordList);
-        Assert.Equal(3, GlobalDataSingleton.GetInstance().CurrentChamber.ChannelId);
+        Assert.Equal((5, 3), (GlobalDataSingleton.GetInstance().CurrentChamber.Id, GlobalDataSingleton.GetInstance().CurrentChamber.ChannelId));
 
         // channel 2 deleted: its row goes (the lists are the window's, WPF)
         Net.Current.DeleteChamberChannel(5, 2);
