@@ -309,7 +309,8 @@ namespace Torridex.Client {
                 var last = _actor.Onliner.Position;
                 _actor.InputHandle(gameTime, Engine.Camera);
                 var lastBehavior = _actor.IsRun() ? CharactarBehavior.run : CharactarBehavior.stand;
-                _actor.Update(gameTime, Engine.Camera);
+                // 角色的动作时钟每帧只前进一次：在其 Onliner 的 Update 中（UpdateCharacters）
+                _actor.Update(new GameTime(gameTime.TotalGameTime, TimeSpan.Zero), Engine.Camera);
                 _actor.AdjustCamera(Engine.Camera);
                 // 跑、停或位置变了就告诉服务器（选定的动作由 PlayActorBehavior 发出，不被下一帧的站立盖过）
                 if((lastBehavior != _lastActorBehavior && (lastBehavior == CharactarBehavior.run || _lastActorBehavior == CharactarBehavior.run)) || (_actor.Onliner.Position - _lastActorPosition).Length() > 0.5f) {

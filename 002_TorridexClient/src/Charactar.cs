@@ -233,8 +233,8 @@ namespace Torridex.Client
                 _animationController.Advance(elapsed, Matrix.Identity);
             }
             UpdateTransform();
-            if (Animation != null)
-                Animation.Update(gameTime, _matrix);
+            // 骨骼按控制器的时钟（与 Actor.Update 的 SetSkinTransforms 同一个时钟）
+            _skinnedModel.SetSkinTransforms();
 
             if (camera != null && Room != null && Room.Width > 0 && Room.Height > 0)
             {

@@ -159,8 +159,12 @@ public class Room3DTests : IDisposable
 
         onliner.PlayBehavior(CharactarBehavior.hello);
         var player = sam.Animator.GetPlayers()[0];
-        onliner.Animation.Update(new GameTime(TimeSpan.FromMilliseconds(10), TimeSpan.Zero), Matrix.Identity);
-        onliner.Animation.Update(new GameTime(TimeSpan.FromMilliseconds(500), TimeSpan.Zero), Matrix.Identity);
+        var (actor, scene) = (new Actor(onliner), Scene());                                // one's own avatar, frames as the renderer runs them
+        foreach (int s in new[] { 100, 101 })
+        {
+            actor.Update(new GameTime(TimeSpan.FromSeconds(s), TimeSpan.Zero), scene.Camera);
+            onliner.Update(new GameTime(TimeSpan.FromSeconds(s), TimeSpan.FromMilliseconds(250)), scene.Camera);
+        }
         Assert.Equal("hello", onliner.CurrentAnimationController.ReplayOnCompletion);
         Assert.True(player.SkinTransforms[1].Translation.Y > 0.5f);                       // the arm is raised
     }
