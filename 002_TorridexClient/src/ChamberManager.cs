@@ -302,6 +302,8 @@ namespace Torridex.Client {
             users.Sort(ChamberUserComparer.Instance);
             AppCore.SyncInvoke(new ThreadStart(() => {
                 if(self != null) Cache.Retention.ChamberUser = cd.ChamberPersonalData = self;
+                // 自己是不是拥有者（拥有者才有申请与黑名单），同身份的回复（UpdateChamberRole）一样记下
+                if(self != null) Cache.Chamber.OwnerChambers[chamberId] = self.Role == (short)ChamberUserRole.Creator;
                 cd.MemberList = users;
                 cd.UserViewerSource.Clear();
                 users.ForEach(cd.UserViewerSource.Add);

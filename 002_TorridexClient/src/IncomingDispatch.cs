@@ -216,7 +216,8 @@ namespace Torridex.Client
                         _chamberManager.Generate((Torridex.Service.Data.ChamberView)args[0]);
                         break;
                     case SuccessOperationType.EnterChamberCheck:
-                        // 不能进入：申请加入
+                        // 不能进入：申请加入（换频道被拒时也是这个回复：不再等着换频道）
+                        ChamberChannelItem.ChangingChamberIdList.Clear();
                         int[] entering;
                         if (!(bool)args[0] && GlobalDataSingleton.GetInstance().Waiters.TryGetValue(Torridex.Service.Data.MessageCode.EnterChamber, out entering))
                             ChamberPetition.Show(new Torridex.Service.Data.ChamberView { ID = entering[0] });

@@ -816,7 +816,7 @@ namespace Torridex.Client
                 else if (result == 1)
                     new ChamberManager().ChamberChannelFull(chamberId);
                 else if (result == 2)
-                    new ChamberManager().InvalidChamberChannelPassword(chamberId);
+                    AppCore.SyncInvoke(new ThreadStart(() => new ChamberManager().InvalidChamberChannelPassword(chamberId)), false);
             }
             catch
             {
@@ -1239,8 +1239,9 @@ namespace Torridex.Client
                 new ChamberManager().AddChamberRole(chamberId, userId, role);
                 if (userId == Manager.m.LoginAccount.Id)
                     ChamberManager.UpdateChamberRole(chamberId, role);
-                if (role == (short)ChamberUserRole.Creator && Cache.Chamber.ChamberList.ContainsKey(chamberId))
-                    ChamberManager.TransferChamberRole(Cache.Chamber.ChamberList[chamberId]);
+                ChamberView transferred;
+                if (role == (short)ChamberUserRole.Creator && Cache.Chamber.ChamberList.TryGetValue(chamberId, out transferred))
+                    AppCore.SyncInvoke(new ThreadStart(() => ChamberManager.TransferChamberRole(transferred)), false);
                 finishflag = true;
 
                 RaiseSystemMessage(Constants.OPERATION_COMPLETE);

@@ -44,13 +44,15 @@ public class ChamberTests : IDisposable
     [Fact]
     public void EnteredChamberAndItsUsersAreFiledAndItsChannelsAsked()
     {
-        var sent = NetTests.Run(new Net(), int.MaxValue, Entered((short)ChamberUserRole.Member, 7, 8));
+        Cache.Chamber.OwnerChambers.Remove(5);
+        var sent = NetTests.Run(new Net(), int.MaxValue, Entered((short)ChamberUserRole.Creator, 7, 8));
 
         var cd = ChamberManager.ChamberDataList[5];
         Assert.Equal((5, 2), (GlobalDataSingleton.GetInstance().CurrentChamber.Id, cd.ChannelId));
         Assert.Equal("hall", Cache.TemporaryChamber.ChamberList[5].Name);
         Assert.Equal(new[] { 1001, 7, 8 }, cd.UserViewerSource.Select(u => u.ID));
         Assert.Equal(1001, Cache.Retention.ChamberUser.ID);
+        Assert.True(Cache.Chamber.OwnerChambers[5]); // the owner's own role is recorded (petitions and blacklist menu)
         var request = sent.Single(r => r.ReadUInt16() == (ushort)MessageCode.GetChamberChannelList);
         Assert.Equal(5, request.ReadInt32());
     }
