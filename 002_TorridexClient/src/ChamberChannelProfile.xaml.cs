@@ -148,7 +148,7 @@ namespace Torridex.Client
                     rb = this.cAccessMember;
                 }
                 rb.IsChecked = true;
-                this.cUserLimit.Text = _cc.UserLimit.ToString();
+                this.cUserLimit.Text = (_cc.UserLimit ?? 0).ToString();
 
                 // 场景
                 this.tScene.SelectedIndex = Util.mod((_cc.Scene ?? 0) - 1, 17);
