@@ -816,7 +816,15 @@ namespace Torridex.Client
                 else if (result == 1)
                     new ChamberManager().ChamberChannelFull(chamberId);
                 else if (result == 2)
+                {
+                    // 记下的密码不对了（频道的密码已改）：忘掉它，下次换频道时重新问
+                    ChamberChannel saved;
+                    if (ChamberChannelManager.GetInstance().ChamberChannels.TryGetValue(channelId, out saved))
+                        saved.Password = "";
+                    using (var dao = new DataAccessEmbeddedDB())
+                        dao.Insert("UPDATE CHAMBER_CHANNEL SET password = '' WHERE chamberId = @chamberId AND ChannelId = @channelId", new SqlParameterEx("@chamberId", chamberId), new SqlParameterEx("@channelId", channelId));
                     AppCore.SyncInvoke(new ThreadStart(() => new ChamberManager().InvalidChamberChannelPassword(chamberId)), false);
+                }
             }
             catch
             {

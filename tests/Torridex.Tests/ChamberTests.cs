@@ -88,6 +88,11 @@ public class ChamberTests : IDisposable
         NetTests.Run(new Net(), int.MaxValue, Frame(ModuleType.DELETE_CHAMBER_CHANNEL, w => { }));
         Assert.Null(Password(2));
         Assert.Equal("pw", Password(3));
+
+        // the kept password refused (changed since): it is forgotten, so the next change asks for it
+        NetTests.Run(new Net(), int.MaxValue, Frame(ModuleType.CHANGE_CHAMBER_CHANNEL, w => { w.Write(5); w.Write(3); w.Write((byte)2); }));
+        Assert.Equal("", Password(3));
+        Assert.Equal("", ChamberChannelManager.GetInstance().ChamberChannels[3].Password);
     }
 
     [Fact]
