@@ -818,7 +818,15 @@ namespace Torridex.Client
                 else if (result == 1)
                     new ChamberManager().ChamberChannelFull(chamberId);
                 else if (result == 2)
-                    new ChamberManager().InvalidChamberChannelPassword(chamberId);
+                {
+                    // 记下的密码不对了（频道的密码已改）：忘掉它，下次换频道时重新问
+                    ChamberChannel saved;
+                    if (ChamberChannelManager.GetInstance().ChamberChannels.TryGetValue(channelId, out saved))
+                        saved.Password = "";
+                    using (var dao = new DataAccessEmbeddedDB())
+                        dao.Insert("UPDATE CHAMBER_CHANNEL SET password = '' WHERE chamberId = @chamberId AND ChannelId = @channelId", new SqlParameterEx("@chamberId", chamberId), new SqlParameterEx("@channelId", channelId));
+                    AppCore.SyncInvoke(new ThreadStart(() => new ChamberManager().InvalidChamberChannelPassword(chamberId)), false);
+                }
             }
             catch
             {
@@ -1241,8 +1249,9 @@ namespace Torridex.Client
                 new ChamberManager().AddChamberRole(chamberId, userId, role);
                 if (userId == Manager.m.LoginAccount.Id)
                     ChamberManager.UpdateChamberRole(chamberId, role);
-                if (role == (short)ChamberUserRole.Creator && Cache.Chamber.ChamberList.ContainsKey(chamberId))
-                    ChamberManager.TransferChamberRole(Cache.Chamber.ChamberList[chamberId]);
+                ChamberView transferred;
+                if (role == (short)ChamberUserRole.Creator && Cache.Chamber.ChamberList.TryGetValue(chamberId, out transferred))
+                    AppCore.SyncInvoke(new ThreadStart(() => ChamberManager.TransferChamberRole(transferred)), false);
                 finishflag = true;
 
                 RaiseSystemMessage(Constants.OPERATION_COMPLETE);

@@ -44,13 +44,15 @@ public class ChamberTests : IDisposable
     [Fact]
     public void EnteredChamberAndItsUsersAreFiledAndItsChannelsAsked()
     {
-        var sent = NetTests.Run(new Net(), int.MaxValue, Entered((short)ChamberUserRole.Member, 7, 8));
+        Cache.Chamber.OwnerChambers.Remove(5);
+        var sent = NetTests.Run(new Net(), int.MaxValue, Entered((short)ChamberUserRole.Creator, 7, 8));
 
         var cd = ChamberManager.ChamberDataList[5];
         Assert.Equal((5, 2), (GlobalDataSingleton.GetInstance().CurrentChamber.Id, cd.ChannelId));
         Assert.Equal("hall", Cache.TemporaryChamber.ChamberList[5].Name);
         Assert.Equal(new[] { 1001, 7, 8 }, cd.UserViewerSource.Select(u => u.ID));
         Assert.Equal(1001, Cache.Retention.ChamberUser.ID);
+        Assert.True(Cache.Chamber.OwnerChambers[5]); // the owner's own role is recorded (petitions and blacklist menu)
         var request = sent.Single(r => r.ReadUInt16() == (ushort)MessageCode.GetChamberChannelList);
         Assert.Equal(5, request.ReadInt32());
     }
@@ -87,6 +89,11 @@ public class ChamberTests : IDisposable
         NetTests.Run(new Net(), int.MaxValue, Frame(ModuleType.DELETE_CHAMBER_CHANNEL, w => { }));
         Assert.Null(Password(2));
         Assert.Equal("pw", Password(3));
+
+        // the kept password refused (changed since): it is forgotten, so the next change asks for it
+        NetTests.Run(new Net(), int.MaxValue, Frame(ModuleType.CHANGE_CHAMBER_CHANNEL, w => { w.Write(5); w.Write(3); w.Write((byte)2); }));
+        Assert.Equal("", Password(3));
+        Assert.Equal("", ChamberChannelManager.GetInstance().ChamberChannels[3].Password);
     }
 
     [Fact]
