@@ -269,7 +269,9 @@ namespace Torridex.Client
                         // 用户头像存入 LocalAvatar，各聊天室的用户行显示它
                         var portraitPath = Path.Combine(ApplicationManager.AppStore.LocalAvatar, args[0].ToString());
                         Directory.CreateDirectory(ApplicationManager.AppStore.LocalAvatar);
-                        File.WriteAllBytes(portraitPath, (byte[])args[1]);
+                        // 显示着的头像锁着这个文件：内容没有变时不重写
+                        if (!File.Exists(portraitPath) || !File.ReadAllBytes(portraitPath).SequenceEqual((byte[])args[1]))
+                            File.WriteAllBytes(portraitPath, (byte[])args[1]);
                         foreach (var cd in ChamberManager.ChamberDataList.Values)
                             foreach (var user in cd.UserViewerSource.Where(u => u.ID == (int)args[0]))
                                 user.Portrait = portraitPath;
