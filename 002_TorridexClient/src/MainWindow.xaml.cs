@@ -678,9 +678,13 @@ namespace Torridex.Client
         public void ShowSignin()
         {
             AppData.PersonalSettings = PersonalSettings.Load(PersonalSettings.GetPath(LoginAccount.Instance.LoginName));
-            // 断线后换了帐户登录：上一个帐户留下的聊天室不重新进入
+            // 换了帐户登录：上一个帐户留下的聊天室（断线后）不重新进入，它未读的会话消息与新消息列表不再显示
             if (AppPath.User != null && AppPath.User != Path.Combine(AppPath.Users, LoginAccount.Instance.LoginName))
+            {
                 LeaveChambers();
+                ContactContent.HistoryCache.Clear();
+                NotificationPanel.Instance.Children.Clear();
+            }
             AppPath.User = Path.Combine(AppPath.Users, LoginAccount.Instance.LoginName);
             // 最近访问的聊天室按帐户的目录读入
             ApplicationManager.AppStore.DataRecord.ChamberRecentVisitList = AppResourceManager.LoadChamberRecentVisit();
