@@ -2507,6 +2507,9 @@ namespace Torridex.Client
                 Manager.m.BufferedData = new BufferedData();
                 GlobalDataSingleton.GetInstance().ContactList = new List<Contact>();
                 AppData.ContactList = null;
+                // 昵称、头像按帐户读入（没有这个帐户的文件时为空，不把上一个帐户的存进它的文件）
+                Manager.m.LoginAccount.NickName = null;
+                Manager.m.LoginAccount.Portrait = null;
             }
             LoadPersonalSettings();
             Manager.m.BufferedData.Avatars = new Dictionary<int, long>();

@@ -161,6 +161,17 @@ public class NetTests : IDisposable
     }
 
     [Fact]
+    public void AnotherAccountsSigninKeepsNotThePreviousNickName()
+    {
+        Run(new Net(), int.MaxValue, SigninReply());
+        LoginAccount.Instance.NickName = "ann";
+        LoginAccount.Instance.Id = 1003 + Environment.ProcessId; // an account with no file of its own yet
+        Run(new Net(), int.MaxValue, SigninReply());
+        Assert.Null(LoginAccount.Instance.NickName);
+        File.Delete(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "LocalData", LoginAccount.Instance.Id + ".config"));
+    }
+
+    [Fact]
     public void FramesSplitAcrossReadsAreDispatched()
     {
         Run(new Net(), 3, Notice(0, 0x10), Notice(0, 0x11));
