@@ -706,6 +706,9 @@ namespace Torridex.Client
                 Window.GetWindow(cc)?.Close();
             if (!keepChambers)
                 LeaveChambers();
+            // 文件传输随登录结束（与断线时一样）
+            foreach (var userId in Net.FileTransfers.Values.Select(t => t.UserId).Distinct().ToList())
+                FileTransferViewer.ConnectionLostHandle(userId);
             if (AppData.PersonalSettings != null)
             {
                 AppData.PersonalSettings.Save(PersonalSettings.GetPath(LoginAccount.Instance.LoginName));
