@@ -678,12 +678,14 @@ namespace Torridex.Client
         public void ShowSignin()
         {
             AppData.PersonalSettings = PersonalSettings.Load(PersonalSettings.GetPath(LoginAccount.Instance.LoginName));
-            // 换了帐户登录：上一个帐户留下的聊天室（断线后）不重新进入，它未读的会话消息与新消息列表不再显示
+            // 换了帐户登录：上一个帐户留下的聊天室（断线后）不重新进入，它未读的会话消息、新消息列表与系统通知不再显示
             if (AppPath.User != null && AppPath.User != Path.Combine(AppPath.Users, LoginAccount.Instance.LoginName))
             {
                 LeaveChambers();
                 ContactContent.HistoryCache.Clear();
                 NotificationPanel.Instance.Children.Clear();
+                ChatFrame.Current.NoticeMessages.Clear();
+                ChatFrame.Current.ChatPanel.ButtonNotice.Visibility = Visibility.Hidden;
             }
             AppPath.User = Path.Combine(AppPath.Users, LoginAccount.Instance.LoginName);
             // 最近访问的聊天室按帐户的目录读入
