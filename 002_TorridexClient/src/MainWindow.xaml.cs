@@ -678,14 +678,15 @@ namespace Torridex.Client
         public void ShowSignin()
         {
             AppData.PersonalSettings = PersonalSettings.Load(PersonalSettings.GetPath(LoginAccount.Instance.LoginName));
-            // 断线后换了帐户登录：上一个帐户留下的聊天室不重新进入
-            if (AppPath.User != null && AppPath.User != Path.Combine(AppPath.Users, LoginAccount.Instance.LoginName))
-                LeaveChambers();
-            // 换了帐户登录：上一个帐户暂存的（没有看的）联系人消息与未读标记不留给这个帐户
+            // 换了帐户登录：上一个帐户留下的聊天室（断线后）不重新进入，它未读的会话消息与标记、新消息列表与系统通知不再显示
             if (AppPath.User != null && AppPath.User != Path.Combine(AppPath.Users, LoginAccount.Instance.LoginName))
             {
+                LeaveChambers();
                 ContactContent.HistoryCache.Clear();
                 ContactContent.UnreadContacts.Clear();
+                NotificationPanel.Instance.Children.Clear();
+                ChatFrame.Current.NoticeMessages.Clear();
+                ChatFrame.Current.ChatPanel.ButtonNotice.Visibility = Visibility.Hidden;
             }
             AppPath.User = Path.Combine(AppPath.Users, LoginAccount.Instance.LoginName);
             // 最近访问的聊天室按帐户的目录读入
@@ -708,6 +709,9 @@ namespace Torridex.Client
                 Window.GetWindow(cc)?.Close();
             if (!keepChambers)
                 LeaveChambers();
+            // 文件传输随登录结束（与断线时一样）
+            foreach (var userId in Net.FileTransfers.Values.Select(t => t.UserId).Distinct().ToList())
+                FileTransferViewer.ConnectionLostHandle(userId);
             if (AppData.PersonalSettings != null)
             {
                 AppData.PersonalSettings.Save(PersonalSettings.GetPath(LoginAccount.Instance.LoginName));
