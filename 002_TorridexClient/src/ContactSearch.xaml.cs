@@ -122,12 +122,14 @@ namespace Torridex.Client
 		}
 
 		/// <summary>
-		/// 在主题窗口中打开查找。
+		/// 在主题窗口中打开查找（chamber：打开在展厅标签上）。
 		/// </summary>
-		public static void Show()
+		public static void Show(bool chamber = false)
 		{
+			ContactSearch search = new ContactSearch();
+			search.TabItemChamber.IsSelected = chamber;
 			ThemeWindow window = new ThemeWindow();
-			window.ShowWindow(new ContactSearch());
+			window.ShowWindow(search);
 			window.Show();
 		}
 

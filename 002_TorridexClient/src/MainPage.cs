@@ -202,11 +202,7 @@ namespace Torridex.Client
         private void MenuChamberSearch_Click(object sender, RoutedEventArgs e)
         {
             // 查找窗口的展厅标签
-            ContactSearch search = ContactSearch.Instance = new ContactSearch();
-            search.TabItemChamber.IsSelected = true;
-            ThemeWindow host = new ThemeWindow();
-            host.ShowWindow(search);
-            host.Show();
+            ContactSearch.Show(true);
         }
         #endregion ChamberViewer Event Handlers
 
