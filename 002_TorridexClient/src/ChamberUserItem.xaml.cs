@@ -52,13 +52,16 @@ namespace Torridex.Client
 
 		private void MenuContactProfile_Click(object sender, RoutedEventArgs e)
 		{
+			// 自己的一行：回复到达后打开自己的资料（ContactPersonalProfile），如个人面板的头像
+			if (_chamberUserView.ID == LoginAccount.Instance.Id)
+				GlobalDataSingleton.GetInstance().Waiters[MessageCode.GetContactProfile] = new[] { LoginAccount.Instance.Id };
 			Net.Current.GetContactProfile(_chamberUserView.ID);
 		}
 
 		private void MenuGetContactChamber_Click(object sender, RoutedEventArgs e)
 		{
 			// 资料的回复带着对方所在的展厅
-			Net.Current.GetContactProfile(_chamberUserView.ID);
+			MenuContactProfile_Click(sender, e);
 		}
 
 		private void MenuAddContact_Click(object sender, RoutedEventArgs e)

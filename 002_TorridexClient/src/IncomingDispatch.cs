@@ -83,7 +83,8 @@ namespace Torridex.Client
                         ChamberManager.ReenterVirtualScene();
                         foreach (var cd in ChamberManager.ChamberDataList.Values.ToList())
                         {
-                            Net.Current.EnterChamber(cd.Id, cd.ChannelId);
+                            Torridex.Service.Data.ChamberChannel saved;
+                            Net.Current.EnterChamber(cd.Id, cd.ChannelId, ChamberChannelManager.GetInstance().ChamberChannels.TryGetValue(cd.ChannelId, out saved) ? saved.Password : null);
                             ChamberManager.ReenterChamberFinishHandle(cd);
                         }
                         break;
@@ -216,10 +217,13 @@ namespace Torridex.Client
                         _chamberManager.Generate((Torridex.Service.Data.ChamberView)args[0]);
                         break;
                     case SuccessOperationType.EnterChamberCheck:
-                        // 不能进入：申请加入（换频道被拒时也是这个回复：不再等着换频道）
+                        // 不能进入：申请加入（换频道被拒时也是这个回复：申请换频道的那个聊天室，不再等着换频道）
+                        var changing = ChamberChannelItem.ChangingChamberIdList.FirstOrDefault();
                         ChamberChannelItem.ChangingChamberIdList.Clear();
                         int[] entering;
-                        if (!(bool)args[0] && GlobalDataSingleton.GetInstance().Waiters.TryGetValue(Torridex.Service.Data.MessageCode.EnterChamber, out entering))
+                        if (!(bool)args[0] && changing != 0)
+                            ChamberPetition.Show(new Torridex.Service.Data.ChamberView { ID = changing });
+                        else if (!(bool)args[0] && GlobalDataSingleton.GetInstance().Waiters.TryGetValue(Torridex.Service.Data.MessageCode.EnterChamber, out entering))
                             ChamberPetition.Show(new Torridex.Service.Data.ChamberView { ID = entering[0] });
                         break;
                     case SuccessOperationType.GetChamberList:

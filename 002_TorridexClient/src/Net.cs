@@ -1611,7 +1611,8 @@ namespace Torridex.Client
                         var roomId = reader1.GetInt32(reader1.GetOrdinal("Id"));
                         var icon = reader1.GetString(reader1.GetOrdinal("Icon"));
                         var channelId = reader1.GetInt32(reader1.GetOrdinal("ChannelId"));
-                        var chamberRow = new RecommendedChamberView() { Id = roomId, ChannelId = channelId, Icon = icon };
+                        var name = reader1.GetString(reader1.GetOrdinal("Name"));
+                        var chamberRow = new RecommendedChamberView() { Id = roomId, Name = name, ChannelId = channelId, Icon = icon };
                         recommendedChamberViewList.Add(chamberRow);
                     }
                 }
@@ -1848,6 +1849,9 @@ namespace Torridex.Client
                 var path = FileProperty.Instance.GetActualPath(FileProperty.FilePushType.ContactGroup, id + ".png");
                 Directory.CreateDirectory(Path.GetDirectoryName(path));
                 var portrait = reader.ReadBytes(reader.ReadInt32());
+                // 没有头像（0 字节）：不写文件，行留着默认的头像
+                if (portrait.Length == 0)
+                    return;
                 // 显示着的头像（行的 Image）锁着这个文件：内容没有变时不重写（每次列表重建后行都再取一次）
                 if (!File.Exists(path) || !File.ReadAllBytes(path).SequenceEqual(portrait))
                     File.WriteAllBytes(path, portrait);

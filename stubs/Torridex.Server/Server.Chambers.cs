@@ -134,7 +134,7 @@ namespace Torridex.Server
                         var add = code == MessageCode.AddChamberRole;
                         var role = add ? (ChamberUserRole)r.ReadInt32() : ChamberUserRole.Member;
                         if (add) chamber.Roles[userId] = role;
-                        else if (userId != chamber.OwnerId) chamber.Roles.Remove(userId);
+                        else if (userId != chamber.OwnerId) chamber.Roles[userId] = role;
                         Account target;
                         _accounts.TryGetValue(userId, out target);
                         foreach (var session in new[] { s, target == null ? null : target.Session }.Where(x => x != null).Distinct())
@@ -262,6 +262,7 @@ namespace Torridex.Server
                 Category2 = chamber.Category2,
                 AccountID = chamber.OwnerId,
                 Role = (short)RoleOf(chamber, userId),
+                ChamberStatus = ChamberStatus.Active,
             };
         }
 

@@ -128,9 +128,13 @@ public class ContactTests : IDisposable
         var portrait = NetTests.Frame(0, (ushort)ModuleType.PORTRAIT_REQUEST, w => { w.Write(7); w.Write(3); w.Write(new byte[] { 1, 2, 3 }); });
         try
         {
-            Reply(ContactList((7, "zoe", "work", ContactStatusEnum.Offline)), portrait);
+            // an account with no picture answers 0 bytes: no file, the row keeps its default
+            Reply(ContactList((7, "zoe", "work", ContactStatusEnum.Offline), (8, "yan", "work", ContactStatusEnum.Offline)), portrait,
+                NetTests.Frame(0, (ushort)ModuleType.PORTRAIT_REQUEST, w => { w.Write(8); w.Write(0); }));
             Assert.Equal(Path.Combine(AppPath.Portrait, "7.png"), GlobalDataSingleton.GetInstance().ContactList[0].Portrait);
             Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(Path.Combine(AppPath.Portrait, "7.png")));
+            Assert.False(File.Exists(Path.Combine(AppPath.Portrait, "8.png")));
+            Assert.NotEqual(Path.Combine(AppPath.Portrait, "8.png"), GlobalDataSingleton.GetInstance().ContactList.Find(c => c.ID == 8).Portrait);
 
             // the rebuilt row asks again: the same picture is not written over the file the shown row holds
             var written = new DateTime(2020, 1, 1, 0, 0, 0, DateTimeKind.Utc);

@@ -133,7 +133,7 @@ public class LocalDatabaseTests : IDisposable
 
         Assert.Equal(0, stream.Length);                     // read locally: nothing to acknowledge
         var list = (List<RecommendedChamberView>)Result(SuccessOperationType.GetRecommendedChamberList)[0];
-        Assert.Equal(new[] { "2/20/b.png", "3/30/c.png", "1/10/a.png" }, list.Select(r => r.Id + "/" + r.ChannelId + "/" + r.Icon));
+        Assert.Equal(new[] { "2/20/B/b.png", "3/30/C/c.png", "1/10/A/a.png" }, list.Select(r => r.Id + "/" + r.ChannelId + "/" + r.Name + "/" + r.Icon));
         Assert.Same(list, Manager.m.BufferedData.RecommendedChambers);
     }
 
