@@ -162,6 +162,9 @@ namespace Torridex.Client
 					((Grid)window.Content).Children.Add(a);
 				a.Margin = margin;
 				a.Visibility = Visibility.Visible;
+				// 上次关闭时淡出留下的不透明度
+				a.BeginAnimation(OpacityProperty, null);
+				a.Opacity = 1;
 			}));
 			var ctrl = new ActionDelayedForSkip
 			{
@@ -229,7 +232,7 @@ namespace Torridex.Client
 				Window = MainWindow.Instance,
 				Action = () =>
 				{
-					Visibility = Visibility.Hidden;
+					Visibility = Visibility.Collapsed;
 					if (HtmlFrame != null)
 					{
 						HtmlFrame.Navigate(new Uri("about:blank", UriKind.Absolute));
