@@ -80,10 +80,10 @@ namespace Torridex.Client {
             Microsoft.Win32.SaveFileDialog dialog = new Microsoft.Win32.SaveFileDialog();
             dialog.Filter = "PNG (*.png)|*.png";
             dialog.DefaultExt = ".png";
-            dialog.InitialDirectory = AppData.PersonalSettings.SaveFileDialogInitialDirectory;
+            dialog.InitialDirectory = Core.GameBase.Settings.SaveFileDialogInitialDirectory;
             if (dialog.ShowDialog() == true) {
                 this.SaveImage(dialog.FileName);
-                AppData.PersonalSettings.SaveFileDialogInitialDirectory = Path.GetDirectoryName(dialog.FileName);
+                Core.GameBase.Settings.SaveFileDialogInitialDirectory = Path.GetDirectoryName(dialog.FileName);
             }
         }
 

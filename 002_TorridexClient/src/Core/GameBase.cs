@@ -37,11 +37,11 @@ namespace Torridex.Client.Core
         }
 
         /// <summary>
-        /// 帐户的个人设置（登录前为默认设置）。
+        /// 帐户的个人设置（未登录时为默认设置，不放进 AppData，不保存）。
         /// </summary>
         internal static PersonalSettings Settings
         {
-            get { return AppData.PersonalSettings ?? (AppData.PersonalSettings = new PersonalSettings()); }
+            get { return AppData.PersonalSettings ?? new PersonalSettings(); }
         }
 
         public bool MultiSampling
@@ -103,7 +103,7 @@ namespace Torridex.Client.Core
                 parameters.MultiSampleCount = MultiSampling ? 2 : 0;
                 GraphicsDevice.Reset(parameters);
             }
-            if (!string.IsNullOrEmpty(LoginAccount.Instance.LoginName))
+            if (AppData.PersonalSettings != null)
                 Settings.Save(PersonalSettings.GetPath(LoginAccount.Instance.LoginName));
         }
 
