@@ -17,6 +17,8 @@ namespace Torridex.Client {
 			// LoginAccount.Instance must be set before this panel is built.
 			ButtonPortrait.Content = HypertextButton.Create(LoginAccount.Instance.NickName);
 			BindingEditStatus();
+			// 帐户的状态（与托盘弹出面板一样）
+			EditStatus.Status = LoginAccount.Instance.Status;
 		}
 
 		/// <summary>
@@ -32,6 +34,8 @@ namespace Torridex.Client {
 			binding.UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged;
 
 			EditStatus.SetBinding(ContactStatusSelector.TextProperty, binding);
+			// 心情显示在状态旁
+			TextMood.SetBinding(TextBlock.TextProperty, new Binding { Source = EditStatus, Path = new PropertyPath(ContactStatusSelector.TextProperty) });
 		}
 
 		private void ButtonGold_Click(object sender, RoutedEventArgs e) {
