@@ -406,6 +406,9 @@ namespace Torridex.Client {
             if(onliner != null) return onliner;
             onliner = new Onliner { Id = user.ID, Room = Engine, AnimationManager = _skeletalAnimationManager };
             onliner.Load(user.Avatar ?? 0);
+            // 已在频道中的用户：站在列表给出的位置与朝向，做着列表给出的动作（走、跑的只放到那里）
+            var behavior = (CharactarBehavior)user.Behavior;
+            onliner.ApplyMovement(behavior == CharactarBehavior.None || behavior.IsMovementBehavior() ? CharactarBehavior.stand : behavior, user.Position, user.Direction);
             onliner.MtName = _mappedTextManager.CreateMappedText(user.Name ?? "", 200, 30);
             onliner.ChatBubble = new ChatBubble(_chatBubbleManager);
             _onlinerList.Add(onliner);
