@@ -134,7 +134,7 @@ namespace Torridex.Client
             Renderer.EnterScene(channel == null ? 0 : channel.Scene ?? 0, channel == null ? null : channel.Color, Microsoft.Xna.Framework.Vector3.Zero);
             if (cd.UserViewerSource != null)
                 LoadChannelOnliners(cd);
-            // 图厅（本地记录），回到 ChamberManager.SetGalleryPictures
+            // 图厅（服务器的回复 GET_GALLERY_ELEMENTS），回到 ChamberManager.SetGalleryPictures
             Net.Current.GetGalleryElements(cd.Id, cd.ChannelId);
         }
 

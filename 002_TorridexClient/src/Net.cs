@@ -346,7 +346,9 @@ namespace Torridex.Client
         /// </response>
         public void GetGalleryElements(int chamberId, int channelId)
         {
-            GetGalleryElementsHandle(null);
+            m.Writer.Write(chamberId);
+            m.Writer.Write(channelId);
+            SetMessage(MessageCode.GetGalleryElements);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -83,5 +83,9 @@ namespace Torridex.Server
         /// Null or empty: no password.
         /// </summary>
         public string Password;
+        /// <summary>
+        /// The gallery's frames that hold a picture: number, when it was set (deleted or cleared ones are removed).
+        /// </summary>
+        public Dictionary<int, DateTime> Gallery = new Dictionary<int, DateTime>();
     }
 }

@@ -12,6 +12,8 @@
 //   CHAMBER_ROLE_ADD 0x0310: I32 chamber, I32 user, I32 role; CHAMBER_ROLE_REMOVE 0x0311: I32 chamber, I32 user (to the
 //     requester and the user concerned).   SET_CHAMBER_USER_STATUS 0x0308: I32 user, I32 status, I32 0 (all chambers).
 //   SENDACTORBEHAVIOR 0x0322: I32 chamber, I32 user, then the request's behaviour, position, Bool, [direction].
+//   GET_GALLERY_ELEMENTS 0x0402: I32 25, then per frame I32 number, I32 x, I32 y, I32 z, UTF8 date the picture was set
+//     ("2048-01-01 00:00:00.000": none; a deleted picture, or all of the channel's by SET_GALLERY_ALL's clear, go back to it).
 //   DELETE_GP 0x0405: I32 number.   SET_GALLERY_ALL 0x0404 (to the channel's users): I32 PictureFrameState.
 //   UPDATE_GALLERY_DATA 0x0403: I32 number, I32 0 (the picture stays on the client that set it; no parts are sent).
 using System;
@@ -203,14 +205,29 @@ namespace Torridex.Server
                     }
                     break;
                 // 图厅
+                case MessageCode.GetGalleryElements:
+                    var frames = GalleryOf(r.ReadInt32(), r.ReadInt32());
+                    s.Send(ModuleType.GET_GALLERY_ELEMENTS, w =>
+                    {
+                        w.Write(25);
+                        for (int i = 1; i <= 25; i++)
+                        {
+                            DateTime when;
+                            w.Write(i); w.Write((i - 1) / 5); w.Write((i - 1) % 5); w.Write(0);
+                            w.WriteUTF8((frames.TryGetValue(i, out when) ? when : new DateTime(2048, 1, 1)).ToString("yyyy-MM-dd HH:mm:ss.fff", System.Globalization.CultureInfo.InvariantCulture));
+                        }
+                    });
+                    break;
                 case MessageCode.DeleteGalleryPicture:
-                    r.ReadInt32(); r.ReadInt32(); // chamber, channel
+                    var deletedIn = GalleryOf(r.ReadInt32(), r.ReadInt32());
                     var number = r.ReadInt32();
+                    deletedIn.Remove(number);
                     s.Send(ModuleType.DELETE_GP, w => w.Write(number));
                     break;
                 case MessageCode.UpdateGalleryData:
-                    r.ReadInt32(); r.ReadInt32(); // chamber, channel
+                    var updatedIn = GalleryOf(r.ReadInt32(), r.ReadInt32());
                     var updated = r.ReadInt32();
+                    updatedIn[updated] = DateTime.Now;
                     s.Send(ModuleType.UPDATE_GALLERY_DATA, w => { w.Write(updated); w.Write(0); });
                     break;
                 case MessageCode.SetGalleryAll:
@@ -218,6 +235,7 @@ namespace Torridex.Server
                     {
                         var channelId = r.ReadInt32();
                         var state = r.ReadInt32();
+                        if (state == 2) GalleryOf(chamber.Id, channelId).Clear(); // PictureFrameState.CLEAR
                         foreach (var session in chamber.Users.Values.Where(u => u.ChannelID == channelId).Select(u => _accounts[u.ID].Session).Where(x => x != null).ToList())
                             session.Send(ModuleType.SET_GALLERY_ALL, w => w.Write(state));
                     }
@@ -227,6 +245,16 @@ namespace Torridex.Server
                     if (image != null) s.Send(ModuleType.UPLOAD_MICROBLOG_IMAGE, w => w.WriteMessage(image));
                     break;
             }
+        }
+
+        /// <summary>
+        /// The channel's gallery (a new, unkept one when there is no such channel).
+        /// </summary>
+        Dictionary<int, DateTime> GalleryOf(int chamberId, int channelId)
+        {
+            ChamberRoom chamber;
+            var channel = _chambers.TryGetValue(chamberId, out chamber) ? chamber.Channels.FirstOrDefault(c => c.Id == channelId) : null;
+            return channel == null ? new Dictionary<int, DateTime>() : channel.Gallery;
         }
 
         void CreateChamber(Session s, Account a, Chamber request)

@@ -8,7 +8,7 @@ using Torridex.Service.Data;
 using Xunit;
 
 // The client's local database (DataAccessEmbeddedDB, SqlCe* over the stand-in), filled and read by Net's own handlers
-// from the frames the server sends: CHAMBER_CHANNEL by the channel list and channel change replies, SPECIAL_GALLERY by the gallery's first read.
+// from the frames the server sends: CHAMBER_CHANNEL by the channel list and channel change replies, read back with the gallery the server sends.
 [Collection("Manager.local_connection_setting")]
 public class LocalDatabaseTests : IDisposable
 {
@@ -138,25 +138,24 @@ public class LocalDatabaseTests : IDisposable
     }
 
     [Fact]
-    public void GalleryRowsAreWrittenOnTheFirstReadAndAnUpdatedPictureIsReadBack()
+    public void GalleryIsAskedOfTheServerAndReadFromItsReply()
     {
-        // chamber 5 entered in channel 3 and its gallery read, then channel 2 entered with its password and its gallery read:
-        // each first read writes the channel's 25 empty frames
-        NetTests.Run(new Net(), int.MaxValue, Chamber(5, "E", "e.png", (3, "e3", 1), (2, "e2", 0)).ToArray());
-        new Net().GetGalleryElements(5, 3);
-        NetTests.Run(new Net(), int.MaxValue, Change(5, 2, "secret"));
-        new Net().GetGalleryElements(5, 2);
-        Func<List<List<SpecialGallery>>> galleries = () => operations.Where(o => o.Item1 == SuccessOperationType.GetGalleryElements).Select(o => (List<SpecialGallery>)o.Item2[0]).ToList();
-        Assert.All(galleries(), g => Assert.DoesNotContain(g, p => p.HasImage));
+        // chamber 5 entered, then its channel 2 with its password; the server says picture 7 changed (no slices): Net asks
+        // for the channel's gallery, and the reply is the gallery (7 set, 8 deleted or cleared: dated 2048, no picture)
+        var sent = NetTests.Run(new Net(), int.MaxValue, Chamber(5, "E", "e.png", (3, "e3", 1), (2, "e2", 0)).Append(Change(5, 2, "secret"))
+            .Append(Frame(ModuleType.UPDATE_GALLERY_DATA, w => { w.Write(7); w.Write(0); }))
+            .Append(Frame(ModuleType.GET_GALLERY_ELEMENTS, w =>
+            {
+                w.Write(2);
+                w.Write(7); w.Write(1); w.Write(1); w.Write(0); w.WriteUTF8("2024-05-01 10:00:00.000");
+                w.Write(8); w.Write(1); w.Write(2); w.Write(0); w.WriteUTF8("2048-01-01 00:00:00.000");
+            })).ToArray());
 
-        // the server says picture 7 of the current channel changed (no slices): Net marks it updated=getdate() and reads the gallery back
-        NetTests.Run(new Net(), int.MaxValue, Frame(ModuleType.UPDATE_GALLERY_DATA, w => { w.Write(7); w.Write(0); }));
-
-        var gallery = galleries().Last();
-        Assert.Equal(3, galleries().Count);
-        Assert.Equal(Enumerable.Range(1, 25), gallery.Select(g => g.Number));
+        var request = sent.Single(r => r.ReadUInt16() == (ushort)MessageCode.GetGalleryElements);
+        Assert.Equal((5, 2), (request.ReadInt32(), request.ReadInt32()));
+        var gallery = (List<SpecialGallery>)Result(SuccessOperationType.GetGalleryElements)[0];
         Assert.Equal(new[] { 7 }, gallery.Where(g => g.HasImage).Select(g => g.Number));
-        Assert.Equal(Float3.Value(1, 1, 0), gallery[6].Focus);
+        Assert.Equal(Float3.Value(1, 1, 0), gallery[0].Focus);
         var saved = ChamberChannelManager.GetInstance().ChamberChannels[2];
         Assert.Equal("secret", saved.Password);
         Assert.Same(gallery, saved.SpecialGallery);
