@@ -551,12 +551,12 @@ namespace Torridex.Client {
         }
 
         /// <summary>
-        /// 相框的图片：元素有图片时为聊天室目录中的图片文件，否则为空白相框。
+        /// 相框的图片：元素有图片时为聊天室目录中的图片文件（读入内存，文件不被占着，可以再换图片），否则为空白相框。
         /// </summary>
-        private static Stream GetTextureStream(GallerySceneAsset gsa) {
+        internal static Stream GetTextureStream(GallerySceneAsset gsa) {
             if(gsa.Sg == null || !gsa.Sg.HasImage) return null;
             var file = Path.Combine(AppPath.Chamber, gsa.Object + ".png");
-            return File.Exists(file) ? File.OpenRead(file) : null;
+            return File.Exists(file) ? new MemoryStream(File.ReadAllBytes(file)) : null;
         }
 
         internal void DeactivatedHandle() {

@@ -269,6 +269,25 @@ public class Room3DTests : IDisposable
         Assert.Equal((2, 7), deleted);
     }
 
+    [Fact]
+    public void FramePictureLeavesItsFileFreeForTheNextPicture()
+    {
+        var chamber = AppPath.Chamber;
+        AppPath.Chamber = _dir;
+        try
+        {
+            var file = Path.Combine(_dir, "0_7.png");
+            File.WriteAllText(file, "first");
+            File.WriteAllText(Path.Combine(_dir, "next.png"), "second");
+            using (var stream = ChamberRenderer.GetTextureStream(new GallerySceneAsset { Object = "0_7", Sg = new SpecialGallery { HasImage = true } }))
+            {
+                File.Copy(Path.Combine(_dir, "next.png"), file, true);                           // SetPicture's copy while the frame holds its picture
+                Assert.Equal("first", new StreamReader(stream).ReadToEnd());
+            }
+        }
+        finally { AppPath.Chamber = chamber; }
+    }
+
     // A frame of the gallery as the renderer places it (its device-side parts are not made here).
     static PictureFrame Frame(Tuple<Vector3, Vector3> layout)
     {
