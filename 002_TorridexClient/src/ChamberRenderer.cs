@@ -406,6 +406,9 @@ namespace Torridex.Client {
             if(onliner != null) return onliner;
             onliner = new Onliner { Id = user.ID, Room = Engine, AnimationManager = _skeletalAnimationManager };
             onliner.Load(user.Avatar ?? 0);
+            // 已在频道中的用户：站在列表给出的位置与朝向，做着列表给出的动作（走、跑的只放到那里）
+            var behavior = (CharactarBehavior)user.Behavior;
+            onliner.ApplyMovement(behavior == CharactarBehavior.None || behavior.IsMovementBehavior() ? CharactarBehavior.stand : behavior, user.Position, user.Direction);
             onliner.MtName = _mappedTextManager.CreateMappedText(user.Name ?? "", 200, 30);
             onliner.ChatBubble = new ChatBubble(_chatBubbleManager);
             _onlinerList.Add(onliner);
@@ -548,12 +551,12 @@ namespace Torridex.Client {
         }
 
         /// <summary>
-        /// 相框的图片：元素有图片时为聊天室目录中的图片文件，否则为空白相框。
+        /// 相框的图片：元素有图片时为聊天室目录中的图片文件（读入内存，文件不被占着，可以再换图片），否则为空白相框。
         /// </summary>
-        private static Stream GetTextureStream(GallerySceneAsset gsa) {
+        internal static Stream GetTextureStream(GallerySceneAsset gsa) {
             if(gsa.Sg == null || !gsa.Sg.HasImage) return null;
             var file = Path.Combine(AppPath.Chamber, gsa.Object + ".png");
-            return File.Exists(file) ? File.OpenRead(file) : null;
+            return File.Exists(file) ? new MemoryStream(File.ReadAllBytes(file)) : null;
         }
 
         internal void DeactivatedHandle() {
