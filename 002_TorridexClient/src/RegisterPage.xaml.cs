@@ -88,6 +88,10 @@ namespace Torridex.Client {
             _data.CountryRegion = EditCountryRegion.GetCountryRegionCode();
             _data.State = EditCountryRegion.GetStateCode();
             _data.City = EditCountryRegion.GetCityCode();
+            if (_data.Password != _data.ConfirmPassword) {
+                ShowStatus("确认错误，请重新确认密码");
+                return;
+            }
 
             // 注册请求经 Net 发往设置中的服务器（AppData.ServiceSettings）
             var net = Net.Current ?? new Net();
