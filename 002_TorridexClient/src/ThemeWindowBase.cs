@@ -299,13 +299,11 @@ namespace Torridex.Client
                         {
                             newWidth = ActualWidth + e.HorizontalChange;
                             // The width changes only within MinWidth and MaxWidth, while the right
-                            // edge stays inside PlacementTarget, and only when the new width is at
-                            // least Width. In practice the grip can only grow the window.
+                            // edge stays inside PlacementTarget; the grip grows or shrinks the window.
                             if (newWidth >= MinWidth
                                 && PlacementTarget != null
                                 && ((newWidth + this.Left) < (PlacementTarget.ActualWidth + PlacementTarget.PointToScreen(new Point(0, 0)).X))
-                                && newWidth <= MaxWidth
-                                && newWidth >=Width)
+                                && newWidth <= MaxWidth)
                             {
                                 Width = newWidth;
                             }
@@ -320,8 +318,7 @@ namespace Torridex.Client
                             if (newHeight >= MinHeight
                                 && PlacementTarget != null
                                 && ((newHeight +3+ this.Top) < (PlacementTarget.ActualHeight + PlacementTarget.PointToScreen(new Point(0, 0)).Y))
-                                && newHeight <= MaxHeight
-                                && newHeight >= Height)
+                                && newHeight <= MaxHeight)
                             {
                                 Height = newHeight;
                             }
