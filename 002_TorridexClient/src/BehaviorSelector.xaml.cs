@@ -117,6 +117,7 @@ namespace Torridex.Client
                     avoid.RegisterPopup(_host);
                     System.Windows.Data.Binding bind = new System.Windows.Data.Binding("IsActive");
                     bind.Source = Window.GetWindow(this);
+                    bind.Mode = System.Windows.Data.BindingMode.OneWay;
                     _host.SetBinding(System.Windows.Controls.Primitives.Popup.IsOpenProperty, bind);
                 }
 
