@@ -94,12 +94,14 @@ namespace Torridex.Client
             TextBlock block = new TextBlock();
             block.FontWeight = FontWeights.Normal;
             block.Text = text;
-            // The block is not measured or laid out, so ActualWidth may stay 0 here.
-            double width = block.ActualWidth;
+            // The block is not in a window, so its width is measured here (ActualWidth stays 0).
+            block.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
+            double width = block.DesiredSize.Width;
 
             // Sample text sets a minimum width for the dialog.
             block.Text = "示例名称(portal.example)";
-            width = width > block.ActualWidth ? width : block.ActualWidth;
+            block.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
+            width = width > block.DesiredSize.Width ? width : block.DesiredSize.Width;
 
             window.Width = width + 150;
 
