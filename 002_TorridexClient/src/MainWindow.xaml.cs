@@ -427,7 +427,7 @@ namespace Torridex.Client
 
             _taskbarIcon.TrayMouseDoubleClick += new RoutedEventHandler((sender, e) =>
             {
-                Application.Current.Shutdown();
+                new OpenMainWindowCommand().Execute(null);
             });
         }
 
