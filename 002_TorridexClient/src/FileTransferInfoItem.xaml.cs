@@ -47,6 +47,9 @@ namespace Torridex.Client
 
         private void ButtonReceive_Click(object sender, RoutedEventArgs e)
         {
+            // Received once: a later click would delete the file being written or already received.
+            if (_context.State != FileTransferState.RequestReceive)
+                return;
             // 选择保存位置（从上次保存的目录开始）；不选时不接收
             if (SaveFileDialog == null)
                 SaveFileDialog = new Microsoft.Win32.SaveFileDialog();
@@ -71,8 +74,7 @@ namespace Torridex.Client
                 Net.Current.FileTransferReceive(_context.UserId, _context.Id);
             }
 
-            // A new handler is added on every click, so repeated clicks run the state switch
-            // several times per change.
+            // The handler is added once, by the click that starts the receive.
             _context.PropertyChanged += (objsend, arge) => Dispatcher.BeginInvoke(new Action(() =>
             {
                 if (arge.PropertyName == "State")
