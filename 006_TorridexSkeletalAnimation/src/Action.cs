@@ -166,12 +166,12 @@ namespace Torridex.SkeletalAnimation
         /// </summary>
         public void ChangeTimeControl(float time_scale, float fade_in_time, float fade_out_time)
         {
+            // The counter is rescaled by the ratio of the new scale to the old one, and the
+            // duration is the animation length times the new scale, as in the constructor. From a
+            // scale of 0 the counter is kept.
+            if (0 != this.TimeScale) TimeCouter *= time_scale / this.TimeScale;
             this.TimeScale = time_scale;
-            // The counter and duration are divided by the new scale, not by the ratio of the new
-            // scale to the old one. Repeated calls therefore compound, and a scale of 0 divides by
-            // zero.
-            TimeCouter /= time_scale;
-            this.DurationTime /= time_scale;
+            this.DurationTime = Animation.DurationTime * time_scale;
             // Negative fade times are clamped to 0. The time scale, however, is not checked.
             if (fade_out_time < 0)
             {
@@ -197,9 +197,9 @@ namespace Torridex.SkeletalAnimation
         public void ChangeTimeScale(float time_scale)
         {
             // Rescales like ChangeTimeControl but leaves the fade times unchanged.
+            if (0 != TimeScale) TimeCouter *= time_scale / TimeScale;
             TimeScale = time_scale;
-            TimeCouter /= time_scale;
-            this.DurationTime /= time_scale;
+            this.DurationTime = Animation.DurationTime * time_scale;
         }
     }
 

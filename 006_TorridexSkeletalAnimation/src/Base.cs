@@ -11,9 +11,9 @@ namespace Torridex.SkeletalAnimation
         Simple,
         AlphaSimple,
         /// <summary>
-        /// Count has the value 4.
+        /// Count has the value 5.
         /// </summary>
-        Count = 4
+        Count
     }
 
     public enum SkinEventType

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using Microsoft.Xna.Framework;
 using Torridex.SkeletalAnimation;
+using Torridex.SkeletalAnimation.Content;
 using Xunit;
 using SA = Torridex.SkeletalAnimation.SkeletalAnimation;
 
@@ -110,6 +111,39 @@ namespace Torridex.Tests
             Near(new Vector3(0, y900 - 1, 0), Arm(900));
             Near(new Vector3(0, y1100 - 1, 0), Arm(1100));
             Near(new Vector3(0, y2250 - 1, 0), Arm(2250));
+        }
+
+        [Fact]
+        public void ChangingTimeScaleKeepsThePlaceInTheClip()
+        {
+            Load();
+            _sa.Play("lift", ActionRunMode.Circle, 0, 1);
+            Near(new Vector3(0, 1, 0), Arm(500));
+            ActionControl action = _sam.Animator.GetPlayers()[0].GetActions()[0];
+            action.ChangeTimeScale(2);                       // half way: 1000 of 2000 ms
+            Near(new Vector3(0, 1.5f, 0), Arm(1000));
+            action.ChangeTimeControl(1, 0, 0);               // 750 of 1000 ms
+            Near(new Vector3(0, 1.7f, 0), Arm(1100));
+            action.ChangeTimeScale(0);
+            Near(Vector3.Zero, Arm(1200));
+            action.ChangeTimeScale(1);
+            Near(new Vector3(0, 0.5f, 0), Arm(1450));
+        }
+
+        [Fact]
+        public void BoneTransformRebuildsTheMatrixItWasSplitFrom()
+        {
+            Matrix m = Matrix.CreateScale(1, 2, 3) * Matrix.CreateRotationZ(0.5f) * Matrix.CreateTranslation(4, 5, 6);
+            BoneTransform bt;
+            Assert.True(BoneTransform.CreateFormMatrix(m, out bt));
+            float[] expected = Matrix.ToFloatArray(m), actual = Matrix.ToFloatArray(BoneTransform.ToMatrix(bt));
+            for (int i = 0; i < 16; i++) Assert.True(Math.Abs(expected[i] - actual[i]) < 1e-4f, "element " + i);
+        }
+
+        [Fact]
+        public void EffectTypeCountFollowsTheLastStyle()
+        {
+            Assert.Equal((int)EffectType.AlphaSimple + 1, (int)EffectType.Count);
         }
 
         [Fact]

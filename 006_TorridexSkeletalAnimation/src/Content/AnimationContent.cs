@@ -180,10 +180,10 @@ namespace Torridex.SkeletalAnimation.Content
             Vector3 bone_s = bone_transform.Scale;
 
 
-            // Rotation is applied before scale in this product, and the translation is then
-            // written straight into the fourth row rather than multiplied in.
-            Matrix result = Matrix.CreateFromQuaternion(bone_q) *  
-                Matrix.CreateScale(bone_s);
+            // Scale is applied before rotation in this product, as Decompose splits it, and the
+            // translation is then written straight into the fourth row rather than multiplied in.
+            Matrix result = Matrix.CreateScale(bone_s) *  
+                Matrix.CreateFromQuaternion(bone_q);
             result.M41 = bone_t.X;
             result.M42 = bone_t.Y;
             result.M43 = bone_t.Z;
