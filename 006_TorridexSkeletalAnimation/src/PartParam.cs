@@ -73,9 +73,10 @@ namespace Torridex.SkeletalAnimation
             _tex2d_list[index] = tex;
 
             // Slot i is bound to the shader parameter named FxTexMapName[i], so the same index
-            // order must hold on both sides.
+            // order must hold on both sides. A slot past the map names is kept unbound, as in the
+            // constructor.
             string[] map_names = Animator.FxTexMapName;
-            _effect.Parameters[map_names[index]].SetValue(_tex2d_list[index].Src);
+            if (index < map_names.Length) _effect.Parameters[map_names[index]].SetValue(_tex2d_list[index].Src);
 
             return true;
         }

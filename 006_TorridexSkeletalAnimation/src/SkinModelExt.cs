@@ -50,8 +50,8 @@ namespace Torridex.SkeletalAnimation
         }
 
         /// <summary>
-        /// Draws once for every pass of the current technique; the base vertex argument is fixed at
-        /// zero, so the index buffer values must already be absolute.
+        /// Draws once for every pass of the current technique; the index buffer values are relative
+        /// to the part's BaseVertex.
         /// </summary>
         public void Render(GraphicsDevice device, Effect effect)
         {
@@ -60,7 +60,7 @@ namespace Torridex.SkeletalAnimation
                 pass.Apply();
 
                 device.DrawIndexedPrimitives(PrimitiveType.TriangleList,
-                    0, 0, NumVertices, StartIndex, PrimitiveCount);
+                    BaseVertex, 0, NumVertices, StartIndex, PrimitiveCount);
             }
         }
 
