@@ -158,7 +158,7 @@ namespace Torridex.Launcher
             {
                 if(!File.Exists(fn))
                 {
-                    return;
+                    continue;
                 }
                 string processedFilename = string.Empty;
                 if(compressFile){
