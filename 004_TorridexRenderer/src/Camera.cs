@@ -194,8 +194,8 @@ namespace Torridex.Renderer
                 position.Y += _heightBias;
                 InvertTransform = Matrix.Invert(Matrix.CreateTranslation(position)) * Matrix.Invert(_rotationTransform);
                 View = Matrix.CreateLookAt(position, target, Vector3.Up);
-                ViewFrustum = new BoundingFrustum(View * Projection);
             }
+            ViewFrustum = new BoundingFrustum(View * Projection);
         }
         private void FirstPersonUpdate()
         {

@@ -135,10 +135,10 @@ namespace Torridex.Renderer
             using (var file = File.Open(path, FileMode.Open, FileAccess.Read, FileShare.Read))
             {
                 var related = new SceneLevelData();
-                // The entry is added before reading, so a failed read leaves a partly filled scene
+                // The entry is added after reading, so a failed read leaves no partly filled scene
                 // in the dictionary.
-                _contentDictionary.Add(sceneName, related);
                 related.Load(new BinaryReader(file));
+                _contentDictionary.Add(sceneName, related);
             }
         }
 

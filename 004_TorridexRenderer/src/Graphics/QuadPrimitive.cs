@@ -56,6 +56,7 @@ namespace Torridex.Renderer.Graphics
             {
                 if (_vertexBuffer != null) _vertexBuffer.Dispose();
                 if (_indexBuffer != null) _indexBuffer.Dispose();
+                if (_effect != null) _effect.Dispose();
             }
         }
 
