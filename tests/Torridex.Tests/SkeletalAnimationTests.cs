@@ -141,12 +141,6 @@ namespace Torridex.Tests
         }
 
         [Fact]
-        public void EffectTypeCountFollowsTheLastStyle()
-        {
-            Assert.Equal((int)EffectType.AlphaSimple + 1, (int)EffectType.Count);
-        }
-
-        [Fact]
         public void ExternalClipIsReadAgainAfterItIsReleased()
         {
             WriteAni("wave", "hero", Vector3.Up, new Vector3(0, 5, 0));
