@@ -80,7 +80,7 @@ namespace Torridex.Client
 			}
 			_aes = Aes.Create();
 			_aes.KeySize = 256;
-			_aes.Mode = CipherMode.ECB;
+			_aes.Mode = CipherMode.CBC;
 			_aes.GenerateKey();
 		}
 

@@ -206,6 +206,20 @@ public class NetTests : IDisposable
     }
 
     [Fact]
+    public void ContactAesChainsEqualBlocks()
+    {
+        // NetCryptography's Aes (InitializeAes needs the RSA that GetPublicKey makes): equal plaintext blocks
+        // encrypt to unequal blocks, and Decrypt reads them back.
+        var crypto = new NetCryptography(RsaKeyPair.Create());
+        crypto.GetPublicKey();
+        crypto.InitializeAes();
+        var data = new byte[32];
+        var cipher = crypto.Encrypt(data);
+        Assert.NotEqual(cipher.Take(16), cipher.Skip(16).Take(16));
+        Assert.Equal(data, crypto.Decrypt(cipher));
+    }
+
+    [Fact]
     public void UnknownModuleIsSkippedAndWrongLengthDropsTheConnection()
     {
         Run(new Net(), int.MaxValue, Frame(0, 0x7777, w => w.Write(1)), Notice(0, 0x10));
