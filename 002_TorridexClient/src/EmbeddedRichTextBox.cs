@@ -235,7 +235,7 @@ namespace Torridex.Client
                 };
 
                 TextPointer tempCaretPosition = first.Inlines.FirstInline.ContentStart;
-                while (tempCaretPosition != first.Inlines.FirstInline.ContentEnd)
+                while (tempCaretPosition.CompareTo(first.Inlines.FirstInline.ContentEnd) < 0)
                 {
                     if (linkMatches.Count > 0)
                     {
@@ -457,7 +457,7 @@ namespace Torridex.Client
                         image.Height = (int)(bi.Height * scale);
                     }
                     image.Source = bi;
-                    image.Stretch = Stretch.None;
+                    image.Stretch = scale < 1 ? Stretch.Uniform : Stretch.None;
                     string source = path;
                     EmbeddedImage pictureResource = new EmbeddedImage();
 
