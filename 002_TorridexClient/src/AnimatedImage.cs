@@ -47,13 +47,15 @@ namespace Torridex.Client {
             else {
                 _buffer = new MemoryStream();
                 stream.CopyTo(_buffer);
+                _buffer.Position = 0;
                 decoder = BitmapDecoder.Create(_buffer, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.OnLoad);
             }
             // Only multi-frame images take the GDI+ animation path; single frames display the
             // first decoded frame directly.
             if(decoder.Frames.Count > 1) {
-                // Builds the GDI+ bitmap from the original stream, not the buffer.
-                _gdiImage = new System.Drawing.Bitmap(stream);
+                // Builds the GDI+ bitmap from the buffer (or the seekable stream), read again from its start.
+                (_buffer ?? stream).Position = 0;
+                _gdiImage = new System.Drawing.Bitmap(_buffer ?? stream);
                 _gdiImage.RotateFlip(RotateFlipType.RotateNoneFlipNone);
 
                 if(_gdiImage != null) {
@@ -85,8 +87,9 @@ namespace Torridex.Client {
         private void OnFrameChanged(object sender, EventArgs e) {
             // Each frame advances the animator and replaces Source with a fresh bitmap, then
             // forces a collection to release the previous one.
-            if(this.Source != null) {
-                Dispatcher.Invoke(new Action(delegate {
+            if(this._gdiImage != null) {
+                Dispatcher.BeginInvoke(new Action(delegate {
+                    if(_gdiImage == null || this.Source == null) return;
                     ImageAnimator.UpdateFrames(_gdiImage);
                     this.Source = this.GetBitmapSource(_gdiImage);
 
@@ -128,6 +131,7 @@ namespace Torridex.Client {
                     this._buffer = null;
                 }
                 if(this._gdiImage != null) {
+                    ImageAnimator.StopAnimate(this._gdiImage, this.OnFrameChanged);
                     this._gdiImage.Dispose();
                     this._gdiImage = null;
                 }
