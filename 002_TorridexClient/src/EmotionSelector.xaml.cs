@@ -79,7 +79,7 @@ namespace Torridex.Client {
 
 		private void EmotionSelector_Loaded(object sender, RoutedEventArgs e) {
 			//在加载时(设计器视图问题)
-            _host = this.Parent as Popup;
+            _host = this.Parent as Popup ?? _host;
 		}
 	}
 }
