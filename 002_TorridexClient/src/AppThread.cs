@@ -21,8 +21,8 @@ namespace Torridex.Client {
 			if (!Running) {
 				Running = true;
 
-				// UIDispatcher is assigned on the new thread, after Start returns, so a
-				// BeginUIHandle called straight after Run can see it as null.
+				// UIDispatcher is assigned on the new thread; Run waits for it, so a
+				// BeginUIHandle called straight after Run finds it set.
 				UIThread = new Thread(delegate() {
 					UIDispatcher = Dispatcher.CurrentDispatcher;
 					Dispatcher.Run();
@@ -31,6 +31,7 @@ namespace Torridex.Client {
 				UIThread.Priority = ThreadPriority.Lowest;
 
 				UIThread.Start();
+				SpinWait.SpinUntil(() => UIDispatcher != null);
 			}
 		}
 
