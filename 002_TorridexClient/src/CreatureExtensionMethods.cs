@@ -262,11 +262,12 @@ namespace Torridex.Client
             if (groundHeight.HasValue)
             {
                 var movingOffset = Vector3.Zero;
-                // Each call overwrites movingOffset, so only the last metope's offset is added.
-                // With no metopes the offset is zero.
+                // Every metope's offset is added. With no metopes the offset is zero.
                 foreach (var metope in charactar.CollideMetopes)
                 {
-                    GetMovingOffset(metope, out movingOffset);
+                    Vector3 metopeOffset;
+                    GetMovingOffset(metope, out metopeOffset);
+                    movingOffset += metopeOffset;
                 }
                 charactar.Position += movingOffset;
 
@@ -416,10 +417,10 @@ namespace Torridex.Client
         {
             // Zero returns early, giving zero.
             if (direction == Vector3.Zero) return Vector3.Zero;
-            var normal = new Plane(Vector3.Left, Vector3.Backward, Vector3.Down).Normal;
+            var normal = new Plane(Vector3.Left, Vector3.Backward, Vector3.Right).Normal;
             var distance = new Plane(normal, 0f).DotNormal(direction);
             // Subtracts the component along the unit normal of the plane through Left, Backward
-            // and Down, keeping the part that lies in that plane.
+            // and Right (the horizontal plane), keeping the part that lies in that plane.
             return (Vector3.Subtract(direction, normal * distance));
         }
         #endregion
@@ -432,7 +433,7 @@ namespace Torridex.Client
         #region Higher level functions - horizon "charactar" version
         public static void SetDirection(this Creature creature, Vector3 direction)
         {
-            creature.Facing = (creature.HostMap.GetCreatureHeadPos(creature) + direction) * 100;
+            creature.Facing = creature.HostMap.GetCreatureHeadPos(creature) + direction * 100;
         }
 
         public static Vector3 GetDirection(this Creature creature)

@@ -95,6 +95,17 @@ public class Room3DTests : IDisposable
     }
 
     [Fact]
+    public void AvatarsAndCreaturesFaceTheHorizontalDirectionTheyAreGiven()
+    {
+        Assert.Equal(new Vector3(3, 0, 4), new Vector3(3, 2, 4).GetPlaneHorizontalDirection());   // a step's facing (CollisionDetect)
+
+        var creature = new Creature { Frame = Matrix.CreateTranslation(10, 0, 0), Height = 1700, HostMap = new CreatureMap() };
+        for (int i = 0; i < 4; i++) creature.HandlePoints.Add(new CreatureHandlePoint { SpineDirection = Vector3.Up });
+        creature.SetDirection(Vector3.UnitX);
+        Assert.Equal(Vector3.UnitX, creature.GetDirection(), new Near(1e-2f));
+    }
+
+    [Fact]
     public void ActorClimbsTheRampItRunsOn()
     {
         var scene = Scene();
@@ -190,9 +201,9 @@ public class Room3DTests : IDisposable
         Assert.Equal(new Vector3(0, 0, -2), Vector3.Transform(Vector3.UnitX, hall.Transform) - hall.Position, new Near());   // scaled 2, turned a quarter
     }
 
-    class Near : System.Collections.Generic.IEqualityComparer<Vector3>
+    class Near(float d = 1e-4f) : System.Collections.Generic.IEqualityComparer<Vector3>
     {
-        public bool Equals(Vector3 a, Vector3 b) => Vector3.Distance(a, b) < 1e-4f;
+        public bool Equals(Vector3 a, Vector3 b) => Vector3.Distance(a, b) < d;
         public int GetHashCode(Vector3 v) => 0;
     }
 
