@@ -245,10 +245,8 @@ namespace Torridex.Client
 
                     _effect.DiffuseColor = new Vector3(1, 1, 1);
 
-                    // Indices above 5 skip one slot, so i = 6 reads plane 7; the slot past the last
-                    // plane is not read.
-                    var index = i > 5 ? i + 1 : i;
-                    if (index >= renderer.Engine.ScopePlanes.Length) break;
+                    // A listed index i draws on plane i.
+                    var index = i;
                     Matrix mPlane = renderer.Engine.ScopePlanes[index];
                     PictureFrameData.Render(_effect, _mediaData, mPlane, renderer, _gd);
                 }
