@@ -644,9 +644,10 @@ namespace Torridex.Client {
 
                 if(AppData.PersonalSettings.IsAlert(Alert.ChamberDelete)) MainWindow.Instance.TaskbarIcon.ShowNotification("채널 해체", "");
 
-                ChamberManager.RemoveChamberView(chamberId);
-
+                // LeaveChamber finds the chamber (Disconnect) only before RemoveChamberView drops it
                 if(clear) ChamberManager.LeaveChamber(chamberId, false);
+
+                ChamberManager.RemoveChamberView(chamberId);
             }), false);
         }
 
