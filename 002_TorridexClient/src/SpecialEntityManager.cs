@@ -432,6 +432,8 @@ namespace Torridex.Client
 				#endregion
 
 				var sg = GetSpecialGallery();
+				// A frame with no gallery entry has nothing to show.
+				if (sg == null) return null;
 				ui.ButtonPictureOpen.Visibility = ui.ButtonPictureDownload.Visibility = ui.MediaElement.Visibility = ui.WebBrowserContainer.Visibility = Visibility.Collapsed;
 				ui.TextBlockPictureTitle.Text = sg.Title;
 				ui.TextBlockPictureDescription.Text = sg.Description;
