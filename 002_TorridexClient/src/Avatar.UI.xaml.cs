@@ -245,6 +245,8 @@ namespace Torridex.Client
 
         private void ActivatedHandle(object sender, EventArgs e)
         {
+            // Taken off first, so it stays attached once (LoadContent attached it already).
+            System.Windows.Media.CompositionTarget.Rendering -= new EventHandler(CompositionTarget_Rendering);
             System.Windows.Media.CompositionTarget.Rendering += new EventHandler(CompositionTarget_Rendering);
         }
 
@@ -372,8 +374,8 @@ namespace Torridex.Client
                 _charactar.ViewFromWorld = _view;
                 _charactar.ProjectionFromView = _projection;
 
-                // Subscribed here and again in ActivatedHandle, so the handler can end up attached
-                // twice.
+                // Subscribed here and again in ActivatedHandle, which takes it off first, so the
+                // handler is attached once.
                 System.Windows.Media.CompositionTarget.Rendering += new EventHandler(CompositionTarget_Rendering);
             }
             catch (Exception er)
