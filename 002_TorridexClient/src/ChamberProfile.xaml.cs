@@ -64,8 +64,8 @@ namespace Torridex.Client
         {
             if (IsEditMode)
             {
-                // A selection of -1, meaning nothing chosen, is saved as it stands.
-                _chamberView.Icon = cIconSelector.SelectedIndex.ToString();
+                // A selection of -1, meaning nothing chosen, keeps the stored icon.
+                if (cIconSelector.SelectedIndex >= 0) _chamberView.Icon = cIconSelector.SelectedIndex.ToString();
                 _chamberView.Name = tChamberName.Text;
                 _chamberView.Comment = tChamberComment.Text;
 
@@ -122,9 +122,8 @@ namespace Torridex.Client
             }
 
             window.tChamberId.Text = cv.ID.ToString();
-            // This runs before Loaded fills the combo box, so the selected index is set while the
-            // box still has no items.
-            window.cIconSelector.SelectedIndex = iconIndex;
+            // Selected once Loaded has filled the combo box (this handler is added after that one).
+            window.Loaded += (sender, e) => window.cIconSelector.SelectedIndex = iconIndex;
             window.tCreator.Text = cv.AccountID.ToString();
             // 创建者的名字随回复（GetChamberCreator）换上
             Net.Current.GetChamberCreator(cv.ID);
