@@ -64,6 +64,10 @@ namespace Torridex.Client
         private void ButtonOk_Click(object sender, RoutedEventArgs e)
         {
             ChamberChannel _cc = this.DataContext as ChamberChannel;
+            // An empty limit is 0 (no limit); one that is not a number leaves the dialog open,
+            // with the channel unchanged.
+            int userLimit;
+            if (!int.TryParse(this.cUserLimit.Text, out userLimit) && this.cUserLimit.Text.Trim().Length > 0) return;
 
             // An Id of 0 marks a channel not yet created; the server gives the new channel its Id.
             if (_cc.ID == 0)
@@ -79,9 +83,7 @@ namespace Torridex.Client
                 // (null) state.
                 _cc.Access = (int)((bool)this.cAccessPublic.IsChecked ? ChamberAccess.Public : ((bool)this.cAccessPassword.IsChecked ? ChamberAccess.Password : ChamberAccess.Member)); // Public|Member 都是非私有频道
                 _cc.Password = (bool)this.cAccessPassword.IsChecked ? this.cPassword.Password : "";
-                // int.Parse throws FormatException on empty or non-numeric text and
-                // OverflowException past Int32 range, which leaves the dialog open.
-                _cc.UserLimit = int.Parse(this.cUserLimit.Text);
+                _cc.UserLimit = userLimit;
 
                 Net.Current.CreateChamberChannel(_cc.ChamberID, _cc.Name); // 创建新密室频道
                 Created = channelId =>
@@ -101,7 +103,7 @@ namespace Torridex.Client
                 _cc.Color = this.tColor.SelectedIndex;
                 _cc.Access = (int)((bool)this.cAccessPublic.IsChecked ? ChamberAccess.Public : ((bool)this.cAccessPassword.IsChecked ? ChamberAccess.Password : ChamberAccess.Member));
                 _cc.Password = (bool)this.cAccessPassword.IsChecked ? this.cPassword.Password : "";
-                _cc.UserLimit = int.Parse(this.cUserLimit.Text);
+                _cc.UserLimit = userLimit;
 
                 Net.Current.UpdateChamberChannelProfile(_cc.ID, _cc.Name, _cc.Comment, _cc.Scene ?? 0, _cc.Color ?? 0, _cc.Access ?? 0, _cc.UserLimit ?? 0, _cc.Password);
                 #endregion
