@@ -355,9 +355,9 @@ namespace Torridex.Client
 		/// </summary>
 		/// <param name="ui"></param>
 		/// <param name="sg">SpecialGallery</param>
-		private static RoutedEventHandler _pictureOpenClick, _pictureDownloadClick;
+		private RoutedEventHandler _pictureOpenClick, _pictureDownloadClick;
 
-		private static void OpenPicture(ChamberContent ui, SpecialGallery sg)
+		private void OpenPicture(ChamberContent ui, SpecialGallery sg)
 		{
 			ui.ButtonPictureDownload.Visibility = Visibility.Visible;
 			ui.ButtonPictureDownload.Click -= _pictureDownloadClick;
