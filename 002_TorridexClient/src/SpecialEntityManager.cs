@@ -355,9 +355,9 @@ namespace Torridex.Client
 		/// </summary>
 		/// <param name="ui"></param>
 		/// <param name="sg">SpecialGallery</param>
-		private static RoutedEventHandler _pictureOpenClick, _pictureDownloadClick;
+		private RoutedEventHandler _pictureOpenClick, _pictureDownloadClick;
 
-		private static void OpenPicture(ChamberContent ui, SpecialGallery sg)
+		private void OpenPicture(ChamberContent ui, SpecialGallery sg)
 		{
 			ui.ButtonPictureDownload.Visibility = Visibility.Visible;
 			ui.ButtonPictureDownload.Click -= _pictureDownloadClick;
@@ -432,6 +432,8 @@ namespace Torridex.Client
 				#endregion
 
 				var sg = GetSpecialGallery();
+				// A frame with no gallery entry has nothing to show.
+				if (sg == null) return null;
 				ui.ButtonPictureOpen.Visibility = ui.ButtonPictureDownload.Visibility = ui.MediaElement.Visibility = ui.WebBrowserContainer.Visibility = Visibility.Collapsed;
 				ui.TextBlockPictureTitle.Text = sg.Title;
 				ui.TextBlockPictureDescription.Text = sg.Description;
