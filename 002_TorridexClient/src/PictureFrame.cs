@@ -246,8 +246,7 @@ namespace Torridex.Client
                     _effect.DiffuseColor = new Vector3(1, 1, 1);
 
                     // A listed index i draws on plane i.
-                    var index = i;
-                    Matrix mPlane = renderer.Engine.ScopePlanes[index];
+                    Matrix mPlane = renderer.Engine.ScopePlanes[i];
                     PictureFrameData.Render(_effect, _mediaData, mPlane, renderer, _gd);
                 }
             }
