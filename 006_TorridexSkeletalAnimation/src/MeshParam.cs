@@ -21,13 +21,13 @@ namespace Torridex.SkeletalAnimation
             _animator = animator;
             _mesh = mesh;
 
-            SkinModelMeshPartCollection pos = mesh.MeshParts;
-            List<PartParam> wpos = new List<PartParam>();
-            foreach (SkinModelMeshPart po in pos)
+            SkinModelMeshPartCollection parts = mesh.MeshParts;
+            List<PartParam> part_parms = new List<PartParam>();
+            foreach (SkinModelMeshPart part in parts)
             {
-                wpos.Add(new PartParam(po, etype, default_map, animator));
+                part_parms.Add(new PartParam(part, etype, default_map, animator));
             }
-            _part_parm_list = new PartParamCollection(wpos);
+            _part_parm_list = new PartParamCollection(part_parms);
         }
 
         /// <summary>
