@@ -25,7 +25,7 @@ namespace Torridex.SkeletalAnimation
         }
         public void UpdateSkeletal(String filename)
         {
-            String skeletal_stream = Path.GetFileNameWithoutExtension(filename);
+            String skeletal_name = Path.GetFileNameWithoutExtension(filename);
             if (_animationPlayer != null)
             {
                 // The previous player is handed back to the animator before a new one is built.
@@ -33,7 +33,7 @@ namespace Torridex.SkeletalAnimation
             }
             // Actions are loaded from a folder beside the skeleton file, named after the file
             // without its extension.
-            _animationPlayer = _sam.Animator.BuildAniPlayer(filename, Path.Combine(Path.GetDirectoryName(filename), skeletal_stream), true);
+            _animationPlayer = _sam.Animator.BuildAniPlayer(filename, Path.Combine(Path.GetDirectoryName(filename), skeletal_name), true);
         }
         public void Play(String actionName, ActionRunMode arm, int layer, float playSpeed)
         {
