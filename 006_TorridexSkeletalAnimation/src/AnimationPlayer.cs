@@ -488,9 +488,9 @@ namespace Torridex.SkeletalAnimation
         }
         public void Render()
         {
-            foreach (var action_control in _skin_collection.SkinList)
+            foreach (var skin in _skin_collection.SkinList)
             {
-                action_control.Render(_skinTransforms);
+                skin.Render(_skinTransforms);
             }
         }
         internal void SetLight(DirectLight light)
