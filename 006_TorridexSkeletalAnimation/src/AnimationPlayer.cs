@@ -228,7 +228,7 @@ namespace Torridex.SkeletalAnimation
             }
             float maxDistance = 0;
             for (int j = 0; j < _originTransforms.Length; ++j)
-                maxDistance = (float)Math.Max(maxDistance, Math.Abs(Vector3.Distance(_originTransforms[j].Translation, _originTransforms_pose[j].Translation)));
+                maxDistance = Math.Max(maxDistance, Math.Abs(Vector3.Distance(_originTransforms[j].Translation, _originTransforms_pose[j].Translation)));
             float bias;
             if (!FadeInTimeBiasList.TryGetValue(action.Name, out bias))
                 bias = 1;
@@ -265,7 +265,7 @@ namespace Torridex.SkeletalAnimation
 
             float maxDistance = 0;
             for (int j = 0; j < _worldTransforms.Length; ++j)
-                maxDistance = (float)Math.Max(maxDistance, Math.Abs(Vector3.Distance(_originTransforms[j].Translation, _originTransforms_pose[j].Translation)));
+                maxDistance = Math.Max(maxDistance, Math.Abs(Vector3.Distance(_originTransforms[j].Translation, _originTransforms_pose[j].Translation)));
 
             float bias;
             if (!FadeOutTimeBiasList.TryGetValue(action.Name, out bias))
