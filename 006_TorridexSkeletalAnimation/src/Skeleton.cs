@@ -118,12 +118,11 @@ namespace Torridex.SkeletalAnimation
 
         internal static Animation BuildAnimation(AnimationContent src)
         {
-            Animation ani = new Animation(src.AnimationName,
+            return new Animation(src.AnimationName,
                 src.ParentSkeID,
                 src.DurationTime,
                 src.Keyframes,
                 src.BoneIndics);
-            return ani;
         }
 
         #endregion
