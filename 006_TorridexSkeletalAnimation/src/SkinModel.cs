@@ -34,8 +34,7 @@ namespace Torridex.SkeletalAnimation
             {
                 mesh_list.Add(new SkinModelMesh(meshContent, animator));
             }
-            SkinModel skinModel = new SkinModel(mesh_list, skinModel_content.Name, src_name);
-            return skinModel;
+            return new SkinModel(mesh_list, skinModel_content.Name, src_name);
         }
 
         #region ISrcManager
