@@ -167,10 +167,9 @@ namespace Torridex.SkeletalAnimation.Content
         public static bool CreateFormMatrix(Matrix matrix
             , out BoneTransform bt)
         {
-            bool result = matrix.Decompose(out bt.Scale
+            return matrix.Decompose(out bt.Scale
                 , out bt.Rotation
                 , out bt.Translation);
-            return result;
         }
 
         public static Matrix ToMatrix(BoneTransform bone_transform)
