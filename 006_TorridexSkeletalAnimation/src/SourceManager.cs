@@ -42,7 +42,7 @@ namespace Torridex.SkeletalAnimation
                 SrcDic.Add(SrcName, src);
                 src.Counter = 1;
             }
-            return src as SrcType;
+            return src;
         }
 
         /// <summary>
