@@ -47,8 +47,7 @@ namespace NorneTo.TalkBubble {
 
             // get the length of the complete string and get the maximum width for a char
             // 전체 문자열 길이를 가져오고 문자의 최대 너비를 얻는다.
-            foreach ( CharInfo info in list ) {
-                var c = info;
+            foreach ( CharInfo c in list ) {
                 var iwidth = c.size.X;
                 if ( char_max_width < iwidth ) {
                     char_max_width = iwidth;
@@ -59,8 +58,8 @@ namespace NorneTo.TalkBubble {
             // Total text area is width times line height. Its square root, scaled by the ratio,
             // gives the line width. Example: 400 px of text at height 13 and ratio 1.7777778 gives
             // 5200, then 9244, so about 96 px.
-            var line_length = str_len * str_height;
-            var estimatedMinLineWidth = (float)Math.Sqrt(line_length * aspect_ratio);
+            var text_area = str_len * str_height;
+            var estimatedMinLineWidth = (float)Math.Sqrt(text_area * aspect_ratio);
             // if a char does not fit before the line end => 
             // put this char in the next line.
             var line_width = (int)(estimatedMinLineWidth + char_max_width);
@@ -75,9 +74,7 @@ namespace NorneTo.TalkBubble {
             //문자열의 너비를 계산
             str_width = 0;
 
-            foreach ( CharInfo info in list ) {
-                var c = info;
-
+            foreach ( CharInfo c in list ) {
                 line_end = x_pos + c.size.X;
 
                 // A glyph that would pass the line width starts a new line at x 0. Its width
@@ -104,8 +101,7 @@ namespace NorneTo.TalkBubble {
             }//] foreach
 
             //구해진 Y의 값에 1라인의 높이를 더함
-            var sum_height = (int)y_pos + str_height;
-            final_height = sum_height;
+            final_height = (int)y_pos + str_height;
 
             // The last line (the only one with no wrap) is not measured inside the loop, so its
             // end is compared here.
