@@ -67,24 +67,24 @@ namespace Torridex.Launcher
                     return null;
                 }
             }
-            var processStartInfo = new Process();
-            processStartInfo.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
-            processStartInfo.StartInfo.FileName = Path.Combine(ExecutablePath, "7z.exe");
-            processStartInfo.StartInfo.Arguments = string.Format( @"a ""{0}"" ""{1}""" , destFilename , filename );
-            processStartInfo.Start();
-            processStartInfo.WaitForExit();
+            var process = new Process();
+            process.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
+            process.StartInfo.FileName = Path.Combine(ExecutablePath, "7z.exe");
+            process.StartInfo.Arguments = string.Format( @"a ""{0}"" ""{1}""" , destFilename , filename );
+            process.Start();
+            process.WaitForExit();
             return destFilename;
         }
 
         public static void DecompressFile(string filename)
         {
-            var destFilename = Path.GetDirectoryName(filename);
-            var processStartInfo = new Process();
-            processStartInfo.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
-            processStartInfo.StartInfo.FileName = Path.Combine(ExecutablePath, "7z.exe");
-            processStartInfo.StartInfo.Arguments = string.Format(@"e ""{0}"" -o""{1}"" -y", filename + ".7z", destFilename);
-            processStartInfo.Start();
-            processStartInfo.WaitForExit();
+            var destDirectory = Path.GetDirectoryName(filename);
+            var process = new Process();
+            process.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
+            process.StartInfo.FileName = Path.Combine(ExecutablePath, "7z.exe");
+            process.StartInfo.Arguments = string.Format(@"e ""{0}"" -o""{1}"" -y", filename + ".7z", destDirectory);
+            process.Start();
+            process.WaitForExit();
             File.Delete(filename + ".7z");
         }
 
