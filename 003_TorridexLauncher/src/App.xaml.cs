@@ -132,10 +132,10 @@ namespace Torridex.Launcher
         private void CreateLocalFileList(bool compressFile)
         {
             var filename = Path.Combine(AppCommon.ExecutablePath, "LocalFileList.xml");
-            string[] fileListXml = File.ReadAllLines(Path.Combine(AppCommon.ExecutablePath, "LocalFileList.txt"));
+            string[] fileListLines = File.ReadAllLines(Path.Combine(AppCommon.ExecutablePath, "LocalFileList.txt"));
 
             List<string> filenames = new List<string>();
-            foreach(string fnl in fileListXml)
+            foreach(string fnl in fileListLines)
             {
                 if(fnl.Contains("*"))
                 {
