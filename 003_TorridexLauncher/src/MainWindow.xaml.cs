@@ -101,11 +101,10 @@ namespace Torridex.Launcher
 
         private Uri GetDownloadFileUri(string filename)
         {
-            var uri = new Uri(string.Format("http://{0}:{1}/{2}"
+            return new Uri(string.Format("http://{0}:{1}/{2}"
             , Settings.Default.FileListServerAddress
             , Settings.Default.FileListServerPort
             , filename + ".7z"));
-            return uri;
         }
 
         private void ResetDownloadProgress()
