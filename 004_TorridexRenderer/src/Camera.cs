@@ -2,7 +2,6 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Graphics;
-using Scalar2 = Microsoft.Xna.Framework.Vector2;
 
 namespace Torridex.Renderer
 {
@@ -21,9 +20,9 @@ namespace Torridex.Renderer
 
         private CollisionDetectionState _collisionState = CollisionDetectionState.None;
         private int _deltaMouseScrollWheel = 0;
-        private Scalar2 _deltaMousePosition = Scalar2.Zero;
-        private Scalar2 _clickMousePosition = Scalar2.Zero;
-        private Scalar2 _mousePosition = Scalar2.Zero;
+        private Vector2 _deltaMousePosition = Vector2.Zero;
+        private Vector2 _clickMousePosition = Vector2.Zero;
+        private Vector2 _mousePosition = Vector2.Zero;
         //	最大俯仰角度
         private float _maxPitch = 1.4707963f;
         private float _focalLength = 8.0f;
@@ -60,9 +59,9 @@ namespace Torridex.Renderer
         }
 
         public int DeltaMouseScrollWheel { get { return _deltaMouseScrollWheel; } set { _deltaMouseScrollWheel = value; } }
-        public Scalar2 DeltaMousePosition { get { return _deltaMousePosition; } set { _deltaMousePosition = value; } }
-        public Scalar2 ClickMousePosition { get { return _clickMousePosition; } set { _clickMousePosition = value; } }
-        public Scalar2 MousePosition { get { return _mousePosition; } set { _mousePosition = value; } }
+        public Vector2 DeltaMousePosition { get { return _deltaMousePosition; } set { _deltaMousePosition = value; } }
+        public Vector2 ClickMousePosition { get { return _clickMousePosition; } set { _clickMousePosition = value; } }
+        public Vector2 MousePosition { get { return _mousePosition; } set { _mousePosition = value; } }
         public float MaxPitch { get { return _maxPitch; } set { _maxPitch = value; } }
 
         public Camera(SceneManager owner)
@@ -222,7 +221,7 @@ namespace Torridex.Renderer
                 _focalLength += (_deltaMouseScrollWheel / (_zoomFactor / _focalLength));
                 _focalLength = MathHelper.Clamp(_focalLength, _minFocalLength, _maxFocalLength);
             }
-            if (_deltaMousePosition != Scalar2.Zero)
+            if (_deltaMousePosition != Vector2.Zero)
             {
                 // Dragging the full width turns 2π of yaw, and the full height π of pitch.
                 _rotation.Y += (2 * _deltaMousePosition.X * (float)Math.PI) / _owner.Width;
