@@ -535,8 +535,7 @@ namespace Torridex.Renderer
         {
             var startCell = SpaceCell.FromPosition(startPosition, entityManager.Description);
             var endCell = SpaceCell.FromPosition(endPosition, entityManager.Description);
-            var bound = SpaceBound.FromCell(startCell, endCell);
-            return bound;
+            return SpaceBound.FromCell(startCell, endCell);
         }
 
         public static Ray GetObjectSpaceRay(this Ray ray, Matrix transform)

@@ -73,13 +73,11 @@ namespace Torridex.Renderer
                 w = (int)(manager.Font.Size / 2) + 1;
                 h = size.Height;
                 pow2Size = GetTextureSize(w, h);
-                CharTexture2D data = new CharTexture2D(manager.GraphicsDevice, pow2Size, pow2Size, false, SurfaceFormat.Color)
+                return new CharTexture2D(manager.GraphicsDevice, pow2Size, pow2Size, false, SurfaceFormat.Color)
                 {
                     TextWidth = w,
                     TextHeight = h
                 };
-
-                return data;
             }
             else
             {
