@@ -131,7 +131,7 @@ namespace Torridex.Renderer
                 // Only the w × h corner of the square texture is written; TextWidth and TextHeight
                 // mark that region. For 32 bpp the stride is width·4, so bytes holds exactly w·h·4
                 // values.
-                texture.SetData<byte>(0, new Microsoft.Xna.Framework.Rectangle?(new Microsoft.Xna.Framework.Rectangle(0, 0, w, h)), bytes, 0, bytes.Length);
+                texture.SetData<byte>(0, new Microsoft.Xna.Framework.Rectangle(0, 0, w, h), bytes, 0, bytes.Length);
 
                 return texture;
                 #endregion
