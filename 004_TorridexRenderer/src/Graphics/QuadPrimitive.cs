@@ -74,15 +74,15 @@ namespace Torridex.Renderer.Graphics
         {
             if (Visabled)
             {
-                var shader = _effect.GraphicsDevice;
-                shader.SetVertexBuffer(_vertexBuffer);
-                shader.Indices = _indexBuffer;
+                var graphicsDevice = _effect.GraphicsDevice;
+                graphicsDevice.SetVertexBuffer(_vertexBuffer);
+                graphicsDevice.Indices = _indexBuffer;
                 foreach (var ep in _effect.CurrentTechnique.Passes)
                 {
                     ep.Apply();
                     // One triangle per three indexes, e.g. 6 indexes draw 2 triangles.
                     int primitives = _data.Indexes.Length / 3;
-                    shader.DrawIndexedPrimitives(PrimitiveType.TriangleList, 0, 0, _data.Vertices.Length, 0, primitives);
+                    graphicsDevice.DrawIndexedPrimitives(PrimitiveType.TriangleList, 0, 0, _data.Vertices.Length, 0, primitives);
                 }
             }
         }
