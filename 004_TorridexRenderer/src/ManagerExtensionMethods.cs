@@ -493,13 +493,13 @@ namespace Torridex.Renderer
             // Passing Vertex0, Vertex2, Vertex1 reverses the winding seen by RayTriangleIntersect.
             // Since it accepts only one sign of det, changing this order changes which face of the
             // triangle is hit.
-            var line = triangle.Vertex0;
-            var diagonal = triangle.Vertex2;
-            var line2 = triangle.Vertex1;
+            var vertex0 = triangle.Vertex0;
+            var vertex2 = triangle.Vertex2;
+            var vertex1 = triangle.Vertex1;
 
             float t, u, v;
             if (RayTriangleIntersect(ray.Position, ray.Direction,
-                line, diagonal, line2, out t, out u, out v))
+                vertex0, vertex2, vertex1, out t, out u, out v))
             {
                 distance = t;
                 return true;
@@ -512,18 +512,18 @@ namespace Torridex.Renderer
         {
             distance = null;
             position = null;
-            var line = triangle.Vertex0;
-            var diagonal = triangle.Vertex2;
-            var line2 = triangle.Vertex1;
+            var vertex0 = triangle.Vertex0;
+            var vertex2 = triangle.Vertex2;
+            var vertex1 = triangle.Vertex1;
 
             float t, u, v;
             if (RayTriangleIntersect(ray.Position, ray.Direction,
-                line, diagonal, line2, out t, out u, out v))
+                vertex0, vertex2, vertex1, out t, out u, out v))
             {
                 distance = t;
                 // u weights Vertex2 and v weights Vertex1 because of the swapped order. Example: u
                 // = 0.25, v = 0.5 gives 0.25·Vertex0 + 0.25·Vertex2 + 0.5·Vertex1.
-                position = (1 - u - v) * line + u * diagonal + v * line2;
+                position = (1 - u - v) * vertex0 + u * vertex2 + v * vertex1;
                 return true;
             }
 
