@@ -134,11 +134,11 @@ namespace Torridex.Renderer
             if (_contentDictionary.ContainsKey(sceneName)) return;
             using (var file = File.Open(path, FileMode.Open, FileAccess.Read, FileShare.Read))
             {
-                var related = new SceneLevelData();
+                var levelData = new SceneLevelData();
                 // The entry is added after reading, so a failed read leaves no partly filled scene
                 // in the dictionary.
-                related.Load(new BinaryReader(file));
-                _contentDictionary.Add(sceneName, related);
+                levelData.Load(new BinaryReader(file));
+                _contentDictionary.Add(sceneName, levelData);
             }
         }
 
