@@ -73,13 +73,11 @@ namespace Torridex.Renderer
                 w = (int)(manager.Font.Size / 2) + 1;
                 h = size.Height;
                 pow2Size = GetTextureSize(w, h);
-                CharTexture2D data = new CharTexture2D(manager.GraphicsDevice, pow2Size, pow2Size, false, SurfaceFormat.Color)
+                return new CharTexture2D(manager.GraphicsDevice, pow2Size, pow2Size, false, SurfaceFormat.Color)
                 {
                     TextWidth = w,
                     TextHeight = h
                 };
-
-                return data;
             }
             else
             {
@@ -133,7 +131,7 @@ namespace Torridex.Renderer
                 // Only the w × h corner of the square texture is written; TextWidth and TextHeight
                 // mark that region. For 32 bpp the stride is width·4, so bytes holds exactly w·h·4
                 // values.
-                texture.SetData<byte>(0, new Microsoft.Xna.Framework.Rectangle?(new Microsoft.Xna.Framework.Rectangle(0, 0, w, h)), bytes, 0, bytes.Length);
+                texture.SetData<byte>(0, new Microsoft.Xna.Framework.Rectangle(0, 0, w, h), bytes, 0, bytes.Length);
 
                 return texture;
                 #endregion
