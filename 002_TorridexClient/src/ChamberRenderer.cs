@@ -523,7 +523,7 @@ namespace Torridex.Client {
         /// </summary>
         private GallerySceneAsset GetGallerySceneAsset(SpecialGallery sg) {
             sg.GallerySceneId = sg.Number;
-            return new GallerySceneAsset { ID = sg.Number, Sg = sg, Object = Engine.SceneValue + "_" + sg.Number, OnClickFunc = sg.OnClickFunc, EmbeddedMedia = sg.EmbeddedMedia, Filename = sg.HasImage ? sg.Updated : null };
+            return new GallerySceneAsset { ID = sg.Number, SpecialGallery = sg, Object = Engine.SceneValue + "_" + sg.Number, OnClickFunc = sg.OnClickFunc, EmbeddedMedia = sg.EmbeddedMedia, Filename = sg.HasImage ? sg.Updated : null };
         }
 
         private void AddPictureFrame(GallerySceneAsset gsa) {
@@ -536,7 +536,7 @@ namespace Torridex.Client {
             pf.Rotation = layout.Item2;
             pf.Transform = Matrix.CreateFromYawPitchRoll(pf.Rotation.Y, pf.Rotation.X, pf.Rotation.Z);
             pf.ApplyTransform();
-            pf.CreateText(_mappedTextManager, gsa.Sg.Title ?? "", gsa.Sg.Description ?? "");
+            pf.CreateText(_mappedTextManager, gsa.SpecialGallery.Title ?? "", gsa.SpecialGallery.Description ?? "");
         }
 
         /// <summary>
@@ -554,7 +554,7 @@ namespace Torridex.Client {
         /// 相框的图片：元素有图片时为聊天室目录中的图片文件（读入内存，文件不被占着，可以再换图片），否则为空白相框。
         /// </summary>
         internal static Stream GetTextureStream(GallerySceneAsset gsa) {
-            if(gsa.Sg == null || !gsa.Sg.HasImage) return null;
+            if(gsa.SpecialGallery == null || !gsa.SpecialGallery.HasImage) return null;
             var file = Path.Combine(AppPath.Chamber, gsa.Object + ".png");
             return File.Exists(file) ? new MemoryStream(File.ReadAllBytes(file)) : null;
         }

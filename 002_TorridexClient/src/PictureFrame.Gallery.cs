@@ -31,7 +31,7 @@ namespace Torridex.Client
             Index = gsa.ID;
             Visabled = true;
             _pictureStream = stream;
-            SpecialGalleryManager = new SpecialGalleryManager { SpecialGallery = gsa.Sg };
+            SpecialGalleryManager = new SpecialGalleryManager { SpecialGallery = gsa.SpecialGallery };
             ZPictureFrame = new ZPictureFrame();
             IController = new ImageController(this);
         }

@@ -1,19 +1,19 @@
 namespace Torridex.Service.Data {
     /// <summary>
-    /// Extends SceneAsset with gallery data; Sg and EmbeddedMedia start null.
+    /// Extends SceneAsset with gallery data; SpecialGallery and EmbeddedMedia start null.
     /// </summary>
     public class GallerySceneAsset : SceneAsset {
 
-        private SpecialGallery _sg;
+        private SpecialGallery _specialGallery;
 
         private EmbeddedMedia _embeddedMedia;
 
         /// <summary>
         /// 画廊数据
         /// </summary>
-        public SpecialGallery Sg {
-            get { return _sg; }
-            set { _sg = value; }
+        public SpecialGallery SpecialGallery {
+            get { return _specialGallery; }
+            set { _specialGallery = value; }
         }
 
         /// <summary>

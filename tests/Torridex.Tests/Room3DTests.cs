@@ -290,7 +290,7 @@ public class Room3DTests : IDisposable
             var file = Path.Combine(_dir, "0_7.png");
             File.WriteAllText(file, "first");
             File.WriteAllText(Path.Combine(_dir, "next.png"), "second");
-            using (var stream = ChamberRenderer.GetTextureStream(new GallerySceneAsset { Object = "0_7", Sg = new SpecialGallery { HasImage = true } }))
+            using (var stream = ChamberRenderer.GetTextureStream(new GallerySceneAsset { Object = "0_7", SpecialGallery = new SpecialGallery { HasImage = true } }))
             {
                 File.Copy(Path.Combine(_dir, "next.png"), file, true);                           // SetPicture's copy while the frame holds its picture
                 Assert.Equal("first", new StreamReader(stream).ReadToEnd());
