@@ -43,7 +43,7 @@ namespace Torridex.Client {
             MenuMoveBlacklist.IsEnabled = _contact.ID != 0;
             // The header is recomputed on each opening so it follows the contact's current
             // blacklist status.
-            MenuMoveBlacklist.Header = (String)(_contact.UserStatus == MessengerStatus.BlackList ? "从黑名单移除..." : "加入黑名单...");
+            MenuMoveBlacklist.Header = _contact.UserStatus == MessengerStatus.BlackList ? "从黑名单移除..." : "加入黑名单...";
         }
 
         private void MenuMoveBlacklist_Click(object sender, RoutedEventArgs e) {

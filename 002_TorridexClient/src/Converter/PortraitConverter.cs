@@ -18,8 +18,7 @@ namespace Torridex.Client.Converter {
         }
 
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture) {
-            string strpath = PortraitActualPathHandle((string)value);
-            return strpath;
+            return PortraitActualPathHandle((string)value);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture) {
