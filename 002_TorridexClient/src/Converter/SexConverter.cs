@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Data;
 using Torridex.Service;
+using Torridex.Service.Data;
 
 namespace Torridex.Client.Converter {
     /// <summary>
@@ -14,9 +15,9 @@ namespace Torridex.Client.Converter {
         /// </summary>
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture) {
             switch(System.Convert.ToInt32(value)) {
-                case 1:
+                case (int)Contact.GenderEnum.Male:
                     return StringResources.Instance.Boy;
-                case 2:
+                case (int)Contact.GenderEnum.Female:
                     return StringResources.Instance.Girl;
                 default:
                     return StringResources.Instance.NoSex;
@@ -29,9 +30,9 @@ namespace Torridex.Client.Converter {
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture) {
             string sexString = (string)value;
             if(sexString.Equals(StringResources.Instance.Boy))
-                return 1;
+                return (int)Contact.GenderEnum.Male;
             if(sexString.Equals(StringResources.Instance.Girl))
-                return 2;
+                return (int)Contact.GenderEnum.Female;
 
             return 0; //无
         }
