@@ -17,7 +17,7 @@ namespace Torridex.Client {
         #region DLL Externals
 
         [DllImport("gdi32.dll")]
-        public static extern IntPtr DeleteObject(IntPtr hDc);
+        public static extern IntPtr DeleteObject(IntPtr hObject);
 
         #endregion DLL Externals
 

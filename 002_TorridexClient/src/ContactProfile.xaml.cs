@@ -153,8 +153,8 @@ namespace Torridex.Client
             {
                 // A double-click enters the chosen chamber, as ContactChamberItem's menu does.
                 Net.Current.EnterChamber(((ChamberView)ChamberViewer.SelectedItem).ID);
-                ChamberView cg = _chamberList.Where(n => n.ID == GlobalDataSingleton.GetInstance().CurrentChamber.Id).FirstOrDefault();
-                if (cg != null)
+                ChamberView currentChamber = _chamberList.Where(n => n.ID == GlobalDataSingleton.GetInstance().CurrentChamber.Id).FirstOrDefault();
+                if (currentChamber != null)
                 {
                     if (_chamberList.Count > 1)
                     {

@@ -75,11 +75,11 @@ namespace Torridex.Client {
 													 select d).First();
 
 			state = dbpCoutnryRegionState.Name;
-			LocationCountryRegionStateCity dbpState = (from g in dbpCoutnryRegionState.City
+			LocationCountryRegionStateCity dbpCity = (from g in dbpCoutnryRegionState.City
 												where g.Code == cityCode
 												select g).First();
 
-			city = dbpState.Name;
+			city = dbpCity.Name;
 		}
 
 		private void EditState_SelectionChanged(object sender, SelectionChangedEventArgs e) {

@@ -87,19 +87,19 @@ namespace Torridex.Client
         /// </summary>
         public static void Apply(Contact contact,string groupName)
         {
-            UpdateContactGroup showContactAccountInfo =  new UpdateContactGroup();
-            showContactAccountInfo._contact = contact;
+            UpdateContactGroup dialog =  new UpdateContactGroup();
+            dialog._contact = contact;
           
-            showContactAccountInfo.EditGroupName.ItemsSource = AppData.ContactList;
-            showContactAccountInfo.EditGroupName.SelectedValue = "displayName";
-            showContactAccountInfo.EditGroupName.DisplayMemberPath = "Name";
-            showContactAccountInfo.EditGroupName.SelectedValuePath = "Name";
+            dialog.EditGroupName.ItemsSource = AppData.ContactList;
+            dialog.EditGroupName.SelectedValue = "displayName";
+            dialog.EditGroupName.DisplayMemberPath = "Name";
+            dialog.EditGroupName.SelectedValuePath = "Name";
             // This is set after SelectedValuePath so it is matched against Name and not against
             // the whole item.
-            showContactAccountInfo.EditGroupName.SelectedValue = groupName;//Name  = groupName
+            dialog.EditGroupName.SelectedValue = groupName;//Name  = groupName
 
             ThemeWindow window = new ThemeWindow();
-            window.ShowWindow(Instance = showContactAccountInfo);
+            window.ShowWindow(Instance = dialog);
             window.Show();
         }
         private void Apply()
@@ -127,15 +127,15 @@ namespace Torridex.Client
                 displayGroupName = contactGroup.Name;
                 groupName = contactGroup.Name;
             }
-            UpdateContactGroup showContactAccountInfo = new UpdateContactGroup();
-            showContactAccountInfo._contact = contact;
-            showContactAccountInfo.EditGroupName.ItemsSource = AppData.ContactList;
-            showContactAccountInfo.EditGroupName.DisplayMemberPath = "Name";
-            showContactAccountInfo.EditGroupName.SelectedValuePath = "Name";
-            showContactAccountInfo.EditGroupName.SelectedValue = groupName;
-            showContactAccountInfo.EditGroupName.Text = displayGroupName;
+            UpdateContactGroup dialog = new UpdateContactGroup();
+            dialog._contact = contact;
+            dialog.EditGroupName.ItemsSource = AppData.ContactList;
+            dialog.EditGroupName.DisplayMemberPath = "Name";
+            dialog.EditGroupName.SelectedValuePath = "Name";
+            dialog.EditGroupName.SelectedValue = groupName;
+            dialog.EditGroupName.Text = displayGroupName;
             ThemeWindow window = new ThemeWindow();
-            window.ShowWindow(Instance = showContactAccountInfo);
+            window.ShowWindow(Instance = dialog);
             window.Show();
         }
 
