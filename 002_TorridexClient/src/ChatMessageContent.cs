@@ -96,24 +96,24 @@ namespace Torridex.Client
         /// <returns>New instance</returns>
         public static ChatMessageContent FromBytes(byte[] data) {
             using (var ms = new MemoryStream(data)) {
-                var issp = new SourcePump(ms);
+                var reader = new SourcePump(ms);
                 var contentList = new List<string>();
                 
-                var id = issp.ReadInt();
-                var name = issp.ReadString();
+                var id = reader.ReadInt();
+                var name = reader.ReadString();
 
                 // The style fields are read in this order, so the bytes SerializeNet.Write
                 // produces for a TextContentStyle must follow the same order.
-                var fontFamily = issp.ReadString();
-                var fontSize = issp.ReadDouble();
-                var fontItalic = issp.ReadBoolean();
-                var fontBold = issp.ReadBoolean();
-                var foregroundColor = issp.ReadString();
+                var fontFamily = reader.ReadString();
+                var fontSize = reader.ReadDouble();
+                var fontItalic = reader.ReadBoolean();
+                var fontBold = reader.ReadBoolean();
+                var foregroundColor = reader.ReadString();
                 
-                var count = issp.ReadInt();
+                var count = reader.ReadInt();
                 // A count of zero gives an empty Message list, never null.
                 for (var i = 0; i < count; i++) {
-                    contentList.Add(issp.ReadString());
+                    contentList.Add(reader.ReadString());
                 }
 
                 var tcs = new TextContentStyle {

@@ -176,39 +176,39 @@ namespace Torridex.Client {
                 if (MessageCacheQueue.Count > 0 && Application.Current != null)
                 Application.Current.Dispatcher.Invoke(new Action(() => {
                 while (MessageCacheQueue.Count > 0) {
-                    var tp = MessageCacheQueue.Peek();
+                    var next = MessageCacheQueue.Peek();
                     // Messages for contacts without an open panel go to the history cache as
                     // "key;isoTime;data" and are removed from the queue.
                     // 陌生人（不在联系人表中，如窗口开着时被删除的联系人）的消息暂存
-                    if (InstanceList.ContainsKey(tp.Item1) && MainWindow.Instance.ContactDictionary.ContainsKey(tp.Item1)) {
-                        if (tp.Item3 == null) {
-                            var fd = MessageCacheQueue.Dequeue();
-                            InstanceList[fd.Item1].SetChatTime(fd.Item4[0].ToDateTime());
+                    if (InstanceList.ContainsKey(next.Item1) && MainWindow.Instance.ContactDictionary.ContainsKey(next.Item1)) {
+                        if (next.Item3 == null) {
+                            var item = MessageCacheQueue.Dequeue();
+                            InstanceList[item.Item1].SetChatTime(item.Item4[0].ToDateTime());
                         }
                         else {
-                            var fd = MessageCacheQueue.Dequeue();
-                            if (fd.Item3 == null) continue;
+                            var item = MessageCacheQueue.Dequeue();
+                            if (item.Item3 == null) continue;
                             ContactItem cont;
-                            if (ContactWindowManager.ExsitWindow(MainWindow.Instance.ContactDictionary[fd.Item1], out cont)) {
-                                if (cont != null) SetUnreadMark(fd.Item1, true);
+                            if (ContactWindowManager.ExsitWindow(MainWindow.Instance.ContactDictionary[item.Item1], out cont)) {
+                                if (cont != null) SetUnreadMark(item.Item1, true);
                             }
                             // Messages for a shown window go to both the history and the live
                             // view; otherwise they are cached in the same format as above.
-                            if (ContactWindowManager.ExsitWindow(MainWindow.Instance.ContactDictionary[fd.Item1])) {
-                                System.Diagnostics.Debug.WriteLine(MainWindow.Instance.ContactDictionary[fd.Item1].ID + " 添加");
-                                InstanceList[fd.Item1].AppendToHistory(fd.Item3);
-                                InstanceList[fd.Item1].Append(fd.Item3);
-                                if (Window.GetWindow(InstanceList[fd.Item1]).IsActive) SetUnreadMark(fd.Item1, false);
+                            if (ContactWindowManager.ExsitWindow(MainWindow.Instance.ContactDictionary[item.Item1])) {
+                                System.Diagnostics.Debug.WriteLine(MainWindow.Instance.ContactDictionary[item.Item1].ID + " 添加");
+                                InstanceList[item.Item1].AppendToHistory(item.Item3);
+                                InstanceList[item.Item1].Append(item.Item3);
+                                if (Window.GetWindow(InstanceList[item.Item1]).IsActive) SetUnreadMark(item.Item1, false);
                             }
                             else {
-                                System.Diagnostics.Debug.WriteLine(MainWindow.Instance.ContactDictionary[fd.Item1].ID + " 暂存");
-                                if (fd.Item3 != null) HistoryCache.Add(fd.Item1 + ";" + fd.Item2.ToIsoString() + ";" + fd.Item3.ToDataString());
+                                System.Diagnostics.Debug.WriteLine(MainWindow.Instance.ContactDictionary[item.Item1].ID + " 暂存");
+                                if (item.Item3 != null) HistoryCache.Add(item.Item1 + ";" + item.Item2.ToIsoString() + ";" + item.Item3.ToDataString());
                             }
                         }
                     }
                     else {
-                        if(tp.Item3 != null) HistoryCache.Add(tp.Item1 + ";" + tp.Item2.ToIsoString() + ";" + tp.Item3.ToDataString());
-                        if(tp.Item3 != null) SetUnreadMark(tp.Item1, true);
+                        if(next.Item3 != null) HistoryCache.Add(next.Item1 + ";" + next.Item2.ToIsoString() + ";" + next.Item3.ToDataString());
+                        if(next.Item3 != null) SetUnreadMark(next.Item1, true);
                         MessageCacheQueue.Dequeue();
                     }
                 }

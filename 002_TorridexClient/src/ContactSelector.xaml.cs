@@ -97,16 +97,16 @@ namespace Torridex.Client
 
         public static void Show(Action<object> callback, DependencyObject caller)
         {
-            ContactSelector star = new ContactSelector();
-            star.Callback = callback;
-            star.Caller = caller;
+            ContactSelector selector = new ContactSelector();
+            selector.Callback = callback;
+            selector.Caller = caller;
 
             // The selector is shown modal in its own themed window, owned by the caller's window;
             // Cancel and OK close it.
             ThemeWindow window = new ThemeWindow();
             window.Owner = Window.GetWindow(caller);
-            star._host = window;
-            window.Content = star;
+            selector._host = window;
+            window.Content = selector;
             window.ShowDialog();
         }
     }

@@ -88,10 +88,10 @@ namespace Torridex.Client
             Instance.DataContext = contact;
             Instance.TextBoxComment.Text = contact.Comment;
 
-            ThemeWindow tp = new ThemeWindow();
-            tp.Title = StringResources.Instance.StringAccord;
-            tp.ShowWindow(Instance);
-            tp.Show();
+            ThemeWindow window = new ThemeWindow();
+            window.Title = StringResources.Instance.StringAccord;
+            window.ShowWindow(Instance);
+            window.Show();
             Instance.TextBoxComment.Focus();
         }
 
