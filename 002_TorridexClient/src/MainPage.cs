@@ -529,8 +529,8 @@ namespace Torridex.Client
                                                 {
                                                     if (obj != null && obj as ChamberGroup != null)
                                                     {
-                                                        ChamberGroup personalGroup = obj as ChamberGroup;
-                                                        if (personalGroup != null && (personalGroup.Name.Equals("Moderation Required")))
+                                                        ChamberGroup moderationGroup = obj as ChamberGroup;
+                                                        if (moderationGroup != null && (moderationGroup.Name.Equals("Moderation Required")))
                                                         {
                                                             // isExist is set as soon as the group is found, even
                                                             // if the chamber is already in it. A chamber already
@@ -538,20 +538,20 @@ namespace Torridex.Client
                                                             // later rules.
                                                             isExist = true;
                                                             
-                                                            if (personalGroup.IsExistChild(chamberView.ID) == false)
+                                                            if (moderationGroup.IsExistChild(chamberView.ID) == false)
                                                             {
-                                                                if (personalGroup.IsContainHangedChild(chamberView.ID))
+                                                                if (moderationGroup.IsContainHangedChild(chamberView.ID))
                                                                 {
                                                                     // Both branches call SetChamberView, so a chamber
                                                                     // that is already hanged is refreshed the same way
                                                                     // whatever its state.
                                                                     if (chamberView.Active() || (MainProxy.GameInterface.GameMode == GameMode.Game && chamberView.Frozen()))
                                                                     {
-                                                                        personalGroup.SetChamberView(chamberView);
+                                                                        moderationGroup.SetChamberView(chamberView);
                                                                     }
                                                                     else
                                                                     {
-                                                                        personalGroup.SetChamberView(chamberView);
+                                                                        moderationGroup.SetChamberView(chamberView);
                                                                     }
                                                                 }
                                                                 else
@@ -562,11 +562,11 @@ namespace Torridex.Client
                                                                     // visible; otherwise it is hanged.
                                                                     if (chamberView.Active() || (MainProxy.GameInterface.GameMode == GameMode.Game && chamberView.Frozen() && chamberView.IsComunity != 0))
                                                                     {
-                                                                        personalGroup.AppendChild(chamberView);
+                                                                        moderationGroup.AppendChild(chamberView);
                                                                     }
                                                                     else
                                                                     {
-                                                                        personalGroup.AppendHangedChild(chamberView);
+                                                                        moderationGroup.AppendHangedChild(chamberView);
                                                                     }
                                                                 }
                                                             }                                                            
@@ -580,11 +580,11 @@ namespace Torridex.Client
                                                 {
                                                     if (obj != null && obj as ChamberGroup != null)
                                                     {
-                                                        ChamberGroup personalGroup = obj as ChamberGroup;
-                                                        if (personalGroup != null && personalGroup.Name.Equals("Default"))
+                                                        ChamberGroup defaultGroup = obj as ChamberGroup;
+                                                        if (defaultGroup != null && defaultGroup.Name.Equals("Default"))
                                                         {
-                                                            personalGroup.RemoveChild(chamberView.ID);
-                                                            personalGroup.RemoveHangedChild(chamberView.ID);
+                                                            defaultGroup.RemoveChild(chamberView.ID);
+                                                            defaultGroup.RemoveHangedChild(chamberView.ID);
                                                         }
                                                     }
                                                 }
@@ -647,11 +647,11 @@ namespace Torridex.Client
                                         {
                                             if (obj != null && obj as ChamberGroup != null)
                                             {
-                                                ChamberGroup personalGroup = obj as ChamberGroup;
-                                                if (personalGroup != null && personalGroup.Name.Equals("Default"))
+                                                ChamberGroup defaultGroup = obj as ChamberGroup;
+                                                if (defaultGroup != null && defaultGroup.Name.Equals("Default"))
                                                 {
-                                                    personalGroup.RemoveChild(chamberView.ID);
-                                                    personalGroup.RemoveHangedChild(chamberView.ID);
+                                                    defaultGroup.RemoveChild(chamberView.ID);
+                                                    defaultGroup.RemoveHangedChild(chamberView.ID);
                                                 }
                                             }
                                         }
@@ -672,33 +672,33 @@ namespace Torridex.Client
                                         {
                                             if (obj != null && obj as ChamberGroup != null)
                                             {
-                                                ChamberGroup personalGroup = obj as ChamberGroup;
-                                                if (personalGroup != null && (personalGroup.Name.Equals("Moderation Required")))
+                                                ChamberGroup moderationGroup = obj as ChamberGroup;
+                                                if (moderationGroup != null && (moderationGroup.Name.Equals("Moderation Required")))
                                                 {
                                                     isExist = true;
 
-                                                    if (personalGroup.IsExistChild(chamberView.ID) == false)
+                                                    if (moderationGroup.IsExistChild(chamberView.ID) == false)
                                                     {
-                                                        if (personalGroup.IsContainHangedChild(chamberView.ID))
+                                                        if (moderationGroup.IsContainHangedChild(chamberView.ID))
                                                         {
                                                             if (chamberView.Active() || (MainProxy.GameInterface.GameMode == GameMode.Game && chamberView.Frozen()))
                                                             {
-                                                                personalGroup.SetChamberView(chamberView);
+                                                                moderationGroup.SetChamberView(chamberView);
                                                             }
                                                             else
                                                             {
-                                                                personalGroup.SetChamberView(chamberView);
+                                                                moderationGroup.SetChamberView(chamberView);
                                                             }
                                                         }
                                                         else
                                                         {
                                                             if (chamberView.Active() || (MainProxy.GameInterface.GameMode == GameMode.Game && chamberView.Frozen() && chamberView.IsComunity != 0))
                                                             {
-                                                                personalGroup.AppendChild(chamberView);
+                                                                moderationGroup.AppendChild(chamberView);
                                                             }
                                                             else
                                                             {
-                                                                personalGroup.AppendHangedChild(chamberView);
+                                                                moderationGroup.AppendHangedChild(chamberView);
                                                             }
                                                         }
                                                     }                                                    
@@ -709,11 +709,11 @@ namespace Torridex.Client
                                         {
                                             if (obj != null && obj as ChamberGroup != null)
                                             {
-                                                ChamberGroup personalGroup = obj as ChamberGroup;
-                                                if (personalGroup != null && personalGroup.Name.Equals("Default"))
+                                                ChamberGroup defaultGroup = obj as ChamberGroup;
+                                                if (defaultGroup != null && defaultGroup.Name.Equals("Default"))
                                                 {
-                                                    personalGroup.RemoveChild(chamberView.ID);
-                                                    personalGroup.RemoveHangedChild(chamberView.ID);
+                                                    defaultGroup.RemoveChild(chamberView.ID);
+                                                    defaultGroup.RemoveHangedChild(chamberView.ID);
                                                 }
                                             }
                                         }
@@ -735,24 +735,24 @@ namespace Torridex.Client
                                         {
                                             if (obj != null && obj as ChamberGroup != null)
                                             {
-                                                ChamberGroup personalGroup = obj as ChamberGroup;
-                                                if (personalGroup != null && personalGroup.Name.Equals("Default"))
+                                                ChamberGroup defaultGroup = obj as ChamberGroup;
+                                                if (defaultGroup != null && defaultGroup.Name.Equals("Default"))
                                                 {                                                    
                                                     isExist = true;
 
-                                                    if (personalGroup.IsExistChild(chamberView.ID) == false)
+                                                    if (defaultGroup.IsExistChild(chamberView.ID) == false)
                                                     {
-                                                        if (personalGroup.IsContainHangedChild(chamberView.ID))
+                                                        if (defaultGroup.IsContainHangedChild(chamberView.ID))
                                                         {
                                                             // As in the other rules, a hanged chamber is
                                                             // refreshed through SetChamberView in both branches.
                                                             if (chamberView.Active() || (MainProxy.GameInterface.GameMode == GameMode.Game && chamberView.Frozen()))
                                                             {
-                                                                personalGroup.SetChamberView(chamberView);
+                                                                defaultGroup.SetChamberView(chamberView);
                                                             }
                                                             else
                                                             {
-                                                                personalGroup.SetChamberView(chamberView);
+                                                                defaultGroup.SetChamberView(chamberView);
                                                             }
                                                         }
                                                         else
@@ -762,11 +762,11 @@ namespace Torridex.Client
                                                             // hanged.
                                                             if (chamberView.Active() || (MainProxy.GameInterface.GameMode == GameMode.Game && chamberView.Frozen() && chamberView.IsComunity != 0))
                                                             {
-                                                                personalGroup.AppendChild(chamberView);
+                                                                defaultGroup.AppendChild(chamberView);
                                                             }
                                                             else
                                                             {
-                                                                personalGroup.AppendHangedChild(chamberView);
+                                                                defaultGroup.AppendHangedChild(chamberView);
                                                             }
                                                         }
                                                     }                                                    
