@@ -81,9 +81,9 @@ namespace Torridex.Client
 
         public static void Show()
         {
-            ThemeWindow c = new ThemeWindow { Content = (Instance = new FileTransferViewer()) };
-            c.ShowWindow(c.Content as IWindowContent);
-            c.ShowDialog();
+            ThemeWindow window = new ThemeWindow { Content = (Instance = new FileTransferViewer()) };
+            window.ShowWindow(window.Content as IWindowContent);
+            window.ShowDialog();
         }
 
         public FileTransferViewer()

@@ -105,12 +105,12 @@ namespace Torridex.Client {
             Instance.LineTitle.Text = lineTitle;
             Instance.LineContent.Text = lineContent;
 
-            ThemeWindow c = new ThemeWindow { Content = Instance, Title = title };
-            ThemeWindow.ChangeShape(Instance, c);
-            c.SizeToContent = SizeToContent.WidthAndHeight;
-            c.WindowStartupLocation = WindowStartupLocation.CenterScreen;
-            c.ShowWindow(Instance);
-            c.ShowDialog();
+            ThemeWindow window = new ThemeWindow { Content = Instance, Title = title };
+            ThemeWindow.ChangeShape(Instance, window);
+            window.SizeToContent = SizeToContent.WidthAndHeight;
+            window.WindowStartupLocation = WindowStartupLocation.CenterScreen;
+            window.ShowWindow(Instance);
+            window.ShowDialog();
         }
 
         /// <summary>

@@ -134,12 +134,12 @@ namespace Torridex.Client {
             Instance = new MicroblogShare();
             Instance.Snapshot = bs;
 
-            ThemeWindow c = new ThemeWindow { Content = Instance };
-            ThemeWindow.ChangeShape(Instance, c);
-            c.SizeToContent = SizeToContent.WidthAndHeight;
-            c.WindowStartupLocation = WindowStartupLocation.CenterScreen;
-            c.ShowWindow(Instance);
-            c.Show();
+            ThemeWindow window = new ThemeWindow { Content = Instance };
+            ThemeWindow.ChangeShape(Instance, window);
+            window.SizeToContent = SizeToContent.WidthAndHeight;
+            window.WindowStartupLocation = WindowStartupLocation.CenterScreen;
+            window.ShowWindow(Instance);
+            window.Show();
         }
 
         /// <summary>
