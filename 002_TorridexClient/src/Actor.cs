@@ -197,8 +197,8 @@ namespace Torridex.Client
             const float wallLimit = 6f;
 
             // 超过场景边界的情况
-            if (lastPosition.X > (float)wallLimit) {
-                lastPosition.X = (float)wallLimit;
+            if (lastPosition.X > wallLimit) {
+                lastPosition.X = wallLimit;
             }
             else if (lastPosition.X < 0 - wallLimit) {
                 lastPosition.X = 0 - wallLimit;

@@ -571,7 +571,7 @@ namespace Torridex.Client {
                     // OwnerChambers is updated even when the chamber is not in LazyTable. The
                     // overlap update and window refresh happen only when it is, and then
                     // ChamberWindowList must hold cv.ID.
-                    if(Cache.LazyTable.ChamberTable.TryGetValue((int)chamberId, out cv)) {
+                    if(Cache.LazyTable.ChamberTable.TryGetValue(chamberId, out cv)) {
                         Cache.LazyTable.OverlapUpdateChamber.Enqueue(new ChamberOverlapUpdate() { Id = chamberId });
 
                         ChamberWindowList[cv.ID].ChamberStructureManager.ChamberCore.UpdateChamberRoleHandle();
@@ -879,8 +879,8 @@ namespace Torridex.Client {
         }
 
         internal static void ShareGalleryEmbeddedMediaHandle(int chamberId, int channelId, int number, int userId, long syncTime, bool immediately) {
-            if(!ChamberManager.ChamberDataList.ContainsKey((int)chamberId)) return;
-            ChamberData cd = ChamberManager.ChamberDataList[(int)chamberId];
+            if(!ChamberManager.ChamberDataList.ContainsKey(chamberId)) return;
+            ChamberData cd = ChamberManager.ChamberDataList[chamberId];
             // Sharing is ignored unless the chamber is open and its state machine is currently in
             // Hot.
             if(cd.ClientEventStatemachine.CurState is Hot == false) return;
@@ -895,8 +895,8 @@ namespace Torridex.Client {
         }
 
         internal static void SetGalleryPictures(int chamberId, int channelId, List<SpecialGallery> specialGalleries) {
-            if(!ChamberManager.ChamberDataList.ContainsKey((int)chamberId)) return;
-            ChamberData cd = ChamberManager.ChamberDataList[(int)chamberId];
+            if(!ChamberManager.ChamberDataList.ContainsKey(chamberId)) return;
+            ChamberData cd = ChamberManager.ChamberDataList[chamberId];
             // Gallery pictures are applied only to an open chamber in Hot state.
             if(cd.ClientEventStatemachine.CurState is Hot == false) return;
 

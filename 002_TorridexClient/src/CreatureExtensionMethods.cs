@@ -80,7 +80,7 @@ namespace Torridex.Client
         public static void GetMovingVolume(this Charactar charactar, ref Vector3 lastPosition, out Vector3[] movingVolumeVertices, out BoundingBox movingVolumeAabb)
         {
             var charactarToWorld = charactar.GetTransform();
-            movingVolumeVertices = ((Vector3[])lastPosition.GetAabb(charactar.CurrentMovement.LastPosition).GetCorners()).Transform(charactarToWorld);
+            movingVolumeVertices = lastPosition.GetAabb(charactar.CurrentMovement.LastPosition).GetCorners().Transform(charactarToWorld);
             movingVolumeAabb = BoundingBox.CreateMerged(CharactarAabb, new BoundingBox(lastPosition, charactar.Position)).SetBoundings(charactarToWorld);
         }
         #endregion
@@ -199,7 +199,7 @@ namespace Torridex.Client
             // when no child is hit.
             if (camera.InEditor)
             {
-                foreach (var entity in (camera.Owner.Root.Children as IEnumerable<Entity>).Reverse())
+                foreach (var entity in camera.Owner.Root.Children.Reverse())
                 {
                     if (entity != EntityEditor.Instance.DragEntity)
                     {

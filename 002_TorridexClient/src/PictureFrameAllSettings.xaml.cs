@@ -43,9 +43,7 @@ namespace Torridex.Client
         #region Event Handlers
         private void PictureFrameAllSettings_Loaded(object sender, RoutedEventArgs e)
         {
-            // The direct cast throws if the current entity is some other type. A null entity
-            // passes the cast and is handled below.
-            PictureFrame pf = (PictureFrame)_sem.SelectedPictureFrame;
+            PictureFrame pf = _sem.SelectedPictureFrame;
 
             if (pf == null)
             {
