@@ -619,8 +619,7 @@ namespace Torridex.Client {
         internal void DisbandChamber(int chamberId) {
             AppCore.SyncInvoke(new ThreadStart(() => {
                 if(AppCore.ContainsKey(CoreKey.ChamberChannel)) {
-                    ChamberChannelWindow chamberChannel = (ChamberChannelWindow)AppCore.Get(CoreKey.ChamberChannel);
-                    ChamberChannelWindow chamberChannlWindow = chamberChannel;
+                    ChamberChannelWindow chamberChannlWindow = (ChamberChannelWindow)AppCore.Get(CoreKey.ChamberChannel);
 
                     chamberChannlWindow.ChamberManager.RemoveChamberChannelView(chamberId, 0);
                     chamberChannlWindow.SetMoveButtonInit();

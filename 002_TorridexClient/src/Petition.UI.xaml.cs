@@ -20,13 +20,11 @@ namespace Torridex.Client
             var win = Parent as ThemeWindow;
             win.Title = StringResources.Instance.Petition;
 
-            var wind = Parent as ThemeWindow;
             // The window cannot be closed from its own chrome; only Submit or Cancel closes it.
-            wind.AllowClose = false;
-            // Both variables point to the same window, so each call shrinks it to 40% of its
-            // current size.
-            wind.Width = win.Width * 0.4;
-            wind.Height = win.Height * 0.4;
+            win.AllowClose = false;
+            // Each call shrinks the window to 40% of its current size.
+            win.Width = win.Width * 0.4;
+            win.Height = win.Height * 0.4;
         }
         #endregion
 
