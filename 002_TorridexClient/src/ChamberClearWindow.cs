@@ -100,12 +100,12 @@ namespace Torridex.Client
         {
             ChamberCore = new ChamberCore(window);
             ChamberDataContexts = new ChamberDataContexts();
-            ChamberSDED = new ChamberSDED(ChamberCore, ChamberDataContexts);
+            ChamberMessageArea = new ChamberMessageArea(ChamberCore, ChamberDataContexts);
         }
 
         public ChamberCore ChamberCore { get; private set; }
 
-        public ChamberSDED ChamberSDED { get; private set; }
+        public ChamberMessageArea ChamberMessageArea { get; private set; }
 
         public ChamberDataContexts ChamberDataContexts { get; private set; }
 
@@ -184,12 +184,12 @@ namespace Torridex.Client
     /// <summary>
     /// 聊天室窗口的消息区：显示数据上下文中的消息。
     /// </summary>
-    public class ChamberSDED
+    public class ChamberMessageArea
     {
         private readonly ChamberCore _core;
         private readonly ChamberDataContexts _contexts;
 
-        public ChamberSDED(ChamberCore core, ChamberDataContexts contexts)
+        public ChamberMessageArea(ChamberCore core, ChamberDataContexts contexts)
         {
             _core = core;
             _contexts = contexts;

@@ -152,7 +152,7 @@ namespace Torridex.Client {
             // 窗口的数据：聊天室的数据、打开之前收到的消息；进入后图厅的更新才接收
             cm.AddChamberData(chamberView.ID);
             chamberWindow.ChamberStructureManager.ChamberCore.SetDataContext(ChamberDataList[chamberView.ID]);
-            chamberWindow.ChamberStructureManager.ChamberSDED.SetIsolatedChatMessage();
+            chamberWindow.ChamberStructureManager.ChamberMessageArea.SetIsolatedChatMessage();
             ChamberDataList[chamberView.ID].ClientEventStatemachine.CurState = new Hot();
 
             // Only a window whose runtime type name is exactly "ChamberClearWindow" is shown; other
@@ -176,8 +176,8 @@ namespace Torridex.Client {
 
                 // The isolated chat message is disposed before it is set again against the new
                 // data context.
-                window.ChamberStructureManager.ChamberSDED.DisposeIsolatedChatMessage();
-                window.ChamberStructureManager.ChamberSDED.SetIsolatedChatMessage();
+                window.ChamberStructureManager.ChamberMessageArea.DisposeIsolatedChatMessage();
+                window.ChamberStructureManager.ChamberMessageArea.SetIsolatedChatMessage();
             });
         }
 
