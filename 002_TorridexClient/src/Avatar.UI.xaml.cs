@@ -146,14 +146,14 @@ namespace Torridex.Client
                         w = w == 0 ? 1920 : w;
                         int h = (int) SystemParameters.FullPrimaryScreenHeight;
                         h = h == 0 ? 1080 : h;
-                        double mm = (double) w / h;
+                        double aspectRatio = (double) w / h;
                         // Aspect ratio measured in device pixels. When it is wider than the
                         // logical ratio, the width is cut to match; with 1920x1080 and scales of
-                        // 1.25 and 1.0, mmm is about 1.42 against 1.78, so nothing changes.
-                        double mmm = w / m.M11 / (h / m.M22);
-                        if (mmm > mm)
+                        // 1.25 and 1.0, deviceAspectRatio is about 1.42 against 1.78, so nothing changes.
+                        double deviceAspectRatio = w / m.M11 / (h / m.M22);
+                        if (deviceAspectRatio > aspectRatio)
                         {
-                            w = (int) (h * mm);
+                            w = (int) (h * aspectRatio);
                             w = w == 0 ? 1920 : w;
                         }
                         _avatarBackground = new Texture2D(_gd, w, h, false,

@@ -45,7 +45,7 @@ namespace Torridex.Client
 
             // Attached after ShowWindow and before the modal loop. The text is read when the
             // button is clicked, not when it is attached.
-            Instance.ButtonSubmit.Click += (__sender, __e) =>
+            Instance.ButtonSubmit.Click += (sender, e) =>
             {
                 PetitionManager.Submit(cv, Instance.tbReason.Text, reason =>
                 {

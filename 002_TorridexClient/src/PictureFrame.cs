@@ -123,8 +123,8 @@ namespace Torridex.Client
             float width,
             float height,
             float depth,
-            int __width,
-            int __height,
+            int pixelWidth,
+            int pixelHeight,
             Texture2D texture = null)
         {
             _gd = graphicsDevice;
@@ -135,7 +135,7 @@ namespace Torridex.Client
             _eventSphere = new BoundingSphere(new Vector3(0, 0, 0.01f), 10);
 
             _data = new PictureFrameData(width, height, depth);
-            _data.CalculateShape(__width, __height);
+            _data.CalculateShape(pixelWidth, pixelHeight);
 
             _vertexBuffer = new VertexBuffer(graphicsDevice, _data.VertexDeclaration,
                 _data.VertexBufferData.Length, BufferUsage.WriteOnly);

@@ -4,7 +4,7 @@ namespace Torridex.Client
 {
     public partial class PictureFrameContent
     {
-        private Storyboard _storyboard1;
+        private Storyboard _popupStoryboard;
 
         /// <summary>
         /// 放着这个内容的 ChamberContent。
@@ -17,12 +17,12 @@ namespace Torridex.Client
         /// <summary>
         /// 弹出时的动画；设置后即开始播放。
         /// </summary>
-        public Storyboard Storyboard1
+        public Storyboard PopupStoryboard
         {
-            get { return _storyboard1; }
+            get { return _popupStoryboard; }
             set
             {
-                _storyboard1 = value;
+                _popupStoryboard = value;
                 if (value != null)
                     value.Begin();
             }

@@ -17,7 +17,7 @@ namespace Torridex.Client
 		/// Every argument is ignored and Vertices stays null after construction, so callers must
 		/// not index it.
 		/// </summary>
-		public PictureFrameData(float width, float height, float depth, int __width, int __height)
+		public PictureFrameData(float width, float height, float depth, int pixelWidth, int pixelHeight)
 			: this()
 		{
 		}

@@ -571,7 +571,7 @@ namespace Torridex.Client
 					Storyboard.SetTarget(animation, _pfc);
 					sb.Children.Add(animation);
 				}
-				_pfc.Storyboard1 = sb;
+				_pfc.PopupStoryboard = sb;
 				_lastSelectedPictureFrame = pickedPictureFrame;
 			}
 		}
