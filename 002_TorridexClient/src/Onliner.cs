@@ -50,8 +50,8 @@ namespace Torridex.Client
                 MapPoint.X = MapPoint.X > 60 ? MapPoint.X : (_roomSize.Width - _mtName.ArtSize.Width - 30);
                 // Minimum Y grows with font size: a 20-point font gives 102, and any Y below that
                 // jumps to 173 (1.7 times).
-                int ans = (int)(0.1f * _mtName.Fonts[0].Size + 100);
-                MapPoint.Y = MapPoint.Y < ans ? (int)(1.7f * ans) : MapPoint.Y;
+                int minY = (int)(0.1f * _mtName.Fonts[0].Size + 100);
+                MapPoint.Y = MapPoint.Y < minY ? (int)(1.7f * minY) : MapPoint.Y;
             }
         }
         public int Id

@@ -611,8 +611,8 @@ namespace Torridex.Client
 			{
 				return;
 			}
-			var ob = sender.GetType();
-			if (_overlapTimer != null && sender != null && ob.Name == "TorridexRenderer")
+			var senderType = sender.GetType();
+			if (_overlapTimer != null && sender != null && senderType.Name == "TorridexRenderer")
 			{
 				_overlapTimer.Stop();
 				_overlapTimer.Tick -= this.OverlapTimer_Tick;
