@@ -517,8 +517,7 @@ namespace Torridex.Client {
             user.Avatar = avatar ?? user.Avatar;
             user.Name = contact.Name;
             user.Motto = contact.Signature;
-            sbyte gender = (sbyte)contact.Sex;
-            user.Gender = gender;
+            user.Gender = (sbyte)contact.Sex;
 
             if(Directory.Exists(ApplicationManager.AppStore.LocalAvatar)) {
                 if(File.Exists(ApplicationManager.AppStore.LocalAvatar + "\\" + user.Avatar)) user.Portrait = ApplicationManager.AppStore.LocalAvatar + "\\" + user.Avatar;

@@ -25,7 +25,7 @@ namespace Torridex.Client.Converter
                     return null;
             }
 
-            LogFile.WriteLine("获取的名称和状态为 name=" + values[1] as string + "; state=" + values[2]);
+            LogFile.WriteLine("获取的名称和状态为 name=" + values[1] + "; state=" + values[2]);
 
 
             //匹配对应名称的正则表达式
