@@ -152,7 +152,7 @@ namespace Torridex.Client {
             // 窗口的数据：聊天室的数据、打开之前收到的消息；进入后图厅的更新才接收
             cm.AddChamberData(chamberView.ID);
             chamberWindow.ChamberStructureManager.ChamberCore.SetDataContext(ChamberDataList[chamberView.ID]);
-            chamberWindow.ChamberStructureManager.ChamberSDED.SetIsolatedChatMessage();
+            chamberWindow.ChamberStructureManager.ChamberMessageArea.SetIsolatedChatMessage();
             ChamberDataList[chamberView.ID].ClientEventStatemachine.CurState = new Hot();
 
             // Only a window whose runtime type name is exactly "ChamberClearWindow" is shown; other
@@ -176,8 +176,8 @@ namespace Torridex.Client {
 
                 // The isolated chat message is disposed before it is set again against the new
                 // data context.
-                window.ChamberStructureManager.ChamberSDED.DisposeIsolatedChatMessage();
-                window.ChamberStructureManager.ChamberSDED.SetIsolatedChatMessage();
+                window.ChamberStructureManager.ChamberMessageArea.DisposeIsolatedChatMessage();
+                window.ChamberStructureManager.ChamberMessageArea.SetIsolatedChatMessage();
             });
         }
 
@@ -517,8 +517,7 @@ namespace Torridex.Client {
             user.Avatar = avatar ?? user.Avatar;
             user.Name = contact.Name;
             user.Motto = contact.Signature;
-            sbyte gender = (sbyte)contact.Sex;
-            user.Gender = gender;
+            user.Gender = (sbyte)contact.Sex;
 
             if(Directory.Exists(ApplicationManager.AppStore.LocalAvatar)) {
                 if(File.Exists(ApplicationManager.AppStore.LocalAvatar + "\\" + user.Avatar)) user.Portrait = ApplicationManager.AppStore.LocalAvatar + "\\" + user.Avatar;
@@ -571,7 +570,7 @@ namespace Torridex.Client {
                     // OwnerChambers is updated even when the chamber is not in LazyTable. The
                     // overlap update and window refresh happen only when it is, and then
                     // ChamberWindowList must hold cv.ID.
-                    if(Cache.LazyTable.ChamberTable.TryGetValue((int)chamberId, out cv)) {
+                    if(Cache.LazyTable.ChamberTable.TryGetValue(chamberId, out cv)) {
                         Cache.LazyTable.OverlapUpdateChamber.Enqueue(new ChamberOverlapUpdate() { Id = chamberId });
 
                         ChamberWindowList[cv.ID].ChamberStructureManager.ChamberCore.UpdateChamberRoleHandle();
@@ -619,8 +618,7 @@ namespace Torridex.Client {
         internal void DisbandChamber(int chamberId) {
             AppCore.SyncInvoke(new ThreadStart(() => {
                 if(AppCore.ContainsKey(CoreKey.ChamberChannel)) {
-                    ChamberChannelWindow chamberChannel = (ChamberChannelWindow)AppCore.Get(CoreKey.ChamberChannel);
-                    ChamberChannelWindow chamberChannlWindow = chamberChannel;
+                    ChamberChannelWindow chamberChannlWindow = (ChamberChannelWindow)AppCore.Get(CoreKey.ChamberChannel);
 
                     chamberChannlWindow.ChamberManager.RemoveChamberChannelView(chamberId, 0);
                     chamberChannlWindow.SetMoveButtonInit();
@@ -879,8 +877,8 @@ namespace Torridex.Client {
         }
 
         internal static void ShareGalleryEmbeddedMediaHandle(int chamberId, int channelId, int number, int userId, long syncTime, bool immediately) {
-            if(!ChamberManager.ChamberDataList.ContainsKey((int)chamberId)) return;
-            ChamberData cd = ChamberManager.ChamberDataList[(int)chamberId];
+            if(!ChamberManager.ChamberDataList.ContainsKey(chamberId)) return;
+            ChamberData cd = ChamberManager.ChamberDataList[chamberId];
             // Sharing is ignored unless the chamber is open and its state machine is currently in
             // Hot.
             if(cd.ClientEventStatemachine.CurState is Hot == false) return;
@@ -895,8 +893,8 @@ namespace Torridex.Client {
         }
 
         internal static void SetGalleryPictures(int chamberId, int channelId, List<SpecialGallery> specialGalleries) {
-            if(!ChamberManager.ChamberDataList.ContainsKey((int)chamberId)) return;
-            ChamberData cd = ChamberManager.ChamberDataList[(int)chamberId];
+            if(!ChamberManager.ChamberDataList.ContainsKey(chamberId)) return;
+            ChamberData cd = ChamberManager.ChamberDataList[chamberId];
             // Gallery pictures are applied only to an open chamber in Hot state.
             if(cd.ClientEventStatemachine.CurState is Hot == false) return;
 

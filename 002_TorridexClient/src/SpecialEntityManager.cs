@@ -571,7 +571,7 @@ namespace Torridex.Client
 					Storyboard.SetTarget(animation, _pfc);
 					sb.Children.Add(animation);
 				}
-				_pfc.Storyboard1 = sb;
+				_pfc.PopupStoryboard = sb;
 				_lastSelectedPictureFrame = pickedPictureFrame;
 			}
 		}
@@ -611,8 +611,8 @@ namespace Torridex.Client
 			{
 				return;
 			}
-			var ob = sender.GetType();
-			if (_overlapTimer != null && sender != null && ob.Name == "TorridexRenderer")
+			var senderType = sender.GetType();
+			if (_overlapTimer != null && sender != null && senderType.Name == "TorridexRenderer")
 			{
 				_overlapTimer.Stop();
 				_overlapTimer.Tick -= this.OverlapTimer_Tick;
