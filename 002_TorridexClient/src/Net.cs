@@ -2609,7 +2609,7 @@ namespace Torridex.Client
 
             switch (message.AlertCode1)
             {
-                case 0x10:
+                case (uint)OfflineNoticeMap.REAL_NAME_CERTIFICATION:
                     meaning = OfflineNoticeMap.REAL_NAME_CERTIFICATION;
                     break;
                 default:
@@ -2997,7 +2997,7 @@ namespace Torridex.Client
         public void FileTransferReceive(int userId, Guid id)
         {
             m.Writer.Write(userId);
-            m.Writer.Write((byte)4); // FileTransferNetOperate.Receive
+            m.Writer.Write((byte)FileTransferNetOperate.Receive);
             m.Writer.Write(id.ToByteArray());
             SetMessage(MessageCode.FileTransfer);
         }
@@ -3007,7 +3007,7 @@ namespace Torridex.Client
         public void FileTransferSend(int userId, Guid id, byte[] buffer, int length)
         {
             m.Writer.Write(userId);
-            m.Writer.Write((byte)3); // FileTransferNetOperate.Send
+            m.Writer.Write((byte)FileTransferNetOperate.Send);
             m.Writer.Write(id.ToByteArray());
             m.Writer.Write(length);
             m.Writer.Write(buffer, 0, length);
@@ -3019,7 +3019,7 @@ namespace Torridex.Client
         public void FileTransferRefuse(int userId, Guid id)
         {
             m.Writer.Write(userId);
-            m.Writer.Write((byte)2); // FileTransferNetOperate.Refuse
+            m.Writer.Write((byte)FileTransferNetOperate.Refuse);
             m.Writer.Write(id.ToByteArray());
             SetMessage(MessageCode.FileTransfer);
         }
@@ -3029,7 +3029,7 @@ namespace Torridex.Client
         public void FileTransferCancel(int userId, Guid id)
         {
             m.Writer.Write(userId);
-            m.Writer.Write((byte)1); // FileTransferNetOperate.Cancel
+            m.Writer.Write((byte)FileTransferNetOperate.Cancel);
             m.Writer.Write(id.ToByteArray());
             SetMessage(MessageCode.FileTransfer);
         }
@@ -3039,7 +3039,7 @@ namespace Torridex.Client
         public void FileTransferRequest(int userId, Guid id, string filename, long fileSize)
         {
             m.Writer.Write(userId);
-            m.Writer.Write((byte)0); // FileTransferNetOperate.Request
+            m.Writer.Write((byte)FileTransferNetOperate.Request);
             m.Writer.Write(id.ToByteArray());
             m.Writer.WriteUTF8(Path.GetFileName(filename));
             m.Writer.Write(fileSize);
