@@ -974,7 +974,7 @@ namespace Torridex.Client
 
                         using (var dao = new DataAccessEmbeddedDB())
                         {
-                            var number = (int)dao.GetMax(
+                            var number = dao.GetMax(
                                 "chamberId", chamberId, "CHAMBERCHAT", new SqlParameterEx("@createTime", chatTime));
                             dao.Insert("INSERT INTO CHAMBERCHAT (chamberid,talker,createTime,content,nickname,number) Values (@chamberid,@talker,@createTime,@content,@nickname,@number)",
                                 new SqlParameterEx("@chamberid", chamberId),
@@ -998,11 +998,11 @@ namespace Torridex.Client
                     else
                     {
                         //好友聊天信息
-                        if (GlobalDataSingleton.GetInstance().ContactList.Find(x => x.ID == (int)userId) != null)
+                        if (GlobalDataSingleton.GetInstance().ContactList.Find(x => x.ID == userId) != null)
                         {
                             using (var dao = new DataAccessEmbeddedDB())
                             {
-                                var number = (int)dao.GetMax(
+                                var number = dao.GetMax(
                                     "speaker", userId, string.Format("CHAT{0}", Manager.m.LoginAccount.Id), new SqlParameterEx("@createTime", chatTime));
                                 dao.Insert(string.Format("INSERT INTO CHAT{0} (speaker,createTime,content,nickname,number) VALUES (@speaker,@createTime,@content,@nickname,@number)", Manager.m.LoginAccount.Id),
                                     new SqlParameterEx("@speaker", userId),
@@ -1029,7 +1029,7 @@ namespace Torridex.Client
                         {
                             using (var dao = new DataAccessEmbeddedDB())
                             {
-                                var number = (int)dao.GetMax(
+                                var number = dao.GetMax(
                                     "speaker", userId, "STRANGERCHAT", new SqlParameterEx("@createTime", chatTime));
                                 dao.Insert(string.Format("INSERT INTO STRANGERCHAT (speaker,createTime,content,nickname,number) VALUES (@speaker,@createTime,@content,@nickname,@number)", Manager.m.LoginAccount.Id),
                                     new SqlParameterEx("@speaker", userId),
@@ -1368,7 +1368,7 @@ namespace Torridex.Client
                     var content = RealExperienceSecurityService.DecryptionDesCbc(Manager.m.configuration.SharedKey, 0, ccc.Content);
                     var nickname = RealExperienceSecurityService.DecryptionDesCbc(Manager.m.configuration.SharedKey, 0, ccc.Name);
                     var pictures = new List<string>();
-                    var number = (int)dao.GetMax(
+                    var number = dao.GetMax(
                         "chamberId", chamberId, "CHAMBERCHAT", new SqlParameterEx("@createTime", chatTime));
                     dao.Insert("INSERT INTO CHAMBERCHAT (chamberid,talker,createTime,content,nickname,number) Values (@chamberid,@talker,@createTime,@content,@nickname,@number)",
                         new SqlParameterEx("@chamberid", chamberId),
@@ -1777,7 +1777,7 @@ namespace Torridex.Client
                         var pictures = new List<string>();
                         SaveMessagePictures(reader, pictures);
 
-                        var number = (int)dao.GetMax(
+                        var number = dao.GetMax(
                             "speaker", receiver, "CHAT" + Manager.m.LoginAccount.Id, new SqlParameterEx("@createTime", chatTime));
                         dao.Insert("INSERT INTO CHAT" + Manager.m.LoginAccount.Id + " (speaker,createTime,content,nickname,number) VALUES (@speaker,@createTime,@content,@nickname,@number)",
                             new SqlParameterEx("@speaker", receiver),
@@ -2627,14 +2627,14 @@ namespace Torridex.Client
             // 如果是通知栏提示
             if ((message.AlertCode2 & (uint)OfflineNoticeMap.TIP_NOTIFY) == (uint)OfflineNoticeMap.TIP_NOTIFY)
             {
-                RaiseSystemMessage((uint)(0x1000 + message.AlertCode1));
+                RaiseSystemMessage(0x1000 + message.AlertCode1);
 
                 GlobalDataSingleton.GetInstance().OtherData.NewMessageArrival(
                     new TipMessageView()
                     {
                         Variation = message.AlertCode1,
                         Title = meaning.ToString(),
-                        Summary = (uint)(0x1000 + message.AlertCode1),
+                        Summary = 0x1000 + message.AlertCode1,
                         Icon = GlobalDataSingleton.GetInstance().CurrentContact?.Portrait,
                         ContentType = Torridex.Service.Data.MessageType.CONTACT,
                         ContentDisplayName = Manager.m.LoginAccount.Id.ToString(),
@@ -2645,7 +2645,7 @@ namespace Torridex.Client
             }
             if ((message.AlertCode2 & (uint)OfflineNoticeMap.TIP_MESSAGE) == (uint)OfflineNoticeMap.TIP_MESSAGE)
             {
-                RaiseSystemMessage((uint)(0x1000 + message.AlertCode1));
+                RaiseSystemMessage(0x1000 + message.AlertCode1);
                 return;
             }
         }
@@ -2662,7 +2662,7 @@ namespace Torridex.Client
             _writer1 = new BinaryWriter(new NetworkStream(_socket1, true));
             Task.Run((Action)(() =>
             {
-                Random r = new Random((int)Environment.TickCount);
+                Random r = new Random(Environment.TickCount);
                 int sleepTime = 500 + r.Next(300);
 
                 for (int i = 0; ; i++)
