@@ -310,7 +310,7 @@ namespace Torridex.Client
             var current = GlobalDataSingleton.GetInstance().CurrentChamber;
             if (ChamberManager.ChamberDataList.ContainsKey(current.Id))
                 AppCore.SyncInvoke(new ThreadStart(() => ChamberManager.DeleteGalleryPicture(current.Id, current.ChannelId, number)), false);
-            Task.Run((Action)(() => RaiseSystemMessage(Constants.CHAMBER_DELETED)));
+            Task.Run(() => RaiseSystemMessage(Constants.CHAMBER_DELETED));
 
         }
 
@@ -466,7 +466,7 @@ namespace Torridex.Client
                     chamberPetition.Add(reader.ReadInt32());
                 }
 
-                Task.Run((Action)(() => RaiseSuccessOperation(SuccessOperationType.GetChamberPetition, chamberPetition)));
+                Task.Run(() => RaiseSuccessOperation(SuccessOperationType.GetChamberPetition, chamberPetition));
                 Log("GetChamberPetition OK!");
                 return;
             }
@@ -509,7 +509,7 @@ namespace Torridex.Client
                     chamberBlackList.Add(passiveUserId);
                 }
 
-                Task.Run((Action)(() => RaiseSuccessOperation(SuccessOperationType.GetChamberBlackList, chamberBlackList)));
+                Task.Run(() => RaiseSuccessOperation(SuccessOperationType.GetChamberBlackList, chamberBlackList));
 
                 return;
             }
@@ -742,7 +742,7 @@ namespace Torridex.Client
         void ChamberInviteHandle(BinaryReader reader)
         {
             var message = reader.ReadMessage<ChamberInvitationMessage>();
-            Task.Run((Action)(() => RaiseSuccessOperation(SuccessOperationType.ChamberInvite, message)));
+            Task.Run(() => RaiseSuccessOperation(SuccessOperationType.ChamberInvite, message));
             return;
         }
 
@@ -895,7 +895,7 @@ namespace Torridex.Client
                     });
                 }
 
-                Task.Run((Action)(() => RaiseSuccessOperation(SuccessOperationType.GetChamberChannelList, chamberChannelList)));
+                Task.Run(() => RaiseSuccessOperation(SuccessOperationType.GetChamberChannelList, chamberChannelList));
                 SetChamberChannels(GlobalDataSingleton.GetInstance().Waiters[MessageCode.GetChamberChannelList][0], chamberChannelList);
                 return;
 
@@ -1056,7 +1056,7 @@ namespace Torridex.Client
                     }
                 }
 
-                Task.Run((Action)(() =>
+                Task.Run(() =>
                 {
                     if (chatList.Count > 0)
                         RaiseSuccessOperation(SuccessOperationType.GetContactMessage, chatList);
@@ -1064,7 +1064,7 @@ namespace Torridex.Client
                         RaiseSuccessOperation(SuccessOperationType.GetChamberMessage, chamberChatList);
                     if (strangerChatList.Count > 0)
                         RaiseSuccessOperation(SuccessOperationType.GetStrangerMessage, strangerChatList);
-                }));
+                });
                 return;
             }
             catch
@@ -1407,7 +1407,7 @@ namespace Torridex.Client
                         cmd.ExecuteNonQuery();
                     }
 
-                    Task.Run((Action)(() => RaiseSuccessOperation(SuccessOperationType.GetChamberMessage, new List<ChamberChat> { chamberChat })));
+                    Task.Run(() => RaiseSuccessOperation(SuccessOperationType.GetChamberMessage, new List<ChamberChat> { chamberChat }));
 
                 }
                 return;
@@ -1787,7 +1787,7 @@ namespace Torridex.Client
                             new SqlParameterEx("@number", number + 1)
                             );
 
-                        Task.Run((Action)(() => RaiseSuccessOperation(SuccessOperationType.GetContactMessage, new List<ContactChat>()
+                        Task.Run(() => RaiseSuccessOperation(SuccessOperationType.GetContactMessage, new List<ContactChat>()
                             {
                                 new ContactChat()
                                 {
@@ -1799,18 +1799,18 @@ namespace Torridex.Client
                                     IsNew = true,
                                     Pictures = pictures,
                                 }
-                            })));
+                            }));
                         return;
                     }
                 }
                 else
                 {
-                    Task.Run((Action)(() =>
+                    Task.Run(() =>
                     {
                         var cgmo = new ContactGetMessageObject();
                         cgmo.PromoteMessage = Constants.PROMOTE_NOREPLY;
                         RaiseSuccessOperation(SuccessOperationType.SendMessageTimeOut, cgmo);
-                    }));
+                    });
                     return;
                 }
 
@@ -1893,7 +1893,7 @@ namespace Torridex.Client
 
                 }
 
-                Task.Run((Action)(() => RaiseSuccessOperation(SuccessOperationType.SetContactStatus)));
+                Task.Run(() => RaiseSuccessOperation(SuccessOperationType.SetContactStatus));
                 return;
             }
             catch
@@ -2225,11 +2225,11 @@ namespace Torridex.Client
                 GlobalDataSingleton.GetInstance().ContactList.Add(target);
                 Manager.m.BufferedData.SetContactListStable(GlobalDataSingleton.GetInstance().ContactList);
 
-                Task.Run((Action)(() =>
+                Task.Run(() =>
                 {
                     RaiseSuccessOperation(SuccessOperationType.AddContact, target);
                     RaiseSystemMessage(Constants.USERPLEASE + target.Name + Constants.AGREED);
-                }));
+                });
                 return;
             }
             catch
@@ -2318,7 +2318,7 @@ namespace Torridex.Client
                         );
                 }
 
-                Task.Run((Action)(() => RaiseSystemMessage(protmoteMessage)));
+                Task.Run(() => RaiseSystemMessage(protmoteMessage));
                 AddContactConfirmHandleCallback(new AddContactData { AskerId = applyingId, AskerName = applyingName });
                 return;
             }
