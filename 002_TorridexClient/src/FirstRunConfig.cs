@@ -10,8 +10,7 @@ namespace Torridex.Client
         /// </summary>
         private static string GetFilename()
         {
-            string filename = String.Format("config.cfg");
-            return filename;
+            return String.Format("config.cfg");
         }
 
         public static bool IsFirstRun()

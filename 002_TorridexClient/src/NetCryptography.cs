@@ -67,9 +67,7 @@ namespace Torridex.Client
 		public string GetPublicKey()
 		{
 			RSA = new RSACryptoServiceProvider();
-			var result = RSA.ToXmlString(false);
-
-			return result;
+			return RSA.ToXmlString(false);
 		}
 
 		public void InitializeAes()
@@ -91,9 +89,7 @@ namespace Torridex.Client
 		/// <returns>EncryptedPrivateKey of RSAParameters.</returns>
 		internal byte[] GetEncryptedPrivateKey()
 		{
-			byte[] result;
-			result = ProtectedData.Protect(RSA.ExportCspBlob(true), null, DataProtectionScope.CurrentUser);
-			return result;
+			return ProtectedData.Protect(RSA.ExportCspBlob(true), null, DataProtectionScope.CurrentUser);
 		}
 
 		/// <summary>
@@ -113,11 +109,8 @@ namespace Torridex.Client
 		/// <returns>Result of encryption.</returns>
 		public byte[] Encrypt(byte[] data)
 		{
-			byte[] result = null;
 			var enco = this.Aes.CreateEncryptor(this.Aes.Key, this.Aes.IV);
-			result = enco.TransformFinalBlock(data, 0, data.Length);
-
-			return result;
+			return enco.TransformFinalBlock(data, 0, data.Length);
 		}
 
 		/// <summary>
@@ -127,12 +120,8 @@ namespace Torridex.Client
 		/// <returns>Result of decryption.</returns>
 		public byte[] Decrypt(byte[] data)
 		{
-			byte[] result = null;
-
 			var deco = this.Aes.CreateDecryptor(this.Aes.Key, this.Aes.IV);
-			result = deco.TransformFinalBlock(data, 0, data.Length);
-
-			return result;
+			return deco.TransformFinalBlock(data, 0, data.Length);
 		}
 	}
 }

@@ -12,8 +12,7 @@ namespace Torridex.Client
         public static byte[] GetData(this BinaryWriter writer)
         {
             var ms = writer.BaseStream as MemoryStream;
-            byte[] data = ms.ToArray();
-            return data;
+            return ms.ToArray();
         }
     }
 }
