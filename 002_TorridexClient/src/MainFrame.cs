@@ -15,7 +15,7 @@ namespace Torridex.Client
         /// <summary>
         /// 已登录，主框可以进入。
         /// </summary>
-        public static bool flag;
+        public static bool signedIn;
 
         public MainFrame()
         {
@@ -35,7 +35,7 @@ namespace Torridex.Client
 
         public void OnActivated(object sender, EventArgs e)
         {
-            if (flag)
+            if (signedIn)
             {
                 AppEntry();
             }

@@ -658,7 +658,7 @@ namespace Torridex.Client
 
             ChatFrame.Current.RefreshCurrentMember();
 
-            MainFrame.flag = true;
+            MainFrame.signedIn = true;
             MainFrame.Current.OnActivated(null, null);
             (ChatFrame.Current.Content.Children[0] as System.Windows.Controls.ListView).SelectedIndex =
                 (MainFrame.Current.Content.Children[0] as System.Windows.Controls.ListView).SelectedIndex = 4;

@@ -44,7 +44,7 @@ namespace Torridex.Client
         /// </summary>
         Dictionary<int, NetCryptography> CryptographyDictionary
         {
-            get { return _ncs ?? (_ncs = new Dictionary<int, NetCryptography>()); }
+            get { return _cryptographyDictionary ?? (_cryptographyDictionary = new Dictionary<int, NetCryptography>()); }
         }
 
         bool finishflag;
@@ -65,7 +65,7 @@ namespace Torridex.Client
         {
             _stream = stream;
             _writer = new BinaryWriter(stream);
-            _pb = new PacketBuffer();
+            _packetBuffer = new PacketBuffer();
             _resolver = new PacketResolver();
             _netIsClosed = false;
             Disconnected = false;

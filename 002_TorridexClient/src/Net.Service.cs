@@ -410,13 +410,13 @@ namespace Torridex.Client {
             try {
                 int count;
                 while ((count = _stream.Read(buffer, 0, buffer.Length)) > 0) {
-                    _pb.Append(buffer, count);
+                    _packetBuffer.Append(buffer, count);
                     while (true) {
                         if (_resolver.State == PacketResolverState.GetLength) {
-                            if (!ResolveReceivedLength(_pb, _resolver))
+                            if (!ResolveReceivedLength(_packetBuffer, _resolver))
                                 break;
-                        } else if (_pb.Count >= _resolver.Length) {
-                            ResolveReceivedData(_pb, _resolver);
+                        } else if (_packetBuffer.Count >= _resolver.Length) {
+                            ResolveReceivedData(_packetBuffer, _resolver);
                         } else {
                             break;
                         }
@@ -492,9 +492,9 @@ namespace Torridex.Client {
 
         Socket _socket;
         BinaryWriter _writer;
-        PacketBuffer _pb;
+        PacketBuffer _packetBuffer;
         PacketResolver _resolver;
-        Dictionary<int, NetCryptography> _ncs;
+        Dictionary<int, NetCryptography> _cryptographyDictionary;
         Dictionary<Torridex.Service.Data.Message, bool> _queuedMessages;
         NetProgress? _progress;
         int _connectCount;

@@ -403,7 +403,7 @@ namespace Torridex.Client
                                     new SqlParameterEx("@channelId", GlobalDataSingleton.GetInstance().CurrentChamber.ChannelId), new SqlParameterEx("@number", i));
                                 obj = new DateTime(2048, 1, 1);
                             }
-                            var obj2 = (DateTime)obj;
+                            var updated = (DateTime)obj;
                             allGElements.Add(new SpecialGallery()
                                 {
                                     Focus = Float3.Value((i - 1) / 5, (i - 1) % 5, 0),
@@ -411,8 +411,8 @@ namespace Torridex.Client
                                     GallerySceneId = i,
                                     Title = i.ToString(),
                                     OverlapTime = 1000,
-                                    Updated = obj2.ToString(),
-                                    HasImage = (obj2.Year != 2048)
+                                    Updated = updated.ToString(),
+                                    HasImage = (updated.Year != 2048)
                                 });
                         }
                     }
@@ -1292,7 +1292,7 @@ namespace Torridex.Client
         #region 聊天室聊天
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void SendChamberMessage(int chamberId, DateTime sendTime, ChatMessageContent cmc, ChamberPermissiblePlaceElement cppe)
+        public void SendChamberMessage(int chamberId, DateTime sendTime, ChatMessageContent cmc, ChamberPermissiblePlaceElement place)
         {
             m.Writer.WriteMessage(new ChamberMessage
             {
@@ -1307,7 +1307,7 @@ namespace Torridex.Client
                     TextContentStyle = cmc.TextContentStyle
                 }
             });
-            m.Writer.Write((int)cppe);
+            m.Writer.Write((int)place);
             SetMessage(MessageCode.SendChamberMessage);
         }
 
@@ -1364,9 +1364,9 @@ namespace Torridex.Client
                     var chatTime = cm.CreateTime;
                     var speaker = cm.Source;
                     var chamberId = cm.BallTarget;
-                    var ccc = cm.Content;
-                    var content = RealExperienceSecurityService.DecryptionDesCbc(Manager.m.configuration.SharedKey, 0, ccc.Content);
-                    var nickname = RealExperienceSecurityService.DecryptionDesCbc(Manager.m.configuration.SharedKey, 0, ccc.Name);
+                    var encrypted = cm.Content;
+                    var content = RealExperienceSecurityService.DecryptionDesCbc(Manager.m.configuration.SharedKey, 0, encrypted.Content);
+                    var nickname = RealExperienceSecurityService.DecryptionDesCbc(Manager.m.configuration.SharedKey, 0, encrypted.Name);
                     var pictures = new List<string>();
                     var number = dao.GetMax(
                         "chamberId", chamberId, "CHAMBERCHAT", new SqlParameterEx("@createTime", chatTime));
@@ -1769,11 +1769,11 @@ namespace Torridex.Client
                         var chatTime = reader.ReadDateTime();
                         var speaker = Manager.m.LoginAccount.Id;
                         var receiver = reader.ReadInt32();
-                        var ccc = new ChatMessageContent();
-                        ccc.Name = reader.ReadUTF8();
-                        ccc.Content = reader.ReadUTF8();
-                        var content = RealExperienceSecurityService.DecryptionDesCbc(Manager.m.configuration.SharedKey, 0, ccc.Content);
-                        var nickname = RealExperienceSecurityService.DecryptionDesCbc(Manager.m.configuration.SharedKey, 0, ccc.Name);
+                        var encrypted = new ChatMessageContent();
+                        encrypted.Name = reader.ReadUTF8();
+                        encrypted.Content = reader.ReadUTF8();
+                        var content = RealExperienceSecurityService.DecryptionDesCbc(Manager.m.configuration.SharedKey, 0, encrypted.Content);
+                        var nickname = RealExperienceSecurityService.DecryptionDesCbc(Manager.m.configuration.SharedKey, 0, encrypted.Name);
                         var pictures = new List<string>();
                         SaveMessagePictures(reader, pictures);
 

@@ -142,10 +142,10 @@ namespace Torridex.Client
             LocationChanged += new EventHandler(CustomWindow_LocationChanged);
             Loaded += new RoutedEventHandler(LoadedHandle);
         }
-        public ThemeWindowBase(ThemeWindowMode twm)
+        public ThemeWindowBase(ThemeWindowMode mode)
         {
-            _themeBase = new ThemeBase(twm);
-            if (twm == ThemeWindowMode.DisallowsTransparency)
+            _themeBase = new ThemeBase(mode);
+            if (mode == ThemeWindowMode.DisallowsTransparency)
                 DisableTransparency();
             LocationChanged += new EventHandler(CustomWindow_LocationChanged);
             Loaded += new RoutedEventHandler(LoadedHandle);
