@@ -2173,8 +2173,8 @@ namespace Torridex.Client
         {
             try
             {
-                var asr = reader.ReadUTF8();
-                switch (asr)
+                var answer = reader.ReadUTF8();
+                switch (answer)
                 {
                     case MessageEnum.REFUSE:
                         AddContactRefuseHandle(reader);
@@ -2438,8 +2438,8 @@ namespace Torridex.Client
         {
             try
             {
-                var asr = reader.ReadUTF8();
-                if (asr == ((uint)ActionResultEnum.OK).ToString())
+                var answer = reader.ReadUTF8();
+                if (answer == ((uint)ActionResultEnum.OK).ToString())
                 {
                     RaiseSystemMessage(Constants.OPERATION_COMPLETE + Constants.MESSAGE_REGISTER_SUCCESSFULLY);
                     finishflag = true;
@@ -2447,10 +2447,10 @@ namespace Torridex.Client
                 }
                 else
                 {
-                    RaiseSystemMessage((uint)ActionResultEnum.ACTION_RESULT_OK__MAP + asr.ToUInt32());
-                    bool ret = Manager.local_connection_setting.SetProxy(ref asr);  //如果非内网可用的句柄则返回错误
+                    RaiseSystemMessage((uint)ActionResultEnum.ACTION_RESULT_OK__MAP + answer.ToUInt32());
+                    bool ret = Manager.local_connection_setting.SetProxy(ref answer);  //如果非内网可用的句柄则返回错误
                     if (!ret)
-                        RaiseSuccessOperation(SuccessOperationType.ConnectFail, asr);
+                        RaiseSuccessOperation(SuccessOperationType.ConnectFail, answer);
                 }
                 return;
             }

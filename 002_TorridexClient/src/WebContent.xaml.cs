@@ -150,21 +150,21 @@ namespace Torridex.Client
 			}
 			window.Dispatcher.Invoke(new Action(() =>
 			{
-				var a = InstanceList[instanceName];
-				a.Url = url;
+				var content = InstanceList[instanceName];
+				content.Url = url;
 
-				a.Height = height;
-				a.Width = width;
+				content.Height = height;
+				content.Width = width;
 
 
-				var margin = new Thickness(((window.ActualWidth - a.Width) / 2), scrollHeight, 0, 0);
-				if (a.Parent == null)
-					((Grid)window.Content).Children.Add(a);
-				a.Margin = margin;
-				a.Visibility = Visibility.Visible;
+				var margin = new Thickness(((window.ActualWidth - content.Width) / 2), scrollHeight, 0, 0);
+				if (content.Parent == null)
+					((Grid)window.Content).Children.Add(content);
+				content.Margin = margin;
+				content.Visibility = Visibility.Visible;
 				// 上次关闭时淡出留下的不透明度
-				a.BeginAnimation(OpacityProperty, null);
-				a.Opacity = 1;
+				content.BeginAnimation(OpacityProperty, null);
+				content.Opacity = 1;
 			}));
 			var ctrl = new ActionDelayedForSkip
 			{
