@@ -310,7 +310,7 @@ namespace Torridex.Client
             var current = GlobalDataSingleton.GetInstance().CurrentChamber;
             if (ChamberManager.ChamberDataList.ContainsKey(current.Id))
                 AppCore.SyncInvoke(new ThreadStart(() => ChamberManager.DeleteGalleryPicture(current.Id, current.ChannelId, number)), false);
-            Task.Run((Action)(() => RaiseSystemMessage(Constants.CHAMBER_DELETED)));
+            Task.Run(() => RaiseSystemMessage(Constants.CHAMBER_DELETED));
 
         }
 
@@ -403,7 +403,7 @@ namespace Torridex.Client
                                     new SqlParameterEx("@channelId", GlobalDataSingleton.GetInstance().CurrentChamber.ChannelId), new SqlParameterEx("@number", i));
                                 obj = new DateTime(2048, 1, 1);
                             }
-                            var obj2 = (DateTime)obj;
+                            var updated = (DateTime)obj;
                             allGElements.Add(new SpecialGallery()
                                 {
                                     Focus = Float3.Value((i - 1) / 5, (i - 1) % 5, 0),
@@ -411,8 +411,8 @@ namespace Torridex.Client
                                     GallerySceneId = i,
                                     Title = i.ToString(),
                                     OverlapTime = 1000,
-                                    Updated = obj2.ToString(),
-                                    HasImage = (obj2.Year != 2048)
+                                    Updated = updated.ToString(),
+                                    HasImage = (updated.Year != 2048)
                                 });
                         }
                     }
@@ -466,7 +466,7 @@ namespace Torridex.Client
                     chamberPetition.Add(reader.ReadInt32());
                 }
 
-                Task.Run((Action)(() => RaiseSuccessOperation(SuccessOperationType.GetChamberPetition, chamberPetition)));
+                Task.Run(() => RaiseSuccessOperation(SuccessOperationType.GetChamberPetition, chamberPetition));
                 Log("GetChamberPetition OK!");
                 return;
             }
@@ -509,7 +509,7 @@ namespace Torridex.Client
                     chamberBlackList.Add(passiveUserId);
                 }
 
-                Task.Run((Action)(() => RaiseSuccessOperation(SuccessOperationType.GetChamberBlackList, chamberBlackList)));
+                Task.Run(() => RaiseSuccessOperation(SuccessOperationType.GetChamberBlackList, chamberBlackList));
 
                 return;
             }
@@ -742,7 +742,7 @@ namespace Torridex.Client
         void ChamberInviteHandle(BinaryReader reader)
         {
             var message = reader.ReadMessage<ChamberInvitationMessage>();
-            Task.Run((Action)(() => RaiseSuccessOperation(SuccessOperationType.ChamberInvite, message)));
+            Task.Run(() => RaiseSuccessOperation(SuccessOperationType.ChamberInvite, message));
             return;
         }
 
@@ -895,7 +895,7 @@ namespace Torridex.Client
                     });
                 }
 
-                Task.Run((Action)(() => RaiseSuccessOperation(SuccessOperationType.GetChamberChannelList, chamberChannelList)));
+                Task.Run(() => RaiseSuccessOperation(SuccessOperationType.GetChamberChannelList, chamberChannelList));
                 SetChamberChannels(GlobalDataSingleton.GetInstance().Waiters[MessageCode.GetChamberChannelList][0], chamberChannelList);
                 return;
 
@@ -974,7 +974,7 @@ namespace Torridex.Client
 
                         using (var dao = new DataAccessEmbeddedDB())
                         {
-                            var number = (int)dao.GetMax(
+                            var number = dao.GetMax(
                                 "chamberId", chamberId, "CHAMBERCHAT", new SqlParameterEx("@createTime", chatTime));
                             dao.Insert("INSERT INTO CHAMBERCHAT (chamberid,talker,createTime,content,nickname,number) Values (@chamberid,@talker,@createTime,@content,@nickname,@number)",
                                 new SqlParameterEx("@chamberid", chamberId),
@@ -998,11 +998,11 @@ namespace Torridex.Client
                     else
                     {
                         //好友聊天信息
-                        if (GlobalDataSingleton.GetInstance().ContactList.Find(x => x.ID == (int)userId) != null)
+                        if (GlobalDataSingleton.GetInstance().ContactList.Find(x => x.ID == userId) != null)
                         {
                             using (var dao = new DataAccessEmbeddedDB())
                             {
-                                var number = (int)dao.GetMax(
+                                var number = dao.GetMax(
                                     "speaker", userId, string.Format("CHAT{0}", Manager.m.LoginAccount.Id), new SqlParameterEx("@createTime", chatTime));
                                 dao.Insert(string.Format("INSERT INTO CHAT{0} (speaker,createTime,content,nickname,number) VALUES (@speaker,@createTime,@content,@nickname,@number)", Manager.m.LoginAccount.Id),
                                     new SqlParameterEx("@speaker", userId),
@@ -1029,7 +1029,7 @@ namespace Torridex.Client
                         {
                             using (var dao = new DataAccessEmbeddedDB())
                             {
-                                var number = (int)dao.GetMax(
+                                var number = dao.GetMax(
                                     "speaker", userId, "STRANGERCHAT", new SqlParameterEx("@createTime", chatTime));
                                 dao.Insert(string.Format("INSERT INTO STRANGERCHAT (speaker,createTime,content,nickname,number) VALUES (@speaker,@createTime,@content,@nickname,@number)", Manager.m.LoginAccount.Id),
                                     new SqlParameterEx("@speaker", userId),
@@ -1056,7 +1056,7 @@ namespace Torridex.Client
                     }
                 }
 
-                Task.Run((Action)(() =>
+                Task.Run(() =>
                 {
                     if (chatList.Count > 0)
                         RaiseSuccessOperation(SuccessOperationType.GetContactMessage, chatList);
@@ -1064,7 +1064,7 @@ namespace Torridex.Client
                         RaiseSuccessOperation(SuccessOperationType.GetChamberMessage, chamberChatList);
                     if (strangerChatList.Count > 0)
                         RaiseSuccessOperation(SuccessOperationType.GetStrangerMessage, strangerChatList);
-                }));
+                });
                 return;
             }
             catch
@@ -1292,7 +1292,7 @@ namespace Torridex.Client
         #region 聊天室聊天
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void SendChamberMessage(int chamberId, DateTime sendTime, ChatMessageContent cmc, ChamberPermissiblePlaceElement cppe)
+        public void SendChamberMessage(int chamberId, DateTime sendTime, ChatMessageContent cmc, ChamberPermissiblePlaceElement place)
         {
             m.Writer.WriteMessage(new ChamberMessage
             {
@@ -1307,7 +1307,7 @@ namespace Torridex.Client
                     TextContentStyle = cmc.TextContentStyle
                 }
             });
-            m.Writer.Write((int)cppe);
+            m.Writer.Write((int)place);
             SetMessage(MessageCode.SendChamberMessage);
         }
 
@@ -1364,11 +1364,11 @@ namespace Torridex.Client
                     var chatTime = cm.CreateTime;
                     var speaker = cm.Source;
                     var chamberId = cm.BallTarget;
-                    var ccc = cm.Content;
-                    var content = RealExperienceSecurityService.DecryptionDesCbc(Manager.m.configuration.SharedKey, 0, ccc.Content);
-                    var nickname = RealExperienceSecurityService.DecryptionDesCbc(Manager.m.configuration.SharedKey, 0, ccc.Name);
+                    var encrypted = cm.Content;
+                    var content = RealExperienceSecurityService.DecryptionDesCbc(Manager.m.configuration.SharedKey, 0, encrypted.Content);
+                    var nickname = RealExperienceSecurityService.DecryptionDesCbc(Manager.m.configuration.SharedKey, 0, encrypted.Name);
                     var pictures = new List<string>();
-                    var number = (int)dao.GetMax(
+                    var number = dao.GetMax(
                         "chamberId", chamberId, "CHAMBERCHAT", new SqlParameterEx("@createTime", chatTime));
                     dao.Insert("INSERT INTO CHAMBERCHAT (chamberid,talker,createTime,content,nickname,number) Values (@chamberid,@talker,@createTime,@content,@nickname,@number)",
                         new SqlParameterEx("@chamberid", chamberId),
@@ -1407,7 +1407,7 @@ namespace Torridex.Client
                         cmd.ExecuteNonQuery();
                     }
 
-                    Task.Run((Action)(() => RaiseSuccessOperation(SuccessOperationType.GetChamberMessage, new List<ChamberChat> { chamberChat })));
+                    Task.Run(() => RaiseSuccessOperation(SuccessOperationType.GetChamberMessage, new List<ChamberChat> { chamberChat }));
 
                 }
                 return;
@@ -1769,15 +1769,15 @@ namespace Torridex.Client
                         var chatTime = reader.ReadDateTime();
                         var speaker = Manager.m.LoginAccount.Id;
                         var receiver = reader.ReadInt32();
-                        var ccc = new ChatMessageContent();
-                        ccc.Name = reader.ReadUTF8();
-                        ccc.Content = reader.ReadUTF8();
-                        var content = RealExperienceSecurityService.DecryptionDesCbc(Manager.m.configuration.SharedKey, 0, ccc.Content);
-                        var nickname = RealExperienceSecurityService.DecryptionDesCbc(Manager.m.configuration.SharedKey, 0, ccc.Name);
+                        var encrypted = new ChatMessageContent();
+                        encrypted.Name = reader.ReadUTF8();
+                        encrypted.Content = reader.ReadUTF8();
+                        var content = RealExperienceSecurityService.DecryptionDesCbc(Manager.m.configuration.SharedKey, 0, encrypted.Content);
+                        var nickname = RealExperienceSecurityService.DecryptionDesCbc(Manager.m.configuration.SharedKey, 0, encrypted.Name);
                         var pictures = new List<string>();
                         SaveMessagePictures(reader, pictures);
 
-                        var number = (int)dao.GetMax(
+                        var number = dao.GetMax(
                             "speaker", receiver, "CHAT" + Manager.m.LoginAccount.Id, new SqlParameterEx("@createTime", chatTime));
                         dao.Insert("INSERT INTO CHAT" + Manager.m.LoginAccount.Id + " (speaker,createTime,content,nickname,number) VALUES (@speaker,@createTime,@content,@nickname,@number)",
                             new SqlParameterEx("@speaker", receiver),
@@ -1787,7 +1787,7 @@ namespace Torridex.Client
                             new SqlParameterEx("@number", number + 1)
                             );
 
-                        Task.Run((Action)(() => RaiseSuccessOperation(SuccessOperationType.GetContactMessage, new List<ContactChat>()
+                        Task.Run(() => RaiseSuccessOperation(SuccessOperationType.GetContactMessage, new List<ContactChat>()
                             {
                                 new ContactChat()
                                 {
@@ -1799,18 +1799,18 @@ namespace Torridex.Client
                                     IsNew = true,
                                     Pictures = pictures,
                                 }
-                            })));
+                            }));
                         return;
                     }
                 }
                 else
                 {
-                    Task.Run((Action)(() =>
+                    Task.Run(() =>
                     {
                         var cgmo = new ContactGetMessageObject();
                         cgmo.PromoteMessage = Constants.PROMOTE_NOREPLY;
                         RaiseSuccessOperation(SuccessOperationType.SendMessageTimeOut, cgmo);
-                    }));
+                    });
                     return;
                 }
 
@@ -1893,7 +1893,7 @@ namespace Torridex.Client
 
                 }
 
-                Task.Run((Action)(() => RaiseSuccessOperation(SuccessOperationType.SetContactStatus)));
+                Task.Run(() => RaiseSuccessOperation(SuccessOperationType.SetContactStatus));
                 return;
             }
             catch
@@ -2173,8 +2173,8 @@ namespace Torridex.Client
         {
             try
             {
-                var asr = reader.ReadUTF8();
-                switch (asr)
+                var answer = reader.ReadUTF8();
+                switch (answer)
                 {
                     case MessageEnum.REFUSE:
                         AddContactRefuseHandle(reader);
@@ -2225,11 +2225,11 @@ namespace Torridex.Client
                 GlobalDataSingleton.GetInstance().ContactList.Add(target);
                 Manager.m.BufferedData.SetContactListStable(GlobalDataSingleton.GetInstance().ContactList);
 
-                Task.Run((Action)(() =>
+                Task.Run(() =>
                 {
                     RaiseSuccessOperation(SuccessOperationType.AddContact, target);
                     RaiseSystemMessage(Constants.USERPLEASE + target.Name + Constants.AGREED);
-                }));
+                });
                 return;
             }
             catch
@@ -2318,7 +2318,7 @@ namespace Torridex.Client
                         );
                 }
 
-                Task.Run((Action)(() => RaiseSystemMessage(protmoteMessage)));
+                Task.Run(() => RaiseSystemMessage(protmoteMessage));
                 AddContactConfirmHandleCallback(new AddContactData { AskerId = applyingId, AskerName = applyingName });
                 return;
             }
@@ -2438,8 +2438,8 @@ namespace Torridex.Client
         {
             try
             {
-                var asr = reader.ReadUTF8();
-                if (asr == ((uint)ActionResultEnum.OK).ToString())
+                var answer = reader.ReadUTF8();
+                if (answer == ((uint)ActionResultEnum.OK).ToString())
                 {
                     RaiseSystemMessage(Constants.OPERATION_COMPLETE + Constants.MESSAGE_REGISTER_SUCCESSFULLY);
                     finishflag = true;
@@ -2447,10 +2447,10 @@ namespace Torridex.Client
                 }
                 else
                 {
-                    RaiseSystemMessage((uint)ActionResultEnum.ACTION_RESULT_OK__MAP + asr.ToUInt32());
-                    bool ret = Manager.local_connection_setting.SetProxy(ref asr);  //如果非内网可用的句柄则返回错误
+                    RaiseSystemMessage((uint)ActionResultEnum.ACTION_RESULT_OK__MAP + answer.ToUInt32());
+                    bool ret = Manager.local_connection_setting.SetProxy(ref answer);  //如果非内网可用的句柄则返回错误
                     if (!ret)
-                        RaiseSuccessOperation(SuccessOperationType.ConnectFail, asr);
+                        RaiseSuccessOperation(SuccessOperationType.ConnectFail, answer);
                 }
                 return;
             }
@@ -2609,7 +2609,7 @@ namespace Torridex.Client
 
             switch (message.AlertCode1)
             {
-                case 0x10:
+                case (uint)OfflineNoticeMap.REAL_NAME_CERTIFICATION:
                     meaning = OfflineNoticeMap.REAL_NAME_CERTIFICATION;
                     break;
                 default:
@@ -2627,14 +2627,14 @@ namespace Torridex.Client
             // 如果是通知栏提示
             if ((message.AlertCode2 & (uint)OfflineNoticeMap.TIP_NOTIFY) == (uint)OfflineNoticeMap.TIP_NOTIFY)
             {
-                RaiseSystemMessage((uint)(0x1000 + message.AlertCode1));
+                RaiseSystemMessage(0x1000 + message.AlertCode1);
 
                 GlobalDataSingleton.GetInstance().OtherData.NewMessageArrival(
                     new TipMessageView()
                     {
                         Variation = message.AlertCode1,
                         Title = meaning.ToString(),
-                        Summary = (uint)(0x1000 + message.AlertCode1),
+                        Summary = 0x1000 + message.AlertCode1,
                         Icon = GlobalDataSingleton.GetInstance().CurrentContact?.Portrait,
                         ContentType = Torridex.Service.Data.MessageType.CONTACT,
                         ContentDisplayName = Manager.m.LoginAccount.Id.ToString(),
@@ -2645,7 +2645,7 @@ namespace Torridex.Client
             }
             if ((message.AlertCode2 & (uint)OfflineNoticeMap.TIP_MESSAGE) == (uint)OfflineNoticeMap.TIP_MESSAGE)
             {
-                RaiseSystemMessage((uint)(0x1000 + message.AlertCode1));
+                RaiseSystemMessage(0x1000 + message.AlertCode1);
                 return;
             }
         }
@@ -2662,7 +2662,7 @@ namespace Torridex.Client
             _writer1 = new BinaryWriter(new NetworkStream(_socket1, true));
             Task.Run((Action)(() =>
             {
-                Random r = new Random((int)Environment.TickCount);
+                Random r = new Random(Environment.TickCount);
                 int sleepTime = 500 + r.Next(300);
 
                 for (int i = 0; ; i++)
@@ -2997,7 +2997,7 @@ namespace Torridex.Client
         public void FileTransferReceive(int userId, Guid id)
         {
             m.Writer.Write(userId);
-            m.Writer.Write((byte)4); // FileTransferNetOperate.Receive
+            m.Writer.Write((byte)FileTransferNetOperate.Receive);
             m.Writer.Write(id.ToByteArray());
             SetMessage(MessageCode.FileTransfer);
         }
@@ -3007,7 +3007,7 @@ namespace Torridex.Client
         public void FileTransferSend(int userId, Guid id, byte[] buffer, int length)
         {
             m.Writer.Write(userId);
-            m.Writer.Write((byte)3); // FileTransferNetOperate.Send
+            m.Writer.Write((byte)FileTransferNetOperate.Send);
             m.Writer.Write(id.ToByteArray());
             m.Writer.Write(length);
             m.Writer.Write(buffer, 0, length);
@@ -3019,7 +3019,7 @@ namespace Torridex.Client
         public void FileTransferRefuse(int userId, Guid id)
         {
             m.Writer.Write(userId);
-            m.Writer.Write((byte)2); // FileTransferNetOperate.Refuse
+            m.Writer.Write((byte)FileTransferNetOperate.Refuse);
             m.Writer.Write(id.ToByteArray());
             SetMessage(MessageCode.FileTransfer);
         }
@@ -3029,7 +3029,7 @@ namespace Torridex.Client
         public void FileTransferCancel(int userId, Guid id)
         {
             m.Writer.Write(userId);
-            m.Writer.Write((byte)1); // FileTransferNetOperate.Cancel
+            m.Writer.Write((byte)FileTransferNetOperate.Cancel);
             m.Writer.Write(id.ToByteArray());
             SetMessage(MessageCode.FileTransfer);
         }
@@ -3039,7 +3039,7 @@ namespace Torridex.Client
         public void FileTransferRequest(int userId, Guid id, string filename, long fileSize)
         {
             m.Writer.Write(userId);
-            m.Writer.Write((byte)0); // FileTransferNetOperate.Request
+            m.Writer.Write((byte)FileTransferNetOperate.Request);
             m.Writer.Write(id.ToByteArray());
             m.Writer.WriteUTF8(Path.GetFileName(filename));
             m.Writer.Write(fileSize);
