@@ -1,5 +1,5 @@
 // Stand-in for the Torridex server: the minimal equivalent of the client's ChamberMessage.
-// The client's class sits in 002_TorridexClient/src/Net.Connection.cs beside `partial class Net` (which needs WPF), so it
+// The client's class sits in Torridex.Client/src/Net.Connection.cs beside `partial class Net` (which needs WPF), so it
 // cannot be linked; this copy has the same name, namespace and members, hence the same data contract on the wire.
 using System;
 
