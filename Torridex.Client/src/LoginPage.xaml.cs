@@ -41,7 +41,7 @@ namespace Torridex.Client {
 			// 自动登录：上次的帐户记住了密码
 			if (Settings.Instance.AutoSignin && !_autoSignedIn && !String.IsNullOrEmpty(EditPassword.Password)) {
 				_autoSignedIn = true;
-				Dispatcher.BeginInvoke((Action)Submit, System.Windows.Threading.DispatcherPriority.Loaded);
+				Dispatcher.BeginInvoke(Submit, System.Windows.Threading.DispatcherPriority.Loaded);
 			}
 		}
 		
@@ -130,7 +130,7 @@ namespace Torridex.Client {
 			}
 			// Called from the UI thread, Invoke runs Connect inline, so Login returns before the
 			// account is saved below.
-			Application.Current.Dispatcher.Invoke((Action)(() => Connect()));
+			Application.Current.Dispatcher.Invoke(() => Connect());
 
 			// 不记住密码时历史帐户不保存密码
 			var remember = FormRememberPassword.IsChecked == true;
@@ -180,12 +180,12 @@ namespace Torridex.Client {
 		/// </summary>
 		public void Completed() {
 			// 由网络线程调用时转到界面线程
-			Dispatcher.Invoke((Action)(() => {
+			Dispatcher.Invoke(() => {
 				// 显示登录后的面板
 				MainWindow.Instance?.ShowSignin();
 
 				EnableSubmit();
-			}));
+			});
 		}
 
 		/// <summary>
@@ -193,10 +193,10 @@ namespace Torridex.Client {
 		/// </summary>
 		public void Kicked() {
 			// 返回登录页面
-			MainWindow.Instance.Dispatcher.Invoke((Action)(() => {
+			MainWindow.Instance.Dispatcher.Invoke(() => {
 				MainWindow.Instance?.Cancel();
 				ShowStatus(null);
-			}));
+			});
 		}
 
 		/// <summary>
